@@ -1,0 +1,814 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class ArtifactDatabase : MonoBehaviour
+{
+	private void Awake()
+	{
+		// Only the first instance survives. Later copies, for example from reloading a scene,
+		// destroy their own GameObject before BuildDatabase runs, so Instance keeps the original
+		// lists.
+		if (ArtifactDatabase.Instance != null)
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+			return;
+		}
+		ArtifactDatabase.Instance = this;
+		// The database lives across scene loads, which keeps picks in currentArtifactNames between
+		// scenes.
+		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		this.BuildDatabase();
+	}
+
+	public Item GetArtifact(string itemName, string rarity = "random", bool forPlayer = false)
+	{
+		if (rarity == "random")
+		{
+			// Below level 20 a "random" rarity becomes "normal" without asking the shop tier.
+			if (MainManager.Instance.level < 20)
+			{
+				rarity = "normal";
+			}
+			else
+			{
+				rarity = ItemHelpers.Instance.GetRarityForShopTier((int)MainManager.Instance.shopTier, forPlayer);
+			}
+		}
+		// Titles are matched exactly, including case. An unknown title gives null rather than an
+		// error.
+		Item item = this.artifacts.Find((Item artifact) => artifact.title == itemName);
+		if (item == null)
+		{
+			return null;
+		}
+		return this.CreateNewArtifact(item, rarity);
+	}
+
+	public Item GetConsumable(string itemName, string rarity = "normal")
+	{
+		Item item = this.consumables.Find((Item consumable) => consumable.title == itemName);
+		if (item == null)
+		{
+			return null;
+		}
+		// The new Item is built from the template and its specialStats are cleared, so the stored
+		// template is not handed out. Consumables get no stat formulas and no checksum here.
+		Item item2 = new Item(item);
+		item2.specialStats.Clear();
+		item2.rarity = rarity;
+		return item2;
+	}
+
+	public void ResetArtifactChoiceList()
+	{
+		this.currentArtifactNames.Clear();
+		// -1 never equals a real level, so the next GetRandomArtifactForLevel call always starts a
+		// new batch.
+		this._currentLevel = -1;
+	}
+
+	public Item GetRandomArtifactForLevel(int level)
+	{
+		// The pick list starts fresh when the level changes or after three picks. Within one batch
+		// of three, a name drawn earlier cannot be drawn again.
+		if (this._currentLevel != level || this.currentArtifactNames.Count >= 3)
+		{
+			this._currentLevel = level;
+			this.currentArtifactNames.Clear();
+		}
+		MainManager.Biome biome = MainManager.Instance.GetBiome();
+		bool getAllArtifacts = false;
+		if (MainManager.Instance.isFirstRound)
+		{
+			// On the first round, the extraStartArtifact rune stat raises the level used for
+			// unlocks, and biome filtering is turned off, so the whole unlocked pool is offered.
+			level += (int)RuneCircleManager.Instance.GetOutOfCombatStats()[OutOfCombatStat.extraStartArtifact];
+			getAllArtifacts = true;
+		}
+		List<string> list = this.GetAvailableArtifactListForBiome(level, biome, getAllArtifacts);
+		list.AddRange(ArtifactDatabase.basicArtifacts);
+		if (SaveDataManager.Instance.GetModeForClan() == "Death")
+		{
+			list.Add("Phoenix Feather");
+		}
+		// Except also removes duplicate names, for example Phoenix Feather if it already sits in
+		// the list. If every candidate has been taken, the list is empty and the Range/index step
+		// below has nothing to pick.
+		list = list.Except(this.currentArtifactNames).ToList<string>();
+		int index = UnityEngine.Random.Range(0, list.Count);
+		string itemName = list[index];
+		// The name is recorded before the artifact is built, so the next call in the same batch
+		// leaves it out.
+		this.currentArtifactNames.Add(itemName);
+		// Player picks always use the shop-tier rarity, even below level 20. GetArtifact, by
+		// contrast, uses "normal" there.
+		string rarityForShopTier = ItemHelpers.Instance.GetRarityForShopTier((int)MainManager.Instance.shopTier, true);
+		// Find returns null for a title missing from artifacts, and CreateNewArtifact would then
+		// fail when it copies it. Every name in these lists has to exist in BuildDatabase.
+		return this.CreateNewArtifact(this.artifacts.Find((Item artifact) => artifact.title == itemName), rarityForShopTier);
+	}
+
+	public List<string> GetAvailableArtifactListForBiome(int level, MainManager.Biome biome, bool getAllArtifacts = false)
+	{
+		List<string> list = new List<string>();
+		if (biome == MainManager.Biome.Basic)
+		{
+			// The Basic biome never offers level-gated artifacts. Callers still add basicArtifacts
+			// themselves.
+			return list;
+		}
+		// These thresholds add up: each tier adds its names to those of every lower tier, so a
+		// level-45 list holds the 20, 30 and 40 tiers.
+		if (level >= 20)
+		{
+			list.Add("Amulet of Warding");
+			list.Add("Ring of Blood");
+			list.Add("Razorblade Ring");
+		}
+		if (level >= 30)
+		{
+			list.Add("Ring of Thunder");
+			list.Add("Boots of Speed");
+			list.Add("Gauntlet of Swiftness");
+		}
+		if (level >= 40)
+		{
+			list.Add("Holy Crystal");
+			list.Add("Scarab Brooch");
+			list.Add("Blueberries");
+		}
+		if (level >= 50)
+		{
+			list.Add("Cane of the Ancient");
+			list.Add("Heart of Iron");
+			list.Add("Ham Hock");
+		}
+		if (level >= 60)
+		{
+			list.Add("Archangel Figurine");
+			list.Add("Kakapo Egg");
+		}
+		if (level >= 70)
+		{
+			list.Add("Dark Crystal");
+			list.Add("Hot Coal");
+		}
+		if (level >= 80)
+		{
+			list.Add("Sanctified Amulet");
+			list.Add("Tesla Coil");
+		}
+		if (level >= 90)
+		{
+			list.Add("Dice of Fate");
+			list.Add("Frost Armor");
+		}
+		if (level >= 100)
+		{
+			list.Add("Pickaxe");
+		}
+		if (level >= 110)
+		{
+			list.Add("Orb of Mana");
+		}
+		if (level >= 120)
+		{
+			list.Add("Cursed Amulet");
+		}
+		if (level >= 130)
+		{
+			list.Add("Mana Manipulator");
+		}
+		if (level >= 140)
+		{
+			list.Add("Thorn Armor");
+		}
+		// Without the biome filter, any unlocked artifact can come up, whatever its biome.
+		if (getAllArtifacts)
+		{
+			return list;
+		}
+		// Only names that are both unlocked by level and listed for this biome survive. A biome
+		// with no entry in biomeArtifacts makes this lookup throw.
+		return (from o in list
+		where ArtifactDatabase.biomeArtifacts[biome].Contains(o)
+		select o).ToList<string>();
+	}
+
+	public Item GetRandomArtifactForOrc(int level, Dwarf orc)
+	{
+		// This pool is built from the unit's profession and gear rather than from the biome. The
+		// thresholds differ from the player table: for example, Amulet of Warding unlocks at 25
+		// here and at 20 there.
+		Profession profession = orc.GetProfession();
+		List<string> list = new List<string>();
+		list.Add("Mug of Everlasting Bock");
+		list.Add("Ring of Restoration");
+		list.Add("Dragon Bacon");
+		if (profession != Profession.Supporter && profession != Profession.Priest)
+		{
+			list.Add("Poison Vial");
+		}
+		if (profession == Profession.Knight || profession == Profession.Warrior)
+		{
+			list.Add("Tungsten Ore");
+		}
+		if (profession == Profession.Mage || profession == Profession.Priest)
+		{
+			list.Add("Tome of Insight");
+		}
+		if (level >= 25)
+		{
+			list.Add("Amulet of Warding");
+			if (profession != Profession.Supporter && profession != Profession.Priest)
+			{
+				list.Add("Ring of Blood");
+				list.Add("Razorblade Ring");
+			}
+		}
+		if (level >= 30)
+		{
+			list.Add("Ring of Thunder");
+			list.Add("Boots of Speed");
+		}
+		if (level >= 40)
+		{
+			list.Add("Blueberries");
+			if (profession == Profession.Supporter || profession == Profession.Priest)
+			{
+				list.Add("Scarab Brooch");
+			}
+		}
+		if (level >= 50)
+		{
+			list.Add("Heart of Iron");
+			list.Add("Ham Hock");
+			if (profession != Profession.Supporter && profession != Profession.Priest)
+			{
+				list.Add("Cane of the Ancient");
+			}
+		}
+		if (level >= 60 && (profession == Profession.Supporter || profession == Profession.Priest))
+		{
+			list.Add("Archangel Figurine");
+		}
+		if (level >= 70 && profession == Profession.Mage && orc.GetDamageTypeFromWeapon() == DamageType.Fire)
+		{
+			list.Add("Hot Coal");
+		}
+		if (level >= 80)
+		{
+			if (profession == Profession.Supporter || profession == Profession.Priest)
+			{
+				list.Add("Sanctified Amulet");
+			}
+			list.Add("Tesla Coil");
+		}
+		if (level >= 90)
+		{
+			list.Add("Dice of Fate");
+			list.Add("Frost Armor");
+		}
+		if (level >= 100 && orc.getUltimate() != "None")
+		{
+			list.Add("Orb of Mana");
+		}
+		if (level >= 110 && profession != Profession.Supporter && profession != Profession.Priest)
+		{
+			list.Add("Pickaxe");
+		}
+		// The list always holds at least the three base names, so Range never gets an empty list
+		// here. Repeats across calls are allowed, since no picks are tracked.
+		int index = UnityEngine.Random.Range(0, list.Count);
+		string itemName = list[index];
+		string rarity = "normal";
+		// Below level 20 a unit's artifact is always "normal". Above that, rarity follows the shop
+		// tier with forPlayer false.
+		if (level >= 20)
+		{
+			rarity = ItemHelpers.Instance.GetRarityForShopTier((int)MainManager.Instance.shopTier, false);
+		}
+		return this.CreateNewArtifact(this.artifacts.Find((Item artifact) => artifact.title == itemName), rarity);
+	}
+
+	public float GetChanceForLevel(int level)
+	{
+		if (level <= 20)
+		{
+			return 0f;
+		}
+		// This linear chance is capped at 2.5%. Level 60 gives 0.005 * 60 / 20 = 0.015. The cap is
+		// reached at level 100 and holds above that. Levels 20 and below always return 0.
+		return Mathf.Min(0.005f * (float)level / 20f, 0.025f);
+	}
+
+	public MainManager.Biome CheckArtifactBiome(Item item)
+	{
+		// A null or non-artifact item falls back to Basic after logging, so callers cannot tell
+		// this case apart from a real basic artifact.
+		if (item == null || item.type != "Artifact")
+		{
+			Debug.LogError("[CheckArtifactBiome] Item is null or not an artifact");
+			return MainManager.Biome.Basic;
+		}
+		string title = item.title;
+		// Order matters: basicArtifacts is checked first. A title that appears both there and in a
+		// biome list is reported as Basic.
+		if (ArtifactDatabase.basicArtifacts.Contains(title))
+		{
+			return MainManager.Biome.Basic;
+		}
+		if (ArtifactDatabase.biomeArtifacts[MainManager.Biome.Forest].Contains(title))
+		{
+			return MainManager.Biome.Forest;
+		}
+		if (ArtifactDatabase.biomeArtifacts[MainManager.Biome.MountainPass].Contains(title))
+		{
+			return MainManager.Biome.MountainPass;
+		}
+		if (ArtifactDatabase.biomeArtifacts[MainManager.Biome.Cave].Contains(title))
+		{
+			return MainManager.Biome.Cave;
+		}
+		if (ArtifactDatabase.biomeArtifacts[MainManager.Biome.Ruins].Contains(title))
+		{
+			return MainManager.Biome.Ruins;
+		}
+		if (ArtifactDatabase.biomeArtifacts[MainManager.Biome.Glacier].Contains(title))
+		{
+			return MainManager.Biome.Glacier;
+		}
+		return MainManager.Biome.Basic;
+	}
+
+	public Item CreateNewArtifact(Item item, string rarity)
+	{
+		Item item2 = new Item(item);
+		item2.specialStats.Clear();
+		item2.rarity = rarity;
+		// num is the rarity's value from ItemHelpers.rarityValues plus one, so every formula below
+		// grows with rarity. If a rarity maps to 0, num is 1: Razorblade Ring gets critChance 8 +
+		// 2 = 10 and critDamage 20 + 5 = 25. A rarity missing from that table makes the lookup
+		// throw before any stats are set.
+		int num = ItemHelpers.rarityValues[item2.rarity] + 1;
+		string title = item2.title;
+		// Titles with no case here keep their cleared specialStats and only get the new rarity and
+		// checksum, so every artifact listed in BuildDatabase needs a matching case to carry any
+		// bonus.
+		switch (title)
+		{
+		case "Gold Ore":
+			item2.description = "NORMAL resistElemental weightPerc lvlUpGoldPerLvl";
+			item2.specialStats.Add("resistElemental", 11 + 4 * num);
+			item2.specialStats.Add("weightPerc", 11 + 4 * num);
+			item2.specialStats.Add("lvlUpGoldPerLvl", 40 + 10 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Tungsten Ore":
+			item2.description = "NORMAL speedPerc weightPerc lvlUpSTR";
+			item2.specialStats.Add("speedPerc", -22 + 2 * num);
+			item2.specialStats.Add("weightPerc", 24 + 6 * num);
+			item2.specialStats.Add("lvlUpSTR", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Phoenix Feather":
+			item2.description = "NORMAL damageIncreaseFire";
+			item2.specialStats.Add("damageIncreaseFire", 12 + 3 * num);
+			item2.specialStats.Add("immuneBurn", 1);
+			item2.specialStats.Add("battleUses", 0);
+			item2.statModifiers.Clear();
+			item2.statModifiers.Add("remainingUses", 3);
+			break;
+		case "Ring of Blood":
+			item2.description = "NORMAL chanceToBleed damageAgainstBleeding";
+			item2.specialStats.Add("chanceToBleed", 12 + 3 * num);
+			item2.specialStats.Add("damageAgainstBleeding", 12 + 3 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Razorblade Ring":
+			item2.description = "NORMAL critChance critDamage";
+			item2.specialStats.Add("critChance", 8 + 2 * num);
+			item2.specialStats.Add("critDamage", 20 + 5 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Ring of Restoration":
+			item2.description = "NORMAL lifeRegenPerc lvlUpSTA";
+			item2.specialStats.Add("lifeRegenPerc", 4 + num);
+			item2.specialStats.Add("lvlUpSTA", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Amulet of Warding":
+			item2.description = "UNIQUE chanceToWard";
+			item2.specialStats.Add("chanceToWard", 40 + 10 * num);
+			item2.specialStats.Add("battleUses", 0);
+			item2.statModifiers.Clear();
+			item2.statModifiers.Add("resistFire", 0);
+			item2.statModifiers.Add("resistIce", 0);
+			item2.statModifiers.Add("resistThunder", 0);
+			break;
+		case "Ring of Thunder":
+			item2.description = "UNIQUE resistThunder manaRestoreOnThunder";
+			item2.specialStats.Add("resistThunder", 80 + 20 * num);
+			item2.specialStats.Add("manaRestoreOnThunder", 8 + 2 * num);
+			item2.specialStats.Add("lightningRod", 1);
+			item2.specialStats.Add("immuneShock", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Mug of Everlasting Bock":
+			item2.description = "UNIQUE bockBeerHealPerc";
+			item2.specialStats.Add("bockBeerHealPerc", 45 + 5 * num);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Tome of Insight":
+			item2.description = "NORMAL increasedExpPerc lvlUpINT";
+			item2.specialStats.Add("increasedExpPerc", 6 + 4 * num);
+			item2.specialStats.Add("lvlUpINT", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Cane of the Ancient":
+			item2.description = "UNIQUE speedPerc damageReduction damageIncrease";
+			item2.specialStats.Add("speedPerc", -40);
+			item2.specialStats.Add("damageReduction", 16 + 4 * num);
+			item2.specialStats.Add("damageIncrease", 24 + 6 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Poison Vial":
+			item2.description = "NORMAL chanceToPoison lvlUpDEX";
+			item2.specialStats.Add("chanceToPoison", 2 + 3 * num);
+			item2.specialStats.Add("poisonVial", 1);
+			item2.specialStats.Add("lvlUpDEX", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Trolltooth Necklace":
+			item2.description = "NORMAL resistNormal lvlUpSTA lvlUpSTR";
+			item2.specialStats.Add("resistNormal", 10 + 5 * num);
+			item2.specialStats.Add("lvlUpSTA", 1);
+			item2.specialStats.Add("lvlUpSTR", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Ashbringer Ring":
+			item2.description = "UNIQUE chanceToBurn";
+			item2.specialStats.Add("chanceToBurn", 15 + 5 * num);
+			item2.specialStats.Add("ashbringer", 1);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Sanctified Amulet":
+			item2.description = "NORMAL healIncrease chanceToInspire";
+			item2.specialStats.Add("healIncrease", 10 + 5 * num);
+			item2.specialStats.Add("chanceToInspire", 12 + 3 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Archangel Figurine":
+			item2.description = "UNIQUE chanceToRemoveDebuff";
+			item2.specialStats.Add("chanceToRemoveDebuff", 16 + 4 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Boots of Speed":
+			item2.description = "UNIQUE bootsOfSpeed lvlUpDEX";
+			item2.specialStats.Add("bootsOfSpeed", 10 + 5 * num);
+			item2.specialStats.Add("lvlUpDEX", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Orb of Mana":
+			item2.description = "UNIQUE orbOfMana";
+			item2.specialStats.Add("orbOfMana", 2 + num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Frostbringer Ring":
+			item2.description = "UNIQUE chanceToFreeze";
+			item2.specialStats.Add("chanceToFreeze", 9 + num);
+			item2.specialStats.Add("frostbringer", 1);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Stormbringer Ring":
+			item2.description = "UNIQUE chanceToShock";
+			item2.specialStats.Add("chanceToShock", 12 + 3 * num);
+			item2.specialStats.Add("stormbringer", 1);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Dark Crystal":
+			item2.description = "UNIQUE darkCrystal";
+			item2.specialStats.Add("darkCrystal", 20 + 5 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Holy Crystal":
+			item2.description = "UNIQUE holyCrystal";
+			item2.specialStats.Add("holyCrystal", 16 + 4 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Dice of Fate":
+			item2.description = "NORMAL chanceToDice diceCritChance";
+			item2.specialStats.Add("chanceToDice", 25 + 5 * num);
+			item2.specialStats.Add("diceCritChance", 50);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Scarab Brooch":
+			item2.description = "NORMAL scarabBrooch lvlUpWIS";
+			item2.specialStats.Add("scarabBrooch", 20 + 5 * num);
+			item2.specialStats.Add("lvlUpWIS", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Heart of Iron":
+			item2.description = "NORMAL heartOfIron lvlUpSTA";
+			// This value falls as rarity rises: num 1 gives 33, num 2 gives 30. Check how
+			// heartOfIron is read before changing the sign.
+			item2.specialStats.Add("heartOfIron", 36 - 3 * num);
+			item2.specialStats.Add("lvlUpSTA", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Pickaxe":
+			item2.description = "NORMAL armorPenetration lvlUpSTR";
+			item2.specialStats.Add("armorPenetration", 16 + 4 * num);
+			item2.specialStats.Add("lvlUpSTR", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Blood Necklace":
+			item2.description = "UNIQUE chanceToBleed";
+			item2.specialStats.Add("chanceToBleed", 12 + 3 * num);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Kakapo Egg":
+			item2.description = "UNIQUE healReceivedIncrease";
+			item2.specialStats.Add("healReceivedIncrease", 20 + 5 * num);
+			item2.specialStats.Add("battleUses", 1);
+			break;
+		case "Dragon Bacon":
+			item2.description = "UNIQUE dragonBacon";
+			item2.specialStats.Add("dragonBacon", 8 + 2 * num);
+			item2.specialStats.Add("battleUses", 2);
+			break;
+		case "Cursed Amulet":
+			item2.description = "UNIQUE damageIncreasePerDebuff";
+			item2.specialStats.Add("damageIncreasePerDebuff", 8 + 2 * num);
+			item2.specialStats.Add("cursedAmulet", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Mana Manipulator":
+			item2.description = "NORMAL magicPenetration manaRegenIncrease";
+			item2.specialStats.Add("magicPenetration", 20 + 5 * num);
+			// This stays negative until num reaches 14. With num 1 it is -50, so a better rarity
+			// makes the drop in mana regen smaller.
+			item2.specialStats.Add("manaRegenIncrease", -54 + 4 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Ankh":
+			item2.description = "NORMAL ankh lvlUpWIS";
+			item2.specialStats.Add("ankh", 16 + 4 * num);
+			item2.specialStats.Add("lvlUpWIS", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Frost Armor":
+			item2.description = "NORMAL chanceToFreezeMeleeAttacker weightPerc";
+			item2.specialStats.Add("chanceToFreezeMeleeAttacker", 9 + num);
+			item2.specialStats.Add("weightPerc", 15 + 5 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Hot Coal":
+			item2.description = "NORMAL chanceToBurnMeleeAttacker lvlUpINT";
+			item2.specialStats.Add("chanceToBurnMeleeAttacker", 17 + 3 * num);
+			item2.specialStats.Add("lvlUpINT", 1);
+			item2.specialStats.Add("burnDamage", 80);
+			item2.specialStats.Add("increasedBurnDuration", -40);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Tesla Coil":
+			item2.description = "NORMAL chanceToShockMeleeAttacker";
+			item2.specialStats.Add("chanceToShockMeleeAttacker", 13 + 2 * num);
+			item2.specialStats.Add("teslaCoil", 8);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Arkenstone":
+			item2.description = "UNIQUE chanceToDisintegrate";
+			item2.specialStats.Add("chanceToDisintegrate", 20 + 5 * num);
+			item2.specialStats.Add("battleUses", 0);
+			item2.stats.Clear();
+			item2.stats.Add(MainStat.Stamina, 0);
+			item2.stats.Add(MainStat.Wisdom, 0);
+			item2.stats.Add(MainStat.Strength, 0);
+			item2.stats.Add(MainStat.Intelligence, 0);
+			item2.stats.Add(MainStat.Dexterity, 0);
+			break;
+		case "Mythril Motherlode":
+			item2.description = "NORMAL mythrilAmount";
+			item2.specialStats.Add("mythrilAmount", 100);
+			item2.specialStats.Add("battleUses", 0);
+			// These rarities are forced after the rarity formulas have run. mythrilAmount is a
+			// fixed number, so the forced rarity changes only the stored rarity, not the amount.
+			item2.rarity = "legendary";
+			break;
+		case "Mythril Lode":
+			item2.description = "NORMAL mythrilAmount";
+			item2.specialStats.Add("mythrilAmount", 10);
+			item2.specialStats.Add("battleUses", 0);
+			item2.rarity = "rare";
+			break;
+		case "Black Lotus Ring":
+			item2.description = "UNIQUE poisonBurst";
+			item2.specialStats.Add("poisonBurst", 60 + 10 * num);
+			item2.specialStats.Add("battleUses", 0);
+			item2.statModifiers.Clear();
+			item2.statModifiers.Add("essence", 0);
+			item2.statModifiers.Add("battleEssence", 0);
+			item2.statModifiers.Add("damageIncrease", 0);
+			break;
+		case "Spider Idol (Lower Half)":
+			item2.description = "UNIQUE chanceToWeb lvlUpSTA lvlUpWIS";
+			item2.specialStats.Add("chanceToWeb", 3 + 2 * num);
+			item2.specialStats.Add("lvlUpSTA", 1);
+			item2.specialStats.Add("lvlUpWIS", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Spider Idol (Upper Half)":
+			item2.description = "UNIQUE chanceToPoison webDamage lvlUpSTA lvlUpDEX";
+			item2.specialStats.Add("chanceToPoison", 6 + 4 * num);
+			item2.specialStats.Add("webDamage", 24 + 6 * num);
+			item2.specialStats.Add("lvlUpSTA", 1);
+			item2.specialStats.Add("lvlUpDEX", 1);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Thorn Armor":
+			item2.description = "NORMAL maxHpIncrease thornDamage chanceToBleedOnReflect";
+			item2.specialStats.Add("maxHpIncrease", 8 + 2 * num);
+			item2.specialStats.Add("thornDamage", 4 + num);
+			item2.specialStats.Add("chanceToBleedOnReflect", 10);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		case "Blueberries":
+			item2.description = "UNIQUE blueberryAmount";
+			item2.specialStats.Add("blueberryAmount", 2 + num);
+			// Both the amount and battleUses scale with num here, unlike Ham Hock, which has a
+			// fixed 3 uses.
+			item2.specialStats.Add("battleUses", 2 + num);
+			break;
+		case "Ham Hock":
+			item2.description = "UNIQUE hamHockAmount";
+			item2.specialStats.Add("hamHockAmount", 2 + num);
+			item2.specialStats.Add("battleUses", 3);
+			break;
+		case "Gauntlet of Swiftness":
+			item2.description = "UNIQUE rangeIncrease";
+			item2.specialStats.Add("rangeIncrease", 10 + 5 * num);
+			item2.specialStats.Add("battleUses", 0);
+			break;
+		}
+		// This must be the last step. Any change to stats, specialStats or rarity after the
+		// checksum is set would no longer match it.
+		item2.InitChecksum();
+		return item2;
+	}
+
+	private void BuildDatabase()
+	{
+		this.artifacts = new List<Item>
+		{
+			new Item(1000, "ore_gold", "Gold Ore", "Artifact", 3000),
+			new Item(1001, "ore_tungsten", "Tungsten Ore", "Artifact", 4000),
+			new Item(1002, "phoenix_feather", "Phoenix Feather", "Artifact", 3500),
+			new Item(1003, "ring_blood", "Ring of Blood", "Artifact", 5000),
+			new Item(1004, "ring_razorblade", "Razorblade Ring", "Artifact", 3000),
+			new Item(1005, "ring_restoration", "Ring of Restoration", "Artifact", 4000),
+			new Item(1006, "amulet_warding", "Amulet of Warding", "Artifact", 4500),
+			new Item(1007, "ring_thunder", "Ring of Thunder", "Artifact", 3000),
+			new Item(1008, "strong_beer", "Mug of Everlasting Bock", "Artifact", 6000),
+			new Item(1009, "tome_of_insight", "Tome of Insight", "Artifact", 4500),
+			new Item(1010, "cane_of_the_ancient", "Cane of the Ancient", "Artifact", 8000),
+			new Item(1011, "vial_poison", "Poison Vial", "Artifact", 5000),
+			new Item(1012, "necklace_trolltooth", "Trolltooth Necklace", "Artifact", 10000),
+			new Item(1013, "ring_dragon", "Ashbringer Ring", "Artifact", 20000),
+			new Item(1014, "amulet_sanctified", "Sanctified Amulet", "Artifact", 3000),
+			new Item(1015, "boots_of_speed", "Boots of Speed", "Artifact", 5000),
+			new Item(1016, "figurine_archangel", "Archangel Figurine", "Artifact", 5500),
+			new Item(1017, "orb_of_mana", "Orb of Mana", "Artifact", 8000),
+			new Item(1018, "ring_dragon_ice", "Frostbringer Ring", "Artifact", 20000),
+			new Item(1019, "ring_dragon_storm", "Stormbringer Ring", "Artifact", 20000),
+			new Item(1020, "crystal_dark", "Dark Crystal", "Artifact", 6000),
+			new Item(1021, "crystal_holy", "Holy Crystal", "Artifact", 6000),
+			new Item(1022, "brooch_scarab", "Scarab Brooch", "Artifact", 5000),
+			new Item(1023, "dice_of_fate", "Dice of Fate", "Artifact", 7500),
+			new Item(1024, "heart_of_iron", "Heart of Iron", "Artifact", 3500),
+			new Item(1025, "pickaxe", "Pickaxe", "Artifact", 9000),
+			new Item(1026, "amulet_blood", "Blood Necklace", "Artifact", 10000),
+			new Item(1027, "egg_kakapo", "Kakapo Egg", "Artifact", 6000),
+			new Item(1028, "amulet_cursed", "Cursed Amulet", "Artifact", 9000),
+			new Item(1029, "dragon_bacon", "Dragon Bacon", "Artifact", 6000),
+			new Item(1030, "mana_manipulator", "Mana Manipulator", "Artifact", 8000),
+			new Item(1031, "ankh", "Ankh", "Artifact", 3500),
+			new Item(1032, "armor_ice", "Frost Armor", "Artifact", 5000),
+			new Item(1033, "hot_coal", "Hot Coal", "Artifact", 5000),
+			new Item(1034, "tesla_coil", "Tesla Coil", "Artifact", 5000),
+			new Item(1035, "arkenstone", "Arkenstone", "Artifact", 10000000),
+			new Item(1036, "mythril_motherlode", "Mythril Motherlode", "Artifact", 10000000),
+			new Item(1037, "ring_black_lotus", "Black Lotus Ring", "Artifact", 10000),
+			new Item(1038, "idol_spider_lower", "Spider Idol (Lower Half)", "Artifact", 15000),
+			new Item(1039, "idol_spider_upper", "Spider Idol (Upper Half)", "Artifact", 15000),
+			new Item(1040, "armor_thorns", "Thorn Armor", "Artifact", 9000),
+			new Item(1041, "blueberries", "Blueberries", "Artifact", 3500),
+			new Item(1042, "ham_hock", "Ham Hock", "Artifact", 6500),
+			new Item(1043, "gauntlet_of_swiftness", "Gauntlet of Swiftness", "Artifact", 4000),
+			new Item(1044, "mythril_lode", "Mythril Lode", "Artifact", 100000)
+		};
+		this.consumables = new List<Item>
+		{
+			new Item(2000, "potion_of_regret", "Potion of Rebirth", "Consumable", 20000),
+			new Item(2001, "potion_of_traits", "Potion of Traits", "Consumable", 10000),
+			new Item(2002, "potion_of_growth", "Potion of Growth", "Consumable", 50000),
+			new Item(2003, "potion_of_xp", "Potion of Experience", "Consumable", 10000)
+		};
+	}
+
+	public List<Item> artifacts = new List<Item>();
+
+	public List<Item> consumables = new List<Item>();
+
+	public static ArtifactDatabase Instance;
+
+	/// <summary>
+	/// These are the names already picked in the current batch of up to three. They are cleared by
+	/// level change, by a full batch, or by ResetArtifactChoiceList.
+	/// </summary>
+	private List<string> currentArtifactNames = new List<string>();
+
+	/// <summary>
+	/// An artifact's biome is set by which list holds its title. Names meant to drop in a biome
+	/// must also be unlocked by a level tier in GetAvailableArtifactListForBiome, or they never
+	/// come up.
+	/// </summary>
+	public static Dictionary<MainManager.Biome, List<string>> biomeArtifacts = new Dictionary<MainManager.Biome, List<string>>
+	{
+		{
+			MainManager.Biome.Basic,
+			new List<string>
+			{
+				"Razorblade Ring",
+				"Boots of Speed",
+				"Kakapo Egg",
+				"Hot Coal",
+				"Blueberries"
+			}
+		},
+		{
+			MainManager.Biome.Forest,
+			new List<string>
+			{
+				"Ring of Blood",
+				"Heart of Iron",
+				"Dice of Fate",
+				"Cursed Amulet",
+				"Thorn Armor"
+			}
+		},
+		{
+			MainManager.Biome.MountainPass,
+			new List<string>
+			{
+				"Amulet of Warding",
+				"Dark Crystal",
+				"Ham Hock",
+				"Pickaxe",
+				"Gauntlet of Swiftness"
+			}
+		},
+		{
+			MainManager.Biome.Cave,
+			new List<string>
+			{
+				"Ring of Thunder",
+				"Scarab Brooch",
+				"Cane of the Ancient",
+				"Tesla Coil",
+				"Mana Manipulator"
+			}
+		},
+		{
+			MainManager.Biome.Ruins,
+			new List<string>
+			{
+				"Holy Crystal",
+				"Archangel Figurine",
+				"Sanctified Amulet",
+				"Orb of Mana",
+				"Frost Armor"
+			}
+		}
+	};
+
+	/// <summary>
+	/// These are always added to the player pick pool on top of any biome list. CheckArtifactBiome
+	/// reports them as Basic.
+	/// </summary>
+	public static List<string> basicArtifacts = new List<string>
+	{
+		"Gold Ore",
+		"Tungsten Ore",
+		"Ring of Restoration",
+		"Mug of Everlasting Bock",
+		"Tome of Insight",
+		"Poison Vial",
+		"Dragon Bacon",
+		"Ankh"
+	};
+
+	private int _currentLevel;
+}

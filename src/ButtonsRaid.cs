@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using DG.Tweening;
+using TMPro;
+using UnityEngine.UI;
+
+/// <summary>
+/// Back button for the raid scene; it closes the current scene rather than loading another.
+/// </summary>
+public class ButtonsRaid : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    public void BackButton()
+    {
+        SceneControlManager.Instance.UnloadCurrentScene();
+    }
+
+}
