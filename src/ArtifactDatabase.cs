@@ -738,7 +738,7 @@ public class ArtifactDatabase : MonoBehaviour
 	public static Dictionary<MainManager.Biome, List<string>> biomeArtifacts = new Dictionary<MainManager.Biome, List<string>>
 	{
 		{
-			MainManager.Biome.Basic,
+			MainManager.Biome.Glacier,
 			new List<string>
 			{
 				"Razorblade Ring",

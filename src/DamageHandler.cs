@@ -50,7 +50,7 @@ public class DamageHandler {
         
         // Only player units get a logger. The logging call further down uses ?. so that other
         // races skip logging.
-        if(_dwarfStats.race==Race.Player)
+        if(_dwarfStats.race==Race.Dwarf)
             logger=new DamageLogger();
         
     }
@@ -585,7 +585,7 @@ public class DamageHandler {
 
         _combatStats.battleStats.defenseTaken+=damage;
         string detailSource = attackEffects.source;
-        bool gatherAdditionalDamageSources = attackEffects.attacker.dwarfStats.race==Race.Player || attackEffects.attacker.dwarfStats.race==Race.Boar;
+        bool gatherAdditionalDamageSources = attackEffects.attacker.dwarfStats.race==Race.Dwarf || attackEffects.attacker.dwarfStats.race==Race.Boar;
         // Ultimates are filed by their ultimate name. Every other hit is filed by its source.
         if(attackEffects.ultimate!="None") {
             attackEffects.attacker.combatStats.battleStats.damageUltimate+=damage;
@@ -714,7 +714,7 @@ public class DamageHandler {
             }
         }
 
-        if(_dwarfStats.race==Race.Player || _dwarfStats.race==Race.Boar) {
+        if(_dwarfStats.race==Race.Dwarf || _dwarfStats.race==Race.Boar) {
             if(damage>0) {
                 _combatStats.battleStats.AddDefenseTakenByElement(attackEffects.damageType.ToString(), damage);
                 // "other" marks info that gives no detail, so the log falls back to the ultimate

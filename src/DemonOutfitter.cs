@@ -22,7 +22,7 @@ public class DemonOutfitter : DwarfOutfitter
 
         float rngSkinVariation = Random.Range(0f, 1f);
 
-        int raidInd = MainManager.Instance.GetCurrentRaidTitle();
+        int raidInd = (int)MainManager.Instance.GetCurrentRaidTitle();
 
         animatorLookup = new Dictionary<AnimatorRole, AnimatorPair>();
         // The first pair per role wins; later duplicates are ignored rather than throwing on Add.

@@ -1021,9 +1021,9 @@ public class DwarfCombat : MonoBehaviour
         else
         {
             var result = _damageHandler.ReceiveDamage(attackEffects, isMeleeAttack);
-            gotKilled = result.gotKilled;
-            isCritical = result.isCritical;
-            dmg = result.dmg;
+            gotKilled = result.isDead;
+            isCritical = result.isCrit;
+            dmg = result.damage;
         }
         // A fully absorbed hit returns early, so no kill handling, procs or popups happen.
         if (dmg == 0)

@@ -107,7 +107,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 5 },
                     { MainStat.Weight, 10 }
                 }, new Dictionary<string, int>(){{"Poison Arrows", 25}}),
-            new Item(2, "shield_reinforced", "Reinforced Barrier Shield", "Shield", "Barrier", Profession.Guerrier, 120,
+            new Item(2, "shield_reinforced", "Reinforced Barrier Shield", "Shield", "Barrier", Profession.Knight, 120,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 200 },
                     { MainStat.Wisdom, 10 },
@@ -121,7 +121,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { "blockChance", 35 }
                 }
             ),
-            new Item(3, "weapon_offhand_pike", "Sharp Pike", "Spear (1H)", "None", Profession.Guerrier, 100,
+            new Item(3, "weapon_offhand_pike", "Sharp Pike", "Spear (1H)", "None", Profession.Knight, 100,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 100 },
                     { MainStat.Wisdom, 5 },
@@ -148,7 +148,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 80 },
                     { MainStat.AttackMana, 80 }
                 }, DamageType.Fire),
-            new Item(5, "staff_shaman", "Shamanic Rain Staff", "Holy Staff (2H)", "Healing Rain", Profession.Pretre, 110,
+            new Item(5, "staff_shaman", "Shamanic Rain Staff", "Holy Staff (2H)", "Healing Rain", Profession.Priest, 110,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 10 },
@@ -161,7 +161,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackMax, 15 },
                     { MainStat.AttackSpeed, 85 }
                 }, DamageType.Holy),
-            new Item(6, "weapon_dagger_elite", "Elite Dancing Dagger", "Dagger (main-hand)", "Dancing Dagger", Profession.Rouge, 250,
+            new Item(6, "weapon_dagger_elite", "Elite Dancing Dagger", "Dagger (main-hand)", "Dancing Dagger", Profession.Thief, 250,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 0 },
@@ -174,7 +174,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackMax, 12 },
                     { MainStat.AttackSpeed, 250 }
                 }),
-            new Item(7, "weapon_offhand_dagger_elite", "Elite Poison Dirk", "Dagger (off-hand)", "None", Profession.Rouge, 250,
+            new Item(7, "weapon_offhand_dagger_elite", "Elite Poison Dirk", "Dagger (off-hand)", "None", Profession.Thief, 250,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 0 },
@@ -213,7 +213,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 4 },
                     { MainStat.Weight, 10 }
                 }, new Dictionary<string, int>(){{"Ice Arrows", 25}}),
-            new Item(10, "troll_sword_steel", "Trollish Warblade", "Sword (2H)", "Blade Dance", Profession.Barbare, 210,
+            new Item(10, "troll_sword_steel", "Trollish Warblade", "Sword (2H)", "Blade Dance", Profession.Warrior, 210,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -270,7 +270,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 100 },
                     { MainStat.AttackMana, 200 }
                 }, DamageType.Fire),
-            new Item(14, "staff_dark_orc", "Orcish Nightstaff", "Dark Staff (2H)", "Nightmare", Profession.Demoniste, 1000,
+            new Item(14, "staff_dark_orc", "Orcish Nightstaff", "Dark Staff (2H)", "Nightmare", Profession.Warlock, 1000,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 6 },
                     { MainStat.Wisdom, 4 },
@@ -284,7 +284,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 50 },
                     { MainStat.AttackMana, 200 }
                 }, DamageType.Dark),
-            new Item(15, "scythe_orc", "Orcish Crimson Scythe", "Scythe (2H)", "Harvest", Profession.Necromancien, 1000,
+            new Item(15, "scythe_orc", "Orcish Crimson Scythe", "Scythe (2H)", "Harvest", Profession.Reaper, 1000,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 0 },
@@ -298,7 +298,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 95 },
                     { MainStat.AttackMana, 120 }
                 }, DamageType.Dark),
-            new Item(16, "helmet_warlock_orc", "Orcish Night Hood", "Helmet", "None", Profession.Demoniste, 280,
+            new Item(16, "helmet_warlock_orc", "Orcish Night Hood", "Helmet", "None", Profession.Warlock, 280,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 4 },
                     { MainStat.Wisdom, 4 },
@@ -308,7 +308,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 3 },
                     { MainStat.Weight, 10 }
                 }),
-            new Item(17, "shoulders_warlock_orc", "Orcish Night Shoulders", "Shoulders", "None", Profession.Demoniste, 240,
+            new Item(17, "shoulders_warlock_orc", "Orcish Night Shoulders", "Shoulders", "None", Profession.Warlock, 240,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 3 },
                     { MainStat.Wisdom, 3 },
@@ -318,7 +318,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 2 },
                     { MainStat.Weight, 15 }
                 }),
-            new Item(18, "troll_shoulder_steel", "Trollish Steel Shoulders", "Shoulders", "None", Profession.Aucun, 180,
+            new Item(18, "troll_shoulder_steel", "Trollish Steel Shoulders", "Shoulders", "None", Profession.All, 180,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -329,7 +329,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 0 },
                     { MainStat.Weight, 0 },
                 }),
-            new Item(19, "troll_shoulder_chain", "Trollish Chain Shoulders", "Shoulders", "None", Profession.Aucun, 180,
+            new Item(19, "troll_shoulder_chain", "Trollish Chain Shoulders", "Shoulders", "None", Profession.All, 180,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -340,7 +340,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 0 },
                     { MainStat.Weight, 0 },
                 }),
-            new Item(20, "troll_spear_offhand", "Trollish Secondary Spear", "Spear (off-hand)", "None", Profession.Barbare, 0,
+            new Item(20, "troll_spear_offhand", "Trollish Secondary Spear", "Spear (off-hand)", "None", Profession.Warrior, 0,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -354,7 +354,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackMax, 60 },
                     { MainStat.AttackSpeed, 100 }
                 }),
-            new Item(21, "troll_spear_mainhand", "Trollish Main Spear", "Spear (main-hand)", "Blade Dance", Profession.Barbare, 0,
+            new Item(21, "troll_spear_mainhand", "Trollish Main Spear", "Spear (main-hand)", "Blade Dance", Profession.Warrior, 0,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -368,7 +368,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackMax, 60 },
                     { MainStat.AttackSpeed, 100 },
                 }),
-            new Item(22, "troll_axe", "Trollish Axe", "Axe (main-hand)", "Blade Dance", Profession.Barbare, 0,
+            new Item(22, "troll_axe", "Trollish Axe", "Axe (main-hand)", "Blade Dance", Profession.Warrior, 0,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -410,7 +410,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 150 },
                     { MainStat.AttackMana, 200 }
                 }, DamageType.Thunder),
-            new Item(25, "axe_orc", "Skullsplitter", "Axe (2H)", "Axe Throw", Profession.Barbare, 180,
+            new Item(25, "axe_orc", "Skullsplitter", "Axe (2H)", "Axe Throw", Profession.Warrior, 180,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 16 },
@@ -453,7 +453,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 50 },
                     { MainStat.AttackMana, 300 }
                 }, DamageType.Ice),
-            new Item(28, "helmet_white", "White Orc Helmet", "Helmet", "None", Profession.Aucun, 200,
+            new Item(28, "helmet_white", "White Orc Helmet", "Helmet", "None", Profession.All, 200,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 12 },
                     { MainStat.Wisdom, 5 },
@@ -463,7 +463,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 2 },
                     { MainStat.Weight, 40 }
                 }),
-            new Item(29, "shoulders_white", "White Orc Shoulders", "Shoulders", "None", Profession.Aucun, 180,
+            new Item(29, "shoulders_white", "White Orc Shoulders", "Shoulders", "None", Profession.All, 180,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 4 },
@@ -473,7 +473,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 1 },
                     { MainStat.Weight, 30 }
                 }),
-            new Item(30, "staff_acolyte_orc", "Acolyte Staff", "Holy Staff (2H)", "Call of the Rimu", Profession.Pretre, 210,
+            new Item(30, "staff_acolyte_orc", "Acolyte Staff", "Holy Staff (2H)", "Call of the Rimu", Profession.Priest, 210,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 12 },
                     { MainStat.Wisdom, 6 },
@@ -511,7 +511,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 4 },
                     { MainStat.Weight, 10 }
                 }, new Dictionary<string, int>(){{"Fire Arrows", 25}}),
-            new Item(33, "weapon_dagger_firefang", "Firefang", "Dagger (main-hand)", "Meteor Strike", Profession.Rouge, 250,
+            new Item(33, "weapon_dagger_firefang", "Firefang", "Dagger (main-hand)", "Meteor Strike", Profession.Thief, 250,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 0 },
@@ -525,7 +525,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 200 },
                     { MainStat.AttackMana, 80 }
                 }, DamageType.Fire),
-            new Item(34, "weapon_offhand_dagger_firefang", "Burning Blade Dagger", "Dagger (off-hand)", "None", Profession.Rouge, 250,
+            new Item(34, "weapon_offhand_dagger_firefang", "Burning Blade Dagger", "Dagger (off-hand)", "None", Profession.Thief, 250,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 0 },
@@ -538,7 +538,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackMax, 12 },
                     { MainStat.AttackSpeed, 200 }},
                 new Dictionary<string, int>(){{"Burning Blade", 25}}, DamageType.Fire),
-            new Item(35, "helmet_white", "Strong White Orc Helmet", "Helmet", "None", Profession.Aucun, 200,
+            new Item(35, "helmet_white", "Strong White Orc Helmet", "Helmet", "None", Profession.All, 200,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 12 },
                     { MainStat.Wisdom, 5 },
@@ -548,7 +548,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 3 },
                     { MainStat.Weight, 50 }
                 }),
-            new Item(36, "shoulders_white", "Strong White Orc Shoulders", "Shoulders", "None", Profession.Aucun, 180,
+            new Item(36, "shoulders_white", "Strong White Orc Shoulders", "Shoulders", "None", Profession.All, 180,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 10 },
                     { MainStat.Wisdom, 4 },
@@ -558,7 +558,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 2 },
                     { MainStat.Weight, 30 }
                 }),
-            new Item(37, "troll_helmet", "Trollish Helmet", "Helmet", "None", Profession.Aucun, 180,
+            new Item(37, "troll_helmet", "Trollish Helmet", "Helmet", "None", Profession.All, 180,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -569,7 +569,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.Speed, 0 },
                     { MainStat.Weight, 0 },
                 }),
-            new Item(38, "weapon_dagger", "Spider Fang", "Dagger (main-hand)", "Nightfall", Profession.Rouge, 110,
+            new Item(38, "weapon_dagger", "Spider Fang", "Dagger (main-hand)", "Nightfall", Profession.Thief, 110,
                 new Dictionary<MainStat, int>()
                 {
                     { MainStat.Stamina, 0 },
@@ -598,7 +598,7 @@ public class ItemOrcDatabase : MonoBehaviour
                     { MainStat.AttackSpeed, 100 },
                     { MainStat.AttackMana, 500 }
                 }, DamageType.Fire),
-            new Item(40, "hammer_orc", "Orcish Worldbreaker", "Hammer (2H)", "Earthquake", Profession.Barbare, 100,
+            new Item(40, "hammer_orc", "Orcish Worldbreaker", "Hammer (2H)", "Earthquake", Profession.Warrior, 100,
                 new Dictionary<MainStat, int>(){
                     { MainStat.Stamina, 40 },
                     { MainStat.Wisdom, 2 },

@@ -361,19 +361,19 @@ public class MainManager : MonoBehaviour
             rolledStates.Add(Random.state);
         }
 
-        cardStates.Add(ButtonCreator.CardType.ITEM_CARD, new List<Random.State>()
+        cardStates.Add(ButtonCreator.CardType.Item, new List<Random.State>()
         {
             rolledStates[0],
             rolledStates[1],
             rolledStates[2]
         });
-        cardStates.Add(ButtonCreator.CardType.RECRUIT_CARD, new List<Random.State>()
+        cardStates.Add(ButtonCreator.CardType.Recruit, new List<Random.State>()
         {
             rolledStates[3],
             rolledStates[4],
             rolledStates[5]
         });
-        cardStates.Add(ButtonCreator.CardType.BATTLE_CARD, new List<Random.State>()
+        cardStates.Add(ButtonCreator.CardType.Battle, new List<Random.State>()
         {
             rolledStates[6],
             rolledStates[7],

@@ -60,7 +60,7 @@ public class TeamManager : MonoBehaviour
         BattleManager.Instance?.SetManager(this, isPlayer);
         if(!isPlayer)
         {
-            if(MainManager.Instance.battleType == MainManager.BattleType.Regular)
+            if(MainManager.Instance.battleType == MainManager.BattleType.Orc)
             {
                 StartCoroutine(CheckEarlySuddenDeathRoutine());
             }
@@ -489,7 +489,7 @@ public class TeamManager : MonoBehaviour
     /// With grounded set and no grounded candidate, the search is repeated without the grounded
     /// requirement.
     /// </summary>
-    public DwarfCombat FindFrontline(bool grounded)
+    public DwarfCombat FindFrontline(bool grounded=false)
     {
         DwarfCombat frontline = null;
         float x = 1000000; // start with a ridiculously high x coordinate
@@ -579,7 +579,7 @@ public class TeamManager : MonoBehaviour
     /// Starts above 1 so that an ally at full health can still be picked. Members not yet
     /// readyForCombat are skipped. With burn set, only burning allies count.
     /// </summary>
-    public DwarfCombat FindLowestHealthAlly(bool burn, bool ranged=false, bool includeBoar=true)
+    public DwarfCombat FindLowestHealthAlly(bool burn=false, bool ranged=false, bool includeBoar=true)
     {
         float minHealthPerc = 1.01f;
         DwarfCombat lowestHealthAlly = null;

@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Play
+{
+    /// <summary>
+    /// One run of the game: registers the scenes, loads the title scene and carries out the typed
+    /// commands, each followed by a frame, answering with what the game logged.
+    /// </summary>
+    public class GameSession
+    {
+        public bool Ended { get; private set; }
+
+        public void Start()
+        {
+            Runtime.Reset();
+            Scenes.RegisterAll();
+            SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
+            Runtime.Frame();
+        }
+
+        public string Execute(string line)
+        {
+            StringBuilder output = new StringBuilder();
+            string trimmed = line.Trim();
+            if (trimmed.Length == 0 || Ended)
+            {
+                return "";
+            }
+
+            string[] parts = trimmed.Split(new[] { ' ' }, 2);
+            string command = parts[0].ToLowerInvariant();
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+
+            switch (command)
+            {
+                case "show":
+                    Runtime.Frame();
+                    Show(argument, output);
+                    break;
+                case "click":
+                    if (Pointer(argument, output, true, true))
+                    {
+                        Runtime.Frame();
+                    }
+                    break;
+                case "hover":
+                    if (Pointer(argument, output, true, false))
+                    {
+                        Runtime.Frame();
+                    }
+                    break;
+                case "leave":
+                    if (Pointer(argument, output, false, false))
+                    {
+                        Runtime.Frame();
+                    }
+                    break;
+                case "key":
+                    if (Enum.TryParse(argument, true, out KeyCode key))
+                    {
+                        Runtime.PressKey(key);
+                        Runtime.Frame();
+                    }
+                    else
+                    {
+                        output.AppendLine("no such key: " + argument);
+                    }
+                    break;
+                case "press":
+                    Press(argument, output);
+                    break;
+                case "type":
+                    Type(argument, output);
+                    break;
+                case "wait":
+                    if (float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                    {
+                        Runtime.RunFor(seconds);
+                    }
+                    else
+                    {
+                        output.AppendLine("wait takes seconds: " + argument);
+                    }
+                    break;
+                case "scene":
+                    Runtime.Frame();
+                    foreach (Scene scene in Runtime.LoadedScenes())
+                    {
+                        output.AppendLine(scene.name + (scene == SceneManager.GetActiveScene() ? " (active)" : ""));
+                    }
+                    break;
+                case "quit":
+                    Quit();
+                    break;
+                default:
+                    output.AppendLine("unknown command: " + command);
+                    break;
+            }
+
+            if (Runtime.QuitRequested && !Ended)
+            {
+                Quit();
+            }
+
+            foreach (string logged in Runtime.TakeLog())
+            {
+                output.AppendLine("log: " + logged);
+            }
+            return output.ToString();
+        }
+
+        public void Quit()
+        {
+            Runtime.Quit();
+            Ended = true;
+        }
+
+        public static GameObject Find(string name)
+        {
+            return Runtime.LiveObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
+        }
+
+        private static bool Pointer(string name, StringBuilder output, bool enter, bool click)
+        {
+            GameObject target = Find(name);
+            if (target == null)
+            {
+                output.AppendLine("no active object named " + name);
+                return false;
+            }
+
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerEnter = target };
+            List<GameObject> chain = new List<GameObject>();
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                chain.Add(t.gameObject);
+            }
+
+            if (enter)
+            {
+                foreach (GameObject go in chain)
+                {
+                    ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+                }
+            }
+            else
+            {
+                data.fullyExited = true;
+                foreach (GameObject go in chain)
+                {
+                    ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+                }
+            }
+
+            if (click)
+            {
+                data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+                data.pointerClick = target;
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            }
+            return true;
+        }
+
+        private static void Press(string action, StringBuilder output)
+        {
+            int id;
+            string name = action;
+            if (!int.TryParse(action, out id))
+            {
+                FieldInfo field = typeof(RewiredConsts.Action).GetField(action, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+                if (field == null)
+                {
+                    output.AppendLine("no such action: " + action);
+                    return;
+                }
+                id = (int)field.GetValue(null);
+                name = field.Name;
+            }
+            Runtime.PressAction(id, name);
+            Runtime.Frame();
+        }
+
+        private static void Type(string argument, StringBuilder output)
+        {
+            string[] parts = argument.Split(new[] { ' ' }, 2);
+            GameObject target = Find(parts[0]);
+            TMP_InputField field = target == null ? null : target.GetComponentInChildren<TMP_InputField>();
+            if (field == null)
+            {
+                output.AppendLine("no input field named " + parts[0]);
+                return;
+            }
+            field.ActivateInputField();
+            field.text = parts.Length > 1 ? parts[1] : "";
+            field.DeactivateInputField();
+            Runtime.Frame();
+        }
+
+        private static void Show(string name, StringBuilder output)
+        {
+            if (name.Length > 0)
+            {
+                GameObject root = Find(name);
+                if (root == null)
+                {
+                    output.AppendLine("no active object named " + name);
+                    return;
+                }
+                ShowTree(root, 0, output);
+                return;
+            }
+
+            foreach (Scene scene in Runtime.LoadedScenes())
+            {
+                output.AppendLine("[" + scene.name + "]");
+                foreach (GameObject root in scene.GetRootGameObjects())
+                {
+                    if (root.activeInHierarchy)
+                    {
+                        ShowTree(root, 1, output);
+                    }
+                }
+            }
+        }
+
+        private static void ShowTree(GameObject go, int depth, StringBuilder output)
+        {
+            StringBuilder line = new StringBuilder(new string(' ', depth * 2) + go.name);
+            TMP_Text text = go.GetComponent<TMP_Text>();
+            if (text != null && text.text.Length > 0)
+            {
+                line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            }
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.sprite != null)
+            {
+                line.Append(" [sprite " + image.sprite.name + "]");
+            }
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable != null && (selectable is Button || selectable.GetType().Assembly != typeof(Selectable).Assembly))
+            {
+                line.Append(selectable.IsInteractable() ? " [button]" : " [button, not interactable]");
+            }
+            output.AppendLine(line.ToString());
+            foreach (Transform child in go.transform)
+            {
+                if (child.gameObject.activeInHierarchy)
+                {
+                    ShowTree(child.gameObject, depth + 1, output);
+                }
+            }
+        }
+    }
+}

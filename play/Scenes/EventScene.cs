@@ -1,0 +1,282 @@
+using System.Reflection;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Make = Play.Build;
+
+namespace Play
+{
+    /// <summary>
+    /// The event scene, the hub of a run: the three card decks (battles, items, recruits) with
+    /// three cards each, the reroll and shop buttons with their popouts, the gold and shop tier,
+    /// the tooltips, the first-play guide and tabs that switch the decks. Each deck starts hidden;
+    /// UIManagerEventScene shows the one of the current navigation.
+    /// </summary>
+    public static class EventScene
+    {
+        // What every card refers to.
+        private class CardRefs
+        {
+            public GameObject enemyPrefab;
+            public GameObject mythrilPrefab;
+            public TooltipEnemy tooltipEnemy;
+            public TooltipBase tooltipBase;
+            public TooltipItem tooltipItem;
+            public TooltipInfoEventScene tooltipInfo;
+            public RerollButton rerollButton;
+            public UIManagerEventScene uIManager;
+        }
+
+        public static void Build(Scene scene)
+        {
+            RegisterIndicatorArrow();
+
+            Make.Add<EventSystem>("EventSystem");
+            UIManagerEventScene uIManager = Make.Add<UIManagerEventScene>("UIManagerEventScene");
+
+            Transform canvas = Make.Add<Canvas>("EventCanvas").transform;
+            uIManager.goldText = Make.Text("GoldText", canvas);
+
+            // Tooltips.
+            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas);
+            Make.Text("TooltipBaseText", tooltipBase.transform);
+
+            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas);
+            Make.Text("TooltipItemTitle", tooltipItem.transform);
+            Make.Text("TooltipItemText", tooltipItem.transform);
+
+            // TooltipEnemy finds its texts by these names under its border.
+            TooltipEnemy tooltipEnemy = Make.Add<TooltipEnemy>("TooltipEnemy", canvas);
+            tooltipEnemy.borderObject = Make.Obj("TooltipEnemyBorder", tooltipEnemy.transform);
+            Make.Text("TooltipTitle", tooltipEnemy.borderObject.transform);
+            Make.Text("TooltipText", tooltipEnemy.borderObject.transform);
+            tooltipEnemy.artifact1 = Make.Image("TooltipEnemyArtifact1", tooltipEnemy.transform).gameObject;
+            tooltipEnemy.artifact2 = Make.Image("TooltipEnemyArtifact2", tooltipEnemy.transform).gameObject;
+
+            TooltipInfoEventScene tooltipInfo = Make.Add<TooltipInfoEventScene>("TooltipInfoEventScene", canvas);
+            Make.Text("TooltipInfoEventSceneText", tooltipInfo.transform);
+
+            TooltipShopInfo tooltipShopInfo = Make.Add<TooltipShopInfo>("TooltipShopInfo", canvas);
+            Make.Text("TooltipShopInfoText", tooltipShopInfo.transform);
+
+            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas);
+            Make.Text("TooltipInfoForgeText", tooltipInfoForge.transform);
+
+            uIManager.tooltipInfo = tooltipInfo;
+            uIManager.tooltipInfoForge = tooltipInfoForge;
+
+            // Reroll and shop buttons. RerollButton takes the first text below it as its cost.
+            Transform buttons = Make.Obj("Buttons", canvas).transform;
+            RerollButton rerollButton = Make.Add<RerollButton>("RerollButton", buttons);
+            rerollButton.targetGraphic = rerollButton.gameObject.AddComponent<Image>();
+            Make.Text("RerollCostText", rerollButton.transform);
+            rerollButton.tooltip = tooltipBase;
+            uIManager.rerollButton = rerollButton;
+
+            ShopButton shopButton = Make.Add<ShopButton>("ShopButton", buttons);
+            shopButton.iconImage = shopButton.gameObject.AddComponent<Image>();
+            shopButton.targetGraphic = shopButton.iconImage;
+            shopButton.tooltip = tooltipBase;
+            shopButton.tooltipInfo = tooltipInfo;
+            shopButton.advancedShopSprite = Resources.Load<Sprite>("icons_ui/advanced_shop");
+            shopButton.blackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market");
+            shopButton.freeBlackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market_free");
+
+            // Popouts.
+            Transform popouts = Make.Obj("PopoutContainer", canvas).transform;
+            GameObject shopInfoPopout = Make.Obj("ShopInfoPopout", popouts, false);
+            shopInfoPopout.AddComponent<CanvasGroup>();
+            shopInfoPopout.AddComponent<ObjectFadeInOutAnimations>();
+            shopButton.shopInfoPopout = shopInfoPopout;
+            uIManager.shopTierText = Make.Text("ShopTierText", shopInfoPopout.transform);
+            Button upgradeButton = Make.Button("UpgradeButton", shopInfoPopout.transform, uIManager.UpgradeShopTier);
+            Make.Text("UpgradeButtonText", upgradeButton.transform, "Upgrade");
+            uIManager.upgradeCostText = Make.Text("UpgradeCostText", upgradeButton.transform);
+            EventTrigger upgradeTrigger = upgradeButton.gameObject.AddComponent<EventTrigger>();
+            AddTrigger(upgradeTrigger, EventTriggerType.PointerEnter, uIManager.ShowShopTierUpgradeInfo);
+            AddTrigger(upgradeTrigger, EventTriggerType.PointerExit, () => tooltipInfo.gameObject.SetActive(false));
+            EventTrigger upgradeInfoTrigger = Make.Image("UpgradeInfoIcon", shopInfoPopout.transform).gameObject.AddComponent<EventTrigger>();
+            AddTrigger(upgradeInfoTrigger, EventTriggerType.PointerEnter, tooltipShopInfo.ShowUpgradeInfo);
+            AddTrigger(upgradeInfoTrigger, EventTriggerType.PointerExit, () => tooltipShopInfo.gameObject.SetActive(false));
+
+            GameObject blackMarketPopout = Make.Obj("BlackMarketPopout", popouts, false);
+            blackMarketPopout.AddComponent<CanvasGroup>();
+            shopButton.blackMarketPopout = blackMarketPopout.AddComponent<ObjectFadeInOutAnimations>();
+            Make.Text("BlackMarketTitle", blackMarketPopout.transform, "Black Market");
+
+            // The rare-event prompt: rerolling away a rare card is confirmed first. A veteran
+            // reroll asked for before keeps its flag, so confirming rerolls as a veteran reroll.
+            GameObject rerollPopout = Make.Obj("RerollPopout", popouts, false);
+            rerollButton.rerollPopout = rerollPopout;
+            Make.Text("RerollPopoutText", rerollPopout.transform, "A rare card is on the deck. Reroll anyway?");
+            Button confirm = Make.Button("RerollConfirmButton", rerollPopout.transform, () =>
+            {
+                rerollPopout.SetActive(false);
+                rerollButton.ReduceGoldAndReroll();
+            });
+            Make.Text("RerollConfirmButtonText", confirm.transform, "Reroll");
+            Button cancel = Make.Button("RerollCancelButton", rerollPopout.transform, () => rerollPopout.SetActive(false));
+            Make.Text("RerollCancelButtonText", cancel.transform, "Cancel");
+
+            // Card pieces made while rolling.
+            CardRefs refs = new CardRefs
+            {
+                enemyPrefab = EnemyPrefab(),
+                mythrilPrefab = MythrilPrefab(),
+                tooltipEnemy = tooltipEnemy,
+                tooltipBase = tooltipBase,
+                tooltipItem = tooltipItem,
+                tooltipInfo = tooltipInfo,
+                rerollButton = rerollButton,
+                uIManager = uIManager
+            };
+
+            // The decks, in RerollButton's order: battles, items, recruits.
+            Transform decks = Make.Obj("CardDecks", canvas).transform;
+            rerollButton.cardDeck1 = Deck("BattleDeck", "BattleCard", decks, NavigationOption.BattleCards, ButtonCreator.CardType.Battle, refs);
+            rerollButton.cardDeck2 = Deck("ItemDeck", "ItemCard", decks, NavigationOption.ItemCards, ButtonCreator.CardType.Item, refs);
+            rerollButton.cardDeck3 = Deck("RecruitDeck", "RecruitCard", decks, NavigationOption.RecruitCards, ButtonCreator.CardType.Recruit, refs);
+            uIManager.cardDecks.Add(rerollButton.cardDeck1);
+            uIManager.cardDecks.Add(rerollButton.cardDeck2);
+            uIManager.cardDecks.Add(rerollButton.cardDeck3);
+
+            Button veteranReroll = Make.Button("VeteranRerollButton", rerollButton.cardDeck3.transform, rerollButton.RerollVeteran);
+            Make.Text("VeteranRerollButtonText", veteranReroll.transform, "Veteran reroll");
+
+            // Stands in for the navigation panel's deck symbols (the panel is not in the build):
+            // the same checks, then the switch.
+            Transform tabs = Make.Obj("DeckTabs", canvas).transform;
+            DeckTab("BattleCardsTab", "Battles", tabs, NavigationOption.BattleCards, rerollButton);
+            DeckTab("ItemCardsTab", "Items", tabs, NavigationOption.ItemCards, rerollButton);
+            DeckTab("RecruitCardsTab", "Recruits", tabs, NavigationOption.RecruitCards, rerollButton);
+
+            // The first-play guide; outside the guide it switches itself off.
+            TutorialManagerEventScene tutorial = Make.Add<TutorialManagerEventScene>("TutorialManagerEventScene");
+            tutorial.infoPanelEventScene = Make.Obj("TutorialInfoPanel", canvas, false);
+            tutorial.infoText = Make.Text("TutorialInfoText", tutorial.infoPanelEventScene.transform);
+        }
+
+        private static CardDeck Deck(string name, string cardName, Transform parent, NavigationOption navigation, ButtonCreator.CardType type, CardRefs refs)
+        {
+            CardDeck deck = Make.Add<CardDeck>(name, parent, false);
+            deck.deckNavigation = navigation;
+            deck.card1 = Card(cardName + 1, deck.transform, type, 1, refs);
+            deck.card2 = Card(cardName + 2, deck.transform, type, 2, refs);
+            deck.card3 = Card(cardName + 3, deck.transform, type, 3, refs);
+            return deck;
+        }
+
+        private static ButtonCreator Card(string name, Transform deck, ButtonCreator.CardType type, int number, CardRefs refs)
+        {
+            GameObject card = Make.Obj(name, deck);
+            ((RectTransform)card.transform).anchoredPosition = new Vector2((number - 2) * 300f, 0f);
+            Image background = card.AddComponent<Image>();
+            Selectable selectable = card.AddComponent<Selectable>();
+            selectable.targetGraphic = background;
+
+            ButtonCreator creator = card.AddComponent<ButtonCreator>();
+            creator.cardType = type;
+            creator.buttonNumber = number;
+            creator.cardNameText = Make.Text(name + "Name", card.transform);
+            creator.buttonText = Make.Text(name + "Label", card.transform);
+            creator.statsText = Make.Text(name + "Stats", card.transform);
+            creator.characterPanel = Make.Obj(name + "Enemies", card.transform).transform;
+            creator.mythrilPanel = Make.Obj(name + "Mythril", card.transform).transform;
+            creator.textEndlessObject = Make.Text(name + "Endless", card.transform, "Endless").gameObject;
+            creator.textEndlessObject.SetActive(false);
+            creator.characterPrefab = refs.enemyPrefab;
+            creator.mythrilPrefab = refs.mythrilPrefab;
+            creator.tooltipEnemy = refs.tooltipEnemy.gameObject;
+            creator.tooltipDwarf = refs.tooltipBase.gameObject;
+            creator.tooltipItem = refs.tooltipItem.gameObject;
+            creator.rerollButton = refs.rerollButton;
+            creator.uIManager = refs.uIManager;
+            // Moving up from the card's enemies leads back to the card.
+            typeof(ButtonCreator).GetField("_enemyUpTarget", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creator, selectable);
+
+            UIBuy uIBuy = Make.Add<UIBuy>(name + "Item", card.transform);
+            uIBuy.rarityBorder = Make.Image(name + "ItemBorder", uIBuy.transform);
+            uIBuy.itemImage = Make.Image(name + "ItemIcon", uIBuy.transform);
+            uIBuy.typeText = Make.Text(name + "ItemType", uIBuy.transform);
+            uIBuy.costText = Make.Text(name + "ItemCost", uIBuy.transform);
+            uIBuy.tooltip = refs.tooltipItem;
+            creator.uIBuy = uIBuy;
+
+            UIRecruit uIRecruit = Make.Add<UIRecruit>(name + "Recruit", card.transform);
+            uIRecruit.professionText = Make.Text(name + "RecruitProfession", uIRecruit.transform);
+            uIRecruit.costText = Make.Text(name + "RecruitCost", uIRecruit.transform);
+            uIRecruit.tooltip = refs.tooltipBase;
+            creator.uIRecruit = uIRecruit;
+
+            EventButton eventButton = card.AddComponent<EventButton>();
+            eventButton.tooltipInfo = refs.tooltipInfo;
+            return creator;
+        }
+
+        // One enemy squad of a battle card; UIEnemy names each copy after its card and place.
+        private static GameObject EnemyPrefab()
+        {
+            GameObject prefab = Make.Prefab("Enemy");
+            UIEnemy uIEnemy = prefab.AddComponent<UIEnemy>();
+            uIEnemy.enemyImage = Make.Image("EnemyIcon", prefab.transform);
+            uIEnemy.targetGraphic = uIEnemy.enemyImage;
+            uIEnemy.nameText = Make.Text("EnemyName", prefab.transform);
+            uIEnemy.amountText = Make.Text("EnemyAmount", prefab.transform);
+            return prefab;
+        }
+
+        // One piece of mythril of a treasure card; MythrilItem names each copy after its card and
+        // rarity.
+        private static GameObject MythrilPrefab()
+        {
+            GameObject prefab = Make.Prefab("Mythril");
+            MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
+            mythrilItem.mythrilImage = prefab.AddComponent<Image>();
+            mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
+            mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
+            return prefab;
+        }
+
+        private static void DeckTab(string name, string label, Transform parent, NavigationOption deck, RerollButton rerollButton)
+        {
+            Button tab = Make.Button(name, parent, () =>
+            {
+                if (MainManager.Instance.IsTutorial())
+                {
+                    if (!TutorialManagerEventScene.Instance.CanNavigate(deck, true))
+                    {
+                        return;
+                    }
+                }
+                else if (!rerollButton.CanPickCard())
+                {
+                    return;
+                }
+                SceneControlManager.Instance.NavigateScene(deck);
+            });
+            Make.Text(name + "Text", tab.transform, label);
+        }
+
+        private static void AddTrigger(EventTrigger trigger, EventTriggerType eventType, UnityEngine.Events.UnityAction action)
+        {
+            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = eventType };
+            entry.callback.AddListener(data => action());
+            trigger.triggers.Add(entry);
+        }
+
+        // The arrow the shop button places to point at a newly unlocked advanced shop.
+        private static void RegisterIndicatorArrow()
+        {
+            if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
+            {
+                return;
+            }
+            GameObject arrow = Make.Prefab("IndicatorArrow");
+            arrow.AddComponent<Image>().sprite = Resources.Load<Sprite>("icons_ui/indicator_arrow");
+            Runtime.RegisterResource("Prefabs/IndicatorArrow", arrow);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A button of a navigation panel (INavigationPanel).
+/// </summary>
+public class GenericNavigationButton : MonoBehaviour
+{
+}

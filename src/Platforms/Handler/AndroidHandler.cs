@@ -1,0 +1,6 @@
+namespace Platforms.Handler
+{
+    public class AndroidHandler : MobileHandler
+    {
+    }
+}

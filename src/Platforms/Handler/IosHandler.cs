@@ -1,0 +1,6 @@
+namespace Platforms.Handler
+{
+    public class IosHandler : MobileHandler
+    {
+    }
+}

@@ -1,0 +1,180 @@
+// Stand-in for TextMesh Pro: text components that keep their text (rich-text tags included),
+// colour and the other set values; links are read from <link=ID>…</link> tags; the input field
+// keeps its text and raises onValueChanged / onEndEdit.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        Left,
+        Center,
+        Right
+    }
+
+    public enum FontStyles
+    {
+        Normal = 0,
+        Bold = 1
+    }
+
+    public struct TMP_LinkInfo
+    {
+        internal string id;
+        internal string text;
+
+        public string GetLinkID() => id;
+
+        public string GetLinkText() => text;
+    }
+
+    public class TMP_TextInfo
+    {
+        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
+        public int linkCount;
+    }
+
+    public class TMP_Text : MaskableGraphic
+    {
+        private static readonly Regex s_link = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
+
+        [SerializeField] protected string m_text = "";
+        public float fontSize = 36f;
+        public bool richText = true;
+        public bool enableWordWrapping = true;
+        public TextAlignmentOptions alignment;
+        public FontStyles fontStyle;
+
+        public virtual string text
+        {
+            get => m_text;
+            set => m_text = value ?? "";
+        }
+
+        public void SetText(string sourceText) => text = sourceText;
+
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                List<TMP_LinkInfo> links = new List<TMP_LinkInfo>();
+                foreach (Match match in s_link.Matches(m_text))
+                {
+                    links.Add(new TMP_LinkInfo { id = match.Groups[1].Value, text = match.Groups[2].Value });
+                }
+                return new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
+            }
+        }
+
+        public void ForceMeshUpdate()
+        {
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+        public int sortingOrder;
+    }
+
+    public static class TMP_TextUtilities
+    {
+        // There is no screen here, so a pointer is never over a text or a link.
+        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) => false;
+
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
+    }
+
+    public class TMP_InputField : Selectable, ISubmitHandler
+    {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public class SelectionEvent : UnityEvent<string>
+        {
+        }
+
+        [SerializeField] private string m_Text = "";
+        public TMP_Text textComponent;
+        public bool multiLine;
+        public int characterLimit;
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public SubmitEvent onSubmit = new SubmitEvent();
+        public SelectionEvent onSelect = new SelectionEvent();
+        public SelectionEvent onDeselect = new SelectionEvent();
+
+        public bool isFocused { get; private set; }
+
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                string limited = value ?? "";
+                if (characterLimit > 0 && limited.Length > characterLimit)
+                {
+                    limited = limited.Substring(0, characterLimit);
+                }
+                if (limited == m_Text)
+                {
+                    return;
+                }
+                m_Text = limited;
+                if (textComponent != null)
+                {
+                    textComponent.text = limited;
+                }
+                onValueChanged.Invoke(limited);
+            }
+        }
+
+        public void SetTextWithoutNotify(string input) => m_Text = input ?? "";
+
+        public void ActivateInputField() => isFocused = true;
+
+        public void DeactivateInputField()
+        {
+            if (!isFocused)
+            {
+                return;
+            }
+            isFocused = false;
+            onEndEdit.Invoke(m_Text);
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            isFocused = true;
+            onSelect.Invoke(m_Text);
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            base.OnDeselect(eventData);
+            DeactivateInputField();
+            onDeselect.Invoke(m_Text);
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            onSubmit.Invoke(m_Text);
+            isFocused = true;
+            DeactivateInputField();
+        }
+    }
+}

@@ -1,0 +1,416 @@
+// Stand-in for Unity's assets and drawing/sound components: ScriptableObject, Resources (objects
+// the start program registers, else blank placeholders named after the path), Sprite, Texture2D,
+// Material, AudioClip, and data holders for renderers, animators, particles, audio, cameras and
+// canvases. Nothing is drawn or played.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(string className)
+        {
+            Type type = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(className, false))
+                .FirstOrDefault(t => t != null && typeof(ScriptableObject).IsAssignableFrom(t));
+            if (type == null)
+            {
+                Debug.LogError($"Instance of {className} couldn't be created because there is no script with that name.");
+                return null;
+            }
+            return CreateInstance(type);
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = "";
+            Invoke(instance, "Awake");
+            Invoke(instance, "OnEnable");
+            return instance;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        private static void Invoke(ScriptableObject instance, string message)
+        {
+            System.Reflection.MethodInfo method = instance.GetType().GetMethod(message,
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                null, Type.EmptyTypes, null);
+            method?.Invoke(instance, null);
+        }
+    }
+
+    public static class Resources
+    {
+        private static readonly Dictionary<string, Object> s_registered = new Dictionary<string, Object>();
+        private static readonly Dictionary<(string, Type), Object> s_placeholders = new Dictionary<(string, Type), Object>();
+
+        internal static void Register(string path, Object asset) => s_registered[path] = asset;
+
+        internal static void Reset()
+        {
+            s_registered.Clear();
+            s_placeholders.Clear();
+        }
+
+        // Without a type, the game loads prefabs (registered) and sounds, so an unregistered path
+        // gives a blank AudioClip.
+        public static Object Load(string path)
+        {
+            return s_registered.TryGetValue(path, out Object asset) ? asset : Load(path, typeof(AudioClip));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (s_registered.TryGetValue(path, out Object asset) && systemTypeInstance.IsInstanceOfType(asset))
+            {
+                return asset;
+            }
+            if (systemTypeInstance == typeof(Sprite) || systemTypeInstance == typeof(AudioClip)
+                || systemTypeInstance == typeof(Material) || systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
+            {
+                if (!s_placeholders.TryGetValue((path, systemTypeInstance), out Object placeholder))
+                {
+                    placeholder = (Object)Activator.CreateInstance(systemTypeInstance, true);
+                    placeholder.name = path;
+                    s_placeholders[(path, systemTypeInstance)] = placeholder;
+                }
+                return placeholder;
+            }
+            return null;
+        }
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        // A sheet of sprites: registered entries under "path/", else one blank sprite.
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            T[] registered = s_registered.Where(p => p.Key.StartsWith(path + "/")).Select(p => p.Value).OfType<T>().ToArray();
+            if (registered.Length > 0)
+            {
+                return registered;
+            }
+            T single = Load<T>(path);
+            return single == null ? new T[0] : new[] { single };
+        }
+    }
+
+    public class Texture : Object
+    {
+        public int width = 1;
+        public int height = 1;
+    }
+
+    public class Texture2D : Texture
+    {
+        public bool isReadable = true;
+
+        public Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            return Enumerable.Repeat(Color.clear, blockWidth * blockHeight).ToArray();
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture = new Texture2D();
+        public Rect rect = new Rect(0f, 0f, 1f, 1f);
+        public float pixelsPerUnit = 100f;
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { name = texture?.name, texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public float length => 0f;
+    }
+
+    public class Shader : Object
+    {
+        public static int PropertyToID(string name) => name.GetHashCode();
+
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+        public Shader shader;
+
+        public Material()
+        {
+        }
+
+        public Material(Material source)
+        {
+            if (source != null)
+            {
+                foreach (KeyValuePair<string, object> pair in source._properties)
+                {
+                    _properties[pair.Key] = pair.Value;
+                }
+                shader = source.shader;
+                name = source.name;
+            }
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Color color
+        {
+            get => GetColor("_Color");
+            set => SetColor("_Color", value);
+        }
+
+        public void SetColor(string propertyName, Color value) => _properties[propertyName] = value;
+        public Color GetColor(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (Color)v : Color.white;
+        public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
+        public void SetFloat(int nameID, float value) => _properties["#" + nameID] = value;
+        public float GetFloat(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (float)v : 0f;
+        public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
+        public void SetVector(int nameID, Vector4 value) => _properties["#" + nameID] = value;
+        public void SetInt(string propertyName, int value) => _properties[propertyName] = value;
+        public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
+        public bool HasProperty(string propertyName) => _properties.ContainsKey(propertyName);
+    }
+
+    public sealed class MaterialPropertyBlock
+    {
+        private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+
+        public void SetColor(string name, Color value) => _properties[name] = value;
+        public void SetFloat(string name, float value) => _properties[name] = value;
+        public void SetTexture(string name, Texture value) => _properties[name] = value;
+        public void Clear() => _properties.Clear();
+    }
+
+    public class Renderer : Component
+    {
+        private Material _material;
+        public bool enabled = true;
+        public int sortingLayerID;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        private MaterialPropertyBlock _propertyBlock;
+
+        public Material material
+        {
+            get => _material ??= new Material();
+            set => _material = value;
+        }
+
+        public Material sharedMaterial
+        {
+            get => material;
+            set => material = value;
+        }
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => _propertyBlock = properties;
+
+        public void GetPropertyBlock(MaterialPropertyBlock properties)
+        {
+        }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX;
+        public bool flipY;
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        public struct MinMaxCurve
+        {
+            public float constant;
+
+            public MinMaxCurve(float constant)
+            {
+                this.constant = constant;
+            }
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct EmissionModule
+        {
+            internal ParticleSystem owner;
+
+            public bool enabled
+            {
+                get => owner._emissionEnabled;
+                set => owner._emissionEnabled = value;
+            }
+
+            public MinMaxCurve rateOverDistance
+            {
+                get => owner._rateOverDistance;
+                set => owner._rateOverDistance = value;
+            }
+
+            public MinMaxCurve rateOverTime
+            {
+                get => owner._rateOverTime;
+                set => owner._rateOverTime = value;
+            }
+        }
+
+        public struct MainModule
+        {
+            internal ParticleSystem owner;
+
+            public MinMaxCurve startLifetime
+            {
+                get => owner._startLifetime;
+                set => owner._startLifetime = value;
+            }
+        }
+
+        internal bool _emissionEnabled = true;
+        internal MinMaxCurve _rateOverDistance;
+        internal MinMaxCurve _rateOverTime;
+        internal MinMaxCurve _startLifetime = 1f;
+        public bool isPlaying { get; private set; } = true;
+
+        public EmissionModule emission => new EmissionModule { owner = this };
+        public MainModule main => new MainModule { owner = this };
+
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Clear()
+        {
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string state;
+        public float length;
+        public bool loop;
+        public float normalizedTime;
+
+        public bool IsName(string name) => state == name;
+    }
+
+    // Keeps the state that was played; there are no clips, so each state lasts no time.
+    public sealed class Animator : Behaviour
+    {
+        public string currentState;
+        public float speed = 1f;
+        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+
+        public void Play(string stateName) => Play(stateName, -1, 0f);
+
+        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
+
+        public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { state = currentState, length = 0f, loop = false, normalizedTime = 1f };
+        }
+
+        public void SetTrigger(string name) => _parameters[name] = true;
+        public void SetBool(string name, bool value) => _parameters[name] = value;
+        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && (bool)v;
+        public void SetFloat(string name, float value) => _parameters[name] = value;
+        public void SetInteger(string name, int value) => _parameters[name] = value;
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool playOnAwake;
+        public bool mute;
+        public bool isPlaying { get; private set; }
+
+        public void Play() => isPlaying = clip != null;
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void PlayOneShot(AudioClip audioClip)
+        {
+        }
+
+        public void PlayOneShot(AudioClip audioClip, float volumeScale)
+        {
+        }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        public float orthographicSize = 5f;
+        public Color backgroundColor = Color.black;
+
+        public static Camera main
+        {
+            get
+            {
+                GameObject found = SceneManagement.SceneManager.AllLiveObjects()
+                    .FirstOrDefault(go => go.activeInHierarchy && go.tag == "MainCamera" && go.GetComponent<Camera>() != null);
+                return found?.GetComponent<Camera>();
+            }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+        public Vector3 WorldToScreenPoint(Vector3 position) => position;
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public int sortingOrder;
+        public bool overrideSorting;
+        public float scaleFactor = 1f;
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+}

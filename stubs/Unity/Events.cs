@@ -1,0 +1,67 @@
+// Stand-in for UnityEngine.Events: UnityEvent and UnityAction, with listeners added in code (the
+// start program adds the ones Unity's editor would have wired).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase
+    {
+        public int GetPersistentEventCount() => 0;
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => _listeners.Add(call);
+        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
+        public void RemoveAllListeners() => _listeners.Clear();
+
+        public void Invoke()
+        {
+            foreach (UnityAction listener in _listeners.ToList())
+            {
+                listener();
+            }
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
+        public void RemoveAllListeners() => _listeners.Clear();
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> listener in _listeners.ToList())
+            {
+                listener(arg0);
+            }
+        }
+    }
+
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0, T1>> _listeners = new List<UnityAction<T0, T1>>();
+
+        public void AddListener(UnityAction<T0, T1> call) => _listeners.Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => _listeners.Remove(call);
+        public void RemoveAllListeners() => _listeners.Clear();
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (UnityAction<T0, T1> listener in _listeners.ToList())
+            {
+                listener(arg0, arg1);
+            }
+        }
+    }
+}

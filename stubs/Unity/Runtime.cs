@@ -1,0 +1,193 @@
+// Not part of Unity: the handle through which the start program (play/) does the engine's part:
+// it registers scene builders and prefabs, runs frames on the fixed clock, presses keys and
+// collects what the game logs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace StandIn
+{
+    public static class Runtime
+    {
+        private static readonly List<string> s_log = new List<string>();
+
+        public static bool QuitRequested { get; private set; }
+
+        private static bool s_quitDone;
+
+        public static List<string> Exceptions { get; } = new List<string>();
+
+        // Forgets every object, scene, registration and the clock, for a fresh start in this
+        // process.
+        public static void Reset()
+        {
+            foreach (GameObject go in SceneManager.AllLiveObjects().ToList())
+            {
+                go._destroyed = true;
+                foreach (Component component in go._components)
+                {
+                    component._destroyed = true;
+                }
+            }
+            Life.ForgetAll();
+            SceneManager.Reset();
+            Resources.Reset();
+            UnityEngine.Time.Reset();
+            Input.s_down.Clear();
+            Input.s_held.Clear();
+            Input.s_up.Clear();
+            DG.Tweening.DOTween.KillAll();
+            Rewired.ReInput.Reset();
+            UnityEngine.EventSystems.EventSystem.current = null;
+            Steamworks.SteamAPI.Reset();
+            OPS.AntiCheat.Detector.FieldCheatDetector.Reset();
+            Debug.ClearListeners();
+            Debug.Logged += Collect;
+            Application.ClearListeners();
+            Application.QuitRequested -= OnQuitRequested;
+            Application.QuitRequested += OnQuitRequested;
+            s_quitDone = false;
+            s_log.Clear();
+            Exceptions.Clear();
+            QuitRequested = false;
+            RunInitializeOnLoadMethods();
+        }
+
+        private static void OnQuitRequested() => QuitRequested = true;
+
+        private static void Collect(LogType type, string message)
+        {
+            s_log.Add(type == LogType.Log ? message : type + ": " + message);
+            if (type == LogType.Exception)
+            {
+                Exceptions.Add(message);
+            }
+        }
+
+        // What the game logged since the last call.
+        public static List<string> TakeLog()
+        {
+            List<string> lines = s_log.ToList();
+            s_log.Clear();
+            return lines;
+        }
+
+        // Unity calls these once as play starts.
+        private static void RunInitializeOnLoadMethods()
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic || assembly.FullName.StartsWith("System") || assembly.FullName.StartsWith("Microsoft"))
+                {
+                    continue;
+                }
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException)
+                {
+                    continue;
+                }
+                foreach (Type type in types)
+                {
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && method.GetParameters().Length == 0)
+                        {
+                            method.Invoke(null, null);
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void RegisterScene(int buildIndex, string name, Action<Scene> builder) => SceneManager.Register(buildIndex, name, builder);
+
+        public static void RegisterResource(string path, UnityEngine.Object asset) => Resources.Register(path, asset);
+
+        // A prefab asset: an object tree outside every scene, woken only in its copies.
+        public static GameObject CreatePrefab(string name, bool rect = false) => new GameObject(name, rect, null).DetachFromScene();
+
+        private static GameObject DetachFromScene(this GameObject go)
+        {
+            go._scene?.roots.Remove(go);
+            go._scene = null;
+            return go;
+        }
+
+        // A new object under the given parent (or at the root of the scene being built).
+        public static GameObject CreateObject(string name, Transform parent = null, bool rect = true)
+        {
+            GameObject go = new GameObject(name, rect, null);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        public static void Frame()
+        {
+            UnityEngine.Time.Advance();
+            SceneManager.ProcessPendingLoads();
+            Life.RunStarts();
+            if (UnityEngine.Time.timeScale > 0f)
+            {
+                Life.Broadcast("FixedUpdate");
+                Physics2D.Step(UnityEngine.Time.deltaTime);
+                Coroutines.Step(Coroutines.Phase.Fixed);
+            }
+            Rewired.ReInput.BeginFrame();
+            Life.Broadcast("Update");
+            Coroutines.Step(Coroutines.Phase.Update);
+            DG.Tweening.DOTween.Step();
+            Life.Broadcast("LateUpdate");
+            Coroutines.Step(Coroutines.Phase.EndOfFrame);
+            Life.ProcessDestroys();
+            Input.EndFrame();
+            Rewired.ReInput.EndFrame();
+        }
+
+        public static void RunFor(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / UnityEngine.Time.FrameLength));
+            for (int i = 0; i < frames; i++)
+            {
+                Frame();
+            }
+        }
+
+        public static void PressKey(KeyCode key)
+        {
+            Input.Press(key);
+            Rewired.ReInput.KeyboardPressed();
+        }
+
+        // A Rewired action pressed on the joystick for one frame.
+        public static void PressAction(int actionId, string actionName) => Rewired.ReInput.PressAction(actionId, actionName);
+
+        // The player closes the game: the quit is asked for (unless the game already did), then
+        // every live component gets OnApplicationQuit, as Unity does.
+        public static void Quit()
+        {
+            if (!QuitRequested)
+            {
+                Application.Quit();
+            }
+            if (QuitRequested && !s_quitDone)
+            {
+                s_quitDone = true;
+                Life.BroadcastAll("OnApplicationQuit");
+            }
+        }
+
+        public static IEnumerable<GameObject> LiveObjects() => SceneManager.AllLiveObjects();
+
+        public static IEnumerable<Scene> LoadedScenes() => SceneManager.LoadedRecords().Select(r => new Scene(r));
+    }
+}

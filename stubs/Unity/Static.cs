@@ -1,0 +1,474 @@
+// Stand-in for Unity's static services: Time (a fixed frame clock), Debug (a log the start program
+// prints), Application, Screen, Cursor, QualitySettings, PlayerPrefs (a file in the persistent
+// data path) and Random (Xorshift128 with a savable state).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public const float FrameLength = 0.02f;
+
+        public static float time { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float fixedTime => time;
+        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime => FrameLength * timeScale;
+        public static float unscaledDeltaTime => FrameLength;
+        public static float fixedDeltaTime { get; set; } = FrameLength;
+        public static float fixedUnscaledDeltaTime => FrameLength;
+        public static float realtimeSinceStartup => unscaledTime;
+        public static float timeSinceLevelLoad => time;
+        public static int frameCount { get; internal set; }
+
+        internal static void Advance()
+        {
+            frameCount++;
+            time += FrameLength * timeScale;
+            unscaledTime += FrameLength;
+        }
+
+        internal static void Reset()
+        {
+            frameCount = 0;
+            time = 0f;
+            unscaledTime = 0f;
+            timeScale = 1f;
+        }
+    }
+
+    public enum LogType
+    {
+        Error,
+        Assert,
+        Warning,
+        Log,
+        Exception
+    }
+
+    public static class Debug
+    {
+        public static event Action<LogType, string> Logged;
+
+        public static bool isDebugBuild => true;
+
+        private static void Write(LogType type, string message) => Logged?.Invoke(type, message);
+
+        public static void Log(object message) => Write(LogType.Log, message?.ToString());
+
+        public static void Log(object message, Object context) => Log(message);
+
+        public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString());
+
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+
+        public static void LogError(object message) => Write(LogType.Error, message?.ToString());
+
+        public static void LogError(object message, Object context) => LogError(message);
+
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
+
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+
+        public static void Assert(bool condition)
+        {
+            if (!condition)
+            {
+                Write(LogType.Assert, "Assertion failed");
+            }
+        }
+
+        internal static void ClearListeners() => Logged = null;
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+        LinuxEditor = 16,
+        Switch = 32
+    }
+
+    public static class Application
+    {
+        internal static event Action QuitRequested;
+
+        public static event Func<bool> wantsToQuit;
+
+        public static event Action quitting;
+
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => false;
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static int targetFrameRate { get; set; } = -1;
+        public static string version => "1.0";
+        public static string productName => "Game";
+        public static bool runInBackground { get; set; }
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+                if (string.IsNullOrEmpty(dir))
+                {
+                    dir = Path.Combine(Directory.GetCurrentDirectory(), "save");
+                }
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        public static string dataPath => AppContext.BaseDirectory;
+
+        // Asks the wantsToQuit listeners first; any of them may keep the player running.
+        public static void Quit()
+        {
+            if (wantsToQuit != null)
+            {
+                foreach (Func<bool> listener in wantsToQuit.GetInvocationList())
+                {
+                    if (!listener())
+                    {
+                        return;
+                    }
+                }
+            }
+            quitting?.Invoke();
+            QuitRequested?.Invoke();
+        }
+
+        internal static void ClearListeners()
+        {
+            wantsToQuit = null;
+            quitting = null;
+        }
+
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+    }
+
+    public struct Resolution
+    {
+        public int width;
+        public int height;
+    }
+
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen,
+        FullScreenWindow,
+        MaximizedWindow,
+        Windowed
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static bool fullScreen { get; set; } = true;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
+        public static Resolution[] resolutions => new[] { currentResolution };
+
+        public static void SetResolution(int w, int h, bool full)
+        {
+            width = w;
+            height = h;
+            fullScreen = full;
+        }
+    }
+
+    public enum CursorLockMode
+    {
+        None,
+        Locked,
+        Confined
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+        }
+    }
+
+    public enum CursorMode
+    {
+        Auto,
+        ForceSoftware
+    }
+
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; }
+    }
+
+    public static class PlayerPrefs
+    {
+        private static Dictionary<string, string> s_values;
+        private static string s_path;
+
+        private static Dictionary<string, string> Values
+        {
+            get
+            {
+                string path = Path.Combine(Application.persistentDataPath, "playerprefs.txt");
+                if (s_values == null || s_path != path)
+                {
+                    s_path = path;
+                    s_values = new Dictionary<string, string>();
+                    if (File.Exists(path))
+                    {
+                        foreach (string line in File.ReadAllLines(path))
+                        {
+                            int tab = line.IndexOf('\t');
+                            if (tab > 0)
+                            {
+                                s_values[Uri.UnescapeDataString(line.Substring(0, tab))] = Uri.UnescapeDataString(line.Substring(tab + 1));
+                            }
+                        }
+                    }
+                }
+                return s_values;
+            }
+        }
+
+        private static void Set(string key, string value)
+        {
+            Values[key] = value;
+            Save();
+        }
+
+        public static void Save()
+        {
+            File.WriteAllLines(s_path ?? Path.Combine(Application.persistentDataPath, "playerprefs.txt"),
+                Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
+        }
+
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void SetInt(string key, int value) => Set(key, value.ToString());
+        public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        public static void SetString(string key, string value) => Set(key, value);
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
+
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+            Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+    }
+
+    public static class Random
+    {
+        [Serializable]
+        public struct State
+        {
+            [SerializeField] private int s0;
+            [SerializeField] private int s1;
+            [SerializeField] private int s2;
+            [SerializeField] private int s3;
+
+            internal State(uint a, uint b, uint c, uint d)
+            {
+                s0 = (int)a;
+                s1 = (int)b;
+                s2 = (int)c;
+                s3 = (int)d;
+            }
+
+            internal uint this[int i] => (uint)(i == 0 ? s0 : i == 1 ? s1 : i == 2 ? s2 : s3);
+
+            public override string ToString() => $"{s0:X8}{s1:X8}{s2:X8}{s3:X8}";
+        }
+
+        private static uint s_x, s_y, s_z, s_w;
+
+        static Random()
+        {
+            InitState(Environment.TickCount);
+        }
+
+        public static void InitState(int seed)
+        {
+            // The seed is spread into four words, as Unity does, with a multiplier of 1812433253.
+            s_x = (uint)seed;
+            s_y = s_x * 1812433253u + 1u;
+            s_z = s_y * 1812433253u + 1u;
+            s_w = s_z * 1812433253u + 1u;
+        }
+
+        public static State state
+        {
+            get => new State(s_x, s_y, s_z, s_w);
+            set
+            {
+                s_x = value[0];
+                s_y = value[1];
+                s_z = value[2];
+                s_w = value[3];
+            }
+        }
+
+        private static uint Next()
+        {
+            uint t = s_x ^ (s_x << 11);
+            s_x = s_y;
+            s_y = s_z;
+            s_z = s_w;
+            s_w = s_w ^ (s_w >> 19) ^ t ^ (t >> 8);
+            return s_w;
+        }
+
+        // A float in [0, 1], both ends included.
+        public static float value => (Next() & 0x7FFFFF) / 8388607f;
+
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (maxExclusive <= minInclusive)
+            {
+                return minInclusive;
+            }
+            ulong span = (ulong)((long)maxExclusive - minInclusive);
+            return (int)((long)minInclusive + (long)(Next() % span));
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float angle = Range(0f, 2f * Mathf.PI);
+                float radius = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
+            }
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class SpaceAttribute : Attribute
+    {
+        public SpaceAttribute()
+        {
+        }
+
+        public SpaceAttribute(float height)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TooltipAttribute : Attribute
+    {
+        public TooltipAttribute(string tooltip)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HeaderAttribute : Attribute
+    {
+        public HeaderAttribute(string header)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public readonly int order;
+
+        public DefaultExecutionOrder(int order)
+        {
+            this.order = order;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DisallowMultipleComponent : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteAlways : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute
+    {
+        public string fileName;
+        public string menuName;
+        public int order;
+    }
+
+    public enum RuntimeInitializeLoadType
+    {
+        AfterSceneLoad,
+        BeforeSceneLoad,
+        AfterAssembliesLoaded,
+        BeforeSplashScreen,
+        SubsystemRegistration
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+    {
+        public RuntimeInitializeOnLoadMethodAttribute()
+        {
+        }
+
+        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
+        {
+        }
+    }
+}
