@@ -23,7 +23,7 @@ namespace Play
 
         public void Start()
         {
-            Runtime.Reset();
+            Runtime.Reset(typeof(MainManager).Assembly);
             Scenes.RegisterAll();
             SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
             Runtime.Frame();

@@ -130,7 +130,6 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        private readonly Func<float, object> _interpolate;
         private readonly Action<object> _setter;
         internal Func<object> startGetter;
         internal Func<object, object, float, object> lerp;

@@ -21,9 +21,14 @@ namespace StandIn
         public static List<string> Exceptions { get; } = new List<string>();
 
         // Forgets every object, scene, registration and the clock, for a fresh start in this
-        // process.
-        public static void Reset()
+        // process. The game's assemblies get their static state back to how it was at load, as
+        // Unity's domain reload does when play starts.
+        public static void Reset(params Assembly[] gameAssemblies)
         {
+            foreach (Assembly assembly in gameAssemblies)
+            {
+                ReloadStatics(assembly);
+            }
             foreach (GameObject go in SceneManager.AllLiveObjects().ToList())
             {
                 go._destroyed = true;
@@ -42,6 +47,7 @@ namespace StandIn
             DG.Tweening.DOTween.KillAll();
             Rewired.ReInput.Reset();
             UnityEngine.EventSystems.EventSystem.current = null;
+            UnityEngine.UI.Selectable.ForgetAll();
             Steamworks.SteamAPI.Reset();
             OPS.AntiCheat.Detector.FieldCheatDetector.Reset();
             Debug.ClearListeners();
@@ -57,6 +63,97 @@ namespace StandIn
         }
 
         private static void OnQuitRequested() => QuitRequested = true;
+
+        private static readonly Dictionary<FieldInfo, object> s_staticSnapshot = new Dictionary<FieldInfo, object>();
+        private static readonly HashSet<Assembly> s_snapshotted = new HashSet<Assembly>();
+
+        // The first time, every type is initialized and its static state kept; later, that state
+        // is put back (a fresh copy of it), so each start begins as a fresh process would.
+        private static void ReloadStatics(Assembly assembly)
+        {
+            List<FieldInfo> fields = assembly.GetTypes()
+                .Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral)
+                .ToList();
+            if (s_snapshotted.Add(assembly))
+            {
+                foreach (FieldInfo field in fields)
+                {
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(field.DeclaringType.TypeHandle);
+                    s_staticSnapshot[field] = DeepCopy(field.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                }
+                return;
+            }
+            foreach (FieldInfo field in fields)
+            {
+                object fresh = DeepCopy(s_staticSnapshot[field], new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                if (!field.IsInitOnly)
+                {
+                    field.SetValue(null, fresh);
+                }
+                else if (field.GetValue(null) is Array array)
+                {
+                    Array.Copy((Array)fresh, array, array.Length);
+                }
+                else if (field.GetValue(null) is System.Collections.IList list && fresh is System.Collections.IList freshList)
+                {
+                    list.Clear();
+                    foreach (object item in freshList)
+                    {
+                        list.Add(item);
+                    }
+                }
+                else if (field.GetValue(null) is System.Collections.IDictionary dictionary && fresh is System.Collections.IDictionary freshDictionary)
+                {
+                    dictionary.Clear();
+                    foreach (System.Collections.DictionaryEntry entry in freshDictionary)
+                    {
+                        dictionary.Add(entry.Key, entry.Value);
+                    }
+                }
+            }
+        }
+
+        private static object DeepCopy(object value, Dictionary<object, object> copies)
+        {
+            if (value == null || value is string || value is Delegate || value is UnityEngine.Object || value is MemberInfo || value is Assembly)
+            {
+                return value;
+            }
+            Type type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum)
+            {
+                return value;
+            }
+            if (copies.TryGetValue(value, out object existing))
+            {
+                return existing;
+            }
+            if (value is Array array)
+            {
+                Array arrayCopy = (Array)array.Clone();
+                copies[value] = arrayCopy;
+                if (!type.GetElementType().IsPrimitive)
+                {
+                    for (int i = 0; i < array.Length; i++)
+                    {
+                        arrayCopy.SetValue(DeepCopy(array.GetValue(i), copies), i);
+                    }
+                }
+                return arrayCopy;
+            }
+            object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            copies[value] = copy;
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    field.SetValue(copy, DeepCopy(field.GetValue(value), copies));
+                }
+            }
+            return copy;
+        }
 
         private static void Collect(LogType type, string message)
         {

@@ -103,6 +103,8 @@ namespace UnityEngine.UI
 
         public static int allSelectableCount => s_selectables.Count;
 
+        internal static void ForgetAll() => s_selectables.Clear();
+
         public bool interactable
         {
             get => m_Interactable;

@@ -29,7 +29,7 @@ namespace Game.Tests
             session.Execute("press MoveHorizontal");
             session.Execute("wait 0.1");
             Assert.Equal(EControlScheme.Gamepad, MainManager.CurrentControlScheme);
-            Assert.Empty(Runtime.Exceptions);
+            Assert.True(Runtime.Exceptions.Count == 0, string.Join("\n", Runtime.Exceptions));
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.All(main.mythrilAmount.Values, amount => Assert.Equal(0, amount));
             Assert.Equal(3, main.cardStates.Count);
             Assert.All(main.cardStates.Values, states => Assert.Equal(3, states.Count));
-            Assert.Empty(Runtime.Exceptions);
+            Assert.True(Runtime.Exceptions.Count == 0, string.Join("\n", Runtime.Exceptions));
         }
 
         [Fact]
@@ -70,8 +70,10 @@ namespace Game.Tests
             first.Quit();
             Assert.True(File.Exists(Path.Combine(dataDir, "progress.json")));
 
-            Games.Start(dataDir);
+            GameSession second = Games.Start(dataDir);
+            second.Execute("click DeclineTutorialButton");
 
+            Assert.Contains("EventScene (active)", second.Execute("scene"));
             Assert.Equal(names, MainManager.Instance.playerDwarfs.Select(d => d.name).ToArray());
             Assert.Equal(623, MainManager.Instance.GetCurrentGold());
             Assert.Equal(1, (int)MainManager.Instance.level);
