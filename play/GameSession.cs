@@ -45,8 +45,8 @@ namespace Play
             switch (command)
             {
                 case "show":
-                    Runtime.Frame();
                     Show(argument, output);
+                    Runtime.Frame();
                     break;
                 case "click":
                     if (Pointer(argument, output, true, true))
@@ -94,11 +94,11 @@ namespace Play
                     }
                     break;
                 case "scene":
-                    Runtime.Frame();
                     foreach (Scene scene in Runtime.LoadedScenes())
                     {
                         output.AppendLine(scene.name + (scene == SceneManager.GetActiveScene() ? " (active)" : ""));
                     }
+                    Runtime.Frame();
                     break;
                 case "quit":
                     Quit();

@@ -979,6 +979,7 @@ public class MainManager : MonoBehaviour
 
         championItems.Clear();
         championChosen = false;
+        isFirstRound = true;
 
         // New card random states are rolled for the fresh run.
         RerollCardRandomStates();

@@ -28,6 +28,14 @@ namespace Game.Tests
             return session;
         }
 
+        // A run without the tutorial: the clan begun on the first start, in the event scene.
+        public static GameSession StartRun(string dataDir = null)
+        {
+            GameSession session = Start(dataDir);
+            session.Execute("click DeclineTutorialButton");
+            return session;
+        }
+
         // A new clan through the title scene's popout, in the event scene.
         public static GameSession StartNewClan(string dataDir = null)
         {
