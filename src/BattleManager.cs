@@ -284,16 +284,4 @@ public class BattleManager : MonoBehaviour
         battleIncreaseButton.SetActive(false);
         deployEternal.IncreaseLevel();
     }
-
-    /// <summary>
-    /// Wired to the autoprogression toggle. Switching it on takes a level that is already waiting.
-    /// </summary>
-    public void SetAutoprogression(bool isOn)
-    {
-        _autoprogression = isOn;
-        if (isOn && battleIncreaseButton.activeSelf)
-        {
-            IncreaseBattle();
-        }
-    }
 }

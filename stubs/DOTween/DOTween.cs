@@ -35,8 +35,6 @@ namespace DG.Tweening
 
         public bool IsActive() => active;
 
-        public bool IsPlaying() => active;
-
         internal abstract void Apply(float progress);
 
         internal virtual void Begin()
@@ -228,18 +226,6 @@ namespace DG.Tweening
 
         public Sequence Insert(float atPosition, Tween tween) => Add(atPosition, tween);
 
-        public Sequence AppendInterval(float interval)
-        {
-            _lastStart = duration;
-            duration += interval;
-            return this;
-        }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            _callbacks.Add((duration, callback));
-            return this;
-        }
     }
 
     public static class DOTween

@@ -11,8 +11,6 @@ namespace Rewired
         private static readonly PlayerHelper s_players = new PlayerHelper();
         private static readonly ControllerHelper s_controllers = new ControllerHelper();
 
-        public static bool isReady => true;
-
         public static PlayerHelper players => s_players;
 
         public static ControllerHelper controllers => s_controllers;

@@ -17,12 +17,6 @@ namespace TMPro
         Right
     }
 
-    public enum FontStyles
-    {
-        Normal = 0,
-        Bold = 1
-    }
-
     public struct TMP_LinkInfo
     {
         internal string id;
@@ -45,10 +39,7 @@ namespace TMPro
 
         [SerializeField] protected string m_text = "";
         public float fontSize = 36f;
-        public bool richText = true;
-        public bool enableWordWrapping = true;
         public TextAlignmentOptions alignment;
-        public FontStyles fontStyle;
 
         public virtual string text
         {
@@ -71,9 +62,6 @@ namespace TMPro
             }
         }
 
-        public void ForceMeshUpdate()
-        {
-        }
     }
 
     public class TextMeshProUGUI : TMP_Text
@@ -141,8 +129,6 @@ namespace TMPro
                 onValueChanged.Invoke(limited);
             }
         }
-
-        public void SetTextWithoutNotify(string input) => m_Text = input ?? "";
 
         public void ActivateInputField() => isFocused = true;
 

@@ -144,17 +144,9 @@ namespace UnityEngine
         public float length => 0f;
     }
 
-    public class Shader : Object
-    {
-        public static int PropertyToID(string name) => name.GetHashCode();
-
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
     public class Material : Object
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
-        public Shader shader;
 
         public Material()
         {
@@ -168,14 +160,8 @@ namespace UnityEngine
                 {
                     _properties[pair.Key] = pair.Value;
                 }
-                shader = source.shader;
                 name = source.name;
             }
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
         }
 
         public Color color
@@ -193,7 +179,6 @@ namespace UnityEngine
         public void SetVector(int nameID, Vector4 value) => _properties["#" + nameID] = value;
         public void SetInt(string propertyName, int value) => _properties[propertyName] = value;
         public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
-        public bool HasProperty(string propertyName) => _properties.ContainsKey(propertyName);
     }
 
     public sealed class MaterialPropertyBlock
@@ -212,7 +197,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingLayerID;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         private MaterialPropertyBlock _propertyBlock;
 
         public Material material
@@ -221,17 +205,8 @@ namespace UnityEngine
             set => _material = value;
         }
 
-        public Material sharedMaterial
-        {
-            get => material;
-            set => material = value;
-        }
-
         public void SetPropertyBlock(MaterialPropertyBlock properties) => _propertyBlock = properties;
 
-        public void GetPropertyBlock(MaterialPropertyBlock properties)
-        {
-        }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -239,7 +214,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
     }
 
     public sealed class ParticleSystemRenderer : Renderer
@@ -276,32 +250,13 @@ namespace UnityEngine
                 set => owner._rateOverDistance = value;
             }
 
-            public MinMaxCurve rateOverTime
-            {
-                get => owner._rateOverTime;
-                set => owner._rateOverTime = value;
-            }
-        }
-
-        public struct MainModule
-        {
-            internal ParticleSystem owner;
-
-            public MinMaxCurve startLifetime
-            {
-                get => owner._startLifetime;
-                set => owner._startLifetime = value;
-            }
         }
 
         internal bool _emissionEnabled = true;
         internal MinMaxCurve _rateOverDistance;
-        internal MinMaxCurve _rateOverTime;
-        internal MinMaxCurve _startLifetime = 1f;
         public bool isPlaying { get; private set; } = true;
 
         public EmissionModule emission => new EmissionModule { owner = this };
-        public MainModule main => new MainModule { owner = this };
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
@@ -317,7 +272,6 @@ namespace UnityEngine
         public bool loop;
         public float normalizedTime;
 
-        public bool IsName(string name) => state == name;
     }
 
     // Keeps the state that was played; there are no clips, so each state lasts no time.
@@ -338,11 +292,7 @@ namespace UnityEngine
             return new AnimatorStateInfo { state = currentState, length = 0f, loop = false, normalizedTime = 1f };
         }
 
-        public void SetTrigger(string name) => _parameters[name] = true;
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && (bool)v;
         public void SetFloat(string name, float value) => _parameters[name] = value;
-        public void SetInteger(string name, int value) => _parameters[name] = value;
     }
 
     public sealed class AudioSource : Behaviour
@@ -351,8 +301,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool playOnAwake;
-        public bool mute;
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip != null;
@@ -367,15 +315,8 @@ namespace UnityEngine
         }
     }
 
-    public sealed class AudioListener : Behaviour
-    {
-    }
-
     public sealed class Camera : Behaviour
     {
-        public float orthographicSize = 5f;
-        public Color backgroundColor = Color.black;
-
         public static Camera main
         {
             get
@@ -386,8 +327,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
 
     public enum RenderMode
@@ -402,15 +341,12 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting;
-        public float scaleFactor = 1f;
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
 }

@@ -85,8 +85,6 @@ namespace UnityEngine
         internal bool _started;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
 
-        public bool useGUILayout;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (_gameObject == null || !_gameObject.activeInHierarchy)

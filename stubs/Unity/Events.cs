@@ -11,7 +11,6 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() => 0;
     }
 
     public class UnityEvent : UnityEventBase

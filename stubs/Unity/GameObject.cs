@@ -14,11 +14,6 @@ namespace UnityEngine
         DontRequireReceiver
     }
 
-    public enum PrimitiveType
-    {
-        Quad
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -265,11 +260,5 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return SceneManager.AllLiveObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 }

@@ -92,15 +92,9 @@ namespace UnityEngine
 
         public static bool anyKeyDown => s_down.Count > 0;
 
-        public static bool anyKey => s_held.Count > 0;
-
         public static bool GetKey(KeyCode key) => s_held.Contains(key);
 
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-
-        public static bool GetMouseButtonDown(int button) => s_down.Contains(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName)
         {

@@ -331,36 +331,6 @@ namespace UnityEngine
             return Channel(color.r) + Channel(color.g) + Channel(color.b) + Channel(color.a);
         }
 
-        public static string ToHtmlStringRGB(Color color)
-        {
-            return Channel(color.r) + Channel(color.g) + Channel(color.b);
-        }
-
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = Color.white;
-            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
-            {
-                return false;
-            }
-            string hex = htmlString.Substring(1);
-            if (hex.Length != 6 && hex.Length != 8)
-            {
-                return false;
-            }
-            float[] channels = { 1f, 1f, 1f, 1f };
-            for (int i = 0; i < hex.Length / 2; i++)
-            {
-                if (!int.TryParse(hex.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber, null, out int value))
-                {
-                    return false;
-                }
-                channels[i] = value / 255f;
-            }
-            color = new Color(channels[0], channels[1], channels[2], channels[3]);
-            return true;
-        }
-
         private static string Channel(float value)
         {
             return ((int)Math.Round(Mathf.Clamp01(value) * 255f)).ToString("X2");
@@ -410,11 +380,6 @@ namespace UnityEngine
             return Array.IndexOf(s_layerNames, layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_layerNames.Length ? s_layerNames[layer] : "";
-        }
-
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
     }
@@ -445,7 +410,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
@@ -460,7 +424,6 @@ namespace UnityEngine
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);

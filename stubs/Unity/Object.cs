@@ -21,8 +21,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => _id;
-
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o._destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -63,15 +61,6 @@ namespace UnityEngine
                 return;
             }
             Life.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            Life.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -115,8 +104,4 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags
-    {
-        None = 0
-    }
 }

@@ -110,10 +110,8 @@ namespace UnityEngine
     public sealed class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
-        public Rigidbody2D rigidbody => collider?.GetComponentInParent<Rigidbody2D>();
     }
 
     public struct ContactFilter2D

@@ -37,7 +37,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => record?.buildIndex ?? -1;
         public bool isLoaded => record != null && record.isLoaded;
         public int handle => record?.handle ?? 0;
-        public bool IsValid() => record != null;
 
         public GameObject[] GetRootGameObjects() => record == null ? new GameObject[0] : record.roots.ToArray();
 
@@ -60,8 +59,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
 
         public static int sceneCount => s_loaded.Count;
-
-        public static int sceneCountInBuildSettings => s_builders.Count;
 
         internal static void Register(int buildIndex, string name, Action<Scene> build)
         {
@@ -108,16 +105,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() => new Scene(s_active);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded)
-            {
-                return false;
-            }
-            s_active = scene.record;
-            return true;
-        }
 
         public static Scene GetSceneAt(int index) => new Scene(s_loaded[index]);
 
@@ -241,20 +228,12 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public static class SceneUtility
-    {
-        public static string GetScenePathByBuildIndex(int buildIndex) => "Assets/Scenes/" + buildIndex + ".unity";
-    }
 }
 
 namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1f;
-        public bool allowSceneActivation = true;
-
         public event Action<AsyncOperation> completed
         {
             add => value(this);

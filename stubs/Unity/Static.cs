@@ -14,14 +14,9 @@ namespace UnityEngine
 
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float fixedTime => time;
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => FrameLength * timeScale;
         public static float unscaledDeltaTime => FrameLength;
-        public static float fixedDeltaTime { get; set; } = FrameLength;
-        public static float fixedUnscaledDeltaTime => FrameLength;
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; internal set; }
 
         internal static void Advance()
@@ -53,8 +48,6 @@ namespace UnityEngine
     {
         public static event Action<LogType, string> Logged;
 
-        public static bool isDebugBuild => true;
-
         private static void Write(LogType type, string message) => Logged?.Invoke(type, message);
 
         public static void Log(object message) => Write(LogType.Log, message?.ToString());
@@ -70,8 +63,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
-
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 
         public static void Assert(bool condition)
         {
@@ -106,13 +97,9 @@ namespace UnityEngine
         public static event Action quitting;
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static string version => "1.0";
-        public static string productName => "Game";
-        public static bool runInBackground { get; set; }
 
         public static string persistentDataPath
         {
@@ -162,22 +149,12 @@ namespace UnityEngine
         public int height;
     }
 
-    public enum FullScreenMode
-    {
-        ExclusiveFullScreen,
-        FullScreenWindow,
-        MaximizedWindow,
-        Windowed
-    }
-
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static Resolution currentResolution => new Resolution { width = width, height = height };
-        public static Resolution[] resolutions => new[] { currentResolution };
 
         public static void SetResolution(int w, int h, bool full)
         {
@@ -199,15 +176,6 @@ namespace UnityEngine
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
 
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
-        {
-        }
-    }
-
-    public enum CursorMode
-    {
-        Auto,
-        ForceSoftware
     }
 
     public static class QualitySettings
@@ -257,25 +225,10 @@ namespace UnityEngine
                 Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
         }
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void SetInt(string key, int value) => Set(key, value.ToString());
         public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public static void SetString(string key, string value) => Set(key, value);
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
     }
 
     public static class Random
@@ -395,22 +348,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DefaultExecutionOrder : Attribute
     {
@@ -431,24 +368,6 @@ namespace UnityEngine
         {
             m_Type0 = requiredComponent;
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteAlways : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
-    {
-        public string fileName;
-        public string menuName;
-        public int order;
     }
 
     public enum RuntimeInitializeLoadType

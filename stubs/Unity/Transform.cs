@@ -45,29 +45,10 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localScale
         {
             get => _localScale;
             set => _localScale = value;
-        }
-
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Vector3 scale = _localScale;
-                for (Transform t = _parent; t != null; t = t._parent)
-                {
-                    scale = new Vector3(scale.x * t._localScale.x, scale.y * t._localScale.y, scale.z * t._localScale.z);
-                }
-                return scale;
-            }
         }
 
         public Vector3 right => rotation * Vector3.right;
@@ -91,8 +72,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public int childCount => _children.Count;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -148,20 +127,6 @@ namespace UnityEngine
             return current;
         }
 
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (_parent == null)
@@ -173,8 +138,6 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void Translate(Vector3 translation) => position += translation;
 

@@ -50,11 +50,6 @@ namespace UnityEngine.EventSystems
         void OnSubmit(BaseEventData eventData);
     }
 
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
-    }
-
     public interface IMoveHandler : IEventSystemHandler
     {
         void OnMove(AxisEventData eventData);
@@ -96,12 +91,6 @@ namespace UnityEngine.EventSystems
 
         public bool used { get; private set; }
 
-        public GameObject selectedObject
-        {
-            get => EventSystem.current?.currentSelectedGameObject;
-            set => EventSystem.current?.SetSelectedGameObject(value);
-        }
-
         public void Use() => used = true;
     }
 
@@ -121,7 +110,6 @@ namespace UnityEngine.EventSystems
         }
 
         public MoveDirection moveDir { get; set; }
-        public Vector2 moveVector { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -142,7 +130,6 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerClick { get; set; }
-        public int clickCount { get; set; } = 1;
         public bool fullyExited { get; set; }
         public List<GameObject> hovered { get; } = new List<GameObject>();
     }
@@ -154,7 +141,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
 
         public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
 
         public GameObject currentSelectedGameObject => _selected;
 
@@ -202,7 +188,6 @@ namespace UnityEngine.EventSystems
             alreadySelecting = false;
         }
 
-        public bool IsPointerOverGameObject() => false;
     }
 
     public static class ExecuteEvents
@@ -216,9 +201,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
-        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove((AxisEventData)d);
 
         private static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
         {

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
         }
 
         public Mode mode { get; set; }
-        public bool wrapAround { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
@@ -32,7 +31,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         private Material _material;
 
         public virtual Material material
@@ -43,14 +41,10 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        public virtual void SetAllDirty()
-        {
-        }
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
@@ -64,19 +58,9 @@ namespace UnityEngine.UI
         }
 
         public Sprite sprite;
-        public Sprite overrideSprite;
         public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
 
-        public void SetNativeSize()
-        {
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler, IMoveHandler
@@ -98,10 +82,6 @@ namespace UnityEngine.UI
         private bool _pointerInside;
         private bool _pointerDown;
         private bool _hasSelection;
-
-        public static Selectable[] allSelectablesArray => s_selectables.ToArray();
-
-        public static int allSelectableCount => s_selectables.Count;
 
         internal static void ForgetAll() => s_selectables.Clear();
 
@@ -142,10 +122,6 @@ namespace UnityEngine.UI
                 return _pointerInside ? SelectionState.Highlighted : SelectionState.Normal;
             }
         }
-
-        protected bool IsHighlighted() => _pointerInside;
-
-        protected bool IsPressed() => _pointerDown;
 
         protected override void OnEnable()
         {
@@ -339,8 +315,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
@@ -383,7 +357,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetValueWithoutNotify(float input) => m_Value = Mathf.Clamp(input, minValue, maxValue);
     }
 
     public class CanvasScaler : UIBehaviour
@@ -397,8 +370,5 @@ namespace UnityEngine.UI
         {
         }
 
-        public static void MarkLayoutForRebuild(RectTransform rect)
-        {
-        }
     }
 }
