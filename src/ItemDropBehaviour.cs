@@ -8,13 +8,13 @@ public class ItemDropBehaviour : MonoBehaviour
 {
     [HideInInspector] public Item item;
 
-    private SpriteRenderer _renderer;
+    protected SpriteRenderer _renderer;
     private float _showTimer = 2f;
 
     private static float RISE_SPEED = 0.3f;
     private static float FADE_SPEED = 1f;
 
-    private void Start()
+    protected virtual void Start()
     {
         _renderer = GetComponent<SpriteRenderer>();
         _renderer.sprite = item.icon;
