@@ -42,6 +42,20 @@ public class SpecialCombat
     }
 
     /// <summary>
+    /// The payload of a blast or a proc: it can be neither dodged nor blocked and pushes no one.
+    /// </summary>
+    private static DamageAndEffectContainer CreateUnavoidableEffects(DwarfCombat attacker, float damage, string source, string info)
+    {
+        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(attacker, damage);
+        attackEffects.isDodgeable = false;
+        attackEffects.isBlockable = false;
+        attackEffects.impactForce = Vector2.zero;
+        attackEffects.source = source;
+        attackEffects.info = info;
+        return attackEffects;
+    }
+
+    /// <summary>
     /// Hits every foe of the attacker within the radius. Units with several colliders are hit once
     /// per collider, as in the other area attacks.
     /// </summary>
@@ -120,13 +134,8 @@ public class SpecialCombat
             return;
         }
 
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(_dwarfCombat, _dwarfCombat.combatStats.GetPoisonDamage());
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(_dwarfCombat, _dwarfCombat.combatStats.GetPoisonDamage(), srcType, name);
         attackEffects.damageType = DamageType.Poison;
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = srcType;
-        attackEffects.info = name;
         attackEffects.debuffs.Add(StatusHandler.Debuff.Poisoned, new List<float> { 1f, StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Poisoned] });
 
         _dwarfCombat.StartCoroutine(ExplodeAt(GetGroundPosition(target), EXPLOSION_RADIUS, attackEffects, FLASK_FLIGHT_TIME));
@@ -138,13 +147,8 @@ public class SpecialCombat
     /// </summary>
     public void BloodExplosion(DwarfCombat attacker, string srcType, string name)
     {
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(attacker, attacker.dwarfStats.strength * attacker.combatStats.GetDamageMultiplier());
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(attacker, attacker.dwarfStats.strength * attacker.combatStats.GetDamageMultiplier(), srcType, name);
         attackEffects.damageType = DamageType.Physical;
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = srcType;
-        attackEffects.info = name;
         attackEffects.debuffs.Add(StatusHandler.Debuff.Bleeding, new List<float> { 1f, StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Bleeding] });
 
         _dwarfCombat.StartCoroutine(ExplodeAt(_dwarfCombat.transform.position, EXPLOSION_RADIUS, attackEffects));
@@ -159,14 +163,9 @@ public class SpecialCombat
         int stacks = _dwarfCombat.statusHandler.CheckDebuffStacks(StatusHandler.Debuff.Poisoned);
         float spreadChance = attacker.dwarfStats.GetSecondaryStatValue(SecondaryStat.poisonSpreadOnDeath) / 100;
 
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(attacker, attacker.combatStats.GetPoisonDamage() * stacks);
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(attacker, attacker.combatStats.GetPoisonDamage() * stacks, "PoisonExplosion", "poisonSpreadOnDeath");
         attackEffects.damageType = DamageType.Poison;
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
         attackEffects.canCrit = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = "PoisonExplosion";
-        attackEffects.info = "poisonSpreadOnDeath";
         attackEffects.debuffs.Add(StatusHandler.Debuff.Poisoned, new List<float> { spreadChance, StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Poisoned] });
 
         _dwarfCombat.StartCoroutine(ExplodeAt(_dwarfCombat.transform.position, EXPLOSION_RADIUS, attackEffects));
@@ -222,14 +221,9 @@ public class SpecialCombat
             }
             target.statusHandler.ApplyDebuff(StatusHandler.Debuff.Fractured, duration, _dwarfCombat, 1, 0.5f);
 
-            DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(_dwarfCombat, _dwarfCombat.combatStats.GetUltimateAmount());
+            DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(_dwarfCombat, _dwarfCombat.combatStats.GetUltimateAmount(), "Disintegrate", "Disintegrate");
             attackEffects.isTrueDamage = true;
-            attackEffects.isDodgeable = false;
-            attackEffects.isBlockable = false;
             attackEffects.canCrit = false;
-            attackEffects.impactForce = Vector2.zero;
-            attackEffects.source = "Disintegrate";
-            attackEffects.info = "Disintegrate";
             target.ReceiveDamage(attackEffects);
         }
     }
@@ -329,13 +323,8 @@ public class SpecialCombat
     /// </summary>
     public void HolyExplosion(DwarfCombat attacker)
     {
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(attacker, attacker.combatStats.GetSmiteDamage(_dwarfCombat));
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(attacker, attacker.combatStats.GetSmiteDamage(_dwarfCombat), "Holy Explosion", "Holy Explosion");
         attackEffects.damageType = DamageType.Holy;
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = "Holy Explosion";
-        attackEffects.info = "Holy Explosion";
 
         _dwarfCombat.StartCoroutine(ExplodeAt(_dwarfCombat.transform.position, EXPLOSION_RADIUS, attackEffects));
     }
@@ -347,14 +336,9 @@ public class SpecialCombat
     {
         _dwarfCombat.artifactController.CheckArtifacts("Dark Crystal", _dwarfCombat.dwarfStats);
 
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(_dwarfCombat, amount);
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(_dwarfCombat, amount, "Artifact", "Dark Crystal");
         attackEffects.damageType = DamageType.Dark;
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
         attackEffects.canCrit = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = "Artifact";
-        attackEffects.info = "Dark Crystal";
 
         _dwarfCombat.StartCoroutine(Explode(EXPLOSION_RADIUS, attackEffects));
     }
@@ -374,13 +358,8 @@ public class SpecialCombat
     /// </summary>
     public void CreateWeb(DwarfCombat attacker, float dmg)
     {
-        DamageAndEffectContainer attackEffects = new DamageAndEffectContainer(attacker, dmg);
-        attackEffects.isDodgeable = false;
-        attackEffects.isBlockable = false;
+        DamageAndEffectContainer attackEffects = CreateUnavoidableEffects(attacker, dmg, "Web", "Spider Idol (Lower Half)");
         attackEffects.canCrit = false;
-        attackEffects.impactForce = Vector2.zero;
-        attackEffects.source = "Web";
-        attackEffects.info = "Spider Idol (Lower Half)";
         attackEffects.debuffs.Add(StatusHandler.Debuff.Pinned, new List<float> { 1f, WEB_DURATION });
 
         _dwarfCombat.StartCoroutine(ExplodeAt(_dwarfCombat.transform.position, WEB_RADIUS, attackEffects));
@@ -396,14 +375,9 @@ public class SpecialCombat
             return;
         }
         DwarfCombat spider = attackEffects.attacker;
-        DamageAndEffectContainer fangEffects = new DamageAndEffectContainer(spider, spider.combatStats.GetPoisonDamage());
+        DamageAndEffectContainer fangEffects = CreateUnavoidableEffects(spider, spider.combatStats.GetPoisonDamage(), "PoisonFang", "PoisonFang");
         fangEffects.damageType = DamageType.Poison;
-        fangEffects.isDodgeable = false;
-        fangEffects.isBlockable = false;
         fangEffects.canCrit = false;
-        fangEffects.impactForce = Vector2.zero;
-        fangEffects.source = "PoisonFang";
-        fangEffects.info = "PoisonFang";
         fangEffects.debuffs.Add(StatusHandler.Debuff.Poisoned, new List<float> { 1f, StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Poisoned] });
 
         _dwarfCombat.StartCoroutine(HitNextFrame(_dwarfCombat, fangEffects));
@@ -421,14 +395,9 @@ public class SpecialCombat
         _dwarfCombat.statusHandler.RemoveDebuff(StatusHandler.Debuff.Poisoned);
 
         float damage = stacks * attacker.combatStats.GetPoisonDamage() * StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Poisoned] * attacker.dwarfStats.poisonBurst / 100;
-        DamageAndEffectContainer burstEffects = new DamageAndEffectContainer(attacker, damage);
+        DamageAndEffectContainer burstEffects = CreateUnavoidableEffects(attacker, damage, "Artifact", "Black Lotus Ring");
         burstEffects.damageType = DamageType.Poison;
-        burstEffects.isDodgeable = false;
-        burstEffects.isBlockable = false;
         burstEffects.canCrit = false;
-        burstEffects.impactForce = Vector2.zero;
-        burstEffects.source = "Artifact";
-        burstEffects.info = "Black Lotus Ring";
 
         _dwarfCombat.StartCoroutine(HitNextFrame(_dwarfCombat, burstEffects));
     }
