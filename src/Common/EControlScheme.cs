@@ -11,6 +11,7 @@ namespace Common
         Mouse,
         Keyboard,
         Gamepad,
-        Touch
+        Touch,
+        None
     }
 }
