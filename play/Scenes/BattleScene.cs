@@ -3,8 +3,7 @@ using UnityEngine.SceneManagement;
 namespace Play
 {
     /// <summary>
-    /// The battle scene. Its parts (teams, deployment, battle manager) are not built yet, so it
-    /// loads empty.
+    /// The battle scene.
     /// </summary>
     public static class BattleScene
     {
