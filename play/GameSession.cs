@@ -248,6 +248,18 @@ namespace Play
             {
                 line.Append(" [sprite " + image.sprite.name + "]");
             }
+            if (image != null && image.fillAmount < 1f)
+            {
+                line.Append(" [fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            }
+            // A battle unit is drawn as one figure: its name and health, not its parts.
+            DwarfStats unit = go.GetComponent<DwarfStats>();
+            if (unit != null)
+            {
+                output.AppendLine(line + " " + unit.dwarfName + (unit.isDead ? " [fallen]" : " [hp " + Mathf.CeilToInt(unit.getCurrentHealth()) + "/" + Mathf.CeilToInt(unit.getBaseHealth()) + "]")
+                    + " at " + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+                return;
+            }
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && (selectable is Button || selectable.GetType().Assembly != typeof(Selectable).Assembly))
             {

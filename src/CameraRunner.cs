@@ -1,14 +1,41 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The battle camera. ShakeCamera jolts it around its resting place and puts it back there; the
-/// screenShake setting turns shaking off.
+/// The battle camera. It runs along with the player's frontline and puts up a signpost with its
+/// distance every few steps of ground it comes near. ShakeCamera jolts it around its resting place
+/// and puts it back there; the screenShake setting turns shaking off.
 /// </summary>
 public class CameraRunner : MonoBehaviour
 {
+    public GameObject signpostPrefab;
+
     private Coroutine _shakeRoutine;
     private Vector3 _restPosition;
+    private HashSet<int> _signposts = new HashSet<int>();
+
+    private static int SIGNPOST_SPACING = 10;
+    private static float VIEW_RANGE = 10f;
+
+    private void LateUpdate()
+    {
+        DwarfCombat frontline = BattleManager.Instance?.GetTeamManagerOpponent(false)?.FindFrontline(false);
+        if (frontline != null && _shakeRoutine == null)
+        {
+            transform.position = new Vector3(frontline.transform.position.x, transform.position.y, transform.position.z);
+        }
+        int first = Mathf.CeilToInt((transform.position.x - VIEW_RANGE) / SIGNPOST_SPACING);
+        int last = Mathf.FloorToInt((transform.position.x + VIEW_RANGE) / SIGNPOST_SPACING);
+        for (int step = first; step <= last; step++)
+        {
+            if (step != 0 && _signposts.Add(step))
+            {
+                GameObject signpost = Instantiate(signpostPrefab, new Vector3(step * SIGNPOST_SPACING, -0.5f, 0f), Quaternion.identity);
+                signpost.GetComponent<Signpost>().SetDistance(step * SIGNPOST_SPACING);
+            }
+        }
+    }
 
     public void ShakeCamera(float duration, float magnitude)
     {

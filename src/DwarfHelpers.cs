@@ -141,8 +141,8 @@ public class DwarfHelpers : MonoBehaviour
         secondary[SecondaryStat.critChance] = 5f + mainStats[MainStat.Dexterity] * 0.1f;
         secondary[SecondaryStat.critDamage] = 150f;
         secondary[SecondaryStat.attackSpeed] = mainStats[MainStat.AttackSpeed] * (1f + mainStats[MainStat.Dexterity] / 500f);
-        secondary[SecondaryStat.lifeRegen] = mainStats[MainStat.Stamina] * 0.1f
-            + GetMaxHP(dwarf, mainStats) * SumSpecialStat(dwarf, "lifeRegenPerc") / 100f;
+        // Life regeneration comes only from gear: a share of the maximum health, or a flat modifier.
+        secondary[SecondaryStat.lifeRegen] = GetMaxHP(dwarf, mainStats) * SumSpecialStat(dwarf, "lifeRegenPerc") / 100f;
         secondary[SecondaryStat.manaRegen] = 20f + mainStats[MainStat.Wisdom];
         secondary[SecondaryStat.dodgeChance] = Mathf.Min(30f, mainStats[MainStat.Dexterity] * 0.1f);
         secondary[SecondaryStat.healIncrease] = mainStats[MainStat.Wisdom] * 0.5f;

@@ -1,14 +1,115 @@
+using Platforms.Ui;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Make = Play.Build;
 
 namespace Play
 {
     /// <summary>
-    /// The battle scene.
+    /// The battle scene: the battle manager, the camera, the object pool, the two teams with their
+    /// deployers (each unit spawns under its team), the portraits, the DPS bars and the alive
+    /// counters.
     /// </summary>
     public static class BattleScene
     {
         public static void Create(Scene scene)
         {
+            Units.RegisterCombatResources();
+
+            Make.Add<EventSystem>("EventSystem");
+            GameObject camera = Make.Obj("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            CameraRunner cameraRunner = camera.AddComponent<CameraRunner>();
+            cameraRunner.signpostPrefab = SignpostPrefab();
+            Make.Add<ObjectPoolingManager>("ObjectPoolingManager");
+
+            BattleManager battleManager = Make.Add<BattleManager>("BattleManager");
+            GameObject announcement = Runtime.CreatePrefab("Announcement");
+            announcement.AddComponent<TextMeshPro>();
+            announcement.AddComponent<BattleAnnouncement>();
+            battleManager.announcementPrefab = announcement;
+
+            Transform canvas = Make.Add<Canvas>("BattleCanvas").transform;
+            battleManager.battleIncreaseButton = Make.Button("BattleIncreaseButton", canvas, battleManager.IncreaseBattle).gameObject;
+            battleManager.battleIncreaseButton.SetActive(false);
+
+            // The portraits: child 0 is the template each dwarf's portrait is copied from.
+            DwarfPortraitCreator portraitCreator = Make.Add<DwarfPortraitCreator>("Portraits", canvas);
+            GameObject portrait = Make.Add<Button>("Portrait", portraitCreator.transform, false).gameObject;
+            foreach (string part in DwarfOutfitter.PARTS)
+            {
+                Make.Image(part, portrait.transform);
+            }
+            Make.Image("Health", portrait.transform);
+            Make.Image("Mana", portrait.transform);
+            Make.Text("PortraitName", portrait.transform);
+
+            DPSMeter dpsMeter = Make.Add<DPSMeter>("DPSMeter", canvas);
+            dpsMeter.playerColumn = Make.Obj("PlayerDPS", dpsMeter.transform).transform;
+            dpsMeter.enemyColumn = Make.Obj("EnemyDPS", dpsMeter.transform).transform;
+            dpsMeter.dpsBarPrefab = Make.Prefab("DPSBar");
+            Make.Image("Fill", dpsMeter.dpsBarPrefab.transform);
+            Make.Text("DPSText", dpsMeter.dpsBarPrefab.transform);
+
+            // The player's team: the dwarves spawn under "Dwarfs".
+            TeamManager playerManager = Make.Add<TeamManager>("PlayerTeam");
+            playerManager.isPlayer = true;
+            playerManager.cameraRunner = cameraRunner;
+            playerManager.battleruneManager = playerManager.gameObject.AddComponent<BattleruneManager>();
+            GameObject skull = Runtime.CreatePrefab("Skull");
+            skull.AddComponent<Rigidbody2D>();
+            skull.AddComponent<SpriteRenderer>();
+            skull.AddComponent<Animator>();
+            skull.AddComponent<AudioSource>();
+            SkullBehaviour skullBehaviour = skull.AddComponent<SkullBehaviour>();
+            skullBehaviour.darkPS = Make.Add<ParticleSystem>("DarkEffect", skull.transform);
+            skullBehaviour.glowMaterialBase = new Material();
+            playerManager.battleruneManager.skullPrefab = skull;
+            playerManager.battleruneManager.infernoPrefab = Runtime.CreatePrefab("Inferno");
+            playerManager.battleruneManager.infernoPrefab.AddComponent<SpriteRenderer>();
+            playerManager.battleruneManager.infernoPrefab.AddComponent<InfernoBehaviour>();
+            playerManager.aliveCounter = Make.Text("PlayerAliveCounter", canvas);
+
+            TeamManager enemyManager = Make.Add<TeamManager>("EnemyTeam");
+            enemyManager.isPlayer = false;
+            enemyManager.cameraRunner = cameraRunner;
+            enemyManager.aliveCounter = Make.Text("EnemyAliveCounter", canvas);
+
+            DeployDwarfs deployDwarfs = Make.Add<DeployDwarfs>("Dwarfs", playerManager.transform, false);
+            deployDwarfs.playerManager = playerManager;
+            deployDwarfs.enemyManager = enemyManager;
+            deployDwarfs.portraitCreator = portraitCreator;
+            deployDwarfs.dpsMeter = dpsMeter;
+            deployDwarfs.dwarfPrefab = Units.Unit<DwarfCombat, DwarfOutfitter>("Dwarf", true, new Vector2(0.4f, 0.6f));
+            NavigationLayer navigationLayer = portraitCreator.gameObject.AddComponent<NavigationLayer>();
+            Make.Set(deployDwarfs, "_navigationLayer", navigationLayer);
+            deployDwarfs.gameObject.SetActive(true);
+
+            DeployEnemies deployEnemies = Make.Add<DeployEnemies>("Enemies", enemyManager.transform);
+            deployEnemies.playerManager = playerManager;
+            deployEnemies.enemyManager = enemyManager;
+            deployEnemies.dpsMeter = dpsMeter;
+            deployEnemies.orcPrefab = Units.Unit<DwarfCombat, DwarfOutfitter>("Orc", false, new Vector2(0.4f, 0.6f));
+            deployEnemies.trollPrefab = Units.Unit<TrollCombat, TrollOutfitter>("Troll", false, new Vector2(0.8f, 1.2f), true);
+            deployEnemies.spiderPrefab = Units.Unit<SpiderCombat, DwarfOutfitter>("Spider", false, new Vector2(0.6f, 0.4f));
+        }
+
+        // A distance sign on the ground: its number, or the skull at the decimate line.
+        private static GameObject SignpostPrefab()
+        {
+            GameObject signpost = Runtime.CreatePrefab("Signpost");
+            signpost.AddComponent<SpriteRenderer>();
+            Make.Add<TextMeshPro>("SignpostText", signpost.transform);
+            Signpost sign = signpost.AddComponent<Signpost>();
+            sign.skullObject = Make.Obj("Skull", signpost.transform, false);
+            sign.spriteLeft = Resources.Load<Sprite>("Sprites/Battle/signpost_left");
+            sign.spriteRight = Resources.Load<Sprite>("Sprites/Battle/signpost_right");
+            return signpost;
         }
     }
 }
