@@ -145,6 +145,9 @@ public class SaveDataManager : MonoBehaviour
 
     private void Start()
     {
+        // The rune inventory is the list kept in the global data, so it is saved and loaded with it.
+        RuneCircleManager.Instance.inventoryRunes = globalData.runes;
+
         // The clan is loaded once every manager is awake; without a saved clan a new one begins.
         if (!LoadProgress())
         {

@@ -95,7 +95,7 @@ public class TooltipInfoRunes : FindableBaseTooltip
         //Rest
         content = GetColorTagForTier(rune.tier);
 
-        if (rune.damageType != DamageType.None)
+        if (rune.damageType != DamageType.All)
             content += LocalizationManager.Instance.GetLocalizedString("Classes and Stats", rune.damageType.ToString());
         else
             content += LocalizationManager.Instance.GetLocalizedString("Classes and Stats", rune.profession.ToString());

@@ -38,6 +38,7 @@ namespace Play
             Build.Add<ItemHelpers>("ItemHelpers");
             Build.Add<DwarfHelpers>("DwarfHelpers");
             Build.Add<RuneCircleManager>("RuneCircleManager");
+            Build.Add<SkillTreeManager>("SkillTreeManager");
             Build.Add<ClanManager>("ClanManager");
             Build.Add<QuestManager>("QuestManager");
             Build.Add<SelectableChangeManager>("SelectableChangeManager");
