@@ -807,8 +807,9 @@ public class MainManager : MonoBehaviour
         // Clearing after adding and then saving keeps loot from being granted twice if the save is
         // reloaded.
         loot.Clear();
+        SkillTreeManager.Instance.gems += GetGemReward();
 
-        SaveDataManager.Instance.SaveProgress(false);
+        SaveDataManager.Instance.SaveProgress(true);
     }
 
     public bool AddNewPlayerItem(Item item, bool useStorageOverflow = true, GameObject sender = null)
