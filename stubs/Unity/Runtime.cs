@@ -40,6 +40,7 @@ namespace StandIn
             Life.ForgetAll();
             SceneManager.Reset();
             Resources.Reset();
+            Cursor.s_texture = null;
             UnityEngine.Time.Reset();
             Input.s_down.Clear();
             Input.s_held.Clear();
@@ -282,6 +283,9 @@ namespace StandIn
                 Life.BroadcastAll("OnApplicationQuit");
             }
         }
+
+        // The cursor as the screen would show it: the texture the game set last.
+        public static Texture2D CursorTexture => Cursor.s_texture;
 
         public static IEnumerable<GameObject> LiveObjects() => SceneManager.AllLiveObjects();
 

@@ -171,10 +171,21 @@ namespace UnityEngine
         Confined
     }
 
+    public enum CursorMode
+    {
+        Auto,
+        ForceSoftware
+    }
+
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+
+        // The texture set last (StandIn.Runtime.CursorTexture shows it).
+        internal static Texture2D s_texture;
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => s_texture = texture;
 
     }
 
@@ -323,7 +334,8 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    // Also on a field-like event (NavigationPanel.onNavigationChanged), as Unity's compiler takes it.
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Event)]
     public sealed class HideInInspector : Attribute
     {
     }
