@@ -131,14 +131,23 @@ namespace Play
             return Runtime.LiveObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
         }
 
+        // "hover NAME LINK" points at the link of that id in NAME's text (a stat row).
         private static bool Pointer(string name, StringBuilder output, bool enter, bool click)
         {
             GameObject target = Find(name);
+            string link = null;
+            if (target == null && name.Contains(' '))
+            {
+                string[] parts = name.Split(new[] { ' ' }, 2);
+                target = Find(parts[0]);
+                link = parts[1];
+            }
             if (target == null)
             {
                 output.AppendLine("no active object named " + name);
                 return false;
             }
+            Runtime.PointAt(enter ? target : null, link);
 
             PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
@@ -197,6 +206,14 @@ namespace Play
             string[] parts = argument.Split(new[] { ' ' }, 2);
             GameObject target = Find(parts[0]);
             TMP_InputField field = target == null ? null : target.GetComponentInChildren<TMP_InputField>();
+            Slider slider = target == null ? null : target.GetComponent<Slider>();
+            if (slider != null && parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            {
+                // A slider takes the typed value as if dragged there.
+                slider.value = value;
+                Runtime.Frame();
+                return;
+            }
             if (field == null)
             {
                 output.AppendLine("no input field named " + parts[0]);

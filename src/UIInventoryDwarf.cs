@@ -6,11 +6,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The inventory's dwarf panel ("CharacterPanel"): one entry for each dwarf of the field, by
-/// position, each showing the dwarf's name and level. A click on an entry opens the details
+/// position (ten places; a dwarf without one takes the first free place), each showing the dwarf's name and level. A click on an entry opens the details
 /// window for that dwarf; the window signals back when it shows a dwarf and when it closes.
 /// </summary>
 public class UIInventoryDwarf : MonoBehaviour, ISignalInventory
 {
+    private const int MAX_POSITIONS = 10;
+
     public GameObject dwarfPrefab;
     public DetailsScript detailsScript;
     public TooltipBase tooltip;
@@ -19,6 +21,12 @@ public class UIInventoryDwarf : MonoBehaviour, ISignalInventory
 
     private void Start()
     {
+        // A dwarf that has no place on the field yet takes the first free one (0 to 9).
+        foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs.Where(d => d.Position < 0))
+        {
+            dwarf.Position = Enumerable.Range(0, MAX_POSITIONS).First(p => MainManager.Instance.playerDwarfs.All(d => d.Position != p));
+        }
+
         int number = 1;
         foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs.OrderBy(d => d.Position))
         {

@@ -12,7 +12,8 @@ namespace Play
     /// <summary>
     /// The event scene, the hub of a run: the three card decks (battles, items, recruits) with
     /// three cards each, the reroll and shop buttons with their popouts, the gold and shop tier,
-    /// the tooltips, the first-play guide and tabs that switch the decks. Each deck starts hidden;
+    /// the tooltips, the first-play guide, the navigation panel that switches the decks and opens
+    /// the halls, and the halls map. Each deck starts hidden;
     /// UIManagerEventScene shows the one of the current navigation.
     /// </summary>
     public static class EventScene
@@ -146,12 +147,10 @@ namespace Play
             Button veteranReroll = Make.Button("VeteranRerollButton", rerollButton.cardDeck3.transform, rerollButton.RerollVeteran);
             Make.Text("VeteranRerollButtonText", veteranReroll.transform, "Veteran reroll");
 
-            // Stands in for the navigation panel's deck symbols (the panel is not in the build):
-            // the same checks, then the switch.
-            Transform tabs = Make.Obj("DeckTabs", canvas).transform;
-            DeckTab("BattleCardsTab", "Battles", tabs, NavigationOption.BattleCards, rerollButton);
-            DeckTab("ItemCardsTab", "Items", tabs, NavigationOption.ItemCards, rerollButton);
-            DeckTab("RecruitCardsTab", "Recruits", tabs, NavigationOption.RecruitCards, rerollButton);
+            // The navigation panel (its deck symbols are BattleCardsTab, ItemCardsTab and
+            // RecruitCardsTab) and the halls map.
+            Halls.Navigation(scene, canvas, rerollButton);
+            Halls.Map(canvas);
 
             // The first-play guide; outside the guide it switches itself off.
             TutorialManagerEventScene tutorial = Make.Add<TutorialManagerEventScene>("TutorialManagerEventScene");
@@ -238,26 +237,6 @@ namespace Play
             mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
             mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
             return prefab;
-        }
-
-        private static void DeckTab(string name, string label, Transform parent, NavigationOption deck, RerollButton rerollButton)
-        {
-            Button tab = Make.Button(name, parent, () =>
-            {
-                if (MainManager.Instance.IsTutorial())
-                {
-                    if (!TutorialManagerEventScene.Instance.CanNavigate(deck, true))
-                    {
-                        return;
-                    }
-                }
-                else if (!rerollButton.CanPickCard())
-                {
-                    return;
-                }
-                SceneControlManager.Instance.NavigateScene(deck);
-            });
-            Make.Text(name + "Text", tab.transform, label);
         }
 
         private static void AddTrigger(EventTrigger trigger, EventTriggerType eventType, UnityEngine.Events.UnityAction action)

@@ -42,6 +42,7 @@ namespace Play
             Build.Add<ClanManager>("ClanManager");
             Build.Add<QuestManager>("QuestManager");
             Build.Add<SelectableChangeManager>("SelectableChangeManager");
+            Build.Add<CursorManager>("CursorManager");
 
             Build.Add<EventSystem>("EventSystem");
 

@@ -1,5 +1,6 @@
 // Stand-in for TextMesh Pro: text components that keep their text (rich-text tags included),
-// colour and the other set values; links are read from <link=ID>…</link> tags; the input field
+// colour and the other set values; links are read from <link=ID>…</link> tags (their text without
+// tags, as shown); a link is under the pointer that StandIn.Runtime.PointAt places; the input field
 // keeps its text and raises onValueChanged / onEndEdit.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -36,6 +37,7 @@ namespace TMPro
     public class TMP_Text : MaskableGraphic
     {
         private static readonly Regex s_link = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
+        private static readonly Regex s_tag = new Regex("<[^>]*>");
 
         [SerializeField] protected string m_text = "";
         public float fontSize = 36f;
@@ -56,7 +58,7 @@ namespace TMPro
                 List<TMP_LinkInfo> links = new List<TMP_LinkInfo>();
                 foreach (Match match in s_link.Matches(m_text))
                 {
-                    links.Add(new TMP_LinkInfo { id = match.Groups[1].Value, text = match.Groups[2].Value });
+                    links.Add(new TMP_LinkInfo { id = match.Groups[1].Value, text = s_tag.Replace(match.Groups[2].Value, "") });
                 }
                 return new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
             }
@@ -75,10 +77,24 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        // There is no screen here, so a pointer is never over a text or a link.
-        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) => false;
+        // There is no screen here: the pointer is over the object (and the link of its text) that
+        // StandIn.Runtime.PointAt names, until it points elsewhere.
+        internal static GameObject s_pointed;
+        internal static string s_pointedLink;
 
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
+        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera)
+        {
+            return s_pointed != null && rectTransform != null && rectTransform.gameObject == s_pointed;
+        }
+
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            if (s_pointed == null || text.gameObject != s_pointed)
+            {
+                return -1;
+            }
+            return System.Array.FindIndex(text.textInfo.linkInfo, link => link.GetLinkID() == s_pointedLink);
+        }
     }
 
     public class TMP_InputField : Selectable, ISubmitHandler

@@ -41,6 +41,7 @@ namespace StandIn
             SceneManager.Reset();
             Resources.Reset();
             Cursor.s_texture = null;
+            PointAt(null, null);
             UnityEngine.Time.Reset();
             Input.s_down.Clear();
             Input.s_held.Clear();
@@ -282,6 +283,14 @@ namespace StandIn
                 s_quitDone = true;
                 Life.BroadcastAll("OnApplicationQuit");
             }
+        }
+
+        // Places the pointer over an object, and over the link of that id in its text (null: none),
+        // until it is placed elsewhere; a null target takes it off every object.
+        public static void PointAt(GameObject target, string linkId)
+        {
+            TMPro.TMP_TextUtilities.s_pointed = target;
+            TMPro.TMP_TextUtilities.s_pointedLink = linkId;
         }
 
         // The cursor as the screen would show it: the texture the game set last.
