@@ -86,6 +86,8 @@ public class UISymbolNavigation : RewiredSelectable, IPointerClickHandler
             return;
         }
         _navigationPanel.SymbolClicked(navigationOption);
+        // The new current symbol stands selected, the others as they started.
+        _navigationPanel.UpdateNavigationVisuals();
     }
 
     public override void SymbolClicked()
