@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The ultimate of the dwarf in the details window: its name and mana cost, and its formulas,
+/// The ultimate of the dwarf in the details window: its name and its formulas,
 /// shown or hidden with ToggleFormulas. A dwarf without one is told so.
 /// </summary>
 public class PanelUltimate : MonoBehaviour
@@ -21,8 +21,7 @@ public class PanelUltimate : MonoBehaviour
             return;
         }
 
-        ultimateNameText.text = "<color=#ff00ffff>" + LocalizationManager.Instance.GetLocalizedString("Ultimates and Passives", ultimate) + "</color> ("
-            + dwarf.getMaxMana().ToString("0") + " " + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", "mana") + ")";
+        ultimateNameText.text = "<color=#ff00ffff>" + LocalizationManager.Instance.GetLocalizedString("Ultimates and Passives", ultimate) + "</color>";
         formulasText.text = DwarfHelpers.Instance.CreateUltimateDetails(ultimate);
     }
 
