@@ -38,9 +38,11 @@ namespace Play
             Build.Add<ItemHelpers>("ItemHelpers");
             Build.Add<DwarfHelpers>("DwarfHelpers");
             Build.Add<RuneCircleManager>("RuneCircleManager");
+            Build.Add<SkillTreeManager>("SkillTreeManager");
             Build.Add<ClanManager>("ClanManager");
             Build.Add<QuestManager>("QuestManager");
             Build.Add<SelectableChangeManager>("SelectableChangeManager");
+            Build.Add<CursorManager>("CursorManager");
 
             Build.Add<EventSystem>("EventSystem");
 
