@@ -5,7 +5,7 @@ using TMPro;
 using DG.Tweening;
 
 /// <summary>
-/// Disassemble all loot on the results screen, only after arena battles with loot and the forge
+/// Disassemble all loot on the results screen, only after regular battles with loot and the forge
 /// hall unlocked.
 /// </summary>
 public class ButtonDisassembleAllResults : IconButton
@@ -20,7 +20,7 @@ public class ButtonDisassembleAllResults : IconButton
         // Runs after the play check so base setup is skipped in the editor too.
         base.Start();
         if (lootLayoutCreator.isLootEmpty || !SaveDataManager.Instance.globalData.unlockedHalls.Contains("forge")
-                || MainManager.Instance.battleType != MainManager.BattleType.Arena)
+                || MainManager.Instance.battleType != MainManager.BattleType.Orc)
         {
             gameObject.SetActive(false);
         }

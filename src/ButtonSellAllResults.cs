@@ -5,7 +5,7 @@ using TMPro;
 using DG.Tweening;
 
 /// <summary>
-/// Sell all loot, shown only after arena battles that dropped loot.
+/// Sell all loot, shown only after regular battles that dropped loot.
 /// </summary>
 public class ButtonSellAllResults : IconButton
 {
@@ -17,7 +17,7 @@ public class ButtonSellAllResults : IconButton
             return;
         }
         base.Start();
-        if (lootLayoutCreator.isLootEmpty || MainManager.Instance.battleType != MainManager.BattleType.Arena)
+        if (lootLayoutCreator.isLootEmpty || MainManager.Instance.battleType != MainManager.BattleType.Orc)
         {
             gameObject.SetActive(false);
         }
