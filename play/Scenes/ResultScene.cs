@@ -1,14 +1,216 @@
+using System;
+using System.Reflection;
+using Platforms.Ui;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Make = Play.Build;
 
 namespace Play
 {
     /// <summary>
-    /// The result scene.
+    /// The result scene after a battle: a panel per participating dwarf with its look and its
+    /// share of the battle in four bars, the loot with the sell and disassemble buttons, the ore
+    /// found, the gold and gem rewards, a hint, the tooltips, the exit and OK buttons and the
+    /// first-play guide's last step. Each dwarf panel is named after its dwarf, its bars after the
+    /// dwarf and the stat, and each loot slot after its item, so they can be pointed at.
     /// </summary>
     public static class ResultScene
     {
+        private static readonly string[] BAR_STATS = { "kills", "damageDealt", "damageReceived", "healDone" };
+
         public static void Create(Scene scene)
         {
+            RegisterLootSprites();
+
+            Make.Add<EventSystem>("EventSystem");
+            ButtonsResultScene buttons = Make.Add<ButtonsResultScene>("ButtonsResultScene");
+
+            Transform canvas = Make.Add<Canvas>("ResultCanvas").transform;
+
+            // Tooltips, found by the widgets through FindableManager.
+            TooltipStats tooltipStats = Make.Add<TooltipStats>("TooltipStats", canvas, false);
+            Make.Text("TooltipStatsText", tooltipStats.transform);
+            tooltipStats.gameObject.SetActive(true);
+
+            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas, false);
+            Make.Text("TooltipItemTitle", tooltipItem.transform);
+            Make.Text("TooltipItemText", tooltipItem.transform);
+            tooltipItem.gameObject.SetActive(true);
+
+            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas, false);
+            Make.Text("TooltipBaseText", tooltipBase.transform);
+            tooltipBase.gameObject.SetActive(true);
+
+            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas, false);
+            Make.Text("TooltipInfoForgeText", tooltipInfoForge.transform);
+            tooltipInfoForge.gameObject.SetActive(true);
+
+            // The dwarves.
+            LayoutCreator layout = Make.Add<LayoutCreator>("DwarfLayout", canvas, false);
+            layout.dwarfPanelPrefab = DwarfPanelPrefab();
+            layout.gameObject.SetActive(true);
+
+            // The exit button, selected after everything was sold or disassembled.
+            ButtonExitResults exit = Make.Add<ButtonExitResults>("ButtonExitResults", canvas);
+            exit.targetGraphic = exit.gameObject.AddComponent<Image>();
+
+            // The loot, a navigation layer of its own.
+            GameObject lootLayer = Make.Obj("LootLayer", canvas, false);
+            Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
+            LootLayoutCreator loot = Make.Add<LootLayoutCreator>("LootLayout", lootLayer.transform);
+            loot.lootText = Make.Text("LootText", lootLayer.transform);
+            loot.lootItemPrefab = LootItemPrefab();
+            loot.mythrilPrefab = MythrilPrefab();
+            loot.mythrilPanel = Make.Obj("MythrilPanel", lootLayer.transform).transform;
+            loot.tooltipInfoForge = tooltipInfoForge;
+            Set(loot, "_navigationLayer", lootLayer.GetComponent<NavigationLayer>());
+            Set(loot, "_nextSelectableAfterAllSelected", exit);
+
+            ButtonSellAllResults sellAll = Make.Add<ButtonSellAllResults>("ButtonSellAllResults", lootLayer.transform);
+            sellAll.targetGraphic = sellAll.gameObject.AddComponent<Image>();
+            sellAll.lootLayoutCreator = loot;
+            ButtonDisassembleAllResults disassembleAll = Make.Add<ButtonDisassembleAllResults>("ButtonDisassembleAllResults", lootLayer.transform);
+            disassembleAll.targetGraphic = disassembleAll.gameObject.AddComponent<Image>();
+            disassembleAll.lootLayoutCreator = loot;
+            lootLayer.SetActive(true);
+
+            Make.Button("OkButton", canvas, buttons.OkButton, "OK");
+
+            // The rewards and the hint.
+            GoldIndicator gold = Make.Add<GoldIndicator>("GoldIndicator", canvas, false);
+            Make.Image("GoldIcon", gold.transform, Resources.Load<Sprite>("icons_ui/gold"));
+            gold.goldText = Make.Text("GoldRewardText", gold.transform);
+            gold.gameObject.SetActive(true);
+
+            GemsIndicator gems = Make.Add<GemsIndicator>("GemsIndicator", canvas);
+            Make.Image("GemsIcon", gems.transform, Resources.Load<Sprite>("icons_ui/gem"));
+            gems.gemText = Make.Text("GemsRewardText", gems.transform);
+
+            HintPanel hint = Make.Obj("HintPanel", canvas, false).AddComponent<HintPanel>();
+            Make.Text("HintText", hint.transform);
+            hint.gameObject.SetActive(true);
+
+            // The first-play guide's last step; outside the guide it switches itself off.
+            RegisterIndicatorArrow();
+            TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas, false);
+            tutorial.infoPanelResults = Make.Obj("TutorialInfoPanel", tutorial.transform, false);
+            Make.Text("TutorialInfoText", tutorial.infoPanelResults.transform, "Click an item to take it.");
+            tutorial.gameObject.SetActive(true);
+
+            // Once the scene is awake: the calls the editor wires to the results panel showing up,
+            // and names for the copies made on waking, so that they can be pointed at.
+            Action<Scene, LoadSceneMode> shown = null;
+            shown = (loaded, mode) =>
+            {
+                if (loaded != scene)
+                {
+                    return;
+                }
+                SceneManager.sceneLoaded -= shown;
+                gems.InitializeGemsIndicator();
+                hint.Init();
+                foreach (DwarfItem dwarfItem in layout.GetComponentsInChildren<DwarfItem>())
+                {
+                    dwarfItem.name = dwarfItem.dwarf.name;
+                    foreach (StatBar bar in dwarfItem.transform.parent.GetComponentsInChildren<StatBar>())
+                    {
+                        bar.name = dwarfItem.dwarf.name + " " + bar.statToDisplay;
+                    }
+                }
+                foreach (UILootItem lootItem in loot.GetComponentsInChildren<UILootItem>())
+                {
+                    lootItem.name = lootItem.item.title;
+                }
+            };
+            SceneManager.sceneLoaded += shown;
+        }
+
+        // A dwarf's panel: the dwarf with its drawn parts, the used artifacts and the level up
+        // effect, and a bar for each of its battle shares.
+        private static GameObject DwarfPanelPrefab()
+        {
+            GameObject panel = Make.Prefab("DwarfPanel");
+            DwarfItem dwarfItem = Make.Add<DwarfItem>("DwarfItem", panel.transform);
+            Transform body = Make.Add<DwarfItemBodyAnimation>("DwarfBody", dwarfItem.transform).transform;
+            body.gameObject.AddComponent<Animator>();
+            foreach (string part in DwarfOutfitter.PARTS)
+            {
+                Make.Image(part, body);
+            }
+            dwarfItem.artifactImage1 = Make.Image("ArtifactImage1", dwarfItem.transform);
+            dwarfItem.artifactImage1.gameObject.SetActive(false);
+            dwarfItem.artifactImage2 = Make.Image("ArtifactImage2", dwarfItem.transform);
+            dwarfItem.artifactImage2.gameObject.SetActive(false);
+            dwarfItem.levelUpEffect = Make.Text("LevelUpEffect", dwarfItem.transform, "Level up").gameObject;
+
+            foreach (string stat in BAR_STATS)
+            {
+                StatBar bar = Make.Add<StatBar>(stat + "Bar", panel.transform);
+                bar.statToDisplay = stat;
+                bar.dwarfItem = dwarfItem;
+                Transform barScale = Make.Obj("Bar", bar.transform).transform;
+                Make.Add<SpriteRenderer>("BarSprite", barScale);
+            }
+            return panel;
+        }
+
+        // A loot slot: the rarity border on the slot, the item's icon inside, and the picture that
+        // floats up when it is taken.
+        private static GameObject LootItemPrefab()
+        {
+            GameObject prefab = Make.Prefab("LootItem");
+            prefab.AddComponent<Image>();
+            UILootItem lootItem = prefab.AddComponent<UILootItem>();
+            lootItem.targetGraphic = prefab.GetComponent<Image>();
+            lootItem.spriteImage = Make.Image("LootItemIcon", prefab.transform);
+
+            GameObject picture = Make.Prefab("ImageItem");
+            picture.AddComponent<Image>();
+            lootItem.imageItemPrefab = picture.AddComponent<ImageItem>();
+            return prefab;
+        }
+
+        // One rarity of the ore found; MythrilItem names each copy after its rarity.
+        private static GameObject MythrilPrefab()
+        {
+            GameObject prefab = Make.Prefab("Mythril");
+            MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
+            mythrilItem.mythrilImage = prefab.AddComponent<Image>();
+            mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
+            mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
+            return prefab;
+        }
+
+        // The sheet of slot borders: the plain slot, then one per rarity from normal to mythic.
+        private static void RegisterLootSprites()
+        {
+            string[] slots = { "empty", "normal", "good", "rare", "epic", "legendary", "mythic" };
+            for (int i = 0; i < slots.Length; i++)
+            {
+                Runtime.RegisterResource("misc/item_slots/" + i, Resources.Load<Sprite>("misc/item_slot_" + slots[i]));
+            }
+        }
+
+        // The arrow the guide points with.
+        private static void RegisterIndicatorArrow()
+        {
+            if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
+            {
+                return;
+            }
+            GameObject arrow = Make.Prefab("IndicatorArrow");
+            arrow.AddComponent<Image>().sprite = Resources.Load<Sprite>("icons_ui/indicator_arrow");
+            Runtime.RegisterResource("Prefabs/IndicatorArrow", arrow);
+        }
+
+        // A serialized private field, as the editor sets it.
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }
