@@ -30,17 +30,33 @@ public class ForgeManager : MonoBehaviour
     public UIInventoryStorage forgeStorage;
     public HammerButtonForge hammerButton;
     public ModifierCard modifierCard;
+    public GameObject mythrilPrefab;
+    public Transform mythrilPanel;
+    public TooltipInfoForge tooltipInfoForge;
+    public GameObject recipesPopout;
+    public List<ForgeRecipeEntry> recipeEntries = new List<ForgeRecipeEntry>();
+    public TooltipItem tooltipItem;
 
     private List<Item> _placedItems = new List<Item>();
+    private List<GameObject> _mythrilItems = new List<GameObject>();
 
     private void Awake()
     {
         Instance = this;
+        foreach (ForgeRecipeEntry entry in recipeEntries)
+        {
+            entry.tooltip = tooltipItem;
+        }
     }
 
+    /// <summary>
+    /// The recipe book is filled while its popout is still open, then closed.
+    /// </summary>
     private void Start()
     {
         uIInventoryStorage.ItemClicked += PlaceItem;
+        UpdateRecipes();
+        recipesPopout.SetActive(false);
         UpdateForge();
     }
 
@@ -77,12 +93,13 @@ public class ForgeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the inventory and the forge and tells the hammer whether (and why not) it can forge.
+    /// Shows the inventory, the forge and the clan's ore and tells the hammer whether (and why not) it can forge.
     /// </summary>
     public void UpdateForge()
     {
         uIInventoryStorage.ShowItems(MainManager.Instance.playerItems);
         forgeStorage.ShowItems(_placedItems);
+        UpdateMythril();
         string reason = HammerButton(false);
         hammerButton.ForgeConfigurationChanged(reason.Contains("SUCCESS"), reason);
     }
@@ -124,6 +141,7 @@ public class ForgeManager : MonoBehaviour
                 {
                     SaveDataManager.Instance.globalData.unlockedFunctionalities.Add(recipe);
                     SaveDataManager.Instance.SaveGlobalData();
+                    UpdateRecipes();
                 }
                 break;
         }
@@ -133,6 +151,39 @@ public class ForgeManager : MonoBehaviour
         SaveDataManager.Instance.SaveProgress(false);
         UpdateForge();
         return reason;
+    }
+
+    // One piece per rarity the clan has ore of, with its amount.
+    private void UpdateMythril()
+    {
+        foreach (GameObject mythrilItem in _mythrilItems)
+        {
+            Destroy(mythrilItem);
+        }
+        _mythrilItems.Clear();
+
+        foreach (KeyValuePair<string, int> mythril in MainManager.Instance.mythrilAmount)
+        {
+            if (mythril.Value > 0)
+            {
+                GameObject mythrilItem = Instantiate(mythrilPrefab, mythrilPanel);
+                MythrilItem item = mythrilItem.GetComponent<MythrilItem>();
+                item.rarity = mythril.Key;
+                item.amount = mythril.Value;
+                item.tooltipInfoForge = tooltipInfoForge;
+                _mythrilItems.Add(mythrilItem);
+            }
+        }
+    }
+
+    // One entry per recipe, in the recipe list's order; a locked recipe is a silhouette.
+    private void UpdateRecipes()
+    {
+        List<string> recipes = DwarfDatabase.ForgeRecipeItems.Keys.ToList();
+        for (int i = 0; i < recipeEntries.Count; i++)
+        {
+            recipeEntries[i].UpdateRecipeEntry(recipes[i], IsRecipeUnlocked(recipes[i]));
+        }
     }
 
     public bool IsRecipeUnlocked(string recipe)

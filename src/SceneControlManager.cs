@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -169,5 +170,15 @@ public class SceneControlManager : MonoBehaviour
 
         SceneManager.LoadScene(toSceneId, LoadSceneMode.Additive);
         _currentHallId = toSceneId;
+    }
+
+    public void UnloadAndLoadScene(string fromSceneName, string toSceneName)
+    {
+        UnloadAndLoadScene(SceneIdOf(fromSceneName), SceneIdOf(toSceneName));
+    }
+
+    private static int SceneIdOf(string sceneName)
+    {
+        return SceneNames.First(pair => pair.Value == sceneName).Key;
     }
 }

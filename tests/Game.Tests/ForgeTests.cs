@@ -1,0 +1,194 @@
+using System.Linq;
+using Play;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ForgeTests
+    {
+        private static string Text(string name) => GameSession.Find(name).GetComponent<TMP_Text>().text;
+
+        // A run with the first two item cards bought, in the forge hall as the navigation bar opens
+        // it.
+        private static GameSession StartInForge(string dataDir = null)
+        {
+            GameSession session = Games.StartRun(dataDir);
+            session.Execute("click ItemCard1");
+            session.Execute("click ItemCard2");
+            EnterForge(session);
+            return session;
+        }
+
+        private static void EnterForge(GameSession session)
+        {
+            SceneControlManager.Instance.NavigateScene(NavigationOption.Forge);
+            session.Execute("wait 0.1");
+        }
+
+        private static Color Outline() => GameSession.Find("HammerButton").GetComponent<UISymbol>().outline.color;
+
+        [Fact]
+        public void AnItemAloneIsDisassembledIntoOreAndAnItemWithTheCardIsReforged()
+        {
+            GameSession session = StartInForge();
+            Item second = MainManager.Instance.playerItems[1];
+            double gold = MainManager.Instance.GetCurrentGold();
+
+            session.Execute("click InventorySlot1");
+            session.Execute("hover HammerButton");
+            Assert.Equal("Disassemble into 1 mythril ore", Text("ForgeTooltipText"));
+            Assert.Equal(Color.green, Outline());
+            Assert.Contains("50", Text("HammerCostText"));
+            session.Execute("click HammerButton");
+
+            Assert.Contains("MythrilNormal", session.Execute("show MythrilPanel"));
+            Assert.Equal("x1", Text("MythrilAmount"));
+            Assert.Equal(gold - 50, MainManager.Instance.GetCurrentGold());
+            Assert.Equal(new[] { second }, MainManager.Instance.playerItems);
+
+            session.Execute("click InventorySlot1");
+            session.Execute("click GemButton");
+            session.Execute("hover HammerButton");
+            Assert.StartsWith("Reforge with <color=", Text("ForgeTooltipText"));
+            Assert.EndsWith("normal</color> mythril: +5% stat modifier", Text("ForgeTooltipText"));
+            session.Execute("click HammerButton");
+
+            string shown = session.Execute("show ForgeInventory");
+            Assert.Contains("ItemTitle \"" + second.title + "\"", shown);
+            Assert.Contains("ItemRarity \"good\"", shown);
+            Item reforged = Assert.Single(MainManager.Instance.playerItems);
+            Assert.Equal(5, reforged.statModifiers.Values.Single());
+            Assert.Equal(0, MainManager.Instance.mythrilAmount["normal"]);
+            Assert.Equal(gold - 100, MainManager.Instance.GetCurrentGold());
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
+        public void ARefusedHammerShowsItsReasonAndChangesNothing()
+        {
+            GameSession session = StartInForge();
+            Assert.Contains("Info message: FORGE_NO_ITEM_PLACED", session.Execute("click HammerButton"));
+
+            MainManager.Instance.SetGold(0);
+            session.Execute("click InventorySlot1");
+            Assert.Equal(Color.red, Outline());
+            Assert.Contains("Info message: FORGE_NOT_ENOUGH_GOLD", session.Execute("click HammerButton"));
+            Assert.Single(MainManager.Instance.playerItems);
+            Assert.Equal(0, MainManager.Instance.mythrilAmount["normal"]);
+            Assert.Equal(0, MainManager.Instance.GetCurrentGold());
+        }
+
+        // The configurations the hammer tells apart: recipes, parts of one, unrelated items and a
+        // reforge without ore.
+        [Fact]
+        public void TheForgeTellsUpgradesFromPartRecipesWrongSetsAndMissingOre()
+        {
+            GameSession session = Games.StartRun();
+            foreach (string title in new[] { "Iron Helmet", "Iron Axe", "Steel Axe" })
+            {
+                MainManager.Instance.AddNewPlayerItem(ItemHelpers.Instance.GetItem(title, "normal", true));
+            }
+            MainManager.Instance.AddNewPlayerItem(ArtifactDatabase.Instance.GetArtifact("Heart of Iron", "normal", true));
+            EnterForge(session);
+
+            session.Execute("click InventorySlot2");
+            session.Execute("click GemButton");
+            Assert.Contains("Info message: FORGE_NOT_ENOUGH_INGREDIENTS", session.Execute("click HammerButton"));
+            session.Execute("click InventorySlot2");
+            Assert.Contains("Info message: FORGE_NOT_ENOUGH_INGREDIENTS", session.Execute("click HammerButton"));
+            session.Execute("click InventorySlot2");
+            Assert.Contains("Info message: FORGE_WRONG_CONFIGURATION", session.Execute("click HammerButton"));
+            session.Execute("click CancelButton");
+
+            session.Execute("click InventorySlot1");
+            session.Execute("click InventorySlot3");
+            session.Execute("click HammerButton");
+
+            Assert.Contains("Dwarven Helmet", MainManager.Instance.playerItems.Select(item => item.title));
+            Assert.DoesNotContain("Heart of Iron", MainManager.Instance.playerItems.Select(item => item.title));
+            Assert.True(ForgeManager.Instance.IsRecipeUnlocked("Dwarven Helmet"));
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
+        public void CancelReturnsThePlacedItemsAndTheHallKeepsThePlayerUntilThen()
+        {
+            GameSession session = StartInForge();
+            session.Execute("click InventorySlot1");
+            session.Execute("click InventorySlot1");
+            Assert.Empty(MainManager.Instance.playerItems);
+            Assert.False(ForgeManager.Instance.CanNavigate());
+
+            session.Execute("click CancelButton");
+
+            Assert.Equal(2, MainManager.Instance.playerItems.Count);
+            Assert.True(ForgeManager.Instance.CanNavigate());
+            Assert.Null(GameSession.Find("ForgeSlot1"));
+        }
+
+        [Fact]
+        public void TheRecipeBookHelpPagesAndAnimationSettingWork()
+        {
+            string dataDir = Games.NewDataDir();
+            GameSession session = StartInForge(dataDir);
+
+            session.Execute("click RecipesButton");
+            UILootItem result = GameSession.Find("Recipe2Result").GetComponent<UILootItem>();
+            Assert.Equal("Dwarven Helmet", result.item.title);
+            Assert.Equal("Heart of Iron", GameSession.Find("Recipe2Ingredient2").GetComponent<UILootItem>().item.title);
+            Assert.Equal(Color.black, result.spriteImage.color);
+
+            session.Execute("click HelpButton");
+            Assert.Equal("upgrade", Text("HelpTitle"));
+            session.Execute("click HelpNextButton");
+            Assert.Equal("disassemble explanation", Text("HelpText"));
+
+            session.Execute("click ForgeAnimationsButton");
+            Assert.Contains("[sprite icons_ui/forge_animation_off]", session.Execute("show ForgeAnimationsButton"));
+            session.Quit();
+            Games.Start(dataDir);
+            Assert.Equal("off", SaveDataManager.Instance.playerSettings.forgeAnimation);
+        }
+
+        [Fact]
+        public void TheGemDrawsAModifierOfTheBiomeAndALockedCardKeepsIt()
+        {
+            GameSession session = StartInForge();
+            session.Execute("hover GemButton");
+            Assert.Contains("FORGE_CARD</size>\nForest", Text("ForgeTooltipText"));
+
+            session.Execute("click LockButton");
+            session.Execute("click GemButton");
+            string modifier = Text("ModifierText");
+            Assert.Contains(modifier, ItemHelpers.statModifierOptionsForBiome[MainManager.Biome.Forest]);
+            Assert.Contains("[sprite icons_ui/lock_closed]", session.Execute("show LockButton"));
+            for (int i = 0; i < 5; i++)
+            {
+                session.Execute("click GemButton");
+                Assert.Equal(modifier, Text("ModifierText"));
+            }
+        }
+
+        [Fact]
+        public void TheCloseButtonLeavesTheHallForTheInventoryAndWindowsLeaveItsStack()
+        {
+            GameSession session = StartInForge();
+            IconGemClose close = GameSession.Find("CloseButton").GetComponent<IconGemClose>();
+            session.Execute("click HelpButton");
+            Assert.True(close.AreAnyClosableWindowsOpen());
+            session.Execute("click HelpOkButton");
+            session.Execute("wait 0.5");
+            Assert.False(close.AreAnyClosableWindowsOpen());
+
+            session.Execute("click CloseButton");
+
+            Assert.False(SceneManager.GetSceneByName("ForgeScene").isLoaded);
+            Assert.True(SceneManager.GetSceneByName("InventoryScene").isLoaded);
+            Assert.Equal(NavigationOption.Inventory, SceneControlManager.Instance.GetCurrentNavigation());
+        }
+    }
+}
