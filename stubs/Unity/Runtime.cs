@@ -40,6 +40,8 @@ namespace StandIn
             Life.ForgetAll();
             SceneManager.Reset();
             Resources.Reset();
+            Cursor.s_texture = null;
+            PointAt(null, null);
             UnityEngine.Time.Reset();
             Input.s_down.Clear();
             Input.s_held.Clear();
@@ -282,6 +284,17 @@ namespace StandIn
                 Life.BroadcastAll("OnApplicationQuit");
             }
         }
+
+        // Places the pointer over an object, and over the link of that id in its text (null: none),
+        // until it is placed elsewhere; a null target takes it off every object.
+        public static void PointAt(GameObject target, string linkId)
+        {
+            TMPro.TMP_TextUtilities.s_pointed = target;
+            TMPro.TMP_TextUtilities.s_pointedLink = linkId;
+        }
+
+        // The cursor as the screen would show it: the texture the game set last.
+        public static Texture2D CursorTexture => Cursor.s_texture;
 
         public static IEnumerable<GameObject> LiveObjects() => SceneManager.AllLiveObjects();
 
