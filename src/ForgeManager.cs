@@ -60,8 +60,11 @@ public class ForgeManager : MonoBehaviour
         UpdateForge();
     }
 
+    // Leaving the hall by its close button does not ask CanNavigate, so what still lies on the
+    // forge goes back to the inventory.
     private void OnDestroy()
     {
+        MainManager.Instance.playerItems.AddRange(_placedItems);
         if (Instance == this)
         {
             Instance = null;

@@ -11,7 +11,7 @@ namespace Play
     /// The forge hall, opened over the event scene: the clan's inventory as slots, the forge with
     /// the placed items, the hammer with its cost and outline, the modifier card with its gem and
     /// lock, the clan's mythril ore, the cancel, close, recipe, help and animation icons with the recipe
-    /// and help popouts, and the hall's tooltips.
+    /// and help popouts, the hall's tooltips and the navigation panel.
     /// </summary>
     public static class ForgeScene
     {
@@ -66,6 +66,8 @@ namespace Play
 
             IconRecipesForge recipes = Icon<IconRecipesForge>("RecipesButton", canvas, tooltip);
             recipes.recipesPopout = RecipesPopout(canvas, forgeManager);
+
+            Halls.Navigation(scene, canvas);
         }
 
         private static T Icon<T>(string name, Transform parent, TooltipBase tooltip) where T : IconButton

@@ -12,21 +12,23 @@ namespace Game.Tests
     {
         private static string Text(string name) => GameSession.Find(name).GetComponent<TMP_Text>().text;
 
-        // A run with the first two item cards bought, in the forge hall as the navigation bar opens
-        // it.
-        private static GameSession StartInForge(string dataDir = null)
+        // A run of a clan whose forge is unlocked, in the event scene.
+        private static GameSession StartRunWithForge(string dataDir = null)
         {
-            GameSession session = Games.StartRun(dataDir);
-            session.Execute("click ItemCard1");
-            session.Execute("click ItemCard2");
-            EnterForge(session);
+            GameSession session = Games.Start(dataDir);
+            SaveDataManager.Instance.globalData.unlockedHalls.Add("forge");
+            session.Execute("click DeclineTutorialButton");
             return session;
         }
 
-        private static void EnterForge(GameSession session)
+        // The first two item cards bought, then into the forge hall through the navigation bar.
+        private static GameSession StartInForge(string dataDir = null)
         {
-            SceneControlManager.Instance.NavigateScene(NavigationOption.Forge);
-            session.Execute("wait 0.1");
+            GameSession session = StartRunWithForge(dataDir);
+            session.Execute("click ItemCard1");
+            session.Execute("click ItemCard2");
+            session.Execute("click ForgeTab");
+            return session;
         }
 
         private static Color Outline() => GameSession.Find("HammerButton").GetComponent<UISymbol>().outline.color;
@@ -87,13 +89,13 @@ namespace Game.Tests
         [Fact]
         public void TheForgeTellsUpgradesFromPartRecipesWrongSetsAndMissingOre()
         {
-            GameSession session = Games.StartRun();
+            GameSession session = StartRunWithForge();
             foreach (string title in new[] { "Iron Helmet", "Iron Axe", "Steel Axe" })
             {
                 MainManager.Instance.AddNewPlayerItem(ItemHelpers.Instance.GetItem(title, "normal", true));
             }
             MainManager.Instance.AddNewPlayerItem(ArtifactDatabase.Instance.GetArtifact("Heart of Iron", "normal", true));
-            EnterForge(session);
+            session.Execute("click ForgeTab");
 
             session.Execute("click InventorySlot2");
             session.Execute("click GemButton");
@@ -121,13 +123,17 @@ namespace Game.Tests
             session.Execute("click InventorySlot1");
             session.Execute("click InventorySlot1");
             Assert.Empty(MainManager.Instance.playerItems);
-            Assert.False(ForgeManager.Instance.CanNavigate());
+            session.Execute("key Keypad2");
+            session.Execute("wait 0.1");
+            Assert.True(SceneManager.GetSceneByName("ForgeScene").isLoaded);
 
             session.Execute("click CancelButton");
 
             Assert.Equal(2, MainManager.Instance.playerItems.Count);
-            Assert.True(ForgeManager.Instance.CanNavigate());
             Assert.Null(GameSession.Find("ForgeSlot1"));
+            session.Execute("key Keypad2");
+            session.Execute("wait 0.1");
+            Assert.True(SceneManager.GetSceneByName("InventoryScene").isLoaded);
         }
 
         [Fact]
@@ -174,9 +180,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCloseButtonLeavesTheHallForTheInventoryAndWindowsLeaveItsStack()
+        public void TheCloseButtonLeavesTheHallForTheInventoryWithThePlacedItemsAndWindowsLeaveItsStack()
         {
             GameSession session = StartInForge();
+            session.Execute("click InventorySlot1");
             IconGemClose close = GameSession.Find("CloseButton").GetComponent<IconGemClose>();
             session.Execute("click HelpButton");
             Assert.True(close.AreAnyClosableWindowsOpen());
@@ -185,10 +192,12 @@ namespace Game.Tests
             Assert.False(close.AreAnyClosableWindowsOpen());
 
             session.Execute("click CloseButton");
+            session.Execute("wait 0.1");
 
             Assert.False(SceneManager.GetSceneByName("ForgeScene").isLoaded);
             Assert.True(SceneManager.GetSceneByName("InventoryScene").isLoaded);
             Assert.Equal(NavigationOption.Inventory, SceneControlManager.Instance.GetCurrentNavigation());
+            Assert.Equal(2, MainManager.Instance.playerItems.Count);
         }
     }
 }
