@@ -33,39 +33,44 @@ namespace Game.Tests
 
         private static Color Outline() => GameSession.Find("HammerButton").GetComponent<UISymbol>().outline.color;
 
+        // A new clan with a battle's loot banked, as the result scene banks it: a rare axe and a
+        // good sword.
         [Fact]
         public void AnItemAloneIsDisassembledIntoOreAndAnItemWithTheCardIsReforged()
         {
-            GameSession session = StartInForge();
-            Item second = MainManager.Instance.playerItems[1];
-            double gold = MainManager.Instance.GetCurrentGold();
+            GameSession session = StartRunWithForge();
+            MainManager.Instance.loot.Add(ItemHelpers.Instance.GetItem("Iron Axe", "rare", true));
+            MainManager.Instance.loot.Add(ItemHelpers.Instance.GetItem("Iron Sword", "good", true));
+            MainManager.Instance.AddLootToInventory();
+            session.Execute("click ForgeTab");
 
             session.Execute("click InventorySlot1");
             session.Execute("hover HammerButton");
-            Assert.Equal("Disassemble into 1 mythril ore", Text("ForgeTooltipText"));
+            Assert.Equal("Disassemble into 2 mythril ore", Text("ForgeTooltipText"));
             Assert.Equal(Color.green, Outline());
-            Assert.Contains("50", Text("HammerCostText"));
+            Assert.Equal("<color=yellow>150", Text("HammerCostText"));
             session.Execute("click HammerButton");
 
-            Assert.Contains("MythrilNormal", session.Execute("show MythrilPanel"));
-            Assert.Equal("x1", Text("MythrilAmount"));
-            Assert.Equal(gold - 50, MainManager.Instance.GetCurrentGold());
-            Assert.Equal(new[] { second }, MainManager.Instance.playerItems);
+            string ore = session.Execute("show MythrilPanel");
+            Assert.Contains("MythrilRare", ore);
+            Assert.Contains("MythrilGood", ore);
+            Assert.Equal(350, MainManager.Instance.GetCurrentGold());
 
             session.Execute("click InventorySlot1");
             session.Execute("click GemButton");
             session.Execute("hover HammerButton");
             Assert.StartsWith("Reforge with <color=", Text("ForgeTooltipText"));
-            Assert.EndsWith("normal</color> mythril: +5% stat modifier", Text("ForgeTooltipText"));
+            Assert.EndsWith("good</color> mythril: +10% stat modifier", Text("ForgeTooltipText"));
             session.Execute("click HammerButton");
 
-            string shown = session.Execute("show ForgeInventory");
-            Assert.Contains("ItemTitle \"" + second.title + "\"", shown);
-            Assert.Contains("ItemRarity \"good\"", shown);
+            string shown = session.Execute("show ForgeCanvas");
+            Assert.Contains("MythrilRare", shown);
+            Assert.DoesNotContain("MythrilGood", shown);
+            Assert.Contains("ItemTitle \"Iron Sword\"", shown);
+            Assert.Contains("ItemRarity \"rare\"", shown);
             Item reforged = Assert.Single(MainManager.Instance.playerItems);
-            Assert.Equal(5, reforged.statModifiers.Values.Single());
-            Assert.Equal(0, MainManager.Instance.mythrilAmount["normal"]);
-            Assert.Equal(gold - 100, MainManager.Instance.GetCurrentGold());
+            Assert.Equal(10, reforged.statModifiers.Values.Single());
+            Assert.Equal(250, MainManager.Instance.GetCurrentGold());
             Assert.Empty(Runtime.Exceptions);
         }
 
