@@ -38,7 +38,8 @@ namespace Game.Tests
         [Fact]
         public void AnItemAloneIsDisassembledIntoOreAndAnItemWithTheCardIsReforged()
         {
-            GameSession session = StartRunWithForge();
+            string dataDir = Games.NewDataDir();
+            GameSession session = StartRunWithForge(dataDir);
             MainManager.Instance.loot.Add(ItemHelpers.Instance.GetItem("Iron Axe", "rare", true));
             MainManager.Instance.loot.Add(ItemHelpers.Instance.GetItem("Iron Sword", "good", true));
             MainManager.Instance.AddLootToInventory();
@@ -72,6 +73,11 @@ namespace Game.Tests
             Assert.Equal(10, reforged.statModifiers.Values.Single());
             Assert.Equal(250, MainManager.Instance.GetCurrentGold());
             Assert.Empty(Runtime.Exceptions);
+
+            session.Quit();
+            Games.Start(dataDir);
+            Assert.Equal(1, MainManager.Instance.mythrilAmount["rare"]);
+            Assert.Equal("rare", Assert.Single(MainManager.Instance.playerItems).rarity);
         }
 
         [Fact]
