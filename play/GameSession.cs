@@ -274,7 +274,8 @@ namespace Play
             if (unit != null)
             {
                 output.AppendLine(line + " " + unit.dwarfName + (unit.isDead ? " [fallen]" : " [hp " + Mathf.CeilToInt(unit.getCurrentHealth()) + "/" + Mathf.CeilToInt(unit.getBaseHealth()) + "]")
-                    + " at " + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+                    + " at " + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture)
+                    + string.Concat(go.GetComponentInChildren<BattleDebuffPanel>().GetComponentsInChildren<SpriteRenderer>().Select(icon => " [" + icon.sprite.name + "]")));
                 return;
             }
             Selectable selectable = go.GetComponent<Selectable>();

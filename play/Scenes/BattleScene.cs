@@ -61,18 +61,10 @@ namespace Play
             playerManager.isPlayer = true;
             playerManager.cameraRunner = cameraRunner;
             playerManager.battleruneManager = playerManager.gameObject.AddComponent<BattleruneManager>();
-            GameObject skull = Runtime.CreatePrefab("Skull");
-            skull.AddComponent<Rigidbody2D>();
-            skull.AddComponent<SpriteRenderer>();
-            skull.AddComponent<Animator>();
-            skull.AddComponent<AudioSource>();
-            SkullBehaviour skullBehaviour = skull.AddComponent<SkullBehaviour>();
-            skullBehaviour.darkPS = Make.Add<ParticleSystem>("DarkEffect", skull.transform);
-            skullBehaviour.glowMaterialBase = new Material();
-            playerManager.battleruneManager.skullPrefab = skull;
-            playerManager.battleruneManager.infernoPrefab = Runtime.CreatePrefab("Inferno");
-            playerManager.battleruneManager.infernoPrefab.AddComponent<SpriteRenderer>();
-            playerManager.battleruneManager.infernoPrefab.AddComponent<InfernoBehaviour>();
+            // The skull falls onto the enemies as a solid body.
+            playerManager.battleruneManager.skullPrefab = Units.Effect<SkullBehaviour>("Skull", true);
+            playerManager.battleruneManager.skullPrefab.GetComponent<BoxCollider2D>().isTrigger = false;
+            playerManager.battleruneManager.infernoPrefab = Units.Effect<InfernoBehaviour>("Inferno", false);
             playerManager.aliveCounter = Make.Text("PlayerAliveCounter", canvas);
 
             TeamManager enemyManager = Make.Add<TeamManager>("EnemyTeam");

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using StandIn;
 using UnityEngine;
@@ -98,7 +99,11 @@ namespace Play
             {
                 return;
             }
-            Make.Sheet("icons_ui/debuff_symbols", DwarfDatabase.DEBUFF_SPRITE_NUM.Count);
+            // The debuff icons, in sheet order, each named after its debuff.
+            foreach (var debuff in DwarfDatabase.DEBUFF_SPRITE_NUM.OrderBy(pair => pair.Value))
+            {
+                Runtime.RegisterResource("icons_ui/debuff_symbols/" + debuff.Value, Resources.Load<Sprite>("debuff " + debuff.Key));
+            }
 
             Projectile<ArrowBehaviour>("Arrow", true);
             Projectile<FrostboltBehaviour>("Frostbolt", true);
@@ -110,7 +115,7 @@ namespace Play
             Projectile<GrenadeBehaviour>("Grenade", true);
             Projectile<TornadoBehaviour>("Tornado", true);
             Projectile<CannonballBehaviour>("Cannonball", true);
-            Projectile<ThrowingAxeBehaviour>("ThrowingAxe", true);
+            Projectile<ThrowingAxeBehaviour>("ThrowingAxe", true).GetComponent<Rigidbody2D>().mass = 1f;
             Projectile<KugelblitzBehaviour>("Kugelblitz", false).AddComponent<AudioSource>();
             Projectile<ChainHealBehaviour>("ChainHeal", false, "HealPlayer");
             Projectile<ItemDropBehaviour>("ItemDrop", false, "IgnoreCollision");
@@ -126,9 +131,17 @@ namespace Play
             }
         }
 
-        // A projectile flies on its own body with a trigger collider, on the player's projectile
-        // layer until the code moves an enemy's copy to the enemy's.
         private static GameObject Projectile<T>(string name, bool flies, string layer = "ArrowPlayer") where T : MonoBehaviour
+        {
+            GameObject projectile = Effect<T>(name, flies, layer);
+            Runtime.RegisterResource("Combat/Prefabs/" + name, projectile);
+            return projectile;
+        }
+
+        // A projectile flies on its own light body with a trigger collider, on the player's
+        // projectile layer until the code moves an enemy's copy to the enemy's. The code launches
+        // it with one push of force, so its mass sets its speed.
+        public static GameObject Effect<T>(string name, bool flies, string layer = "ArrowPlayer") where T : MonoBehaviour
         {
             GameObject projectile = Runtime.CreatePrefab(name);
             projectile.layer = LayerMask.NameToLayer(layer);
@@ -136,13 +149,12 @@ namespace Play
             projectile.AddComponent<Animator>();
             if (flies)
             {
-                projectile.AddComponent<Rigidbody2D>();
+                projectile.AddComponent<Rigidbody2D>().mass = 0.05f;
                 projectile.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.1f);
                 projectile.GetComponent<BoxCollider2D>().isTrigger = true;
                 projectile.AddComponent<AudioSource>();
             }
             Wire(projectile.AddComponent<T>());
-            Runtime.RegisterResource("Combat/Prefabs/" + name, projectile);
             return projectile;
         }
     
