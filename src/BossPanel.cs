@@ -109,7 +109,7 @@ public class BossPanel : RewiredSelectable, IPointerClickHandler
         }
         foreach (var boss in bosses)
         {
-            BossInfo bossInfo = boss.GetComponentInChildren<BossInfo>();
+            BossInfo bossInfo = boss.GetComponentInChildren<BossInfo>(true);
             bossInfo.tooltip = _tooltip;
             // The available raid value is compared as a RaidTitle, so the enum values must match
             // the numbers it returns.
@@ -208,7 +208,7 @@ public class BossPanel : RewiredSelectable, IPointerClickHandler
     {
         for (int i = 0; i < _availableBosses.Count; ++i)
         {
-            var bossInfo = _availableBosses[i].GetComponentInChildren<BossInfo>();
+            var bossInfo = _availableBosses[i].GetComponentInChildren<BossInfo>(true);
             if (i == _currentBossIndex)
             {
                 _availableBosses[i].SetActive(true);

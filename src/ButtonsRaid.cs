@@ -6,7 +6,7 @@ using TMPro;
 using UnityEngine.UI;
 
 /// <summary>
-/// Back button for the raid scene; it closes the current scene rather than loading another.
+/// Back button for the raid view: it goes back to the bookmarked deck of the event scene.
 /// </summary>
 public class ButtonsRaid : MonoBehaviour
 {
@@ -23,7 +23,7 @@ public class ButtonsRaid : MonoBehaviour
 
     public void BackButton()
     {
-        SceneControlManager.Instance.UnloadCurrentScene();
+        SceneControlManager.Instance.NavigateScene(MainManager.Instance.GetBookmark());
     }
 
 }

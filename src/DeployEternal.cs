@@ -368,6 +368,7 @@ public class DeployEternal : MonoBehaviour
         dwarfOutfitter.CreateDwarfFromData(orcData);
 
         _enemyCounter += 1;
+        enemyManager.IncreaseMemberTotalCount(1);
 
         var dwarfCombat = Orc.GetComponent<DwarfCombat>();
         StartCoroutine(CreateDPSBarDelayed(dwarfStats, orcData, dwarfCombat));
@@ -402,6 +403,7 @@ public class DeployEternal : MonoBehaviour
         dwarfOutfitter.CreateTrollFromData(trollData);
 
         _enemyCounter += 1;
+        enemyManager.IncreaseMemberTotalCount(1);
 
         var dwarfCombat = Troll.GetComponent<DwarfCombat>();
         StartCoroutine(CreateDPSBarDelayed(dwarfStats, trollData, dwarfCombat));

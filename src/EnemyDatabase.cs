@@ -4,11 +4,12 @@ using UnityEngine;
 
 /// <summary>
 /// Scene-persistent singleton that builds enemies: orcs by biome and level, chieftains (rare
-/// orcs), elite orcs, champion orcs and trolls. Every getter returns a new Dwarf, geared from
-/// ItemOrcDatabase and scaled to the level, so callers may change it freely. Names are "Orcs"
-/// localisation keys.
+/// orcs), elite orcs, champion orcs, trolls and the raid bosses. Every getter returns a new Dwarf,
+/// geared from ItemOrcDatabase and scaled to the level, so callers may change it freely. Names are
+/// "Orcs" localisation keys.
 /// Ids: regular orcs below 100, elite orcs 100 (reaper and warlock 101), chieftains and champions
-/// above 150 (their names are two localised words), trolls 300 and up.
+/// above 150 (their names are two localised words), trolls 300 and up, spiders 310, dragons 320 and
+/// up, demons 330.
 /// </summary>
 public class EnemyDatabase : MonoBehaviour
 {
@@ -66,6 +67,39 @@ public class EnemyDatabase : MonoBehaviour
         { MainStat.Dexterity, 10 },
         { MainStat.Speed, 5 },
         { MainStat.Weight, 2000 }
+    };
+
+    private static readonly Dictionary<MainStat, int> SpiderBaseStats = new Dictionary<MainStat, int>
+    {
+        { MainStat.Stamina, 200 },
+        { MainStat.Wisdom, 10 },
+        { MainStat.Strength, 30 },
+        { MainStat.Intelligence, 5 },
+        { MainStat.Dexterity, 40 },
+        { MainStat.Speed, 10 },
+        { MainStat.Weight, 800 }
+    };
+
+    private static readonly Dictionary<MainStat, int> DragonBaseStats = new Dictionary<MainStat, int>
+    {
+        { MainStat.Stamina, 400 },
+        { MainStat.Wisdom, 30 },
+        { MainStat.Strength, 20 },
+        { MainStat.Intelligence, 60 },
+        { MainStat.Dexterity, 10 },
+        { MainStat.Speed, 5 },
+        { MainStat.Weight, 3000 }
+    };
+
+    private static readonly Dictionary<MainStat, int> DemonBaseStats = new Dictionary<MainStat, int>
+    {
+        { MainStat.Stamina, 500 },
+        { MainStat.Wisdom, 30 },
+        { MainStat.Strength, 30 },
+        { MainStat.Intelligence, 70 },
+        { MainStat.Dexterity, 10 },
+        { MainStat.Speed, 5 },
+        { MainStat.Weight, 3000 }
     };
 
     private void Awake()
@@ -315,5 +349,73 @@ public class EnemyDatabase : MonoBehaviour
     public Dwarf GetCaveTroll(int level)
     {
         return CreateTroll(302, "Cave Troll", level, "Trollish Axe", "Trollish Helmet", "Trollish Steel Shoulders");
+    }
+    private Dwarf CreateRaidBoss(int id, string name, int bounty, int level, Race race, Dictionary<MainStat, int> baseStats, string[] items, params string[] artifacts)
+    {
+        Dwarf boss = Create(Template(id, name, bounty, 1, new MainManager.Biome[0], items), level, race, baseStats, 1f);
+        boss.Position = 0;
+        foreach (string title in artifacts)
+        {
+            boss.GiveItem(ArtifactDatabase.Instance.GetArtifact(title, "legendary"));
+        }
+        return boss;
+    }
+
+    public Dwarf GetSpider(string name, int level)
+    {
+        return CreateRaidBoss(310, name, 600, level, Race.Spider, SpiderBaseStats, new[] { "Spider Fang" });
+    }
+
+    public Dwarf GetFlameWyvern(int level)
+    {
+        return CreateRaidBoss(320, "Flame Wyvern", 800, level, Race.Dragon, DragonBaseStats, new[] { "Heart of the Flame Wyvern" }, "Ashbringer Ring");
+    }
+
+    public Dwarf GetIceWyvern(int level)
+    {
+        return CreateRaidBoss(321, "Ice Wyvern", 800, level, Race.Dragon, DragonBaseStats, new[] { "Heart of the Ice Wyvern" }, "Frostbringer Ring");
+    }
+
+    public Dwarf GetStormWyvern(int level)
+    {
+        return CreateRaidBoss(322, "Storm Wyvern", 800, level, Race.Dragon, DragonBaseStats, new[] { "Heart of the Storm Wyvern" }, "Stormbringer Ring");
+    }
+
+    public Dwarf GetForgeDemon(int level)
+    {
+        return CreateRaidBoss(330, "Forge Demon", 1000, level, Race.Demon, DemonBaseStats, new[] { "Heart of the Forge Demon" });
+    }
+
+    /// <summary>
+    /// The squad of a raid at the level, its boss first: each kind's raids grow from one boss to
+    /// the whole kind.
+    /// </summary>
+    public List<Dwarf> GetRaidEnemies(RaidTitle raidTitle, int level)
+    {
+        switch (raidTitle)
+        {
+            case RaidTitle.TrollCave:
+                return new List<Dwarf> { GetCaveTroll(level) };
+            case RaidTitle.TrollMountain:
+                return new List<Dwarf> { GetMountainTroll(level), GetCaveTroll(level) };
+            case RaidTitle.TrollForest:
+                return new List<Dwarf> { GetForestTroll(level), GetMountainTroll(level), GetCaveTroll(level) };
+            case RaidTitle.SpiderBlack:
+                return new List<Dwarf> { GetSpider("Black Spider", level) };
+            case RaidTitle.SpiderShadow:
+                return new List<Dwarf> { GetSpider("Shadow Spider", level) };
+            case RaidTitle.SpiderTrinity:
+                return new List<Dwarf> { GetSpider("Shadow Spider", level), GetSpider("Black Spider", level), GetSpider("Black Spider", level) };
+            case RaidTitle.DragonFire:
+                return new List<Dwarf> { GetFlameWyvern(level) };
+            case RaidTitle.DragonIce:
+                return new List<Dwarf> { GetIceWyvern(level) };
+            case RaidTitle.DragonStorm:
+                return new List<Dwarf> { GetStormWyvern(level) };
+            case RaidTitle.DemonForge:
+                return new List<Dwarf> { GetForgeDemon(level) };
+            default:
+                return new List<Dwarf>();
+        }
     }
 }

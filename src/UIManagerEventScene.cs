@@ -17,6 +17,8 @@ public class UIManagerEventScene : MonoBehaviour
     public TooltipInfoEventScene tooltipInfo;
     public RerollButton rerollButton;
     public List<CardDeck> cardDecks = new List<CardDeck>();
+    // Shown over the decks while the navigation is the raid.
+    public GameObject raidView;
     public TMP_Text goldText;
     public TMP_Text shopTierText;
     public TMP_Text upgradeCostText;
@@ -111,6 +113,7 @@ public class UIManagerEventScene : MonoBehaviour
 
     private void OnNavigationChanged(NavigationOption navigationOption)
     {
+        raidView.SetActive(navigationOption == NavigationOption.Raid);
         // A hall opening over the scene leaves the deck below as it is.
         if (MainManager.Instance.CheckBookmarkValid(navigationOption))
         {

@@ -89,6 +89,31 @@ namespace Play
             deployEnemies.orcPrefab = Units.Unit<DwarfCombat, DwarfOutfitter>("Orc", false, new Vector2(0.4f, 0.6f));
             deployEnemies.trollPrefab = Units.Unit<TrollCombat, TrollOutfitter>("Troll", false, new Vector2(0.8f, 1.2f), true);
             deployEnemies.spiderPrefab = Units.Unit<SpiderCombat, DwarfOutfitter>("Spider", false, new Vector2(0.6f, 0.4f));
+
+            // The raid bosses of the dragon and demon raids.
+            DeployDragons deployDragons = Make.Add<DeployDragons>("Dragons", enemyManager.transform);
+            deployDragons.playerManager = playerManager;
+            deployDragons.enemyManager = enemyManager;
+            deployDragons.dpsMeter = dpsMeter;
+            deployDragons.DragonPrefab = Units.Unit<DragonCombat, DragonOutfitter, BodyAnimationDragon>("Dragon", false, new Vector2(1.2f, 1.2f));
+
+            DeployDemons deployDemons = Make.Add<DeployDemons>("Demons", enemyManager.transform);
+            deployDemons.playerManager = playerManager;
+            deployDemons.enemyManager = enemyManager;
+            deployDemons.dpsMeter = dpsMeter;
+            deployDemons.DemonPrefab = Units.Unit<DemonCombat, DemonOutfitter>("Demon", false, new Vector2(1f, 1.4f));
+            Units.AnimatedHand(deployDemons.DemonPrefab);
+
+            // The waves of an endless battle.
+            DeployEternal deployEternal = Make.Add<DeployEternal>("EternalWaves", enemyManager.transform);
+            deployEternal.playerManager = playerManager;
+            deployEternal.enemyManager = enemyManager;
+            deployEternal.dpsMeter = dpsMeter;
+            deployEternal.orcPrefab = deployEnemies.orcPrefab;
+            deployEternal.trollPrefab = deployEnemies.trollPrefab;
+            battleManager.deployEternal = deployEternal;
+            // The player raises an endless battle's level through the increase button.
+            Make.Set(battleManager, "_autoprogression", false);
         }
 
         // A distance sign on the ground: its number, or the skull at the decimate line.

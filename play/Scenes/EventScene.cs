@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using StandIn;
 using TMPro;
@@ -152,10 +153,118 @@ namespace Play
             Halls.Navigation(scene, canvas, rerollButton);
             Halls.Map(canvas);
 
+            uIManager.raidView = RaidView(canvas, tooltipItem, tooltipBase);
+
             // The first-play guide; outside the guide it switches itself off.
             TutorialManagerEventScene tutorial = Make.Add<TutorialManagerEventScene>("TutorialManagerEventScene");
             tutorial.infoPanelEventScene = Make.Obj("TutorialInfoPanel", canvas, false);
             tutorial.infoText = Make.Text("TutorialInfoText", tutorial.infoPanelEventScene.transform);
+        }
+
+        // A raid: its boss card's biome, the modifiers shown (each with its numbers) and the reward.
+        private class Raid
+        {
+            public RaidTitle title;
+            public MainManager.Biome biome;
+            public string reward;
+            public (string name, int[] numbers)[] modifiers;
+        }
+
+        private static readonly Raid[] RAIDS =
+        {
+            new Raid { title = RaidTitle.TrollCave, biome = MainManager.Biome.Cave, reward = "Trolltooth Necklace", modifiers = new[] { ("Battlecry", new[] { 25, 10 }) } },
+            new Raid { title = RaidTitle.TrollMountain, biome = MainManager.Biome.MountainPass, reward = "Heart of Iron", modifiers = new[] { ("Battlecry", new[] { 25, 10 }) } },
+            new Raid { title = RaidTitle.TrollForest, biome = MainManager.Biome.Forest, reward = "Blood Necklace", modifiers = new[] { ("Battlecry", new[] { 30, 8 }) } },
+            new Raid { title = RaidTitle.SpiderBlack, biome = MainManager.Biome.Cave, reward = "Spider Idol (Lower Half)", modifiers = new[] { ("Poison Fangs", new[] { 10 }) } },
+            new Raid { title = RaidTitle.SpiderShadow, biome = MainManager.Biome.Ruins, reward = "Spider Idol (Upper Half)", modifiers = new[] { ("Poison Fangs", new[] { 10 }) } },
+            new Raid { title = RaidTitle.SpiderTrinity, biome = MainManager.Biome.Forest, reward = "Black Lotus Ring", modifiers = new[] { ("Poison Fangs", new[] { 10 }) } },
+            new Raid { title = RaidTitle.DragonFire, biome = MainManager.Biome.Ruins, reward = "Ashbringer Ring", modifiers = new[] { ("Dragon Curse", new int[0]) } },
+            new Raid { title = RaidTitle.DragonIce, biome = MainManager.Biome.Glacier, reward = "Frostbringer Ring", modifiers = new[] { ("Frozen Tomb", new int[0]) } },
+            new Raid { title = RaidTitle.DragonStorm, biome = MainManager.Biome.MountainPass, reward = "Stormbringer Ring", modifiers = new[] { ("Mana Burn", new int[0]) } },
+            new Raid { title = RaidTitle.DemonForge, biome = MainManager.Biome.Ruins, reward = "Hot Coal", modifiers = new[] { ("Hellfire", new[] { 100 }), ("Demonic Fury", new[] { 5, 10 }) } }
+        };
+
+        /// <summary>
+        /// The raid view, shown over the decks while the navigation is the raid: the warning sign,
+        /// the boss card with a card for each raid's boss (named after its raid title: TrollCaveBoss
+        /// the boss, TrollCaveReward its reward, TrollCaveBattlecry a modifier …), the buttons that
+        /// page through the bosses, the victory text, the raid reset icon and the back button.
+        /// </summary>
+        private static GameObject RaidView(Transform canvas, TooltipItem tooltipItem, TooltipBase tooltipBase)
+        {
+            // The boss card backgrounds: one a biome, Forest to Glacier.
+            Halls.RegisterSheet("cards/card_backgrounds_260", 5);
+            GameObject view = Make.Obj("RaidView", canvas, false);
+
+            TooltipRaidInfo tooltipRaidInfo = Make.Add<TooltipRaidInfo>("TooltipRaidInfo", view.transform);
+            Make.Text("TooltipRaidInfoText", tooltipRaidInfo.transform);
+
+            WarningSign warningSign = Make.Obj("WarningSign", view.transform, false).AddComponent<WarningSign>();
+            warningSign.warningText = Make.Text("RaidWarningText", warningSign.transform, "RAID_WARNING").gameObject;
+            warningSign.unavailableText = Make.Text("RaidUnavailableText", warningSign.transform, "RAID_UNAVAILABLE").gameObject;
+            warningSign.victoryText = Make.Text("RaidVictoryText", warningSign.transform, "RAID_ALL_VICTORIES").gameObject;
+            warningSign.gameObject.SetActive(true);
+
+            GameObject victoryObject = Make.Text("RaidVictory", view.transform, "RAID_VICTORY").gameObject;
+            victoryObject.SetActive(false);
+
+            BossPanel bossPanel = Make.Obj("BossPanel", view.transform, false).AddComponent<BossPanel>();
+            bossPanel.targetGraphic = bossPanel.gameObject.AddComponent<Image>();
+            bossPanel.cardBorderImage = Make.Image("BossCardBorder", bossPanel.transform, Resources.Load<Sprite>("cards/card_border"));
+            bossPanel.victoryObject = victoryObject;
+            bossPanel.bosses = new System.Collections.Generic.List<GameObject>();
+            foreach (Raid raid in RAIDS)
+            {
+                bossPanel.bosses.Add(BossCard(raid, bossPanel.transform, tooltipRaidInfo, tooltipItem));
+            }
+
+            GameObject buttons = Make.Obj("BossButtons", view.transform);
+            Make.Button("PrevBossButton", buttons.transform, bossPanel.PrevBoss);
+            Make.Button("NextBossButton", buttons.transform, bossPanel.NextBoss);
+            bossPanel.buttonObject = buttons;
+
+            IconResetRaid reset = Make.Obj("IconResetRaid", view.transform, false).AddComponent<IconResetRaid>();
+            reset.targetGraphic = reset.gameObject.AddComponent<Image>();
+            reset.tooltip = tooltipBase;
+            reset.bossPanel = bossPanel;
+            reset.buttonObject = buttons;
+            reset.victoryObject = victoryObject;
+            reset.gameObject.SetActive(true);
+
+            ButtonsRaid buttonsRaid = Make.Add<ButtonsRaid>("ButtonsRaid", view.transform);
+            Make.Button("RaidBackButton", buttonsRaid.transform, buttonsRaid.BackButton);
+
+            bossPanel.gameObject.SetActive(true);
+            return view;
+        }
+
+        private static GameObject BossCard(Raid raid, Transform panel, TooltipRaidInfo tooltipRaidInfo, TooltipItem tooltipItem)
+        {
+            string name = raid.title.ToString();
+            GameObject card = Make.Obj(name + "Card", panel);
+            BossInfo bossInfo = Make.Add<BossInfo>(name + "Boss", card.transform);
+            bossInfo.raidTitle = raid.title;
+            bossInfo.bossBiome = raid.biome;
+            bossInfo.bossImage = bossInfo.gameObject.AddComponent<Image>();
+            bossInfo.bossImage.sprite = Resources.Load<Sprite>("raids/" + name);
+            bossInfo.nameText = Make.Text(name + "Name", card.transform);
+            bossInfo.infoObject = Make.Obj(name + "Info", card.transform);
+            // Every raid enrages after three minutes: its enemies deal 200% more damage each second.
+            foreach ((string modifier, int[] numbers) in raid.modifiers.Prepend(("Enrage", new[] { 180, 200 })))
+            {
+                RaidPassive passive = Make.Add<RaidPassive>(name + modifier.Replace(" ", ""), bossInfo.infoObject.transform);
+                passive.targetGraphic = passive.gameObject.AddComponent<Image>();
+                passive.passiveString = modifier;
+                passive.scalingNumbers = new System.Collections.Generic.List<int>(numbers);
+                passive.tooltip = tooltipRaidInfo;
+            }
+            RewardPreview reward = Make.Obj(name + "Reward", bossInfo.infoObject.transform, false).AddComponent<RewardPreview>();
+            reward.targetGraphic = reward.gameObject.AddComponent<Image>();
+            reward.tooltip = tooltipItem;
+            reward.rewardItemTitle = raid.reward;
+            reward.gameObject.SetActive(true);
+            bossInfo.rewardPreview = reward;
+            return card;
         }
 
         private static CardDeck Deck(string name, string cardName, Transform parent, NavigationOption navigation, ButtonCreator.CardType type, CardRefs refs)

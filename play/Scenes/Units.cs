@@ -23,6 +23,13 @@ namespace Play
         public static GameObject Unit<TCombat, TOutfitter>(string name, bool isPlayer, Vector2 size, bool extraAudio = false)
             where TCombat : DwarfCombat where TOutfitter : DwarfOutfitter
         {
+            return Unit<TCombat, TOutfitter, BodyAnimation>(name, isPlayer, size, extraAudio);
+        }
+
+        // A unit whose body moves by its own kind of body animation (a dragon's rears to breathe).
+        public static GameObject Unit<TCombat, TOutfitter, TBody>(string name, bool isPlayer, Vector2 size, bool extraAudio = false)
+            where TCombat : DwarfCombat where TOutfitter : DwarfOutfitter where TBody : BodyAnimation
+        {
             GameObject unit = Runtime.CreatePrefab(name);
             unit.tag = isPlayer ? "Player" : "Enemy";
             unit.layer = LayerMask.NameToLayer(isPlayer ? "Player" : "Enemy");
@@ -38,7 +45,7 @@ namespace Play
 
             // The body: BodyAnimation moves the shoulder, the hands and the helmet of the drawn parts.
             GameObject rig = Make.Obj("Rig", unit.transform);
-            BodyAnimation body = rig.AddComponent<BodyAnimation>();
+            BodyAnimation body = rig.AddComponent<TBody>();
             Animator bodyAnimator = rig.AddComponent<Animator>();
             Transform shoulder = Make.Obj("ShoulderPoint", rig.transform).transform;
             shoulder.localPosition = new Vector3(0f, size.y * 0.6f, 0f);
@@ -88,6 +95,18 @@ namespace Play
             debuffIcon.AddComponent<SpriteRenderer>();
             debuffPanel.battleDebuffIconPrefab = debuffIcon;
             return unit;
+        }
+
+        /// <summary>
+        /// The hand that holds the unit's weapon gets an animator of its own, listed with the body
+        /// (a demon's outfitter draws and colours its hand apart).
+        /// </summary>
+        public static void AnimatedHand(GameObject unit)
+        {
+            SpriteRenderer hand = unit.transform.Find("Rig/ShoulderPoint/Mainhand").GetComponent<SpriteRenderer>();
+            FieldInfo field = typeof(DwarfOutfitter).GetField("animatorPairs", BindingFlags.Instance | BindingFlags.NonPublic);
+            var pairs = (System.Collections.Generic.List<AnimatorPair>)field.GetValue(unit.GetComponent<DwarfOutfitter>());
+            pairs.Add(new AnimatorPair { role = AnimatorRole.Hand, animator = hand.gameObject.AddComponent<Animator>(), spriteRenderer = hand });
         }
 
         /// <summary>

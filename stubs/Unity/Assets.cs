@@ -1,5 +1,5 @@
 // Stand-in for Unity's assets and drawing/sound components: ScriptableObject, Resources (objects
-// the start program registers, else blank placeholders named after the path), Sprite, Texture2D,
+// the start program registers, else blank placeholders named after the path), Sprite, Texture2D, Shader (property ids),
 // Material, AudioClip, and data holders for renderers, animators, particles, audio, cameras and
 // canvases. Nothing is drawn or played.
 using System;
@@ -95,6 +95,22 @@ namespace UnityEngine
             }
             T single = Load<T>(path);
             return single == null ? new T[0] : new[] { single };
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, int> s_propertyIds = new Dictionary<string, int>();
+
+        // Each property name gets one id for the whole run.
+        public static int PropertyToID(string name)
+        {
+            if (!s_propertyIds.TryGetValue(name, out int id))
+            {
+                id = s_propertyIds.Count + 1;
+                s_propertyIds.Add(name, id);
+            }
+            return id;
         }
     }
 
