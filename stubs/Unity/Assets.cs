@@ -1,7 +1,7 @@
 // Stand-in for Unity's assets and drawing/sound components: ScriptableObject, Resources (objects
-// the start program registers, else blank placeholders named after the path), Sprite, Texture2D, Shader (property ids),
-// Material, AudioClip, and data holders for renderers, animators, particles, audio, cameras and
-// canvases. Nothing is drawn or played.
+// the start program registers, else blank placeholders named after the path), Sprite, Shader
+// (property ids), Texture2D, Material, AudioClip, and data holders for renderers, animators,
+// particles, audio, cameras and canvases. Nothing is drawn or played.
 using System;
 using System.Collections.Generic;
 using System.Linq;
