@@ -21,11 +21,25 @@ namespace Play
     {
         public bool Ended { get; private set; }
 
+        // Set before Start by the start arguments: the device the game runs on (its screen size
+        // too), and whether the Save Game Free example scene opens instead of the title.
+        public RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
+        public Vector2Int ScreenSize = new Vector2Int(1920, 1080);
+        public bool SaveGameExample;
+
         public void Start()
         {
             Runtime.Reset(typeof(MainManager).Assembly);
+            Runtime.SetPlatform(Platform, ScreenSize.x, ScreenSize.y);
             Scenes.RegisterAll();
-            SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
+            if (SaveGameExample)
+            {
+                SceneManager.LoadScene(SaveGameExampleScene.NAME);
+            }
+            else
+            {
+                SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
+            }
             Runtime.Frame();
         }
 
@@ -182,9 +196,16 @@ namespace Play
             return true;
         }
 
+        // "press ACTION -1" presses an axis action on its negative side.
         private static void Press(string action, StringBuilder output)
         {
             int id;
+            float value = 1f;
+            string[] parts = action.Split(' ', 2);
+            if (parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+            {
+                action = parts[0];
+            }
             string name = action;
             if (!int.TryParse(action, out id))
             {
@@ -197,7 +218,7 @@ namespace Play
                 id = (int)field.GetValue(null);
                 name = field.Name;
             }
-            Runtime.PressAction(id, name);
+            Runtime.PressAction(id, name, value);
             Runtime.Frame();
         }
 
@@ -282,6 +303,28 @@ namespace Play
             if (selectable != null && (selectable is Button || selectable.GetType().Assembly != typeof(Selectable).Assembly))
             {
                 line.Append(selectable.IsInteractable() ? " [button]" : " [button, not interactable]");
+            }
+            CanvasScaler scaler = go.GetComponent<CanvasScaler>();
+            if (scaler != null)
+            {
+                line.Append(" [reference " + scaler.referenceResolution.x + "x" + scaler.referenceResolution.y + "]");
+            }
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha == 0f)
+            {
+                line.Append(" [transparent]");
+            }
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == go)
+            {
+                line.Append(" [selected]");
+            }
+            // A stretched or turned object shows its scale and its turn about z.
+            Vector3 scale = go.transform.localScale;
+            float turn = go.transform.localRotation.eulerAngles.z;
+            if (scale != Vector3.one || Mathf.Abs(turn) > 0.001f)
+            {
+                line.Append(" [scale " + scale.x.ToString("0.##", CultureInfo.InvariantCulture) + "," + scale.y.ToString("0.##", CultureInfo.InvariantCulture)
+                    + ", turned " + turn.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             }
             output.AppendLine(line.ToString());
             foreach (Transform child in go.transform)

@@ -386,6 +386,7 @@ public class MainManager : MonoBehaviour
         Application.targetFrameRate = SaveDataManager.Instance.playerSettings.fps;
         CheckVSync();
         SetControllerDetection(SaveDataManager.Instance.playerSettings.detectController == "on");
+        gameHasStarted = true;
     }
 
     public void ClearAllEnemies()

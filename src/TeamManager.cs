@@ -133,7 +133,7 @@ public class TeamManager : MonoBehaviour
         cameraRunner.ShakeCamera(duration, magnitude);
         if(rumbleManager != null)
         {
-            rumbleManager.ShakeController(duration, magnitude);
+            rumbleManager.ShakeController(magnitude, duration);
         }
     }
 

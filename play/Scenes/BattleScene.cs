@@ -1,4 +1,5 @@
 using Platforms.Ui;
+using Rewired.Integration.UnityUI;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -20,7 +21,7 @@ namespace Play
         {
             Units.RegisterCombatResources();
 
-            Make.Add<EventSystem>("EventSystem");
+            Make.Add<EventSystem>("EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
             GameObject camera = Make.Obj("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
@@ -70,6 +71,7 @@ namespace Play
             TeamManager enemyManager = Make.Add<TeamManager>("EnemyTeam");
             enemyManager.isPlayer = false;
             enemyManager.cameraRunner = cameraRunner;
+            playerManager.rumbleManager = enemyManager.rumbleManager = Make.Add<RumbleManager>("RumbleManager");
             enemyManager.aliveCounter = Make.Text("EnemyAliveCounter", canvas);
 
             DeployDwarfs deployDwarfs = Make.Add<DeployDwarfs>("Dwarfs", playerManager.transform, false);

@@ -14,8 +14,10 @@ namespace Play
         {
             Transform canvas = Make.Add<Canvas>("ClanCanvas").transform;
 
-            HighscoreTable highscoreTable = Make.Add<HighscoreTable>("HighscoreTable", canvas);
+            GameObject highscorePanel = Make.Obj("HighscorePanel", canvas, false);
+            HighscoreTable highscoreTable = Make.Add<HighscoreTable>("HighscoreTable", highscorePanel.transform);
             highscoreTable.highscoreText = Make.Text("HighscoreText", highscoreTable.transform);
+            Platform.Leaderboard(canvas, highscorePanel, Make.Obj("ClanBanner", canvas));
 
             TooltipClanInfo tooltip = Make.Add<TooltipClanInfo>("TooltipClanInfo", canvas);
             Make.Text("TooltipClanInfoText", tooltip.transform);

@@ -1,4 +1,5 @@
 using System.Reflection;
+using Rewired.Integration.UnityUI;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -35,7 +36,7 @@ namespace Play
         {
             RegisterIndicatorArrow();
 
-            Make.Add<EventSystem>("EventSystem");
+            Make.Add<EventSystem>("EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
             UIManagerEventScene uIManager = Make.Add<UIManagerEventScene>("UIManagerEventScene");
 
             Transform canvas = Make.Add<Canvas>("EventCanvas").transform;
@@ -85,6 +86,8 @@ namespace Play
             shopButton.advancedShopSprite = Resources.Load<Sprite>("icons_ui/advanced_shop");
             shopButton.blackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market");
             shopButton.freeBlackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market_free");
+            Platform.FocusLayer(buttons.gameObject, rerollButton, EDirection.Right);
+            Platform.GamepadLayout(canvas, buttons, new Vector3(0f, -150f, 0f), Make.Obj("ControllerHints", canvas, false));
 
             // Popouts.
             Transform popouts = Make.Obj("PopoutContainer", canvas).transform;

@@ -53,6 +53,7 @@ namespace Play
             settings.languageSetting = Make.Obj("LanguageSetting", window);
             settings.languageFixedSetting = Make.Obj("LanguageFixedSetting", window);
             Make.Button("SaveSettingsButton", window, settings.SavePlayerSettings, "Save");
+            Platform.FocusLayer(settings.gameObject, null, EDirection.Down, settings.languageSetting.AddComponent<Button>(), settings.volumeMusicSlider);
 
             TooltipPauseMenu tooltip = Make.Add<TooltipPauseMenu>("TooltipPauseMenu", canvas);
             Make.Text("TooltipPauseMenuText", tooltip.transform);

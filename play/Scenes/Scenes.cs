@@ -23,6 +23,7 @@ namespace Play
             Runtime.RegisterScene(SceneControlManager.SKILLS_ID, "SkillsScene", SkillsScene.Create);
             Runtime.RegisterScene(SceneControlManager.CLAN_ID, "ClanScene", ClanScene.Create);
             Runtime.RegisterScene(SceneControlManager.PAUSE_ID, "PauseScene", PauseScene.Create);
+            Runtime.RegisterScene(SaveGameExampleScene.BUILD_INDEX, SaveGameExampleScene.NAME, SaveGameExampleScene.Create);
         }
     }
 }

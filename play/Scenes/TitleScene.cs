@@ -1,4 +1,5 @@
 using Platforms.Ui;
+using Rewired.Integration.UnityUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -44,9 +45,10 @@ namespace Play
             Build.Add<SelectableChangeManager>("SelectableChangeManager");
             Build.Add<CursorManager>("CursorManager");
 
-            Build.Add<EventSystem>("EventSystem");
+            Build.Add<EventSystem>("EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
 
             Transform canvas = Build.Add<Canvas>("Canvas").transform;
+            Platform.MobileCanvas(canvas);
             GameObject infoTooltip = Build.Obj("InfoTooltip", canvas);
             Build.Text("InfoTooltipText", infoTooltip.transform);
 

@@ -2,7 +2,8 @@ namespace RewiredConsts
 {
     /// <summary>
     /// The ids of the Rewired input actions the code names (the menu button is 2, the next and
-    /// previous hall 15 and 16).
+    /// previous hall 15 and 16; the UI actions are read by name by RewiredSelectable and the UI
+    /// input module).
     /// </summary>
     public static class Action
     {
@@ -13,5 +14,8 @@ namespace RewiredConsts
         public const int MouseHorizontal = 5;
         public const int MouseVertical = 6;
         public const int Options = 7;
+        public const int UIHorizontal = 8;
+        public const int UIVertical = 9;
+        public const int UISubmit = 10;
     }
 }

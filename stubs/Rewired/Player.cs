@@ -1,6 +1,6 @@
 // Stand-in for Rewired's input API: Player, whose actions are read by id or by name. An action
 // pressed by ReInput.PressAction is down (and held) for one frame and up the frame after; a
-// pressed action's axis reads 1 while it is held.
+// pressed action's axis reads its pressed value (1, or -1 for the negative side) while it is held.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -68,12 +68,26 @@ namespace Rewired
 
         public float GetAxis(int actionId)
         {
-            return GetButton(actionId) ? 1f : 0f;
+            foreach (ActionPress press in _down)
+            {
+                if (press.Id == actionId)
+                {
+                    return press.Value;
+                }
+            }
+            return 0f;
         }
 
         public float GetAxis(string actionName)
         {
-            return GetButton(actionName) ? 1f : 0f;
+            foreach (ActionPress press in _down)
+            {
+                if (string.Equals(press.Name, actionName, StringComparison.Ordinal))
+                {
+                    return press.Value;
+                }
+            }
+            return 0f;
         }
 
         public Vector2 GetAxis2D(int xAxisActionId, int yAxisActionId)
@@ -90,9 +104,9 @@ namespace Rewired
             }
         }
 
-        internal void QueuePress(int actionId, string actionName)
+        internal void QueuePress(int actionId, string actionName, float value)
         {
-            _queued.Add(new ActionPress(actionId, actionName));
+            _queued.Add(new ActionPress(actionId, actionName, value));
         }
 
         internal void BeginFrame()
@@ -148,11 +162,13 @@ namespace Rewired
         {
             public readonly int Id;
             public readonly string Name;
+            public readonly float Value;
 
-            public ActionPress(int id, string name)
+            public ActionPress(int id, string name, float value)
             {
                 Id = id;
                 Name = name;
+                Value = value;
             }
         }
 

@@ -61,9 +61,9 @@ namespace Rewired
         }
 
         // Presses an action of player 0 for the next frame, from the joystick.
-        internal static void PressAction(int actionId, string actionName)
+        internal static void PressAction(int actionId, string actionName, float value)
         {
-            s_players.GetPlayer(0).QueuePress(actionId, actionName);
+            s_players.GetPlayer(0).QueuePress(actionId, actionName, value);
             s_joystick.QueuePress();
             s_queuedLastActive = s_joystick;
         }

@@ -338,6 +338,15 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
+        public delegate void WillRenderCanvases();
+
+        // Raised once a frame, after LateUpdate, before the canvases would be drawn.
+        public static event WillRenderCanvases willRenderCanvases;
+
+        internal static void RaiseWillRenderCanvases() => willRenderCanvases?.Invoke();
+
+        internal static void ClearListeners() => willRenderCanvases = null;
+
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;

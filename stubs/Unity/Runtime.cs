@@ -48,6 +48,9 @@ namespace StandIn
             Input.s_up.Clear();
             DG.Tweening.DOTween.KillAll();
             Rewired.ReInput.Reset();
+            Canvas.ClearListeners();
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Screen.SetResolution(1920, 1080, true);
             UnityEngine.EventSystems.EventSystem.current = null;
             UnityEngine.UI.Selectable.ForgetAll();
             Steamworks.SteamAPI.Reset();
@@ -246,6 +249,7 @@ namespace StandIn
             Coroutines.Step(Coroutines.Phase.Update);
             DG.Tweening.DOTween.Step();
             Life.Broadcast("LateUpdate");
+            Canvas.RaiseWillRenderCanvases();
             Coroutines.Step(Coroutines.Phase.EndOfFrame);
             Life.ProcessDestroys();
             Input.EndFrame();
@@ -267,8 +271,16 @@ namespace StandIn
             Rewired.ReInput.KeyboardPressed();
         }
 
-        // A Rewired action pressed on the joystick for one frame.
-        public static void PressAction(int actionId, string actionName) => Rewired.ReInput.PressAction(actionId, actionName);
+        // A Rewired action pressed on the joystick for one frame; an axis action reads value.
+        public static void PressAction(int actionId, string actionName, float value = 1f) => Rewired.ReInput.PressAction(actionId, actionName, value);
+
+        // The device the game runs on, as Application.platform and the screen report it; a reset
+        // goes back to a Linux desktop at 1920x1080.
+        public static void SetPlatform(RuntimePlatform platform, int width, int height)
+        {
+            Application.platform = platform;
+            Screen.SetResolution(width, height, true);
+        }
 
         // The player closes the game: the quit is asked for (unless the game already did), then
         // every live component gets OnApplicationQuit, as Unity does.

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Platforms;
+using Platforms.Handler;
+using Platforms.Ui;
+using Play;
+using Rewired;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlatformTests
+    {
+        private static string Text(string name) => GameSession.Find(name).GetComponent<TMP_Text>().text;
+
+        private static GameObject Selected => EventSystem.current.currentSelectedGameObject;
+
+        private static Joystick Pad => ReInput.players.GetPlayer(0).controllers.Joysticks[0];
+
+        // A run in the event scene, switched to the gamepad by a first press.
+        private static GameSession GamepadRun()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("press UIVertical");
+            session.Execute("wait 0.1");
+            return session;
+        }
+
+        private static GameSession StartOn(RuntimePlatform platform, int width, int height)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Games.NewDataDir());
+            GameSession session = new GameSession { Platform = platform, ScreenSize = new Vector2Int(width, height) };
+            session.Start();
+            session.Execute("wait 0.2");
+            return session;
+        }
+
+        [Fact]
+        public void TheMenuTakesTheFocusWithItsFirstUsableEntryAndGivesItBackWhenItCloses()
+        {
+            GameSession session = GamepadRun();
+            Assert.Equal("RerollButton", Selected.name);
+
+            session.Execute("press 2");
+            session.Execute("wait 0.2");
+            Assert.Equal("MusicSlider", Selected.name);
+            Assert.Contains("RerollButton [button, not interactable]", session.Execute("show Buttons"));
+            session.Execute("press UIVertical -1");
+            Assert.Equal("SoundSlider", Selected.name);
+            session.Execute("press UIVertical");
+            session.Execute("press UIVertical");
+            Assert.Contains("SaveSettingsButton [button] [selected]", session.Execute("show SettingsWindow"));
+
+            session.Execute("press 16");
+            session.Execute("wait 0.2");
+            Assert.False(SceneManager.GetSceneByBuildIndex(SceneControlManager.PAUSE_ID).isLoaded);
+            Assert.Contains("RerollButton [button] [selected]", session.Execute("show Buttons"));
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
+        public void TheGamepadMovesTheButtonsAndHidesTheNavigationBarAndTheMouseRestoresThem()
+        {
+            GameSession session = Games.StartRun();
+            Transform buttons = GameSession.Find("Buttons").transform;
+            RectTransform bar = (RectTransform)GameSession.Find("NavigationPanel").transform;
+            Vector3 mouseButtons = buttons.localPosition;
+            Vector2 mouseBar = bar.anchoredPosition;
+            Assert.Null(GameSession.Find("ControllerHints"));
+
+            session.Execute("press UIVertical");
+            session.Execute("wait 0.1");
+            Assert.Equal(mouseButtons + new Vector3(0f, -150f, 0f), buttons.localPosition);
+            Assert.NotNull(GameSession.Find("ControllerHints"));
+            Assert.True(bar.anchoredPosition.y < mouseBar.y - Screen.height / 2);
+            Assert.Null(GameSession.Find("MenuTab"));
+
+            session.Execute("key A");
+            session.Execute("wait 0.1");
+            Assert.Equal(mouseButtons, buttons.localPosition);
+            Assert.Null(GameSession.Find("ControllerHints"));
+            Assert.Equal(mouseBar, bar.anchoredPosition);
+            Assert.NotNull(GameSession.Find("MenuTab"));
+        }
+
+        [Fact]
+        public void ACriticalHitRumblesBothMotorsWithItsStrengthAndLeavingTheBattleStopsThem()
+        {
+            GameSession session = Games.Start();
+            foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs)
+            {
+                dwarf.GrantStatGrowth(new Dictionary<MainStat, int> { { MainStat.Stamina, 300 }, { MainStat.Strength, 300 }, { MainStat.Dexterity, 1000 } });
+            }
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            for (int i = 0; i < 60 && Pad.vibrations.Count == 0; i++)
+            {
+                session.Execute("wait 1");
+            }
+
+            Assert.Equal(new[] { 0, 1 }, Pad.vibrations.Take(2).Select(v => v.motorIndex));
+            Assert.All(Pad.vibrations, v => Assert.Equal((0.05f, 0.2f), (v.motorLevel, v.duration)));
+            int stops = Pad.vibrationStops;
+            SceneManager.LoadScene(SceneControlManager.EVENT_ID);
+            session.Execute("wait 0.1");
+            Assert.True(Pad.vibrationStops > stops);
+        }
+
+        [Fact]
+        public void BootKeepsTheHigherLocalScoreOnlineAndTheLeaderboardShowsIt()
+        {
+            string dir = Games.NewDataDir();
+            GameSession first = Games.Start(dir);
+            SaveDataManager.Instance.SaveHighscoreLocal(0, 420);
+            first.Quit();
+
+            GameSession session = Games.Start(dir);
+            session.Execute("wait 0.5");
+            Assert.Equal(420, SteamHandler.leaderboardEntryThresholds[0]);
+            Assert.Equal(10, SteamHandler.leaderboardEntryThresholds[1]);
+
+            SceneManager.LoadScene(SceneControlManager.CLAN_ID, LoadSceneMode.Additive);
+            session.Execute("wait 0.1");
+            Assert.Null(GameSession.Find("HighscoreText"));
+            session.Execute("click LeaderboardButton");
+            session.Execute("wait 0.1");
+            Assert.Null(GameSession.Find("ClanBanner"));
+            Assert.Contains("1.<indent=80>" + Environment.UserName + "<indent=350>420", Text("HighscoreText"));
+        }
+
+        [Fact]
+        public void TheSupporterPackIsOffUntilATestInstallsIt()
+        {
+            string dir = Games.NewDataDir();
+            GameSession first = Games.Start(dir);
+            Assert.False(MainManager.IS_PLAYTEST);
+            Assert.False(MainManager.Instance.IsBeardDLCEnabled());
+            Assert.False(MainManager.Instance.IsWyvernHatchlingDLCEnabled());
+            SaveDataManager.Instance.SaveProgress(true);
+            first.Quit();
+
+            // The saved clan loads without asking Steam, so the switch lands before the first ask.
+            GameSession session = Games.Start(dir);
+            Steam.SetDlcInstalled(4190650, true);
+            Assert.True(MainManager.Instance.IsBeardDLCEnabled());
+            Assert.True(MainManager.Instance.IsWyvernHatchlingDLCEnabled());
+            session.Execute("click ConfirmTutorialButton");
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        private class Metadata : IPlatformSaveGameMetadata
+        {
+            public string Description { get; set; }
+
+            public object PlatformSpecificMetadata => null;
+        }
+
+        private static MobileSaveGameConflictResolver.SaveGameEntry Entry(string description)
+        {
+            return new MobileSaveGameConflictResolver.SaveGameEntry { _metaData = new Metadata { Description = description } };
+        }
+
+        [Fact]
+        public void AnAndroidStartTouchesWithTheWideReferenceAndResolvesSaveConflictsOneByOne()
+        {
+            GameSession session = StartOn(RuntimePlatform.Android, 2400, 1080);
+            Assert.IsType<AndroidHandler>(MainManager.PlatformHandler);
+            Assert.Equal(Common.EControlScheme.Touch, MainManager.CurrentControlScheme);
+            Assert.Contains("Canvas [reference 1056x480]", session.Execute("show Canvas"));
+            Screen.SetResolution(1920, 1080, true);
+            session.Execute("wait 0.1");
+            Assert.Contains("Canvas [reference 960x440]", session.Execute("show Canvas"));
+
+            List<string> chosen = new List<string>();
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local: level 12"), Entry("cloud: level 14"), entry => chosen.Add(entry._metaData.Description));
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local: 3 raids"), Entry("cloud: 5 raids"), entry => chosen.Add(entry._metaData.Description));
+            session.Execute("wait 0.1");
+            Assert.Equal("cloud: level 14", Text("CloudSaveButtonDescription"));
+            session.Execute("click CloudSaveButton");
+            Assert.Equal("local: 3 raids", Text("LocalSaveButtonDescription"));
+            session.Execute("click LocalSaveButton");
+            Assert.Equal(new[] { "cloud: level 14", "local: 3 raids" }, chosen);
+            Assert.Null(GameSession.Find("SaveConflictDialog"));
+        }
+
+        [Fact]
+        public void TheSaveGameExampleKeepsTheStretchAndTurnOfItsTargetAcrossStarts()
+        {
+            string dir = Games.NewDataDir();
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            GameSession first = new GameSession { SaveGameExample = true };
+            first.Start();
+            first.Execute("key RightArrow");
+            first.Execute("key RightArrow");
+            first.Execute("key UpArrow");
+            Assert.Contains("Target [scale 3,2, turned 2]", first.Execute("show Target"));
+            first.Quit();
+
+            GameSession second = new GameSession { SaveGameExample = true };
+            second.Start();
+            Assert.Contains("Target [scale 3,2, turned 2]", second.Execute("show Target"));
+        }
+    }
+}
