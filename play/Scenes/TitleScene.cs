@@ -8,8 +8,9 @@ using UnityEngine.SceneManagement;
 namespace Play
 {
     /// <summary>
-    /// The title scene: the game's persistent managers, each on its own object, and the tutorial
-    /// popout with its confirm and decline buttons.
+    /// The title scene: the game's persistent managers, each on its own object, the tutorial
+    /// popout with its confirm and decline buttons, the clan button, and on the canvas the mobile
+    /// reference resolutions and the save conflict dialog.
     /// </summary>
     public static class TitleScene
     {
@@ -57,6 +58,9 @@ namespace Play
             Build.Text("TutorialText", popout.transform, "Play the tutorial?");
             Build.Button("ConfirmTutorialButton", popout.transform, popout.ConfirmTutorial, "Yes");
             Build.Button("DeclineTutorialButton", popout.transform, popout.DeclineTutorial, "No");
+
+            // The title's way to the clan hall (its leaderboard, skills and runes).
+            Build.Button("ClanButton", canvas, () => SceneControlManager.Instance.UnloadAndLoadScene(-1, SceneControlManager.CLAN_ID), "Clan");
         }
     }
 }

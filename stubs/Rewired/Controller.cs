@@ -1,5 +1,6 @@
 // Stand-in for Rewired's input API: the controllers (keyboard, mouse, one joystick) with their
-// any-button state per frame, and the joystick's vibration, recorded for tests to read.
+// any-button state per frame, and the joystick's vibration, recorded for tests to read and logged
+// as the pad would be felt.
 using System;
 using System.Collections.Generic;
 
@@ -132,11 +133,13 @@ namespace Rewired
                 return;
             }
             vibrations.Add(new VibrationRecord(motorIndex, Math.Clamp(motorLevel, 0f, 1f), duration));
+            UnityEngine.Debug.Log("Gamepad vibrates: " + vibrations[vibrations.Count - 1]);
         }
 
         public void StopVibration()
         {
             vibrationStops++;
+            UnityEngine.Debug.Log("Gamepad vibration stops");
         }
 
         internal void ClearVibrations()

@@ -90,10 +90,12 @@ namespace Game.Tests
             Assert.NotNull(GameSession.Find("MenuTab"));
         }
 
-        [Fact]
-        public void ACriticalHitRumblesBothMotorsWithItsStrengthAndLeavingTheBattleStopsThem()
+        // A battle of a clan that hits hard and nearly always critically, fought to its end or
+        // to the first rumble; settings are changed at the title first.
+        private static GameSession CriticalBattle(Action<SaveDataManager.PlayerSettings> settings = null)
         {
             GameSession session = Games.Start();
+            settings?.Invoke(SaveDataManager.Instance.playerSettings);
             foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs)
             {
                 dwarf.GrantStatGrowth(new Dictionary<MainStat, int> { { MainStat.Stamina, 300 }, { MainStat.Strength, 300 }, { MainStat.Dexterity, 1000 } });
@@ -101,10 +103,17 @@ namespace Game.Tests
             session.Execute("click DeclineTutorialButton");
             session.Execute("click BattleCardsTab");
             session.Execute("click BattleCard1");
-            for (int i = 0; i < 60 && Pad.vibrations.Count == 0; i++)
+            for (int i = 0; i < 60 && Pad.vibrations.Count == 0 && SceneManager.GetActiveScene().name == "BattleScene"; i++)
             {
                 session.Execute("wait 1");
             }
+            return session;
+        }
+
+        [Fact]
+        public void ACriticalHitRumblesBothMotorsWithItsStrengthAndLeavingTheBattleStopsThem()
+        {
+            GameSession session = CriticalBattle();
 
             Assert.Equal(new[] { 0, 1 }, Pad.vibrations.Take(2).Select(v => v.motorIndex));
             Assert.All(Pad.vibrations, v => Assert.Equal((0.05f, 0.2f), (v.motorLevel, v.duration)));
@@ -112,6 +121,29 @@ namespace Game.Tests
             SceneManager.LoadScene(SceneControlManager.EVENT_ID);
             session.Execute("wait 0.1");
             Assert.True(Pad.vibrationStops > stops);
+        }
+
+        [Fact]
+        public void RumbleIsOffWithTheSettingOffOrTheManualCamera()
+        {
+            CriticalBattle(settings => settings.controllerRumble = "off");
+            Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
+            Assert.Empty(Pad.vibrations);
+
+            CriticalBattle(settings => settings.cameraMode = "manual");
+            Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
+            Assert.Empty(Pad.vibrations);
+        }
+
+        [Fact]
+        public void WithTheMouseALayerSelectsNoFirstButtonAndTheButtonsBelowTheMenuStayClickable()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("wait 0.2");
+            Assert.Null(Selected);
+            session.Execute("click MenuTab");
+            session.Execute("wait 0.2");
+            Assert.Contains("RerollButton [button]\n", session.Execute("show Buttons").Replace("\r", ""));
         }
 
         [Fact]
@@ -189,6 +221,26 @@ namespace Game.Tests
             session.Execute("click LocalSaveButton");
             Assert.Equal(new[] { "cloud: level 14", "local: 3 raids" }, chosen);
             Assert.Null(GameSession.Find("SaveConflictDialog"));
+        }
+
+        [Fact]
+        public void APhoneOfFourToThreeKeepsTheDefaultReferenceAndItsTouchHidesTheBarAndShowsTheSystemLeaderboard()
+        {
+            GameSession session = StartOn(RuntimePlatform.IPhonePlayer, 1024, 768);
+            Assert.IsType<IosHandler>(MainManager.PlatformHandler);
+            Assert.Contains("Canvas [reference 960x540]", session.Execute("show Canvas"));
+
+            session.Execute("click ClanButton");
+            session.Execute("wait 0.1");
+            Assert.Contains("log: The leaderboard is shown by the system's game service.", session.Execute("click LeaderboardButton"));
+            Assert.Null(GameSession.Find("HighscorePanel"));
+
+            session.Execute("click DeclineTutorialButton");
+            Assert.Contains("NavigationPanel [transparent]", session.Execute("show EventCanvas"));
+
+            GameSession desktop = StartOn(RuntimePlatform.LinuxPlayer, 2400, 1080);
+            Assert.Contains("Canvas [reference 960x540]", desktop.Execute("show Canvas"));
+            Assert.Equal(Common.EControlScheme.Mouse, MainManager.CurrentControlScheme);
         }
 
         [Fact]
