@@ -86,7 +86,7 @@ namespace Play
             shopButton.advancedShopSprite = Resources.Load<Sprite>("icons_ui/advanced_shop");
             shopButton.blackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market");
             shopButton.freeBlackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market_free");
-            Platform.FocusLayer(buttons.gameObject, rerollButton, EDirection.Right);
+            Platform.FocusLayer(buttons.gameObject, rerollButton, EDirection.Down);
             Platform.GamepadLayout(canvas, buttons, new Vector3(0f, -150f, 0f), Make.Obj("ControllerHints", canvas, false));
 
             // Popouts.

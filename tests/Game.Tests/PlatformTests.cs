@@ -24,15 +24,6 @@ namespace Game.Tests
 
         private static Joystick Pad => ReInput.players.GetPlayer(0).controllers.Joysticks[0];
 
-        // A run in the event scene, switched to the gamepad by a first press.
-        private static GameSession GamepadRun()
-        {
-            GameSession session = Games.StartRun();
-            session.Execute("press UIVertical");
-            session.Execute("wait 0.1");
-            return session;
-        }
-
         private static GameSession StartOn(RuntimePlatform platform, int width, int height)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", Games.NewDataDir());
@@ -45,8 +36,16 @@ namespace Game.Tests
         [Fact]
         public void TheMenuTakesTheFocusWithItsFirstUsableEntryAndGivesItBackWhenItCloses()
         {
-            GameSession session = GamepadRun();
+            GameSession session = Games.Start();
+            MainManager.Instance.blackMarketMode = MainManager.BlackMarketMode.Free;
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("press UIVertical");
+            session.Execute("wait 0.1");
             Assert.Equal("RerollButton", Selected.name);
+            session.Execute("press UIVertical -1");
+            session.Execute("press UIVertical -1");
+            session.Execute("press UIVertical");
+            Assert.Equal("ShopButton", Selected.name);
 
             session.Execute("press 2");
             session.Execute("wait 0.2");
@@ -61,7 +60,7 @@ namespace Game.Tests
             session.Execute("press 16");
             session.Execute("wait 0.2");
             Assert.False(SceneManager.GetSceneByBuildIndex(SceneControlManager.PAUSE_ID).isLoaded);
-            Assert.Contains("RerollButton [button] [selected]", session.Execute("show Buttons"));
+            Assert.Contains("black_market_free] [button] [selected]", session.Execute("show Buttons"));
             Assert.Empty(Runtime.Exceptions);
         }
 
