@@ -307,7 +307,7 @@ namespace Play
             CanvasScaler scaler = go.GetComponent<CanvasScaler>();
             if (scaler != null)
             {
-                line.Append(" [reference " + scaler.referenceResolution.x + "x" + scaler.referenceResolution.y + "]");
+                line.Append(" [reference " + scaler.referenceResolution.x.ToString(CultureInfo.InvariantCulture) + "x" + scaler.referenceResolution.y.ToString(CultureInfo.InvariantCulture) + "]");
             }
             CanvasGroup group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha == 0f)
@@ -323,7 +323,7 @@ namespace Play
             float turn = go.transform.localRotation.eulerAngles.z;
             if (scale != Vector3.one || Mathf.Abs(turn) > 0.001f)
             {
-                line.Append(" [scale " + scale.x.ToString("0.##", CultureInfo.InvariantCulture) + "," + scale.y.ToString("0.##", CultureInfo.InvariantCulture)
+                line.Append(" [scale " + scale.x.ToString("0.##", CultureInfo.InvariantCulture) + "x" + scale.y.ToString("0.##", CultureInfo.InvariantCulture)
                     + ", turned " + turn.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             }
             output.AppendLine(line.ToString());

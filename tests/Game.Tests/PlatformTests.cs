@@ -223,6 +223,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ConflictsRaisedBeforeTheGameHasStartedWaitForItInTheirOrder()
+        {
+            GameSession session = StartOn(RuntimePlatform.Android, 2400, 1080);
+            MainManager.Instance.gameHasStarted = false;
+            List<string> chosen = new List<string>();
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local 1"), Entry("cloud 1"), entry => chosen.Add(entry._metaData.Description));
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local 2"), Entry("cloud 2"), entry => chosen.Add(entry._metaData.Description));
+            session.Execute("wait 0.3");
+            Assert.Null(GameSession.Find("SaveConflictDialog"));
+
+            MainManager.Instance.gameHasStarted = true;
+            session.Execute("wait 0.2");
+            session.Execute("click LocalSaveButton");
+            session.Execute("click LocalSaveButton");
+            Assert.Equal(new[] { "local 1", "local 2" }, chosen);
+        }
+
+        [Fact]
         public void APhoneOfFourToThreeKeepsTheDefaultReferenceAndItsTouchHidesTheBarAndShowsTheSystemLeaderboard()
         {
             GameSession session = StartOn(RuntimePlatform.IPhonePlayer, 1024, 768);
@@ -252,12 +270,12 @@ namespace Game.Tests
             first.Execute("key RightArrow");
             first.Execute("key RightArrow");
             first.Execute("key UpArrow");
-            Assert.Contains("Target [scale 3,2, turned 2]", first.Execute("show Target"));
+            Assert.Contains("Target [scale 3x2, turned 2]", first.Execute("show Target"));
             first.Quit();
 
             GameSession second = new GameSession { SaveGameExample = true };
             second.Start();
-            Assert.Contains("Target [scale 3,2, turned 2]", second.Execute("show Target"));
+            Assert.Contains("Target [scale 3x2, turned 2]", second.Execute("show Target"));
         }
     }
 }
