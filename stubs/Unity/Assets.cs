@@ -76,6 +76,11 @@ namespace UnityEngine
                 {
                     placeholder = (Object)Activator.CreateInstance(systemTypeInstance, true);
                     placeholder.name = path;
+                    if (placeholder is Sprite sprite)
+                    {
+                        // A sprite's texture is the image file it was cut from.
+                        sprite.texture.name = path;
+                    }
                     s_placeholders[(path, systemTypeInstance)] = placeholder;
                 }
                 return placeholder;

@@ -31,6 +31,7 @@ namespace Game.Tests
         // dwarf's stats in the shape TeamManager reports them, then the result scene.
         private static void EndBattle(GameSession session, bool won, List<Item> loot, params int[] fallen)
         {
+            Main.ResetMythrilLoot();
             Main.lastBattleTime = 40f;
             Main.IndicateBattleOver();
             int exp = 0;
@@ -100,7 +101,244 @@ namespace Game.Tests
             Assert.StartsWith("<color=green>", Text("HintText"));
             session.Execute("key H");
             Assert.Contains("damage dealt:<indent=150>300", Text("HintText"));
+            Assert.False(SaveDataManager.Instance.globalData.cheatDetected);
             Assert.Empty(Runtime.Exceptions);
+        }
+    
+        private static Item Loot(string title, string rarity) => ItemHelpers.Instance.GetItem(title, rarity, true);
+
+        [Fact]
+        public void GoldOrePaysForEachLevelPassedAndTheLevelUpGrowsTheStats()
+        {
+            GameSession session = PickBattle();
+            Dwarf first = Main.playerDwarfs[0];
+            Item goldOre = ArtifactDatabase.Instance.GetArtifact("Gold Ore", "normal", true);
+            first.GiveItem(goldOre);
+            first.GainExp(9);
+            int staminaGrowth = first.statsGrowth[MainStat.Stamina];
+            int bounty = Main.enemyOrcs.Sum(orc => orc.bounty);
+
+            EndBattle(session, true, new List<Item>());
+
+            int levelUps = (int)Main.battleStats[first.id]["levelUps"];
+            Assert.True(levelUps >= 1);
+            int oreGold = Enumerable.Range(first.level - levelUps, levelUps).Sum(level => level * goldOre.specialStats["lvlUpGoldPerLvl"]);
+            Assert.Equal(bounty + oreGold, Main.GetGoldIncreaseFromBattle());
+            Assert.Equal(staminaGrowth + levelUps, first.statsGrowth[MainStat.Stamina]);
+            Assert.True(Shown("LevelUpEffect"));
+            Assert.False(SaveDataManager.Instance.globalData.cheatDetected);
+        }
+
+        [Fact]
+        public void APhoenixFeatherRevivesAndOnlyUnrevivedSurvivorsGrowTheirArtifacts()
+        {
+            GameSession session = PickBattle();
+            Dwarf revived = Main.playerDwarfs[0];
+            Dwarf survivor = Main.playerDwarfs[1];
+            revived.GiveItem(ArtifactDatabase.Instance.GetArtifact("Phoenix Feather", "normal", true));
+            revived.GiveItem(ArtifactDatabase.Instance.GetArtifact("Arkenstone", "normal", true));
+            survivor.GiveItem(ArtifactDatabase.Instance.GetArtifact("Arkenstone", "normal", true));
+
+            EndBattle(session, true, new List<Item>(), revived.id);
+
+            Assert.True(revived.wasRevived);
+            Assert.Equal(2, DwarfHelpers.Instance.GetArtifact(revived, "Phoenix Feather").statModifiers["remainingUses"]);
+            Assert.Equal(Color.green, GameSession.Find(revived.name).transform.Find("DwarfBody/Body").GetComponent<UnityEngine.UI.Image>().color);
+            Assert.Contains("[sprite Sprites/Items/phoenix_feather]", session.Execute("show " + revived.name));
+            MainStat attribute = survivor.GetMainAttributes().First();
+            Assert.Equal(1, DwarfHelpers.Instance.GetArtifact(survivor, "Arkenstone").stats[attribute]);
+            Assert.Equal(0, DwarfHelpers.Instance.GetArtifact(revived, "Arkenstone").stats[attribute]);
+        }
+
+        [Fact]
+        public void ADwarfChangedBehindItsChecksumIsReportedAsCheating()
+        {
+            GameSession session = PickBattle();
+            Main.playerDwarfs[0].level = 50;
+
+            EndBattle(session, true, new List<Item>());
+
+            Assert.True(SaveDataManager.Instance.globalData.cheatDetected);
+        }
+
+        [Fact]
+        public void AWipeInLootModeCostsTenLevelsAndTheFallenShowTheirCauseOfDeath()
+        {
+            GameSession session = Games.Start();
+            SaveDataManager.Instance.playerSettings.mode = Mode.Loot;
+            Main.level = 14;
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            Dwarf first = Main.playerDwarfs[0];
+
+            EndBattle(session, false, new List<Item>(), Main.playerDwarfs.Select(dwarf => dwarf.id).ToArray());
+            session.Execute("hover " + first.name);
+            string tooltip = Text("TooltipStatsText");
+            Assert.Contains("fallen (2:05)", tooltip);
+            Assert.Contains("Slain by an orc axe", tooltip);
+            Assert.Equal(Color.red, GameSession.Find(first.name).transform.Find("DwarfBody/Body").GetComponent<UnityEngine.UI.Image>().color);
+
+            session.Execute("click ButtonExitResults");
+            session.Execute("wait 0.1");
+            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(4, (int)Main.level);
+            Assert.Equal(2, Main.playerDwarfs.Count);
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
+        public void InDeathModeTheFallenLeaveTheClanAndAFullWipeEndsTheRunAtTheTitle()
+        {
+            GameSession session = Games.Start();
+            SaveDataManager.Instance.playerSettings.mode = Mode.Death;
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            Dwarf fallen = Main.playerDwarfs[0];
+            EndBattle(session, true, new List<Item>(), fallen.id);
+            session.Execute("click ButtonExitResults");
+            session.Execute("wait 0.1");
+            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(fallen, Main.playerDwarfs);
+
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            EndBattle(session, false, new List<Item>(), Main.playerDwarfs[0].id);
+            Assert.Contains("gems in total", Text("HintText"));
+            session.Execute("key RightArrow");
+            session.Execute("wait 0.1");
+            Assert.Equal("TitleScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void LootIsShownWithItsRarityCollectedByClickAndTheRestDisassembledIntoOre()
+        {
+            GameSession session = PickBattle();
+            SaveDataManager.Instance.globalData.unlockedHalls.Add("forge");
+            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare"), Loot("Iron Axe", "epic") });
+            int value = ItemHelpers.Instance.GetItemSellValue(Main.loot[1]);
+            Assert.Contains("[sprite misc/item_slot_rare]", session.Execute("show LootLayout"));
+
+            session.Execute("hover Iron Axe");
+            Assert.Contains("Iron Axe", Text("TooltipItemTitle"));
+            session.Execute("click Iron Axe");
+            session.Execute("wait 0.1");
+            Assert.Equal("rare", Assert.Single(Main.playerItems).rarity);
+            Assert.Contains("value: " + value, Text("LootText"));
+
+            session.Execute("click ButtonDisassembleAllResults");
+            session.Execute("wait 0.1");
+            Assert.Empty(Main.loot);
+            Assert.True(Main.lootMythril["epic"] >= 1);
+            Assert.Equal("x" + Main.lootMythril["epic"], GameSession.Find("MythrilEpic").GetComponentInChildren<TMP_Text>().text);
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
+        public void SellAllPaysTheValueAndTheButtonsHideWithoutLootOrForge()
+        {
+            GameSession session = PickBattle();
+            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+            double gold = Main.GetCurrentGold();
+            int value = Main.GetLootValue();
+            Assert.False(Shown("ButtonDisassembleAllResults"));
+            session.Execute("click ButtonSellAllResults");
+            Assert.Equal(gold + value, Main.GetCurrentGold());
+            Assert.Empty(Main.loot);
+            Assert.Contains("value: 0", Text("LootText"));
+
+            session.Execute("click ButtonExitResults");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            EndBattle(session, true, new List<Item>());
+            Assert.Equal("no loot", Text("LootText"));
+            Assert.False(Shown("ButtonSellAllResults"));
+        }
+
+        [Fact]
+        public void ARetreatIsNamedAsSuchAndARaidThatPaidGoldAddsItsPotion()
+        {
+            GameSession session = PickBattle();
+            EndBattle(session, false, new List<Item>());
+            Assert.Equal("battle retreat", Text("LootText"));
+
+            session.Execute("click ButtonExitResults");
+            Main.battleType = MainManager.BattleType.RaidTroll;
+            EndBattle(session, true, new List<Item>());
+            Assert.Equal("Potion of Traits", Assert.Single(Main.loot).title);
+            Assert.True(Shown("Potion of Traits"));
+        }
+
+        [Fact]
+        public void CollectingWithAFullInventorySendsTheItemToStorageWithAMessage()
+        {
+            GameSession session = PickBattle();
+            for (int i = 0; i < MainManager.maxInventorySpace; i++)
+            {
+                Main.playerItems.Add(Loot("Iron Axe", "normal"));
+            }
+            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+
+            Assert.Contains("INFO_MESSAGE_ITEM_SENT_TO_STORAGE", session.Execute("click Iron Axe"));
+            Assert.Equal("rare", Assert.Single(Main.storageItems).rarity);
+        }
+
+        [Fact]
+        public void LeavingBanksOreAndLootIntoTheEventSceneAndANewStartComesBackToIt()
+        {
+            string dataDir = Games.NewDataDir();
+            GameSession session = PickBattle(dataDir);
+            int normalOre = Main.mythrilAmount["normal"];
+            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+            Main.lootMythril["normal"] = 3;
+            double gold = Main.GetCurrentGold();
+
+            session.Execute("click ButtonExitResults");
+            session.Execute("wait 0.1");
+            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
+            Assert.Equal(normalOre + 3, Main.mythrilAmount["normal"]);
+            session.Quit();
+
+            Games.Start(dataDir);
+            Assert.Equal("Iron Axe", Assert.Single(MainManager.Instance.playerItems).title);
+            Assert.Equal(normalOre + 3, MainManager.Instance.mythrilAmount["normal"]);
+            Assert.Equal(gold, MainManager.Instance.GetCurrentGold());
+            Assert.Equal(2, (int)MainManager.Instance.level);
+        }
+
+        [Fact]
+        public void TheOkButtonLeavesOutsideTheGuideAndEscapeOpensThePauseOnce()
+        {
+            GameSession session = PickBattle();
+            EndBattle(session, true, new List<Item>());
+            session.Execute("key Escape");
+            session.Execute("key Escape");
+            Assert.Equal(2, Runtime.LoadedScenes().Count(scene => scene.name == "PauseScene" || scene.name == "ResultScene"));
+
+            session.Execute("click OkButton");
+            session.Execute("wait 0.1");
+            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void InTheGuideCollectingAnItemFinishesIt()
+        {
+            GameSession session = Games.StartNewClan();
+            foreach (string click in new[] { "ItemCard1", "RerollButton", "RecruitCardsTab", "RecruitCard1", "BattleCardsTab", "BattleCard1" })
+            {
+                session.Execute("click " + click);
+            }
+            Assert.Equal(7, Main.tutorialNumber);
+            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+            Assert.True(Shown("TutorialInfoPanel"));
+            session.Execute("click OkButton");
+            Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
+
+            session.Execute("click Iron Axe");
+            Assert.False(Main.IsTutorial());
+            Assert.False(Shown("TutorialInfoPanel"));
+            Assert.Equal("off", SaveDataManager.Instance.playerSettings.showTutorial);
         }
     }
 }
