@@ -151,6 +151,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryTenthLevelTheGemRewardShowsInItsIndicatorAndTheHint()
+        {
+            GameSession session = Games.Start();
+            Main.level = 10;
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+
+            EndBattle(session, true, new List<Item>());
+
+            // Level 11 pays 5 gems, doubled in Glory mode.
+            Assert.Equal("x10", Text("GemsRewardText"));
+            Assert.Contains(">10</color> gems", Text("HintText"));
+        }
+
+        [Fact]
         public void ADwarfChangedBehindItsChecksumIsReportedAsCheating()
         {
             GameSession session = PickBattle();
