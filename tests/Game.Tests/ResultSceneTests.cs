@@ -27,6 +27,33 @@ namespace Game.Tests
             return session;
         }
 
+        private static Item Loot(string title, string rarity) => ItemHelpers.Instance.GetItem(title, rarity, true);
+
+        private static readonly Dictionary<MainStat, int> Strong = new Dictionary<MainStat, int> { { MainStat.Stamina, 100 }, { MainStat.Strength, 40 }, { MainStat.Dexterity, 40 } };
+
+        private static readonly Dictionary<MainStat, int> Weak = new Dictionary<MainStat, int> { { MainStat.Stamina, -19 }, { MainStat.Strength, -4 }, { MainStat.Dexterity, -4 }, { MainStat.Intelligence, -4 } };
+
+        // The first battle card fought out to the result scene, the dwarves grown stronger or
+        // weaker first; carried gives the card's first orcs these loot items.
+        private static void Fight(GameSession session, Dictionary<MainStat, int> growth, params Item[] carried)
+        {
+            foreach (Dwarf dwarf in Main.playerDwarfs)
+            {
+                dwarf.GrantStatGrowth(growth);
+            }
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            for (int i = 0; i < carried.Length; i++)
+            {
+                Main.enemyOrcs[i].lootItem = carried[i];
+            }
+            for (int second = 0; second < 300 && SceneManager.GetActiveScene().name != "ResultScene"; second++)
+            {
+                session.Execute("wait 1");
+            }
+            Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
+        }
+
         // What BattleManager.EndBattle leaves in MainManager for the picked battle, with each
         // dwarf's stats in the shape TeamManager reports them, then the result scene.
         private static void EndBattle(GameSession session, bool won, List<Item> loot, params int[] fallen)
@@ -73,39 +100,35 @@ namespace Game.Tests
         [Fact]
         public void AfterAWonBattleEachDwarfGainsExpAndItsPanelBarsAndTooltipsTellTheBattle()
         {
-            GameSession session = PickBattle();
+            GameSession session = Games.StartRun();
+            List<Dwarf> before = Main.playerDwarfs.Select(dwarf => new Dwarf(dwarf)).ToList();
+
+            Fight(session, Strong);
+
+            Assert.True(Main.totalBattleStats["exp"] > 0);
+            foreach (Dwarf dwarf in Main.playerDwarfs)
+            {
+                Dwarf expected = before.Single(other => other.id == dwarf.id);
+                int levelUps = expected.GainExp((int)Main.totalBattleStats["exp"]);
+                Assert.Equal((expected.level, expected.exp), (dwarf.level, dwarf.exp));
+                session.Execute("hover " + dwarf.name);
+                Assert.Contains(dwarf.name, Text("TooltipStatsText"));
+                Assert.Contains("level: " + dwarf.level + " (+" + levelUps + ")", Text("TooltipStatsText"));
+            }
+
             Dwarf first = Main.playerDwarfs[0];
-            int levelBefore = first.level;
-            int exp = Main.GetNextBattleExp();
-            int bounty = Main.enemyOrcs.Sum(orc => orc.bounty);
-
-            EndBattle(session, true, new List<Item>());
-
-            Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
-            Assert.True(first.level > levelBefore || first.exp > 0);
-            Assert.Equal(first.level - levelBefore, (int)Main.battleStats[first.id]["levelUps"]);
-            Assert.Contains("x" + bounty, Text("GoldRewardText"));
-
-            session.Execute("hover " + first.name);
-            string tooltip = Text("TooltipStatsText");
-            Assert.Contains(first.name, tooltip);
-            Assert.Contains("level: " + first.level, tooltip);
-            Assert.Contains("kills", tooltip);
-
-            // The second dwarf dealt 200 of the battle's 300 damage.
-            Dwarf second = Main.playerDwarfs[1];
-            Assert.Equal(2f / 3f, GameSession.Find(second.name + " damageDealt").transform.Find("Bar").localScale.x, 3);
-            session.Execute("hover " + second.name + " damageDealt");
-            Assert.Contains("basic attack:<indent=150>150", Text("TooltipStatsText"));
+            double share = Main.battleStats[first.id]["damageDealt"] / Main.totalBattleStats["damageDealt"];
+            Assert.Equal(share, GameSession.Find(first.name + " damageDealt").transform.Find("Bar").localScale.x, 3);
+            session.Execute("hover " + first.name + " damageDealt");
+            Assert.StartsWith("<size=110%><color=#ffff00ff>damage: ", Text("TooltipStatsText"));
+            Assert.Equal("x" + Main.GetGoldIncreaseFromBattle(), Text("GoldRewardText"));
 
             Assert.StartsWith("<color=green>", Text("HintText"));
             session.Execute("key H");
-            Assert.Contains("damage dealt:<indent=150>300", Text("HintText"));
+            Assert.Contains("damage dealt:<indent=150>" + Main.totalBattleStats["damageDealt"].ToString("0"), Text("HintText"));
             Assert.False(SaveDataManager.Instance.globalData.cheatDetected);
             Assert.Empty(Runtime.Exceptions);
         }
-    
-        private static Item Loot(string title, string rarity) => ItemHelpers.Instance.GetItem(title, rarity, true);
 
         [Fact]
         public void GoldOrePaysForEachLevelPassedAndTheLevelUpGrowsTheStats()
@@ -184,15 +207,14 @@ namespace Game.Tests
             SaveDataManager.Instance.playerSettings.mode = Mode.Loot;
             Main.level = 14;
             session.Execute("click DeclineTutorialButton");
-            session.Execute("click BattleCardsTab");
-            session.Execute("click BattleCard1");
-            Dwarf first = Main.playerDwarfs[0];
 
-            EndBattle(session, false, new List<Item>(), Main.playerDwarfs.Select(dwarf => dwarf.id).ToArray());
+            Fight(session, Weak);
+
+            Dwarf first = Main.playerDwarfs[0];
+            Assert.True(first.hasFallen);
             session.Execute("hover " + first.name);
-            string tooltip = Text("TooltipStatsText");
-            Assert.Contains("fallen (2:05)", tooltip);
-            Assert.Contains("Slain by an orc axe", tooltip);
+            Assert.Contains("fallen (", Text("TooltipStatsText"));
+            Assert.Contains("CAUSE_OF_DEATH:</color>\n" + Main.battleDeaths[first.id]["causeOfDeath"], Text("TooltipStatsText"));
             Assert.Equal(Color.red, GameSession.Find(first.name).transform.Find("DwarfBody/Body").GetComponent<UnityEngine.UI.Image>().color);
 
             session.Execute("click ButtonExitResults");
@@ -230,24 +252,25 @@ namespace Game.Tests
         [Fact]
         public void LootIsShownWithItsRarityCollectedByClickAndTheRestDisassembledIntoOre()
         {
-            GameSession session = PickBattle();
+            GameSession session = Games.StartRun();
             SaveDataManager.Instance.globalData.unlockedHalls.Add("forge");
-            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare"), Loot("Iron Axe", "epic") });
-            int value = ItemHelpers.Instance.GetItemSellValue(Main.loot[1]);
-            Assert.Contains("[sprite misc/item_slot_rare]", session.Execute("show LootLayout"));
 
+            Fight(session, Strong, Loot("Iron Axe", "rare"), Loot("Iron Axe", "epic"));
+
+            Assert.Contains("[sprite misc/item_slot_rare]", session.Execute("show LootLayout"));
             session.Execute("hover Iron Axe");
             Assert.Contains("Iron Axe", Text("TooltipItemTitle"));
             session.Execute("click Iron Axe");
             session.Execute("wait 0.1");
-            Assert.Equal("rare", Assert.Single(Main.playerItems).rarity);
-            Assert.Contains("value: " + value, Text("LootText"));
+            Item taken = Assert.Single(Main.playerItems);
+            Assert.Equal("loot (<color=yellow>value: " + Main.GetLootValue() + "</color>)", Text("LootText"));
 
             session.Execute("click ButtonDisassembleAllResults");
             session.Execute("wait 0.1");
             Assert.Empty(Main.loot);
-            Assert.True(Main.lootMythril["epic"] >= 1);
-            Assert.Equal("x" + Main.lootMythril["epic"], GameSession.Find("MythrilEpic").GetComponentInChildren<TMP_Text>().text);
+            string other = taken.rarity == "rare" ? "epic" : "rare";
+            string panel = "Mythril" + char.ToUpper(other[0]) + other.Substring(1);
+            Assert.Equal("x" + Main.lootMythril[other], GameSession.Find(panel).GetComponentInChildren<TMP_Text>().text);
             Assert.Empty(Runtime.Exceptions);
         }
 
@@ -304,23 +327,28 @@ namespace Game.Tests
         public void LeavingBanksOreAndLootIntoTheEventSceneAndANewStartComesBackToIt()
         {
             string dataDir = Games.NewDataDir();
-            GameSession session = PickBattle(dataDir);
-            int normalOre = Main.mythrilAmount["normal"];
-            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
-            Main.lootMythril["normal"] = 3;
-            double gold = Main.GetCurrentGold();
+            GameSession session = Games.StartRun(dataDir);
+            SaveDataManager.Instance.globalData.unlockedHalls.Add("forge");
+            int rareOre = Main.mythrilAmount["rare"];
+            Fight(session, Strong, Loot("Iron Axe", "rare"), Loot("Iron Axe", "rare"));
+            int level = Main.level;
 
+            session.Execute("click Iron Axe");
+            session.Execute("click ButtonDisassembleAllResults");
+            int ore = Main.lootMythril["rare"];
             session.Execute("click ButtonExitResults");
             session.Execute("wait 0.1");
             Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
-            Assert.Equal(normalOre + 3, Main.mythrilAmount["normal"]);
+            Assert.Equal(rareOre + ore, Main.mythrilAmount["rare"]);
+            double gold = Main.GetCurrentGold();
+            Assert.Contains(gold.ToString(), Text("GoldText"));
             session.Quit();
 
             Games.Start(dataDir);
             Assert.Equal("Iron Axe", Assert.Single(MainManager.Instance.playerItems).title);
-            Assert.Equal(normalOre + 3, MainManager.Instance.mythrilAmount["normal"]);
+            Assert.Equal(rareOre + ore, MainManager.Instance.mythrilAmount["rare"]);
             Assert.Equal(gold, MainManager.Instance.GetCurrentGold());
-            Assert.Equal(2, (int)MainManager.Instance.level);
+            Assert.Equal(level, (int)MainManager.Instance.level);
         }
 
         [Fact]
@@ -341,12 +369,12 @@ namespace Game.Tests
         public void InTheGuideCollectingAnItemFinishesIt()
         {
             GameSession session = Games.StartNewClan();
-            foreach (string click in new[] { "ItemCard1", "RerollButton", "RecruitCardsTab", "RecruitCard1", "BattleCardsTab", "BattleCard1" })
+            foreach (string click in new[] { "ItemCard1", "RerollButton", "RecruitCardsTab", "RecruitCard1" })
             {
                 session.Execute("click " + click);
             }
+            Fight(session, Strong, Loot("Iron Axe", "rare"));
             Assert.Equal(7, Main.tutorialNumber);
-            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
             Assert.True(Shown("TutorialInfoPanel"));
             session.Execute("click OkButton");
             Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
