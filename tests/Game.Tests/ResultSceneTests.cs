@@ -205,7 +205,7 @@ namespace Game.Tests
         {
             GameSession session = Games.Start();
             SaveDataManager.Instance.playerSettings.mode = Mode.Loot;
-            Main.level = 14;
+            Main.level = 30;
             session.Execute("click DeclineTutorialButton");
 
             Fight(session, Weak);
@@ -220,7 +220,7 @@ namespace Game.Tests
             session.Execute("click ButtonExitResults");
             session.Execute("wait 0.1");
             Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
-            Assert.Equal(4, (int)Main.level);
+            Assert.Equal(20, (int)Main.level);
             Assert.Equal(2, Main.playerDwarfs.Count);
             Assert.Empty(Runtime.Exceptions);
         }
