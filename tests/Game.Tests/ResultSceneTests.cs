@@ -29,7 +29,7 @@ namespace Game.Tests
 
         private static Item Loot(string title, string rarity) => ItemHelpers.Instance.GetItem(title, rarity, true);
 
-        private static readonly Dictionary<MainStat, int> Strong = new Dictionary<MainStat, int> { { MainStat.Stamina, 100 }, { MainStat.Strength, 40 }, { MainStat.Dexterity, 40 } };
+        private static readonly Dictionary<MainStat, int> Strong = new Dictionary<MainStat, int> { { MainStat.Stamina, 100 }, { MainStat.Strength, 100 }, { MainStat.Dexterity, 100 }, { MainStat.Speed, 10 } };
 
         private static readonly Dictionary<MainStat, int> Weak = new Dictionary<MainStat, int> { { MainStat.Stamina, -19 }, { MainStat.Strength, -4 }, { MainStat.Dexterity, -4 }, { MainStat.Intelligence, -4 } };
 
