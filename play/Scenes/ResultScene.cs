@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using Platforms.Ui;
 using StandIn;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -22,6 +21,7 @@ namespace Play
     {
         private static readonly string[] BAR_STATS = { "kills", "damageDealt", "damageReceived", "healDone" };
 
+        // The objects wake once the scene is built, as in a scene loaded from a file.
         public static void Create(Scene scene)
         {
             RegisterLootSprites();
@@ -32,34 +32,29 @@ namespace Play
             Transform canvas = Make.Add<Canvas>("ResultCanvas").transform;
 
             // Tooltips, found by the widgets through FindableManager.
-            TooltipStats tooltipStats = Make.Add<TooltipStats>("TooltipStats", canvas, false);
+            TooltipStats tooltipStats = Make.Add<TooltipStats>("TooltipStats", canvas);
             Make.Text("TooltipStatsText", tooltipStats.transform);
-            tooltipStats.gameObject.SetActive(true);
 
-            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas, false);
+            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas);
             Make.Text("TooltipItemTitle", tooltipItem.transform);
             Make.Text("TooltipItemText", tooltipItem.transform);
-            tooltipItem.gameObject.SetActive(true);
 
-            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas, false);
+            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas);
             Make.Text("TooltipBaseText", tooltipBase.transform);
-            tooltipBase.gameObject.SetActive(true);
 
-            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas, false);
+            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas);
             Make.Text("TooltipInfoForgeText", tooltipInfoForge.transform);
-            tooltipInfoForge.gameObject.SetActive(true);
 
             // The dwarves.
-            LayoutCreator layout = Make.Add<LayoutCreator>("DwarfLayout", canvas, false);
+            LayoutCreator layout = Make.Add<LayoutCreator>("DwarfLayout", canvas);
             layout.dwarfPanelPrefab = DwarfPanelPrefab();
-            layout.gameObject.SetActive(true);
 
             // The exit button, selected after everything was sold or disassembled.
             ButtonExitResults exit = Make.Add<ButtonExitResults>("ButtonExitResults", canvas);
             exit.targetGraphic = exit.gameObject.AddComponent<Image>();
 
             // The loot, a navigation layer of its own.
-            GameObject lootLayer = Make.Obj("LootLayer", canvas, false);
+            GameObject lootLayer = Make.Obj("LootLayer", canvas);
             Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
             LootLayoutCreator loot = Make.Add<LootLayoutCreator>("LootLayout", lootLayer.transform);
             loot.lootText = Make.Text("LootText", lootLayer.transform);
@@ -76,30 +71,26 @@ namespace Play
             ButtonDisassembleAllResults disassembleAll = Make.Add<ButtonDisassembleAllResults>("ButtonDisassembleAllResults", lootLayer.transform);
             disassembleAll.targetGraphic = disassembleAll.gameObject.AddComponent<Image>();
             disassembleAll.lootLayoutCreator = loot;
-            lootLayer.SetActive(true);
 
             Make.Button("OkButton", canvas, buttons.OkButton, "OK");
 
             // The rewards and the hint.
-            GoldIndicator gold = Make.Add<GoldIndicator>("GoldIndicator", canvas, false);
+            GoldIndicator gold = Make.Add<GoldIndicator>("GoldIndicator", canvas);
             Make.Image("GoldIcon", gold.transform, Resources.Load<Sprite>("icons_ui/gold"));
             gold.goldText = Make.Text("GoldRewardText", gold.transform);
-            gold.gameObject.SetActive(true);
 
             GemsIndicator gems = Make.Add<GemsIndicator>("GemsIndicator", canvas);
             Make.Image("GemsIcon", gems.transform, Resources.Load<Sprite>("icons_ui/gem"));
             gems.gemText = Make.Text("GemsRewardText", gems.transform);
 
-            HintPanel hint = Make.Obj("HintPanel", canvas, false).AddComponent<HintPanel>();
+            HintPanel hint = Make.Add<HintPanel>("HintPanel", canvas);
             Make.Text("HintText", hint.transform);
-            hint.gameObject.SetActive(true);
 
             // The first-play guide's last step; outside the guide it switches itself off.
             RegisterIndicatorArrow();
-            TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas, false);
+            TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas);
             tutorial.infoPanelResults = Make.Obj("TutorialInfoPanel", tutorial.transform, false);
             Make.Text("TutorialInfoText", tutorial.infoPanelResults.transform, "Click an item to take it.");
-            tutorial.gameObject.SetActive(true);
 
             // Once the scene is awake: the calls the editor wires to the results panel showing up,
             // and names for the copies made on waking, so that they can be pointed at.
