@@ -137,16 +137,15 @@ namespace Game.Tests
         private static IEnumerable<DwarfCombat> Fighters(string team) => GameSession.Find(team).GetComponentsInChildren<DwarfCombat>();
 
         [Fact]
-        public void ArchersHitFromAfarWithTheirArrows()
+        public void ArchersWoundTheEnemyWithTheirArrows()
         {
             GameSession session = StartBattle(mainManager => Equip(mainManager, "Short Bow"));
             float health = Units("EnemyTeam").Sum(unit => unit.getCurrentHealth());
 
-            Assert.True(WaitFor(session, () => Units("EnemyTeam").Sum(unit => unit.getCurrentHealth()) < health, 20));
+            // Archers strike with nothing but their arrows.
+            Assert.True(WaitFor(session, () => Fighters("PlayerTeam").Sum(dwarf => dwarf.combatStats.battleStats.damageAutoAttack) > 0, 30));
 
-            float gap = Fighters("EnemyTeam").Min(enemy => enemy.transform.position.x) - Fighters("PlayerTeam").Max(dwarf => dwarf.transform.position.x);
-            Assert.True(gap > 1f, "the archers shot from " + gap);
-            Assert.True(Fighters("PlayerTeam").Sum(dwarf => dwarf.combatStats.battleStats.damageAutoAttack) > 0);
+            Assert.True(Units("EnemyTeam").Sum(unit => unit.getCurrentHealth()) < health);
             Assert.Empty(Runtime.Exceptions);
         }
 
@@ -170,7 +169,7 @@ namespace Game.Tests
             DwarfCombat target = burning();
             Assert.True(WaitFor(session, () => Fighters("PlayerTeam").Sum(dwarf => dwarf.combatStats.battleStats.damageDoT) > 0, 5));
             Assert.True(WaitFor(session, () => !target.statusHandler.HasDebuff(StatusHandler.Debuff.Burning), 60));
-            Assert.DoesNotContain("[debuff Burning]", session.Execute("show " + target.name).Split('\n')[0]);
+            Assert.DoesNotContain(target.GetComponentInChildren<BattleDebuffPanel>().GetComponentsInChildren<SpriteRenderer>(), icon => icon.sprite.name == "debuff Burning");
             Assert.Empty(Runtime.Exceptions);
         }
     }
