@@ -49,7 +49,24 @@ namespace Play
                     Runtime.Frame();
                     break;
                 case "click":
-                    if (Pointer(argument, output, true, true))
+                    // A last word "right" clicks with the right button; a KeyCode name is held
+                    // during the click.
+                    PointerEventData.InputButton button = PointerEventData.InputButton.Left;
+                    int lastSpace = argument.LastIndexOf(' ');
+                    if (lastSpace > 0 && Find(argument) == null)
+                    {
+                        string modifier = argument.Substring(lastSpace + 1);
+                        if (modifier == "right")
+                        {
+                            button = PointerEventData.InputButton.Right;
+                        }
+                        else if (Enum.TryParse(modifier, true, out KeyCode held))
+                        {
+                            Runtime.PressKey(held);
+                        }
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    if (Pointer(argument, output, true, true, button))
                     {
                         Runtime.Frame();
                     }
@@ -131,7 +148,7 @@ namespace Play
             return Runtime.LiveObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
         }
 
-        private static bool Pointer(string name, StringBuilder output, bool enter, bool click)
+        private static bool Pointer(string name, StringBuilder output, bool enter, bool click, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             GameObject target = Find(name);
             if (target == null)
@@ -140,7 +157,7 @@ namespace Play
                 return false;
             }
 
-            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerEnter = target };
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
             for (Transform t = target.transform; t != null; t = t.parent)
             {

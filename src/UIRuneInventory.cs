@@ -55,6 +55,13 @@ public class UIRuneInventory : MonoBehaviour
 
     public void LoadRuneSlots(int storagePage)
     {
+        // The runes not placed in the circle, 20 a page.
+        List<Rune> runes = RuneCircleManager.Instance.inventoryRunes.FindAll(r => r.placementPosition < 0);
+        for (int i = 0; i < uIRuneSlots.Count; i++)
+        {
+            int index = storagePage * uIRuneSlots.Count + i;
+            UpdateSlot(i, index < runes.Count ? runes[index] : null);
+        }
     }
 
     public void UpdateSlot(int slot, Rune rune)

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// One rune slot. The slot named "SelectedRune" holds the picked-up rune, and clicks swap runes
 /// between a slot and it.
 /// </summary>
-public class UIRuneSlot : MonoBehaviour
+public class UIRuneSlot : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
 {
     public int id = -1;
     public Rune rune;

@@ -1,6 +1,8 @@
+using System.Text.RegularExpressions;
 using Play;
 using StandIn;
 using TMPro;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -11,6 +13,25 @@ namespace Game.Tests
         private static string Text(string name) => GameSession.Find(name).GetComponent<TMP_Text>().text;
 
         private static bool Shown(string name) => GameSession.Find(name) != null;
+
+        private static Rune NewRune(int tier, string sprite, bool locked = false)
+        {
+            return new Rune
+            {
+                title = "Judgement", spriteName = sprite, tier = tier, runeType = RuneType.Ultimate, runeSubType = RuneSubType.Profession,
+                profession = Profession.Paladin, locked = locked, stats = { { "chanceToSmite", 10f } }, statsPerPoint = { { "chanceToSmite", 2f } }
+            };
+        }
+
+        private static void EnterRuneCircle(GameSession session, int runes)
+        {
+            for (int i = 0; i < runes; i++)
+            {
+                RuneCircleManager.Instance.inventoryRunes.Add(NewRune(2, "rune" + i, i == 0));
+            }
+            SceneControlManager.Instance.NavigateScene(NavigationOption.Runes);
+            session.Execute("wait 0.1");
+        }
 
         private static void EnterHall(GameSession session, int hallId)
         {
@@ -55,6 +76,7 @@ namespace Game.Tests
             Assert.Equal(1, SkillTreeManager.Instance.availableSkillPoints);
             Assert.Empty(Runtime.Exceptions);
         }
+
         [Fact]
         public void TheSkillsButtonsHideInLootModeInTheTitleAndWithoutAFreeReset()
         {
@@ -77,6 +99,33 @@ namespace Game.Tests
             Assert.True(Shown("BuyButton"));
             Assert.True(Shown("HallsButton"));
             Assert.False(Shown("ResetButton"));
+        }
+
+        [Fact]
+        public void TheRuneInventoryShowsTheClansRunesPageByPageWithTheirTooltips()
+        {
+            GameSession session = Games.StartRun();
+            EnterRuneCircle(session, 21);
+            string shown = session.Execute("show RuneInventory");
+            Assert.Contains("RuneSlot0 [sprite Runes/rune0]\n      RuneSlotBorder\n      LockIcon [sprite UI/lock]", shown);
+            Assert.Contains("RuneSlot19 [sprite Runes/rune19]", shown);
+            Assert.Single(Regex.Matches(shown, "LockIcon"));
+            Assert.DoesNotContain("rune20", shown);
+
+            session.Execute("hover RuneSlot0");
+            Assert.Contains("Judgement inactive", Text("TooltipTitle"));
+            string tooltip = Text("TooltipText");
+            Assert.Contains("Paladin\nTier 2 - Ultimate", tooltip);
+            Assert.Contains("Category: Profession", tooltip);
+            Assert.Contains("Ultimates have a 10.00% chance to smite.", tooltip);
+            Assert.Contains("sell for: 15", tooltip);
+            Assert.Contains("Hold L and click to lock", tooltip);
+            session.Execute("leave RuneSlot0");
+            Assert.False(Shown("RuneTooltip"));
+
+            Object.FindAnyObjectByType<UIRuneInventory>().LoadRuneSlots(1);
+            Assert.Contains("RuneSlot0 [sprite Runes/rune20]", session.Execute("show RuneInventory"));
+            Assert.Empty(Runtime.Exceptions);
         }
     }
 }
