@@ -261,7 +261,7 @@ namespace Play
                 line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
             }
             Image image = go.GetComponent<Image>();
-            if (image != null && image.sprite != null)
+            if (image != null && image.sprite != null && image.color.a > 0f)
             {
                 line.Append(" [sprite " + image.sprite.name + "]");
             }

@@ -127,5 +127,46 @@ namespace Game.Tests
             Assert.Contains("RuneSlot0 [sprite Runes/rune20]", session.Execute("show RuneInventory"));
             Assert.Empty(Runtime.Exceptions);
         }
+        [Fact]
+        public void RunesAreSoldLockedPickedAndSwappedAndTheInventoryIsSavedWhenTheHallCloses()
+        {
+            string dataDir = Games.NewDataDir();
+            GameSession session = Games.StartRun(dataDir);
+            EnterRuneCircle(session, 5);
+
+            session.Execute("click RuneSlot1 right");
+            Assert.Equal(5, RuneCircleManager.Instance.inventoryRunes.Count);
+            SaveDataManager.Instance.AutosellOnOff();
+            session.Execute("click RuneSlot0 right");
+            session.Execute("click RuneSlot1 right");
+            Assert.Equal(15, SkillTreeManager.Instance.gems);
+            session.Execute("click RuneSlot0 L");
+            session.Execute("click SellButton");
+            session.Execute("click RuneSlot0");
+            session.Execute("click SellButton");
+            Assert.Equal(30, SkillTreeManager.Instance.gems);
+            Assert.Equal(3, RuneCircleManager.Instance.inventoryRunes.Count);
+
+            session.Execute("click RuneSlot2");
+            session.Execute("click RuneSlot3");
+            Assert.Contains("SelectedRune [sprite Runes/rune3]", session.Execute("show SelectedRune"));
+            string shown = session.Execute("show RuneSlots");
+            Assert.Contains("RuneSlot0\n", shown);
+            Assert.Contains("RuneSlot2\n", shown);
+            Assert.Contains("RuneSlot3 [sprite Runes/rune2]", shown);
+            session.Execute("click RuneSlot1");
+            Assert.Contains("RuneSlot1 [sprite Runes/rune3]", session.Execute("show RuneSlots"));
+            session.Execute("click RuneSlot4");
+
+            RuneCircle.Instance.SaveRunes(-1);
+            Assert.DoesNotContain("sprite", session.Execute("show SelectedRune"));
+            session.Quit();
+            session = Games.StartRun(dataDir);
+            EnterRuneCircle(session, 0);
+            shown = session.Execute("show RuneSlots");
+            Assert.Contains("RuneSlot0 [sprite Runes/rune2]", shown);
+            Assert.Contains("RuneSlot2 [sprite Runes/rune4]", shown);
+            Assert.Equal(30, SkillTreeManager.Instance.gems);
+        }
     }
 }
