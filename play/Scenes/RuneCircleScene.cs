@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -7,7 +9,8 @@ namespace Play
     /// <summary>
     /// The rune circle scene: the rune tooltip, the hall's RuneCircle with its selling cursor
     /// button, the "SelectedRune" slot that holds a picked-up rune, and the rune inventory of 20
-    /// slots (named RuneSlot0 to RuneSlot19).
+    /// slots (named RuneSlot0 to RuneSlot19); the paths of Stamina and Strength, an empty slot,
+    /// its upgrade button, a buy button and the Paladin seal, each showing its tooltip on hover.
     /// </summary>
     public static class RuneCircleScene
     {
@@ -34,6 +37,18 @@ namespace Play
             inventory.slotPrefab = SlotPrefab();
             inventory.gameObject.SetActive(true);
 
+            RuneArm stamina = Arm("PathOfStamina", canvas, RuneArmProperty.Stamina, 0, 1);
+            RuneArm strength = Arm("PathOfStrength", canvas, RuneArmProperty.Strength, 2, 3);
+
+            // The circle's slots, paths, buy buttons and profession seals have no script in the
+            // first commit: hovering one shows its tooltip with the values laid out for it.
+            Hover(stamina.gameObject, tooltip, () => tooltip.GenerateTooltipRuneArm(stamina.property, stamina.GetInvestedPoints(), 10, 0.5f));
+            Hover(Build.Image("EmptyRuneSlot", canvas).gameObject, tooltip, () => tooltip.GenerateTooltipEmpty(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15));
+            Hover(Build.Button("UpgradeButton", canvas, null).gameObject, tooltip, () => tooltip.GenerateTooltipUpgradeButton(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15));
+            Hover(Build.Button("BuyRuneButton", canvas, null).gameObject, tooltip, () => tooltip.GenerateTooltipBuyRune(RuneType.Offensive, 1, false, 40));
+            Hover(Build.Image("PaladinSeal", canvas).gameObject, tooltip, () => tooltip.GenerateTooltipAdvancedProfession(Profession.Paladin,
+                RuneCircleManager.Instance.unlockedAdvancedProfessions.Contains(Profession.Paladin) ? 1 : 0, 50, stamina, strength));
+
             // The inventory makes its slots when the scene wakes; they are then named by id.
             System.Action<Scene, LoadSceneMode> nameSlots = null;
             nameSlots = (loaded, mode) =>
@@ -45,6 +60,31 @@ namespace Play
                 }
             };
             SceneManager.sceneLoaded += nameSlots;
+        }
+
+        private static RuneArm Arm(string name, Transform parent, RuneArmProperty property, params int[] slotIds)
+        {
+            RuneArm arm = Build.Add<RuneArm>(name, parent);
+            arm.property = property;
+            arm.slotIds.AddRange(slotIds);
+            return arm;
+        }
+
+        private static int SlotPoints(int slotId)
+        {
+            RuneCircleManager.Instance.slotPoints.TryGetValue(slotId, out int points);
+            return points;
+        }
+
+        private static void Hover(GameObject target, TooltipInfoRunes tooltip, UnityAction show)
+        {
+            EventTrigger trigger = target.AddComponent<EventTrigger>();
+            EventTrigger.Entry enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            enter.callback.AddListener(data => show());
+            EventTrigger.Entry exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            exit.callback.AddListener(data => tooltip.gameObject.SetActive(false));
+            trigger.triggers.Add(enter);
+            trigger.triggers.Add(exit);
         }
 
         private static GameObject SlotPrefab()

@@ -168,5 +168,28 @@ namespace Game.Tests
             Assert.Contains("RuneSlot2 [sprite Runes/rune4]", shown);
             Assert.Equal(30, SkillTreeManager.Instance.gems);
         }
+        [Fact]
+        public void TheCircleTooltipsColourRequirementsAndCostsByWhatTheClanCanPay()
+        {
+            GameSession session = Games.StartRun();
+            EnterRuneCircle(session, 2);
+            session.Execute("hover EmptyRuneSlot");
+            Assert.Contains("<color=red> - Path of Stamina: 0/3</color>\n<color=red> - Unlock cost: 15</color>", Text("TooltipText"));
+
+            SaveDataManager.Instance.AutosellOnOff();
+            session.Execute("click RuneSlot1 right");
+            RuneCircleManager.Instance.slotPoints[0] = 3;
+            session.Execute("hover UpgradeButton");
+            Assert.Contains("<color=green> - Path of Stamina: 3/3</color>\n<color=green> - Unlock cost: 15</color>", Text("TooltipText"));
+            session.Execute("hover PathOfStamina");
+            Assert.Contains("<color=green> - Upgrade cost: 10</color>", Text("TooltipText"));
+            session.Execute("hover BuyRuneButton");
+            Assert.Contains("Cost: 40 gems", Text("TooltipText"));
+            session.Execute("hover PaladinSeal");
+            Assert.Contains("<color=red> - Path of Stamina: 3/15</color>\n<color=red> - Path of Strength: 0/15</color>\n<color=red> - Unlock cost: 50</color>", Text("TooltipText"));
+            session.Execute("leave PaladinSeal");
+            Assert.False(Shown("RuneTooltip"));
+            Assert.Equal(15, SkillTreeManager.Instance.gems);
+        }
     }
 }
