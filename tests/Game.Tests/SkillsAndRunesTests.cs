@@ -191,5 +191,45 @@ namespace Game.Tests
             Assert.False(Shown("RuneTooltip"));
             Assert.Equal(15, SkillTreeManager.Instance.gems);
         }
+        [Fact]
+        public void BankedGemsAreKeptEachPointCostsMoreAndAResetTheClanCannotPayChangesNothing()
+        {
+            string dataDir = Games.NewDataDir();
+            GameSession session = Games.StartRun(dataDir);
+            MainManager.Instance.level = 41;
+            MainManager.Instance.AddLootToInventory();
+            session.Quit();
+            session = Games.StartRun(dataDir);
+            Assert.Equal(16, SkillTreeManager.Instance.gems);
+
+            SkillTreeManager.Instance.canReset = true;
+            EnterHall(session, SceneControlManager.SKILLS_ID);
+            session.Execute("click BuyButton");
+            Assert.Equal(6, SkillTreeManager.Instance.gems);
+            Assert.Equal(15, SkillTree.Instance.GetNextSkillPointCost());
+
+            SkillTreeManager.Instance.availableSkillPoints--;
+            SkillTreeManager.Instance.investedSkillPoints += 4;
+            session.Execute("click ResetButton");
+            session.Execute("click ConfirmResetButton");
+            Assert.True(Shown("ResetPopout"));
+            Assert.Equal(4, SkillTreeManager.Instance.investedSkillPoints);
+            Assert.Equal(6, SkillTreeManager.Instance.gems);
+        }
+
+        [Fact]
+        public void PlacedRunesStayOutOfTheInventoryAndALockedRuneIsNotSoldByTheSellingCursor()
+        {
+            GameSession session = Games.StartRun();
+            RuneCircleManager.Instance.inventoryRunes.Add(NewRune(1, "placed"));
+            RuneCircleManager.Instance.inventoryRunes[0].placementPosition = 0;
+            EnterRuneCircle(session, 1);
+            Assert.DoesNotContain("Runes/placed", session.Execute("show RuneSlots"));
+
+            session.Execute("click SellButton");
+            session.Execute("click RuneSlot0");
+            Assert.Equal(2, RuneCircleManager.Instance.inventoryRunes.Count);
+            Assert.Equal(0, SkillTreeManager.Instance.gems);
+        }
     }
 }
