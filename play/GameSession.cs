@@ -53,17 +53,15 @@ namespace Play
                     // during the click.
                     PointerEventData.InputButton button = PointerEventData.InputButton.Left;
                     int lastSpace = argument.LastIndexOf(' ');
-                    if (lastSpace > 0 && Find(argument) == null)
+                    string modifier = lastSpace > 0 && Find(argument) == null ? argument.Substring(lastSpace + 1) : "";
+                    if (modifier == "right")
                     {
-                        string modifier = argument.Substring(lastSpace + 1);
-                        if (modifier == "right")
-                        {
-                            button = PointerEventData.InputButton.Right;
-                        }
-                        else if (Enum.TryParse(modifier, true, out KeyCode held))
-                        {
-                            Runtime.PressKey(held);
-                        }
+                        button = PointerEventData.InputButton.Right;
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    else if (Enum.GetNames(typeof(KeyCode)).Contains(modifier, StringComparer.OrdinalIgnoreCase))
+                    {
+                        Runtime.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), modifier, true));
                         argument = argument.Substring(0, lastSpace);
                     }
                     if (Pointer(argument, output, true, true, button))
@@ -148,14 +146,23 @@ namespace Play
             return Runtime.LiveObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
         }
 
+        // "hover NAME LINK" points at the link of that id in NAME's text (a stat row).
         private static bool Pointer(string name, StringBuilder output, bool enter, bool click, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             GameObject target = Find(name);
+            string link = null;
+            if (target == null && name.Contains(' '))
+            {
+                string[] parts = name.Split(new[] { ' ' }, 2);
+                target = Find(parts[0]);
+                link = parts[1];
+            }
             if (target == null)
             {
                 output.AppendLine("no active object named " + name);
                 return false;
             }
+            Runtime.PointAt(enter ? target : null, link);
 
             PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
@@ -214,6 +221,14 @@ namespace Play
             string[] parts = argument.Split(new[] { ' ' }, 2);
             GameObject target = Find(parts[0]);
             TMP_InputField field = target == null ? null : target.GetComponentInChildren<TMP_InputField>();
+            Slider slider = target == null ? null : target.GetComponent<Slider>();
+            if (slider != null && parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            {
+                // A slider takes the typed value as if dragged there.
+                slider.value = value;
+                Runtime.Frame();
+                return;
+            }
             if (field == null)
             {
                 output.AppendLine("no input field named " + parts[0]);
@@ -264,6 +279,18 @@ namespace Play
             if (image != null && image.sprite != null && image.color.a > 0f)
             {
                 line.Append(" [sprite " + image.sprite.name + "]");
+            }
+            if (image != null && image.fillAmount < 1f)
+            {
+                line.Append(" [fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            }
+            // A battle unit is drawn as one figure: its name and health, not its parts.
+            DwarfStats unit = go.GetComponent<DwarfStats>();
+            if (unit != null)
+            {
+                output.AppendLine(line + " " + unit.dwarfName + (unit.isDead ? " [fallen]" : " [hp " + Mathf.CeilToInt(unit.getCurrentHealth()) + "/" + Mathf.CeilToInt(unit.getBaseHealth()) + "]")
+                    + " at " + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+                return;
             }
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && (selectable is Button || selectable.GetType().Assembly != typeof(Selectable).Assembly))
