@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -10,7 +9,8 @@ namespace Play
     /// The rune circle scene: the rune tooltip, the hall's RuneCircle with its selling cursor
     /// button, the "SelectedRune" slot that holds a picked-up rune, and the rune inventory of 20
     /// slots (named RuneSlot0 to RuneSlot19); the paths of Stamina and Strength, an empty slot,
-    /// its upgrade button, a buy button and the Paladin seal, each showing its tooltip on hover.
+    /// its upgrade button, a buy button and the Paladin seal, each showing its tooltip on hover;
+    /// the close button, the navigation panel and the halls map.
     /// </summary>
     public static class RuneCircleScene
     {
@@ -42,17 +42,29 @@ namespace Play
 
             // The circle's slots, paths, buy buttons and profession seals have no script in the
             // first commit: hovering one shows its tooltip with the values laid out for it.
-            Hover(stamina.gameObject, tooltip, () => tooltip.GenerateTooltipRuneArm(stamina.property, stamina.GetInvestedPoints(), 10, 0.5f));
-            Hover(Build.Image("EmptyRuneSlot", canvas).gameObject, tooltip, () => tooltip.GenerateTooltipEmpty(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15));
-            Hover(Build.Button("UpgradeButton", canvas, null).gameObject, tooltip, () => tooltip.GenerateTooltipUpgradeButton(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15));
-            Hover(Build.Button("BuyRuneButton", canvas, null).gameObject, tooltip, () => tooltip.GenerateTooltipBuyRune(RuneType.Offensive, 1, false, 40));
-            Hover(Build.Image("PaladinSeal", canvas).gameObject, tooltip, () => tooltip.GenerateTooltipAdvancedProfession(Profession.Paladin,
-                RuneCircleManager.Instance.unlockedAdvancedProfessions.Contains(Profession.Paladin) ? 1 : 0, 50, stamina, strength));
+            Halls.AddTrigger(stamina.gameObject, EventTriggerType.PointerEnter, () => tooltip.GenerateTooltipRuneArm(stamina.property, stamina.GetInvestedPoints(), 10, 0.5f));
+            Halls.AddTrigger(stamina.gameObject, EventTriggerType.PointerExit, () => tooltip.gameObject.SetActive(false));
+            Halls.InfoIcon("EmptyRuneSlot", canvas, () => tooltip.GenerateTooltipEmpty(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15), tooltip);
+            Halls.InfoIcon("UpgradeButton", canvas, () => tooltip.GenerateTooltipUpgradeButton(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15), tooltip);
+            Halls.InfoIcon("BuyRuneButton", canvas, () => tooltip.GenerateTooltipBuyRune(RuneType.Offensive, 1, false, 40), tooltip);
+            Halls.InfoIcon("PaladinSeal", canvas, () => tooltip.GenerateTooltipAdvancedProfession(Profession.Paladin,
+                RuneCircleManager.Instance.unlockedAdvancedProfessions.Contains(Profession.Paladin) ? 1 : 0, 50, stamina, strength), tooltip);
+
+            IconGemClose close = Build.Add<IconGemClose>("CloseButton", canvas);
+            close.targetGraphic = close.gameObject.AddComponent<Image>();
+            close.tooltip = Build.Add<TooltipBase>("RuneCircleTooltip", canvas);
+            Build.Text("RuneCircleTooltipText", close.tooltip.transform);
+            Halls.Navigation(scene, canvas);
+            Halls.Map(canvas);
 
             // The inventory makes its slots when the scene wakes; they are then named by id.
             System.Action<Scene, LoadSceneMode> nameSlots = null;
             nameSlots = (loaded, mode) =>
             {
+                if (loaded != scene)
+                {
+                    return;
+                }
                 SceneManager.sceneLoaded -= nameSlots;
                 foreach (UIRuneSlot slot in inventory.uIRuneSlots)
                 {
@@ -74,17 +86,6 @@ namespace Play
         {
             RuneCircleManager.Instance.slotPoints.TryGetValue(slotId, out int points);
             return points;
-        }
-
-        private static void Hover(GameObject target, TooltipInfoRunes tooltip, UnityAction show)
-        {
-            EventTrigger trigger = target.AddComponent<EventTrigger>();
-            EventTrigger.Entry enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-            enter.callback.AddListener(data => show());
-            EventTrigger.Entry exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-            exit.callback.AddListener(data => tooltip.gameObject.SetActive(false));
-            trigger.triggers.Add(enter);
-            trigger.triggers.Add(exit);
         }
 
         private static GameObject SlotPrefab()

@@ -29,7 +29,11 @@ namespace Game.Tests
             {
                 RuneCircleManager.Instance.inventoryRunes.Add(NewRune(2, "rune" + i, i == 0));
             }
-            SceneControlManager.Instance.NavigateScene(NavigationOption.Runes);
+            session.Execute("key Keypad2");
+            session.Execute("wait 0.1");
+            session.Execute("key Tab");
+            session.Execute("wait 0.3");
+            session.Execute("click MapSkillsButton");
             session.Execute("wait 0.1");
         }
 
@@ -158,8 +162,9 @@ namespace Game.Tests
             Assert.Contains("RuneSlot1 [sprite Runes/rune3]", session.Execute("show RuneSlots"));
             session.Execute("click RuneSlot4");
 
-            RuneCircle.Instance.SaveRunes(-1);
-            Assert.DoesNotContain("sprite", session.Execute("show SelectedRune"));
+            session.Execute("click CloseButton");
+            session.Execute("wait 0.1");
+            Assert.False(SceneManager.GetSceneByName("RuneCircleScene").isLoaded);
             session.Quit();
             session = Games.StartRun(dataDir);
             EnterRuneCircle(session, 0);
