@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Play;
 using StandIn;
@@ -47,19 +48,32 @@ namespace Game.Tests
         public void GemsFromAWonBattleBuyASkillPointAndAResetReturnsTheInvestedPoints()
         {
             string dataDir = Games.NewDataDir();
-            GameSession session = Games.StartRun(dataDir);
-            MainManager.Instance.level = 21;
-            int reward = MainManager.Instance.GetGemReward();
-            MainManager.Instance.AddLootToInventory();
-            Assert.Equal(12, reward);
-            Assert.Equal(reward, SkillTreeManager.Instance.gems);
+            GameSession session = Games.Start(dataDir);
+            SaveDataManager.Instance.playerSettings.mode = Mode.Death;
+            foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs)
+            {
+                dwarf.GrantStatGrowth(new Dictionary<MainStat, int> { { MainStat.Stamina, 300 }, { MainStat.Strength, 300 } });
+            }
+            session.Execute("click DeclineTutorialButton");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
+            session.Execute("wait 0.5");
+            // A first battle, won at the clan's tenth level: level 11 pays gems (x3 in Death mode).
+            MainManager.Instance.level = 10;
+            for (int i = 0; i < 150 && SceneManager.GetActiveScene().name != "ResultScene"; i++)
+            {
+                session.Execute("wait 1");
+            }
+            Assert.Equal("x15", Text("GemsRewardText"));
+            session.Execute("click ButtonExitResults");
+            Assert.Equal(15, SkillTreeManager.Instance.gems);
 
             SkillTreeManager.Instance.canReset = true;
             EnterHall(session, SceneControlManager.SKILLS_ID);
-            Assert.Equal("12", Text("GemsText"));
+            Assert.Equal("15", Text("GemsText"));
             session.Execute("click BuyButton");
             session.Execute("click BuyButton");
-            Assert.Equal("2", Text("GemsText"));
+            Assert.Equal("5", Text("GemsText"));
             Assert.Equal("1", Text("SkillPointsText"));
 
             session.Execute("click ResetButton");
@@ -69,7 +83,7 @@ namespace Game.Tests
             session.Execute("click ResetButton");
             session.Execute("click ConfirmResetButton");
             Assert.False(Shown("ResetPopout"));
-            Assert.Equal(0, SkillTreeManager.Instance.gems);
+            Assert.Equal(3, SkillTreeManager.Instance.gems);
             Assert.Equal(1, SkillTreeManager.Instance.availableSkillPoints);
             Assert.Equal(0, SkillTreeManager.Instance.investedSkillPoints);
 
