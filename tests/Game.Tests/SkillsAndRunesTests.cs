@@ -154,7 +154,10 @@ namespace Game.Tests
 
             session.Execute("click RuneSlot1 right");
             Assert.Equal(5, RuneCircleManager.Instance.inventoryRunes.Count);
-            SaveDataManager.Instance.AutosellOnOff();
+            session.Execute("click MenuTab");
+            session.Execute("wait 0.1");
+            session.Execute("click AutosellButton");
+            EnterRuneCircle(session, 0);
             session.Execute("click RuneSlot0 right");
             session.Execute("click RuneSlot1 right");
             Assert.Equal(15, SkillTreeManager.Instance.gems);
@@ -195,8 +198,8 @@ namespace Game.Tests
             session.Execute("hover EmptyRuneSlot");
             Assert.Contains("<color=red> - Path of Stamina: 0/3</color>\n<color=red> - Unlock cost: 15</color>", Text("TooltipText"));
 
-            SaveDataManager.Instance.AutosellOnOff();
-            session.Execute("click RuneSlot1 right");
+            session.Execute("click SellButton");
+            session.Execute("click RuneSlot1");
             RuneCircleManager.Instance.slotPoints[0] = 3;
             session.Execute("hover UpgradeButton");
             Assert.Contains("<color=green> - Path of Stamina: 3/3</color>\n<color=green> - Unlock cost: 15</color>", Text("TooltipText"));
