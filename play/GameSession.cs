@@ -63,7 +63,22 @@ namespace Play
                     Runtime.Frame();
                     break;
                 case "click":
-                    if (Pointer(argument, output, true, true))
+                    // A last word "right" clicks with the right button; a KeyCode name is held
+                    // during the click.
+                    PointerEventData.InputButton button = PointerEventData.InputButton.Left;
+                    int lastSpace = argument.LastIndexOf(' ');
+                    string modifier = lastSpace > 0 && Find(argument) == null ? argument.Substring(lastSpace + 1) : "";
+                    if (modifier == "right")
+                    {
+                        button = PointerEventData.InputButton.Right;
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    else if (Enum.GetNames(typeof(KeyCode)).Contains(modifier, StringComparer.OrdinalIgnoreCase))
+                    {
+                        Runtime.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), modifier, true));
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    if (Pointer(argument, output, true, true, button))
                     {
                         Runtime.Frame();
                     }
@@ -146,7 +161,7 @@ namespace Play
         }
 
         // "hover NAME LINK" points at the link of that id in NAME's text (a stat row).
-        private static bool Pointer(string name, StringBuilder output, bool enter, bool click)
+        private static bool Pointer(string name, StringBuilder output, bool enter, bool click, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             GameObject target = Find(name);
             string link = null;
@@ -163,7 +178,7 @@ namespace Play
             }
             Runtime.PointAt(enter ? target : null, link);
 
-            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerEnter = target };
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
             for (Transform t = target.transform; t != null; t = t.parent)
             {
@@ -282,7 +297,7 @@ namespace Play
                 line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
             }
             Image image = go.GetComponent<Image>();
-            if (image != null && image.sprite != null)
+            if (image != null && image.sprite != null && image.color.a > 0f)
             {
                 line.Append(" [sprite " + image.sprite.name + "]");
             }
