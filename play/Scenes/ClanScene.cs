@@ -5,7 +5,7 @@ using Make = Play.Build;
 namespace Play
 {
     /// <summary>
-    /// The clan scene: the leaderboard, and the help icons of the clan tooltip (mode, skills,
+    /// The clan scene: the way to the skills hall, the leaderboard, and the help icons of the clan tooltip (mode, skills,
     /// leaderboard, the difficulties and eternal).
     /// </summary>
     public static class ClanScene
@@ -13,6 +13,7 @@ namespace Play
         public static void Create(Scene scene)
         {
             Transform canvas = Make.Add<Canvas>("ClanCanvas").transform;
+            Make.Button("SkillsButton", canvas, () => SceneControlManager.Instance.UnloadAndLoadScene(SceneControlManager.CLAN_ID, SceneControlManager.SKILLS_ID), "Skills");
 
             GameObject highscorePanel = Make.Obj("HighscorePanel", canvas, false);
             HighscoreTable highscoreTable = Make.Add<HighscoreTable>("HighscoreTable", highscorePanel.transform);
