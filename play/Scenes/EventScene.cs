@@ -230,9 +230,9 @@ namespace Play
             return prefab;
         }
 
-        // One piece of mythril of a treasure card; MythrilItem names each copy after its card and
-        // rarity.
-        private static GameObject MythrilPrefab()
+        // One rarity of mythril ore (a treasure card's, the loot's, the clan's); MythrilItem names
+        // each copy after its rarity.
+        public static GameObject MythrilPrefab()
         {
             GameObject prefab = Make.Prefab("Mythril");
             MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
@@ -250,7 +250,7 @@ namespace Play
         }
 
         // The arrow the shop button places to point at a newly unlocked advanced shop.
-        private static void RegisterIndicatorArrow()
+        public static void RegisterIndicatorArrow()
         {
             if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
             {

@@ -35,7 +35,7 @@ namespace Play
             forgeManager.forgeStorage = Storage("Forge", "ForgeSlot", canvas, slotPrefab);
 
             forgeManager.mythrilPanel = Make.Obj("MythrilPanel", canvas).transform;
-            forgeManager.mythrilPrefab = MythrilPrefab();
+            forgeManager.mythrilPrefab = EventScene.MythrilPrefab();
             forgeManager.tooltipInfoForge = tooltipInfoForge;
 
             // The hammer takes the first text below it as its cost.
@@ -98,17 +98,6 @@ namespace Play
             return slot;
         }
 
-        // One rarity of the clan's ore; MythrilItem names each copy after its rarity.
-        private static GameObject MythrilPrefab()
-        {
-            GameObject prefab = Make.Prefab("Mythril");
-            MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
-            mythrilItem.mythrilImage = prefab.AddComponent<Image>();
-            mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
-            mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
-            return prefab;
-        }
-
         private static GameObject Popout(string name, Transform parent)
         {
             GameObject popout = Make.Obj(name, parent, false);
@@ -122,7 +111,7 @@ namespace Play
         // open when the hall starts, so ForgeManager fills it before closing it.
         private static GameObject RecipesPopout(Transform parent, ForgeManager forgeManager)
         {
-            RegisterSlotSprites();
+            ResultScene.RegisterLootSprites();
             GameObject popout = Popout("RecipesPopout", parent);
             popout.SetActive(true);
             forgeManager.recipesPopout = popout;
@@ -144,16 +133,6 @@ namespace Play
             slot.targetGraphic = slot.gameObject.AddComponent<Image>();
             slot.spriteImage = Make.Image(name + "Icon", slot.transform);
             return slot;
-        }
-
-        // The sheet of slot borders: the plain slot, then one per rarity from normal to mythic.
-        private static void RegisterSlotSprites()
-        {
-            string[] slots = { "empty", "normal", "good", "rare", "epic", "legendary", "mythic" };
-            for (int i = 0; i < slots.Length; i++)
-            {
-                Runtime.RegisterResource("misc/item_slots/" + i, Resources.Load<Sprite>("misc/item_slot_" + slots[i]));
-            }
         }
 
         // The guide's three pages, turned with its buttons.

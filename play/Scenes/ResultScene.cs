@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Platforms.Ui;
 using StandIn;
 using UnityEngine;
@@ -55,15 +54,15 @@ namespace Play
 
             // The loot, a navigation layer of its own.
             GameObject lootLayer = Make.Obj("LootLayer", canvas);
-            Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
+            Make.Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
             LootLayoutCreator loot = Make.Add<LootLayoutCreator>("LootLayout", lootLayer.transform);
             loot.lootText = Make.Text("LootText", lootLayer.transform);
             loot.lootItemPrefab = LootItemPrefab();
-            loot.mythrilPrefab = MythrilPrefab();
+            loot.mythrilPrefab = EventScene.MythrilPrefab();
             loot.mythrilPanel = Make.Obj("MythrilPanel", lootLayer.transform).transform;
             loot.tooltipInfoForge = tooltipInfoForge;
-            Set(loot, "_navigationLayer", lootLayer.GetComponent<NavigationLayer>());
-            Set(loot, "_nextSelectableAfterAllSelected", exit);
+            Make.Set(loot, "_navigationLayer", lootLayer.GetComponent<NavigationLayer>());
+            Make.Set(loot, "_nextSelectableAfterAllSelected", exit);
 
             ButtonSellAllResults sellAll = Make.Add<ButtonSellAllResults>("ButtonSellAllResults", lootLayer.transform);
             sellAll.targetGraphic = sellAll.gameObject.AddComponent<Image>();
@@ -87,7 +86,7 @@ namespace Play
             Make.Text("HintText", hint.transform);
 
             // The first-play guide's last step; outside the guide it switches itself off.
-            RegisterIndicatorArrow();
+            EventScene.RegisterIndicatorArrow();
             TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas);
             tutorial.infoPanelResults = Make.Obj("TutorialInfoPanel", tutorial.transform, false);
             Make.Text("TutorialInfoText", tutorial.infoPanelResults.transform, "Click an item to take it.");
@@ -165,43 +164,14 @@ namespace Play
             return prefab;
         }
 
-        // One rarity of the ore found; MythrilItem names each copy after its rarity.
-        private static GameObject MythrilPrefab()
-        {
-            GameObject prefab = Make.Prefab("Mythril");
-            MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
-            mythrilItem.mythrilImage = prefab.AddComponent<Image>();
-            mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
-            mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
-            return prefab;
-        }
-
         // The sheet of slot borders: the plain slot, then one per rarity from normal to mythic.
-        private static void RegisterLootSprites()
+        public static void RegisterLootSprites()
         {
             string[] slots = { "empty", "normal", "good", "rare", "epic", "legendary", "mythic" };
             for (int i = 0; i < slots.Length; i++)
             {
                 Runtime.RegisterResource("misc/item_slots/" + i, Resources.Load<Sprite>("misc/item_slot_" + slots[i]));
             }
-        }
-
-        // The arrow the guide points with.
-        private static void RegisterIndicatorArrow()
-        {
-            if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
-            {
-                return;
-            }
-            GameObject arrow = Make.Prefab("IndicatorArrow");
-            arrow.AddComponent<Image>().sprite = Resources.Load<Sprite>("icons_ui/indicator_arrow");
-            Runtime.RegisterResource("Prefabs/IndicatorArrow", arrow);
-        }
-
-        // A serialized private field, as the editor sets it.
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }
