@@ -21,11 +21,25 @@ namespace Play
     {
         public bool Ended { get; private set; }
 
+        // Set before Start by the start arguments: the device the game runs on (its screen size
+        // too), and whether the Save Game Free example scene opens instead of the title.
+        public RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
+        public Vector2Int ScreenSize = new Vector2Int(1920, 1080);
+        public bool SaveGameExample;
+
         public void Start()
         {
             Runtime.Reset(typeof(MainManager).Assembly);
+            Runtime.SetPlatform(Platform, ScreenSize.x, ScreenSize.y);
             Scenes.RegisterAll();
-            SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
+            if (SaveGameExample)
+            {
+                SceneManager.LoadScene(SaveGameExampleScene.NAME);
+            }
+            else
+            {
+                SceneManager.LoadScene(SceneControlManager.TITLESCENE_ID);
+            }
             Runtime.Frame();
         }
 
@@ -49,7 +63,22 @@ namespace Play
                     Runtime.Frame();
                     break;
                 case "click":
-                    if (Pointer(argument, output, true, true))
+                    // A last word "right" clicks with the right button; a KeyCode name is held
+                    // during the click.
+                    PointerEventData.InputButton button = PointerEventData.InputButton.Left;
+                    int lastSpace = argument.LastIndexOf(' ');
+                    string modifier = lastSpace > 0 && Find(argument) == null ? argument.Substring(lastSpace + 1) : "";
+                    if (modifier == "right")
+                    {
+                        button = PointerEventData.InputButton.Right;
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    else if (Enum.GetNames(typeof(KeyCode)).Contains(modifier, StringComparer.OrdinalIgnoreCase))
+                    {
+                        Runtime.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), modifier, true));
+                        argument = argument.Substring(0, lastSpace);
+                    }
+                    if (Pointer(argument, output, true, true, button))
                     {
                         Runtime.Frame();
                     }
@@ -132,7 +161,7 @@ namespace Play
         }
 
         // "hover NAME LINK" points at the link of that id in NAME's text (a stat row).
-        private static bool Pointer(string name, StringBuilder output, bool enter, bool click)
+        private static bool Pointer(string name, StringBuilder output, bool enter, bool click, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             GameObject target = Find(name);
             string link = null;
@@ -149,7 +178,7 @@ namespace Play
             }
             Runtime.PointAt(enter ? target : null, link);
 
-            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, pointerEnter = target };
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
             for (Transform t = target.transform; t != null; t = t.parent)
             {
@@ -182,9 +211,16 @@ namespace Play
             return true;
         }
 
+        // "press ACTION -1" presses an axis action on its negative side.
         private static void Press(string action, StringBuilder output)
         {
             int id;
+            float value = 1f;
+            string[] parts = action.Split(' ', 2);
+            if (parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+            {
+                action = parts[0];
+            }
             string name = action;
             if (!int.TryParse(action, out id))
             {
@@ -197,7 +233,7 @@ namespace Play
                 id = (int)field.GetValue(null);
                 name = field.Name;
             }
-            Runtime.PressAction(id, name);
+            Runtime.PressAction(id, name, value);
             Runtime.Frame();
         }
 
@@ -261,7 +297,7 @@ namespace Play
                 line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
             }
             Image image = go.GetComponent<Image>();
-            if (image != null && image.sprite != null)
+            if (image != null && image.sprite != null && image.color.a > 0f)
             {
                 line.Append(" [sprite " + image.sprite.name + "]");
             }
@@ -282,6 +318,28 @@ namespace Play
             if (selectable != null && (selectable is Button || selectable.GetType().Assembly != typeof(Selectable).Assembly))
             {
                 line.Append(selectable.IsInteractable() ? " [button]" : " [button, not interactable]");
+            }
+            CanvasScaler scaler = go.GetComponent<CanvasScaler>();
+            if (scaler != null)
+            {
+                line.Append(" [reference " + scaler.referenceResolution.x.ToString(CultureInfo.InvariantCulture) + "x" + scaler.referenceResolution.y.ToString(CultureInfo.InvariantCulture) + "]");
+            }
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha == 0f)
+            {
+                line.Append(" [transparent]");
+            }
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == go)
+            {
+                line.Append(" [selected]");
+            }
+            // A stretched or turned object shows its scale and its turn about z.
+            Vector3 scale = go.transform.localScale;
+            float turn = go.transform.localRotation.eulerAngles.z;
+            if (scale != Vector3.one || Mathf.Abs(turn) > 0.001f)
+            {
+                line.Append(" [scale " + scale.x.ToString("0.##", CultureInfo.InvariantCulture) + "x" + scale.y.ToString("0.##", CultureInfo.InvariantCulture)
+                    + ", turned " + turn.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             }
             output.AppendLine(line.ToString());
             foreach (Transform child in go.transform)

@@ -5,7 +5,7 @@ using Make = Play.Build;
 namespace Play
 {
     /// <summary>
-    /// The clan scene: the leaderboard, and the help icons of the clan tooltip (mode, skills,
+    /// The clan scene: the way to the skills hall, the leaderboard, and the help icons of the clan tooltip (mode, skills,
     /// leaderboard, the difficulties and eternal).
     /// </summary>
     public static class ClanScene
@@ -13,9 +13,12 @@ namespace Play
         public static void Create(Scene scene)
         {
             Transform canvas = Make.Add<Canvas>("ClanCanvas").transform;
+            Make.Button("SkillsButton", canvas, () => SceneControlManager.Instance.UnloadAndLoadScene(SceneControlManager.CLAN_ID, SceneControlManager.SKILLS_ID), "Skills");
 
-            HighscoreTable highscoreTable = Make.Add<HighscoreTable>("HighscoreTable", canvas);
+            GameObject highscorePanel = Make.Obj("HighscorePanel", canvas, false);
+            HighscoreTable highscoreTable = Make.Add<HighscoreTable>("HighscoreTable", highscorePanel.transform);
             highscoreTable.highscoreText = Make.Text("HighscoreText", highscoreTable.transform);
+            Platform.Leaderboard(canvas, highscorePanel, Make.Obj("ClanBanner", canvas));
 
             TooltipClanInfo tooltip = Make.Add<TooltipClanInfo>("TooltipClanInfo", canvas);
             Make.Text("TooltipClanInfoText", tooltip.transform);

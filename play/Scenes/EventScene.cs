@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using Rewired.Integration.UnityUI;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -36,7 +37,7 @@ namespace Play
         {
             RegisterIndicatorArrow();
 
-            Make.Add<EventSystem>("EventSystem");
+            Make.Add<EventSystem>("EventSystem").gameObject.AddComponent<RewiredStandaloneInputModule>();
             UIManagerEventScene uIManager = Make.Add<UIManagerEventScene>("UIManagerEventScene");
 
             Transform canvas = Make.Add<Canvas>("EventCanvas").transform;
@@ -86,6 +87,8 @@ namespace Play
             shopButton.advancedShopSprite = Resources.Load<Sprite>("icons_ui/advanced_shop");
             shopButton.blackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market");
             shopButton.freeBlackMarketSprite = Resources.Load<Sprite>("icons_ui/black_market_free");
+            Platform.FocusLayer(buttons.gameObject, rerollButton, EDirection.Down);
+            Platform.GamepadLayout(canvas, buttons, new Vector3(0f, -150f, 0f), Make.Obj("ControllerHints", canvas, false));
 
             // Popouts.
             Transform popouts = Make.Obj("PopoutContainer", canvas).transform;
@@ -336,9 +339,9 @@ namespace Play
             return prefab;
         }
 
-        // One piece of mythril of a treasure card; MythrilItem names each copy after its card and
-        // rarity.
-        private static GameObject MythrilPrefab()
+        // One rarity of mythril ore (a treasure card's, the loot's, the clan's); MythrilItem names
+        // each copy after its rarity.
+        public static GameObject MythrilPrefab()
         {
             GameObject prefab = Make.Prefab("Mythril");
             MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
@@ -356,7 +359,7 @@ namespace Play
         }
 
         // The arrow the shop button places to point at a newly unlocked advanced shop.
-        private static void RegisterIndicatorArrow()
+        public static void RegisterIndicatorArrow()
         {
             if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
             {

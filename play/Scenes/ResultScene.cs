@@ -1,8 +1,6 @@
 using System;
-using System.Reflection;
 using Platforms.Ui;
 using StandIn;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -22,6 +20,7 @@ namespace Play
     {
         private static readonly string[] BAR_STATS = { "kills", "damageDealt", "damageReceived", "healDone" };
 
+        // The objects wake once the scene is built, as in a scene loaded from a file.
         public static void Create(Scene scene)
         {
             RegisterLootSprites();
@@ -32,43 +31,38 @@ namespace Play
             Transform canvas = Make.Add<Canvas>("ResultCanvas").transform;
 
             // Tooltips, found by the widgets through FindableManager.
-            TooltipStats tooltipStats = Make.Add<TooltipStats>("TooltipStats", canvas, false);
+            TooltipStats tooltipStats = Make.Add<TooltipStats>("TooltipStats", canvas);
             Make.Text("TooltipStatsText", tooltipStats.transform);
-            tooltipStats.gameObject.SetActive(true);
 
-            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas, false);
+            TooltipItem tooltipItem = Make.Add<TooltipItem>("TooltipItem", canvas);
             Make.Text("TooltipItemTitle", tooltipItem.transform);
             Make.Text("TooltipItemText", tooltipItem.transform);
-            tooltipItem.gameObject.SetActive(true);
 
-            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas, false);
+            TooltipBase tooltipBase = Make.Add<TooltipBase>("TooltipBase", canvas);
             Make.Text("TooltipBaseText", tooltipBase.transform);
-            tooltipBase.gameObject.SetActive(true);
 
-            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas, false);
+            TooltipInfoForge tooltipInfoForge = Make.Add<TooltipInfoForge>("TooltipInfoForge", canvas);
             Make.Text("TooltipInfoForgeText", tooltipInfoForge.transform);
-            tooltipInfoForge.gameObject.SetActive(true);
 
             // The dwarves.
-            LayoutCreator layout = Make.Add<LayoutCreator>("DwarfLayout", canvas, false);
+            LayoutCreator layout = Make.Add<LayoutCreator>("DwarfLayout", canvas);
             layout.dwarfPanelPrefab = DwarfPanelPrefab();
-            layout.gameObject.SetActive(true);
 
             // The exit button, selected after everything was sold or disassembled.
             ButtonExitResults exit = Make.Add<ButtonExitResults>("ButtonExitResults", canvas);
             exit.targetGraphic = exit.gameObject.AddComponent<Image>();
 
             // The loot, a navigation layer of its own.
-            GameObject lootLayer = Make.Obj("LootLayer", canvas, false);
-            Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
+            GameObject lootLayer = Make.Obj("LootLayer", canvas);
+            Make.Set(lootLayer.AddComponent<NavigationLayer>(), "_canvasGroup", lootLayer.AddComponent<CanvasGroup>());
             LootLayoutCreator loot = Make.Add<LootLayoutCreator>("LootLayout", lootLayer.transform);
             loot.lootText = Make.Text("LootText", lootLayer.transform);
             loot.lootItemPrefab = LootItemPrefab();
-            loot.mythrilPrefab = MythrilPrefab();
+            loot.mythrilPrefab = EventScene.MythrilPrefab();
             loot.mythrilPanel = Make.Obj("MythrilPanel", lootLayer.transform).transform;
             loot.tooltipInfoForge = tooltipInfoForge;
-            Set(loot, "_navigationLayer", lootLayer.GetComponent<NavigationLayer>());
-            Set(loot, "_nextSelectableAfterAllSelected", exit);
+            Make.Set(loot, "_navigationLayer", lootLayer.GetComponent<NavigationLayer>());
+            Make.Set(loot, "_nextSelectableAfterAllSelected", exit);
 
             ButtonSellAllResults sellAll = Make.Add<ButtonSellAllResults>("ButtonSellAllResults", lootLayer.transform);
             sellAll.targetGraphic = sellAll.gameObject.AddComponent<Image>();
@@ -76,30 +70,26 @@ namespace Play
             ButtonDisassembleAllResults disassembleAll = Make.Add<ButtonDisassembleAllResults>("ButtonDisassembleAllResults", lootLayer.transform);
             disassembleAll.targetGraphic = disassembleAll.gameObject.AddComponent<Image>();
             disassembleAll.lootLayoutCreator = loot;
-            lootLayer.SetActive(true);
 
             Make.Button("OkButton", canvas, buttons.OkButton, "OK");
 
             // The rewards and the hint.
-            GoldIndicator gold = Make.Add<GoldIndicator>("GoldIndicator", canvas, false);
+            GoldIndicator gold = Make.Add<GoldIndicator>("GoldIndicator", canvas);
             Make.Image("GoldIcon", gold.transform, Resources.Load<Sprite>("icons_ui/gold"));
             gold.goldText = Make.Text("GoldRewardText", gold.transform);
-            gold.gameObject.SetActive(true);
 
             GemsIndicator gems = Make.Add<GemsIndicator>("GemsIndicator", canvas);
             Make.Image("GemsIcon", gems.transform, Resources.Load<Sprite>("icons_ui/gem"));
             gems.gemText = Make.Text("GemsRewardText", gems.transform);
 
-            HintPanel hint = Make.Obj("HintPanel", canvas, false).AddComponent<HintPanel>();
+            HintPanel hint = Make.Add<HintPanel>("HintPanel", canvas);
             Make.Text("HintText", hint.transform);
-            hint.gameObject.SetActive(true);
 
             // The first-play guide's last step; outside the guide it switches itself off.
-            RegisterIndicatorArrow();
-            TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas, false);
+            EventScene.RegisterIndicatorArrow();
+            TutorialManagerResults tutorial = Make.Add<TutorialManagerResults>("TutorialManagerResults", canvas);
             tutorial.infoPanelResults = Make.Obj("TutorialInfoPanel", tutorial.transform, false);
             Make.Text("TutorialInfoText", tutorial.infoPanelResults.transform, "Click an item to take it.");
-            tutorial.gameObject.SetActive(true);
 
             // Once the scene is awake: the calls the editor wires to the results panel showing up,
             // and names for the copies made on waking, so that they can be pointed at.
@@ -174,43 +164,14 @@ namespace Play
             return prefab;
         }
 
-        // One rarity of the ore found; MythrilItem names each copy after its rarity.
-        private static GameObject MythrilPrefab()
-        {
-            GameObject prefab = Make.Prefab("Mythril");
-            MythrilItem mythrilItem = prefab.AddComponent<MythrilItem>();
-            mythrilItem.mythrilImage = prefab.AddComponent<Image>();
-            mythrilItem.mythrilImage.sprite = Resources.Load<Sprite>("icons_ui/mythril");
-            mythrilItem.amountText = Make.Text("MythrilAmount", prefab.transform);
-            return prefab;
-        }
-
         // The sheet of slot borders: the plain slot, then one per rarity from normal to mythic.
-        private static void RegisterLootSprites()
+        public static void RegisterLootSprites()
         {
             string[] slots = { "empty", "normal", "good", "rare", "epic", "legendary", "mythic" };
             for (int i = 0; i < slots.Length; i++)
             {
                 Runtime.RegisterResource("misc/item_slots/" + i, Resources.Load<Sprite>("misc/item_slot_" + slots[i]));
             }
-        }
-
-        // The arrow the guide points with.
-        private static void RegisterIndicatorArrow()
-        {
-            if (Resources.Load<GameObject>("Prefabs/IndicatorArrow") != null)
-            {
-                return;
-            }
-            GameObject arrow = Make.Prefab("IndicatorArrow");
-            arrow.AddComponent<Image>().sprite = Resources.Load<Sprite>("icons_ui/indicator_arrow");
-            Runtime.RegisterResource("Prefabs/IndicatorArrow", arrow);
-        }
-
-        // A serialized private field, as the editor sets it.
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

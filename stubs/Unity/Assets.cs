@@ -76,6 +76,11 @@ namespace UnityEngine
                 {
                     placeholder = (Object)Activator.CreateInstance(systemTypeInstance, true);
                     placeholder.name = path;
+                    if (placeholder is Sprite sprite)
+                    {
+                        // A sprite's texture is the image file it was cut from.
+                        sprite.texture.name = path;
+                    }
                     s_placeholders[(path, systemTypeInstance)] = placeholder;
                 }
                 return placeholder;
@@ -354,6 +359,15 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
+        public delegate void WillRenderCanvases();
+
+        // Raised once a frame, after LateUpdate, before the canvases would be drawn.
+        public static event WillRenderCanvases willRenderCanvases;
+
+        internal static void RaiseWillRenderCanvases() => willRenderCanvases?.Invoke();
+
+        internal static void ClearListeners() => willRenderCanvases = null;
+
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
