@@ -168,7 +168,15 @@ namespace Game.Tests
             Assert.True(WaitFor(session, () => burning() != null, 30));
             DwarfCombat target = burning();
             Assert.True(WaitFor(session, () => Fighters("PlayerTeam").Sum(dwarf => dwarf.combatStats.battleStats.damageDoT) > 0, 5));
-            Assert.True(WaitFor(session, () => !target.statusHandler.HasDebuff(StatusHandler.Debuff.Burning), 60));
+            // Once every fighter is frozen no one fans the flames (embers, the burn of a melee
+            // blow), and the burning runs out when its time is up.
+            foreach (DwarfCombat fighter in Fighters("PlayerTeam").Concat(Fighters("EnemyTeam")))
+            {
+                fighter.statusHandler.ApplyDebuff(StatusHandler.Debuff.Frozen, 60f, target);
+            }
+            int timeLeft = Mathf.CeilToInt(target.statusHandler.debuffs[StatusHandler.Debuff.Burning].duration);
+            Assert.False(WaitFor(session, () => !target.statusHandler.HasDebuff(StatusHandler.Debuff.Burning), timeLeft - 1));
+            Assert.True(WaitFor(session, () => !target.statusHandler.HasDebuff(StatusHandler.Debuff.Burning), 2));
             Assert.DoesNotContain(target.GetComponentInChildren<BattleDebuffPanel>().GetComponentsInChildren<SpriteRenderer>(), icon => icon.sprite.name == "debuff Burning");
             Assert.Empty(Runtime.Exceptions);
         }
