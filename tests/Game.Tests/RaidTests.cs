@@ -175,7 +175,8 @@ namespace Game.Tests
             {
                 mainManager.level = 51;
                 mainManager.raidLevel = raidLevel;
-                Archers(mainManager, 300, 300);
+                // Sturdy but gentle archers, so the boss lives to use its ability.
+                Archers(mainManager, 300, 50);
             });
             session.Execute("click " + boss);
             session.Execute("wait 0.5");
