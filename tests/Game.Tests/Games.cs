@@ -22,6 +22,8 @@ namespace Game.Tests
         public static GameSession Start(string dataDir = null)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir ?? NewDataDir());
+            // Every test plays the same rolls, so a battle's outcome does not change between runs.
+            UnityEngine.Random.InitState(1);
             GameSession session = new GameSession();
             session.Start();
             session.Execute("wait 0.1");
