@@ -31,7 +31,8 @@ public class ObjectPoolingManager : MonoBehaviour
     private static string RAVEN_PATH = "Combat/Prefabs/Raven";
     private static string SPECIAL_EFFECT_PATH = "Combat/Prefabs/SpecialEffects/";
 
-    // More effects of one kind than this at once are skipped; callers treat null as no effect.
+    // More effects of one kind on one side than this at once are skipped; callers treat null as no
+    // effect.
     private static int MAX_SPECIAL_EFFECTS = 30;
 
     // Seconds each special effect stays before it deactivates itself.

@@ -5,8 +5,8 @@
 public class StatusEffect
 {
     public int numStacks;
-    // What the effect is worth: a fraction for resistance and damage changes, health for a shield,
-    // health per second for regeneration.
+    // What the effect is worth: a fraction for stat and damage changes (ResistAllUp: resistance
+    // points, on the 0 to 100 scale), health for a shield, health per second for regeneration.
     public float quantity;
     public DwarfCombat combatOrigin;
     public float duration;

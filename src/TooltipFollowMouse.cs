@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps a tooltip beside the pointer; a navigation layer can override where it prefers to sit.
+/// The tooltip beside the pointer. Only its position priorities are here, for a navigation layer's
+/// override of where a tooltip prefers to sit; no code moves a tooltip with the pointer.
 /// </summary>
 public class TooltipFollowMouse : MonoBehaviour
 {
