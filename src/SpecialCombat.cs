@@ -392,7 +392,7 @@ public class SpecialCombat
     {
         DwarfCombat attacker = attackEffects.attacker;
         int stacks = _dwarfCombat.statusHandler.CheckDebuffStacks(StatusHandler.Debuff.Poisoned);
-        _dwarfCombat.statusHandler.RemoveDebuff(StatusHandler.Debuff.Poisoned);
+        _dwarfCombat.statusHandler.RemoveDebuff(StatusHandler.Debuff.Poisoned, true);
 
         float damage = stacks * attacker.combatStats.GetPoisonDamage() * StatusHandler.DebuffStandardDuration[StatusHandler.Debuff.Poisoned] * attacker.dwarfStats.poisonBurst / 100;
         DamageAndEffectContainer burstEffects = CreateUnavoidableEffects(attacker, damage, "Artifact", "Black Lotus Ring");
