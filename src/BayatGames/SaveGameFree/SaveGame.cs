@@ -35,11 +35,6 @@ namespace BayatGames.SaveGameFree
             }
         }
 
-        public static bool Exists(string identifier)
-        {
-            return File.Exists(GetPath(identifier));
-        }
-
         private static string GetPath(string identifier)
         {
             return Path.Combine(Application.persistentDataPath, identifier);
