@@ -26,7 +26,8 @@ public class DPSMeter : MonoBehaviour
         public DwarfCombat dwarfCombat;
         public string label;
         public bool isPlayer;
-        // Endless waves never end, so a fallen orc leaves the meter.
+        // Set for every enemy bar made through CreateDPSBarOrc (regular squads and endless waves):
+        // the bar leaves the meter when its unit falls, so endless waves do not pile bars up.
         public bool removeOnDeath;
         // A raid boss's abilities by localisation key, with the damage each has dealt.
         public Dictionary<string, Func<float>> abilities = new Dictionary<string, Func<float>>();
