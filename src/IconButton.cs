@@ -28,11 +28,6 @@ public class IconButton : RewiredSelectable, IPointerClickHandler
         CreateTooltipText();
     }
 
-    protected override void Update()
-    {
-        base.Update();
-    }
-
     protected virtual void CreateTooltipText()
     {
     }
