@@ -37,7 +37,8 @@ public class MeleeCombat : ScriptableObject
     private static List<string> JUMP_ULTIMATES = new List<string>() { "Axe Throw", "Chakram Throw", "Leap of Faith" };
 
     // Ultimates set off by something else than a full mana bar during the fight: a projectile
-    // (Barrier), an ally's killing blow (Sacrifice, Last Prayer) or being pushed back (Last Stand).
+    // (Barrier), an ally's killing blow (Sacrifice, Last Prayer) or being pushed back (Last Stand);
+    // and "None", for a unit without an ultimate.
     private static List<string> REACTIVE_ULTIMATES = new List<string>() { "None", "Barrier", "Sacrifice", "Last Prayer", "Last Stand" };
 
     public void Init(DwarfCombat dwarfCombat, BodyAnimation bodyAnimation)
