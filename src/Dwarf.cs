@@ -323,7 +323,10 @@ public class Dwarf
         }
     }
 
-    private Item GetWeapon()
+    /// <summary>
+    /// The weapon in the main hand, else the one in the off hand; null when unarmed.
+    /// </summary>
+    public Item GetWeapon()
     {
         return items["WeaponMainhand"] ?? items["WeaponOffhand"];
     }

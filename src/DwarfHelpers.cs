@@ -95,7 +95,7 @@ public class DwarfHelpers : MonoBehaviour
                 }
             }
         }
-        Item weapon = dwarf.items["WeaponMainhand"] ?? dwarf.items["WeaponOffhand"];
+        Item weapon = dwarf.GetWeapon();
         if (weapon == null)
         {
             total[MainStat.AttackMin] += 1;

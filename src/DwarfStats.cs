@@ -95,7 +95,7 @@ public class DwarfStats : MonoBehaviour
         bounty = dwarf.bounty;
         damageType = DwarfHelpers.Instance.GetDamageType(dwarf);
 
-        Item weapon = dwarf.items["WeaponMainhand"] ?? dwarf.items["WeaponOffhand"];
+        Item weapon = dwarf.GetWeapon();
         weaponType = weapon == null ? "" : weapon.type;
         isUnarmed = weapon == null;
         itemSet = FindItemSet(dwarf);
