@@ -6,13 +6,11 @@ using UnityEngine;
 public class CombatDummy : MonoBehaviour
 {
     /// <summary>
-    /// The part of the body the collider covers.
+    /// The part of the body the collider covers; every hit collider covers the body.
     /// </summary>
     public enum DummyPosition
     {
-        Head,
-        Body,
-        Legs
+        Body
     }
 
     public DummyPosition dummyPosition = DummyPosition.Body;
