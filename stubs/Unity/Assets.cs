@@ -133,12 +133,6 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             return Enumerable.Repeat(Color.clear, blockWidth * blockHeight).ToArray();
@@ -150,19 +144,16 @@ namespace UnityEngine
         public Texture2D texture = new Texture2D();
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public float pixelsPerUnit = 100f;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { name = texture?.name, texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { name = texture?.name, texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 
     public sealed class AudioClip : Object
     {
-        public float length => 0f;
     }
 
     public class Material : Object
@@ -173,18 +164,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Material source)
-        {
-            if (source != null)
-            {
-                foreach (KeyValuePair<string, object> pair in source._properties)
-                {
-                    _properties[pair.Key] = pair.Value;
-                }
-                name = source.name;
-            }
-        }
-
         public Color color
         {
             get => GetColor("_Color");
@@ -193,13 +172,9 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) => _properties[propertyName] = value;
         public Color GetColor(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (Color)v : Color.white;
-        public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
         public void SetFloat(int nameID, float value) => _properties["#" + nameID] = value;
-        public float GetFloat(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (float)v : 0f;
         public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
         public void SetVector(int nameID, Vector4 value) => _properties["#" + nameID] = value;
-        public void SetInt(string propertyName, int value) => _properties[propertyName] = value;
-        public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
     }
 
     public sealed class MaterialPropertyBlock
@@ -208,8 +183,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => _properties[name] = value;
         public void SetFloat(string name, float value) => _properties[name] = value;
-        public void SetTexture(string name, Texture value) => _properties[name] = value;
-        public void Clear() => _properties.Clear();
     }
 
     public class Renderer : Component
@@ -291,8 +264,6 @@ namespace UnityEngine
         internal string state;
         public float length;
         public bool loop;
-        public float normalizedTime;
-
     }
 
     // Keeps the state that was played; there are no clips, so each state lasts no time.
@@ -300,7 +271,6 @@ namespace UnityEngine
     {
         public string currentState;
         public float speed = 1f;
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
 
@@ -310,10 +280,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { state = currentState, length = 0f, loop = false, normalizedTime = 1f };
+            return new AnimatorStateInfo { state = currentState, length = 0f, loop = false };
         }
-
-        public void SetFloat(string name, float value) => _parameters[name] = value;
     }
 
     public sealed class AudioSource : Behaviour
@@ -326,14 +294,6 @@ namespace UnityEngine
 
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void PlayOneShot(AudioClip audioClip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip audioClip, float volumeScale)
-        {
-        }
     }
 
     public sealed class Camera : Behaviour

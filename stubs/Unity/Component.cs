@@ -27,31 +27,17 @@ namespace UnityEngine
             set => _gameObject.name = value;
         }
 
-        public bool CompareTag(string tagName) => _gameObject.tag == tagName;
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
 
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public T GetComponentInParent<T>(bool includeInactive) => _gameObject.GetComponentInParent<T>(includeInactive);
-
-        public T[] GetComponentsInParent<T>() => _gameObject.GetComponentsInParent<T>();
-
-        public void SendMessage(string methodName, SendMessageOptions options) => _gameObject.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component
@@ -95,25 +81,11 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            System.Reflection.MethodInfo method = Life.FindMessage(GetType(), methodName, 0);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)
             {
                 routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in _coroutines.Where(c => c.Runs(routine)).ToList())
-            {
-                co.Stop();
             }
         }
 
@@ -124,7 +96,5 @@ namespace UnityEngine
                 co.Stop();
             }
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -95,8 +95,6 @@ namespace UnityEngine
             _stack.Push(routine);
         }
 
-        internal bool Runs(IEnumerator routine) => ReferenceEquals(_routine, routine);
-
         internal void Stop()
         {
             done = true;

@@ -24,10 +24,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, null)
         {
         }
@@ -76,8 +72,6 @@ namespace UnityEngine
         public Scene scene => new Scene(_transform.root.gameObject._scene);
 
         public GameObject gameObject => this;
-
-        public bool CompareTag(string tagName) => tag == tagName;
 
         public void SetActive(bool value)
         {
@@ -154,8 +148,6 @@ namespace UnityEngine
             return component != null;
         }
 
-        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -203,18 +195,6 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> found = new List<T>();
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                found.AddRange(t._gameObject._components.OfType<T>());
-            }
-            return found.ToArray();
-        }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 

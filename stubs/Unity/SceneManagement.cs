@@ -36,8 +36,6 @@ namespace UnityEngine.SceneManagement
         public string name => record?.name;
         public int buildIndex => record?.buildIndex ?? -1;
         public bool isLoaded => record != null && record.isLoaded;
-        public int handle => record?.handle ?? 0;
-
         public GameObject[] GetRootGameObjects() => record == null ? new GameObject[0] : record.roots.ToArray();
 
         public static bool operator ==(Scene a, Scene b) => a.record == b.record;
@@ -56,8 +54,6 @@ namespace UnityEngine.SceneManagement
         private static SceneRecord s_building;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-
         public static int sceneCount => s_loaded.Count;
 
         internal static void Register(int buildIndex, string name, Action<Scene> build)
@@ -74,7 +70,6 @@ namespace UnityEngine.SceneManagement
             s_active = null;
             s_building = null;
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
 
         internal static SceneRecord SceneForNewObjects() => s_building ?? s_active;
@@ -137,18 +132,6 @@ namespace UnityEngine.SceneManagement
             LoadScene(IndexOf(sceneName), mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(sceneBuildIndex, mode);
-            return new AsyncOperation();
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(sceneName, mode);
-            return new AsyncOperation();
-        }
-
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
         {
             SceneRecord record = s_loaded.FirstOrDefault(s => s.buildIndex == sceneBuildIndex);
@@ -158,10 +141,6 @@ namespace UnityEngine.SceneManagement
             }
             return new AsyncOperation();
         }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(IndexOf(sceneName));
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.buildIndex);
 
         private static int IndexOf(string sceneName)
         {
@@ -187,7 +166,6 @@ namespace UnityEngine.SceneManagement
             {
                 s_active = s_loaded.LastOrDefault();
             }
-            sceneUnloaded?.Invoke(new Scene(record));
         }
 
         // Carries out the loads asked for since the last frame.

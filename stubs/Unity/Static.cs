@@ -1,6 +1,6 @@
 // Stand-in for Unity's static services: Time (a fixed frame clock), Debug (a log the start program
-// prints), Application, Screen, Cursor, QualitySettings, PlayerPrefs (a file in the persistent
-// data path) and Random (Xorshift128 with a savable state).
+// prints), Application, Screen, Cursor, QualitySettings and Random (Xorshift128 with a savable
+// state).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString());
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
         public static void LogError(object message) => Write(LogType.Error, message?.ToString());
 
         public static void LogError(object message, Object context) => LogError(message);
@@ -99,8 +97,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static string version => "1.0";
-
         public static string persistentDataPath
         {
             get
@@ -114,8 +110,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory;
 
         // Asks the wantsToQuit listeners first; any of them may keep the player running.
         public static void Quit()
@@ -192,54 +186,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; }
-    }
-
-    public static class PlayerPrefs
-    {
-        private static Dictionary<string, string> s_values;
-        private static string s_path;
-
-        private static Dictionary<string, string> Values
-        {
-            get
-            {
-                string path = Path.Combine(Application.persistentDataPath, "playerprefs.txt");
-                if (s_values == null || s_path != path)
-                {
-                    s_path = path;
-                    s_values = new Dictionary<string, string>();
-                    if (File.Exists(path))
-                    {
-                        foreach (string line in File.ReadAllLines(path))
-                        {
-                            int tab = line.IndexOf('\t');
-                            if (tab > 0)
-                            {
-                                s_values[Uri.UnescapeDataString(line.Substring(0, tab))] = Uri.UnescapeDataString(line.Substring(tab + 1));
-                            }
-                        }
-                    }
-                }
-                return s_values;
-            }
-        }
-
-        private static void Set(string key, string value)
-        {
-            Values[key] = value;
-            Save();
-        }
-
-        public static void Save()
-        {
-            File.WriteAllLines(s_path ?? Path.Combine(Application.persistentDataPath, "playerprefs.txt"),
-                Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
-        }
-
-        public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-
     }
 
     public static class Random
@@ -343,10 +289,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SpaceAttribute : Attribute
     {
-        public SpaceAttribute()
-        {
-        }
-
         public SpaceAttribute(float height)
         {
         }
