@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): tweens run on the frame clock, set their target value as they
-// go and at their end, then call OnComplete and OnKill; sequences chain them.
+// go and at their end, then call OnComplete.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,13 +9,9 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset,
-        Linear,
         InBack,
-        OutBack,
         InOutQuint,
-        OutQuad,
-        InQuad
+        OutQuad
     }
 
     public delegate void TweenCallback();
@@ -24,16 +20,12 @@ namespace DG.Tweening
     {
         internal float duration;
         internal float elapsed;
-        internal float delay;
         internal Ease ease = Ease.OutQuad;
         internal bool started;
         internal TweenCallback onComplete;
-        internal TweenCallback onKill;
         internal bool independentUpdate;
 
         public bool active { get; internal set; } = true;
-
-        public bool IsActive() => active;
 
         internal abstract void Apply(float progress);
 
@@ -47,15 +39,6 @@ namespace DG.Tweening
             if (!active)
             {
                 return false;
-            }
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f)
-                {
-                    return true;
-                }
-                dt = -delay;
             }
             if (!started)
             {
@@ -102,24 +85,16 @@ namespace DG.Tweening
             }
             active = false;
             DOTween.s_tweens.Remove(this);
-            onKill?.Invoke();
         }
 
         internal static float Evaluate(Ease ease, float t)
         {
             switch (ease)
             {
-                case Ease.Linear:
-                    return t;
                 case Ease.InBack:
                     return t * t * (2.70158f * t - 1.70158f);
-                case Ease.OutBack:
-                    t -= 1f;
-                    return t * t * (2.70158f * t + 1.70158f) + 1f;
                 case Ease.InOutQuint:
                     return t < 0.5f ? 16f * t * t * t * t * t : 1f - Mathf.Pow(-2f * t + 2f, 5f) / 2f;
-                case Ease.InQuad:
-                    return t * t;
                 default:
                     return 1f - (1f - t) * (1f - t);
             }
@@ -167,77 +142,9 @@ namespace DG.Tweening
         }
     }
 
-    public sealed class Sequence : Tween
-    {
-        private readonly List<(float start, Tween tween)> _items = new List<(float, Tween)>();
-        private readonly List<(float time, TweenCallback callback)> _callbacks = new List<(float, TweenCallback)>();
-        private float _lastStart;
-        private float _lastProgressTime;
-
-        internal override void Apply(float progress)
-        {
-            float now = progress * duration;
-            foreach ((float start, Tween tween) in _items)
-            {
-                float local = now - start;
-                if (local < 0f || !tween.active)
-                {
-                    continue;
-                }
-                if (!tween.started)
-                {
-                    tween.started = true;
-                    tween.Begin();
-                }
-                if (local >= tween.duration)
-                {
-                    tween.elapsed = tween.duration;
-                    tween.Apply(1f);
-                    tween.active = false;
-                    tween.onComplete?.Invoke();
-                }
-                else
-                {
-                    tween.Apply(Evaluate(tween.ease, local / tween.duration));
-                }
-            }
-            foreach ((float time, TweenCallback callback) in _callbacks)
-            {
-                if (time > _lastProgressTime - 1e-6f && time <= now && !(time == 0f && _lastProgressTime > 0f))
-                {
-                    callback();
-                }
-            }
-            _lastProgressTime = now + 1e-6f;
-        }
-
-        private Sequence Add(float start, Tween tween)
-        {
-            DOTween.s_tweens.Remove(tween);
-            _items.Add((start, tween));
-            _lastStart = start;
-            duration = Mathf.Max(duration, start + tween.duration);
-            return this;
-        }
-
-        public Sequence Append(Tween tween) => Add(duration, tween);
-
-        public Sequence Join(Tween tween) => Add(_lastStart, tween);
-
-        public Sequence Insert(float atPosition, Tween tween) => Add(atPosition, tween);
-
-    }
-
     public static class DOTween
     {
         internal static readonly List<Tween> s_tweens = new List<Tween>();
-
-        public static Sequence Sequence()
-        {
-            Sequence sequence = new Sequence();
-            s_tweens.Add(sequence);
-            return sequence;
-        }
 
         public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
         {
@@ -313,12 +220,6 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static T SetDelay<T>(this T tween, float delay) where T : Tween
-        {
-            tween.delay = delay;
-            return tween;
-        }
-
         public static T SetUpdate<T>(this T tween, bool isIndependentUpdate) where T : Tween
         {
             tween.independentUpdate = isIndependentUpdate;
@@ -328,12 +229,6 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T tween, TweenCallback action) where T : Tween
         {
             tween.onComplete = action;
-            return tween;
-        }
-
-        public static T OnKill<T>(this T tween, TweenCallback action) where T : Tween
-        {
-            tween.onKill = action;
             return tween;
         }
 

@@ -32,8 +32,6 @@ namespace Rewired
 
         public ControllerType type => _type;
 
-        public string name => _name;
-
         public bool GetAnyButtonDown()
         {
             return _anyDown;

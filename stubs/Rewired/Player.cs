@@ -26,16 +26,6 @@ namespace Rewired
 
         public ControllerHelper controllers => _controllers;
 
-        public bool GetButton(int actionId)
-        {
-            return Contains(_down, actionId);
-        }
-
-        public bool GetButton(string actionName)
-        {
-            return Contains(_down, actionName);
-        }
-
         public bool GetButtonDown(int actionId)
         {
             return Contains(_down, actionId);
@@ -51,17 +41,7 @@ namespace Rewired
             return Contains(_up, actionId);
         }
 
-        public bool GetButtonUp(string actionName)
-        {
-            return Contains(_up, actionName);
-        }
-
         public bool GetAnyButton()
-        {
-            return _down.Count > 0;
-        }
-
-        public bool GetAnyButtonDown()
         {
             return _down.Count > 0;
         }

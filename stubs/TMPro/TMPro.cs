@@ -31,7 +31,6 @@ namespace TMPro
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public int linkCount;
     }
 
     public class TMP_Text : MaskableGraphic
@@ -60,7 +59,7 @@ namespace TMPro
                 {
                     links.Add(new TMP_LinkInfo { id = match.Groups[1].Value, text = s_tag.Replace(match.Groups[2].Value, "") });
                 }
-                return new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
+                return new TMP_TextInfo { linkInfo = links.ToArray() };
             }
         }
 
@@ -107,19 +106,12 @@ namespace TMPro
         {
         }
 
-        public class SelectionEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] private string m_Text = "";
         public TMP_Text textComponent;
         public bool multiLine;
         public int characterLimit;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
-        public SelectionEvent onSelect = new SelectionEvent();
-        public SelectionEvent onDeselect = new SelectionEvent();
 
         public bool isFocused { get; private set; }
 
@@ -162,19 +154,16 @@ namespace TMPro
         {
             base.OnSelect(eventData);
             isFocused = true;
-            onSelect.Invoke(m_Text);
         }
 
         public override void OnDeselect(BaseEventData eventData)
         {
             base.OnDeselect(eventData);
             DeactivateInputField();
-            onDeselect.Invoke(m_Text);
         }
 
         public virtual void OnSubmit(BaseEventData eventData)
         {
-            onSubmit.Invoke(m_Text);
             isFocused = true;
             DeactivateInputField();
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines and yield instructions: yield null, WaitForSeconds(Realtime),
-// WaitUntil, WaitWhile, WaitForEndOfFrame, WaitForFixedUpdate, nested IEnumerators and Coroutines.
+// nested IEnumerators and Coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,42 +46,9 @@ namespace UnityEngine
         public override bool keepWaiting => Time.unscaledTime < _until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
-        private readonly IEnumerator _routine;
         internal readonly MonoBehaviour owner;
         private object _waitingFor;
         private float _resumeTime;
@@ -91,7 +58,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            _routine = routine;
             _stack.Push(routine);
         }
 
@@ -114,10 +80,6 @@ namespace UnityEngine
                     return phase == Coroutines.Phase.Update;
                 case WaitForSeconds _:
                     return phase == Coroutines.Phase.Update && Time.time >= _resumeTime;
-                case WaitForEndOfFrame _:
-                    return phase == Coroutines.Phase.EndOfFrame;
-                case WaitForFixedUpdate _:
-                    return phase == Coroutines.Phase.Fixed;
                 case Coroutine other:
                     return phase == Coroutines.Phase.Update && other.done;
                 case CustomYieldInstruction custom:

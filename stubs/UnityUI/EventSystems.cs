@@ -84,14 +84,7 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            currentInputModule = eventSystem;
         }
-
-        public EventSystem currentInputModule { get; }
-
-        public bool used { get; private set; }
-
-        public void Use() => used = true;
     }
 
     public enum MoveDirection
@@ -126,12 +119,10 @@ namespace UnityEngine.EventSystems
         }
 
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerClick { get; set; }
         public bool fullyExited { get; set; }
-        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
 
     public class EventSystem : UIBehaviour

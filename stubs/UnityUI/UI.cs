@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI: Selectable with its navigation (explicit links or the nearest
-// selectable in a direction), Button.onClick, Toggle, Slider, Graphic/Image, CanvasScaler and
+// selectable in a direction), Button.onClick, Slider, Graphic/Image, CanvasScaler and
 // LayoutRebuilder. Nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
@@ -290,40 +290,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnSubmit(BaseEventData eventData) => Press();
-    }
-
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value)
-                {
-                    return;
-                }
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => OnPointerClick(null);
     }
 
     public class Slider : Selectable
