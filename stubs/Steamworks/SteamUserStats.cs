@@ -103,14 +103,12 @@ namespace Steamworks
         public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardUploadScoreMethod eLeaderboardUploadScoreMethod, int nScore, int[] pScoreDetails, int cScoreDetailsCount)
         {
             LeaderboardScoreUploaded_t result = new LeaderboardScoreUploaded_t();
-            result.m_hSteamLeaderboard = hSteamLeaderboard;
             result.m_nScore = nScore;
             Board board;
             if (s_boardsById.TryGetValue(hSteamLeaderboard.m_SteamLeaderboard, out board))
             {
                 CSteamID user = SteamFriends.s_localUser;
                 result.m_bSuccess = 1;
-                result.m_nGlobalRankPrevious = board.RankOf(user);
                 Entry entry = board.Entries.Find(e => e.User.Equals(user));
                 if (entry == null || nScore > entry.Score)
                 {
@@ -132,7 +130,6 @@ namespace Steamworks
         public static SteamAPICall_t DownloadLeaderboardEntries(SteamLeaderboard_t hSteamLeaderboard, ELeaderboardDataRequest eLeaderboardDataRequest, int nRangeStart, int nRangeEnd)
         {
             LeaderboardScoresDownloaded_t result = new LeaderboardScoresDownloaded_t();
-            result.m_hSteamLeaderboard = hSteamLeaderboard;
             List<int> ranks = new List<int>();
             List<Entry> ranked = new List<Entry>();
             Board board;
@@ -177,8 +174,7 @@ namespace Steamworks
                 {
                     m_steamIDUser = entry.User,
                     m_nGlobalRank = ranks[i],
-                    m_nScore = entry.Score,
-                    m_cDetails = entry.Details.Length
+                    m_nScore = entry.Score
                 };
                 download.Details[i] = entry.Details;
             }

@@ -4,8 +4,8 @@
 // else OnCollisionEnter2D/Stay2D/Exit2D, and solid pairs are pushed apart along the axis of least
 // penetration, losing their approaching velocity into each other (static colliders, and Static or
 // Kinematic bodies, do not move). The messages go to the MonoBehaviours on each collider's object
-// and on its body's object. Colliders are axis-aligned shapes (capsules as boxes), without rotation
-// or scale; the overlap queries test the same shapes. The layer collision matrix is this game's
+// and on its body's object. Colliders are axis-aligned boxes, without rotation or scale; the
+// overlap queries test the same shapes. The layer collision matrix is this game's
 // project setting, read from how the code uses its layers (see LayerCollisionMatrix).
 using System.Collections.Generic;
 using System.Linq;
@@ -19,12 +19,6 @@ namespace UnityEngine
         Static
     }
 
-    public enum ForceMode2D
-    {
-        Force,
-        Impulse
-    }
-
     public sealed class Rigidbody2D : Component
     {
         public Vector2 linearVelocity;
@@ -33,28 +27,14 @@ namespace UnityEngine
         public RigidbodyType2D bodyType;
         public bool simulated = true;
         public bool freezeRotation;
-        public float rotation;
         private Vector2 _force;
 
         public Vector2 position => transform.position;
 
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
-
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            if (mode == ForceMode2D.Impulse)
-            {
-                linearVelocity += force / mass;
-            }
-            else
-            {
-                _force += force;
-            }
-        }
+        public void AddForce(Vector2 force) => _force += force;
 
         public void SetRotation(float angle)
         {
-            rotation = angle;
             transform.rotation = Quaternion.Euler(0f, 0f, angle);
         }
 
@@ -83,10 +63,6 @@ namespace UnityEngine
         public Vector2 offset;
 
         internal virtual Vector2 HalfExtents => Vector2.zero;
-
-        internal virtual bool IsCircle => false;
-
-        internal virtual float Radius => 0f;
 
         internal Vector2 Center => (Vector2)transform.position + offset;
 
@@ -124,26 +100,6 @@ namespace UnityEngine
         internal override Vector2 HalfExtents => size / 2f;
     }
 
-    public sealed class CapsuleCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-
-        internal override Vector2 HalfExtents => size / 2f;
-    }
-
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-
-        internal override Vector2 HalfExtents => new Vector2(radius, radius);
-
-        internal override bool IsCircle => true;
-
-        internal override float Radius => radius;
-
-        internal override float DistanceTo(Vector2 point) => Mathf.Max((point - Center).magnitude - radius, 0f);
-    }
-
     // What a collision message tells the receiver: collider is the other side's collider.
     public sealed class Collision2D
     {
@@ -154,8 +110,6 @@ namespace UnityEngine
     {
         public bool useLayerMask;
         public LayerMask layerMask;
-        public bool useTriggers;
-
         public ContactFilter2D SetLayerMask(LayerMask mask)
         {
             useLayerMask = true;
@@ -169,7 +123,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            return useTriggers || !collider.isTrigger;
+            return !collider.isTrigger;
         }
     }
 
@@ -386,23 +340,6 @@ namespace UnityEngine
         // from a to b along which they are pushed apart.
         private static float Penetration(Collider2D a, Collider2D b, out Vector2 normal)
         {
-            if (a.IsCircle && b.IsCircle)
-            {
-                Vector2 d = b.Center - a.Center;
-                float distance = d.magnitude;
-                normal = distance > 0f ? d / distance : Vector2.up;
-                return a.Radius + b.Radius - distance;
-            }
-            if (a.IsCircle)
-            {
-                float depth = BoxCirclePenetration(b, a, out normal);
-                normal = -normal;
-                return depth;
-            }
-            if (b.IsCircle)
-            {
-                return BoxCirclePenetration(a, b, out normal);
-            }
             return BoxBoxPenetration(a.Center, a.HalfExtents, b.Center, b.HalfExtents, out normal);
         }
 
@@ -419,26 +356,6 @@ namespace UnityEngine
             float gapX = Mathf.Max(-px, 0f);
             float gapY = Mathf.Max(-py, 0f);
             return -Mathf.Sqrt(gapX * gapX + gapY * gapY);
-        }
-
-        // Box a against circle b, the normal pointing from the box to the circle.
-        private static float BoxCirclePenetration(Collider2D box, Collider2D circle, out Vector2 normal)
-        {
-            Vector2 center = circle.Center;
-            Vector2 boxCenter = box.Center;
-            Vector2 half = box.HalfExtents;
-            Vector2 closest = new Vector2(
-                Mathf.Clamp(center.x, boxCenter.x - half.x, boxCenter.x + half.x),
-                Mathf.Clamp(center.y, boxCenter.y - half.y, boxCenter.y + half.y));
-            Vector2 d = center - closest;
-            float distance = d.magnitude;
-            if (distance > 0f)
-            {
-                normal = d / distance;
-                return circle.Radius - distance;
-            }
-            // The circle's centre is inside the box: out through the nearest face.
-            return BoxBoxPenetration(boxCenter, half, center, new Vector2(circle.Radius, circle.Radius), out normal);
         }
 
         // Moves overlapping bodies apart in proportion to their inverse mass and takes away the
