@@ -1,5 +1,5 @@
 // Stand-in for Unity's AOT attributes (namespace AOT): MonoPInvokeCallbackAttribute only marks a
-// method that native code calls back; here it just keeps the delegate type.
+// method that native code calls back; here it marks nothing.
 using System;
 
 namespace AOT
@@ -7,13 +7,8 @@ namespace AOT
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class MonoPInvokeCallbackAttribute : Attribute
     {
-        private readonly Type _type;
-
         public MonoPInvokeCallbackAttribute(Type type)
         {
-            _type = type;
         }
-
-        internal Type DelegateType => _type;
     }
 }

@@ -51,11 +51,6 @@ namespace OPS.AntiCheat.Field
             return new ProtectedString(value);
         }
 
-        public static implicit operator string(ProtectedString protectedValue)
-        {
-            return protectedValue.Value;
-        }
-
         public bool Equals(ProtectedString other)
         {
             return string.Equals(Value, other.Value, StringComparison.Ordinal);

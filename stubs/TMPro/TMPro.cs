@@ -1,7 +1,7 @@
 // Stand-in for TextMesh Pro: text components that keep their text (rich-text tags included),
 // colour and the other set values; links are read from <link=ID>…</link> tags (their text without
 // tags, as shown); a link is under the pointer that StandIn.Runtime.PointAt places; the input field
-// keeps its text and raises onValueChanged / onEndEdit.
+// keeps its text and raises onEndEdit.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -98,10 +98,6 @@ namespace TMPro
 
     public class TMP_InputField : Selectable, ISubmitHandler
     {
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         public class SubmitEvent : UnityEvent<string>
         {
         }
@@ -110,7 +106,6 @@ namespace TMPro
         public TMP_Text textComponent;
         public bool multiLine;
         public int characterLimit;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
 
         public bool isFocused { get; private set; }
@@ -134,7 +129,6 @@ namespace TMPro
                 {
                     textComponent.text = limited;
                 }
-                onValueChanged.Invoke(limited);
             }
         }
 

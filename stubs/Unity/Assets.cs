@@ -32,8 +32,6 @@ namespace UnityEngine
             return instance;
         }
 
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
         private static void Invoke(ScriptableObject instance, string message)
         {
             System.Reflection.MethodInfo method = instance.GetType().GetMethod(message,
@@ -190,7 +188,6 @@ namespace UnityEngine
         private Material _material;
         public bool enabled = true;
         public int sortingLayerID;
-        public int sortingOrder;
         private MaterialPropertyBlock _propertyBlock;
 
         public Material material
@@ -232,12 +229,6 @@ namespace UnityEngine
         {
             internal ParticleSystem owner;
 
-            public bool enabled
-            {
-                get => owner._emissionEnabled;
-                set => owner._emissionEnabled = value;
-            }
-
             public MinMaxCurve rateOverDistance
             {
                 get => owner._rateOverDistance;
@@ -246,7 +237,6 @@ namespace UnityEngine
 
         }
 
-        internal bool _emissionEnabled = true;
         internal MinMaxCurve _rateOverDistance;
         public bool isPlaying { get; private set; } = true;
 
@@ -254,9 +244,6 @@ namespace UnityEngine
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Clear()
-        {
-        }
     }
 
     public struct AnimatorStateInfo
@@ -330,7 +317,6 @@ namespace UnityEngine
 
         public RenderMode renderMode;
         public Camera worldCamera;
-        public int sortingOrder;
     }
 
     public sealed class CanvasGroup : Behaviour

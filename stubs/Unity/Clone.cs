@@ -85,8 +85,6 @@ namespace UnityEngine
                 copyRect.anchoredPosition = rect.anchoredPosition;
                 copyRect.sizeDelta = rect.sizeDelta;
                 copyRect.pivot = rect.pivot;
-                copyRect.anchorMin = rect.anchorMin;
-                copyRect.anchorMax = rect.anchorMax;
             }
             map[original] = copy;
             map[original.transform] = copy.transform;

@@ -212,12 +212,5 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public event Action<AsyncOperation> completed
-        {
-            add => value(this);
-            remove
-            {
-            }
-        }
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -62,14 +61,6 @@ namespace UnityEngine
 
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
 
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, "Assertion failed");
-            }
-        }
-
         internal static void ClearListeners() => Logged = null;
     }
 
@@ -92,11 +83,10 @@ namespace UnityEngine
 
         public static event Func<bool> wantsToQuit;
 
-        public static event Action quitting;
-
         public static bool isPlaying => true;
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
+
         public static string persistentDataPath
         {
             get
@@ -124,14 +114,12 @@ namespace UnityEngine
                     }
                 }
             }
-            quitting?.Invoke();
             QuitRequested?.Invoke();
         }
 
         internal static void ClearListeners()
         {
             wantsToQuit = null;
-            quitting = null;
         }
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);

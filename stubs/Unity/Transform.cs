@@ -39,20 +39,11 @@ namespace UnityEngine
             set => _localRotation = _parent == null ? value : Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 localScale
         {
             get => _localScale;
             set => _localScale = value;
         }
-
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Transform parent
         {
@@ -143,8 +134,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers) => _localRotation = _localRotation * Quaternion.Euler(eulers);
 
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
         internal string GetPath() => _parent == null ? name : _parent.GetPath() + "/" + name;
@@ -166,8 +155,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
 
@@ -179,8 +166,6 @@ namespace UnityEngine
                 anchoredPosition = r.anchoredPosition;
                 sizeDelta = r.sizeDelta;
                 pivot = r.pivot;
-                anchorMin = r.anchorMin;
-                anchorMax = r.anchorMax;
             }
         }
     }

@@ -49,16 +49,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
 
     }
@@ -95,12 +86,6 @@ namespace UnityEngine.UI
         {
             get => m_Navigation;
             set => m_Navigation = value;
-        }
-
-        public Image image
-        {
-            get => targetGraphic as Image;
-            set => targetGraphic = value;
         }
 
         protected SelectionState currentSelectionState
