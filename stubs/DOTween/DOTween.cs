@@ -240,13 +240,6 @@ namespace DG.Tweening
     }
 }
 
-namespace DG.Tweening.Plugins
-{
-    internal static class PluginsPlaceholder
-    {
-    }
-}
-
 namespace DG.Tweening.Plugins.Options
 {
     internal static class OptionsPlaceholder

@@ -1,13 +1,6 @@
-// Stand-in for OPS.AntiCheat's namespaces that the game only imports (OPS.AntiCheat,
-// OPS.AntiCheat.Prefs, OPS.AntiCheat.Prevention): one internal placeholder type each, so that
-// the namespace exists in the compiled stand-in.
-namespace OPS.AntiCheat
-{
-    internal static class NamespacePlaceholder
-    {
-    }
-}
-
+// Stand-in for OPS.AntiCheat's namespaces that the game only imports (OPS.AntiCheat.Prefs,
+// OPS.AntiCheat.Prevention): one internal placeholder type each, so that the namespace exists in
+// the compiled stand-in (OPS.AntiCheat itself exists through its nested namespaces).
 namespace OPS.AntiCheat.Prefs
 {
     internal static class NamespacePlaceholder

@@ -131,7 +131,7 @@ namespace Steamworks
         }
     }
 
-    public sealed class CallResult<T> : ICallResult, IDisposable where T : struct
+    public sealed class CallResult<T> : ICallResult where T : struct
     {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
 
@@ -159,15 +159,6 @@ namespace Steamworks
             if (_handle != 0)
             {
                 Dispatcher.Wait(_handle, this);
-            }
-        }
-
-        public void Dispose()
-        {
-            if (_handle != 0)
-            {
-                Dispatcher.StopWaiting(_handle, this);
-                _handle = 0;
             }
         }
 

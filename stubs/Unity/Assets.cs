@@ -238,12 +238,12 @@ namespace UnityEngine
         }
 
         internal MinMaxCurve _rateOverDistance;
-        public bool isPlaying { get; private set; } = true;
 
         public EmissionModule emission => new EmissionModule { owner = this };
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+        }
     }
 
     public struct AnimatorStateInfo

@@ -29,8 +29,6 @@ namespace UnityEngine
         public bool freezeRotation;
         private Vector2 _force;
 
-        public Vector2 position => transform.position;
-
         public void AddForce(Vector2 force) => _force += force;
 
         public void SetRotation(float angle)

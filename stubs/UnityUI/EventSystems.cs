@@ -131,8 +131,6 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current { get; set; }
 
-        public GameObject firstSelectedGameObject;
-
         public GameObject currentSelectedGameObject => _selected;
 
         public bool alreadySelecting { get; private set; }
@@ -147,14 +145,6 @@ namespace UnityEngine.EventSystems
             if (current == this)
             {
                 current = null;
-            }
-        }
-
-        protected override void Start()
-        {
-            if (firstSelectedGameObject != null && _selected == null)
-            {
-                SetSelectedGameObject(firstSelectedGameObject);
             }
         }
 
