@@ -1,7 +1,7 @@
 // Stand-in for TextMesh Pro: text components that keep their text (rich-text tags included),
 // colour and the other set values; links are read from <link=ID>…</link> tags (their text without
 // tags, as shown); a link is under the pointer that StandIn.Runtime.PointAt places; the input field
-// keeps its text and raises onValueChanged / onEndEdit.
+// keeps its text and raises onEndEdit.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -31,7 +31,6 @@ namespace TMPro
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public int linkCount;
     }
 
     public class TMP_Text : MaskableGraphic
@@ -60,7 +59,7 @@ namespace TMPro
                 {
                     links.Add(new TMP_LinkInfo { id = match.Groups[1].Value, text = s_tag.Replace(match.Groups[2].Value, "") });
                 }
-                return new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
+                return new TMP_TextInfo { linkInfo = links.ToArray() };
             }
         }
 
@@ -99,15 +98,7 @@ namespace TMPro
 
     public class TMP_InputField : Selectable, ISubmitHandler
     {
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        public class SelectionEvent : UnityEvent<string>
         {
         }
 
@@ -115,11 +106,7 @@ namespace TMPro
         public TMP_Text textComponent;
         public bool multiLine;
         public int characterLimit;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
-        public SelectionEvent onSelect = new SelectionEvent();
-        public SelectionEvent onDeselect = new SelectionEvent();
 
         public bool isFocused { get; private set; }
 
@@ -142,7 +129,6 @@ namespace TMPro
                 {
                     textComponent.text = limited;
                 }
-                onValueChanged.Invoke(limited);
             }
         }
 
@@ -162,19 +148,16 @@ namespace TMPro
         {
             base.OnSelect(eventData);
             isFocused = true;
-            onSelect.Invoke(m_Text);
         }
 
         public override void OnDeselect(BaseEventData eventData)
         {
             base.OnDeselect(eventData);
             DeactivateInputField();
-            onDeselect.Invoke(m_Text);
         }
 
         public virtual void OnSubmit(BaseEventData eventData)
         {
-            onSubmit.Invoke(m_Text);
             isFocused = true;
             DeactivateInputField();
         }

@@ -32,8 +32,6 @@ namespace UnityEngine
             return instance;
         }
 
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
         private static void Invoke(ScriptableObject instance, string message)
         {
             System.Reflection.MethodInfo method = instance.GetType().GetMethod(message,
@@ -133,12 +131,6 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             return Enumerable.Repeat(Color.clear, blockWidth * blockHeight).ToArray();
@@ -150,19 +142,16 @@ namespace UnityEngine
         public Texture2D texture = new Texture2D();
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public float pixelsPerUnit = 100f;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { name = texture?.name, texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { name = texture?.name, texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 
     public sealed class AudioClip : Object
     {
-        public float length => 0f;
     }
 
     public class Material : Object
@@ -173,18 +162,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Material source)
-        {
-            if (source != null)
-            {
-                foreach (KeyValuePair<string, object> pair in source._properties)
-                {
-                    _properties[pair.Key] = pair.Value;
-                }
-                name = source.name;
-            }
-        }
-
         public Color color
         {
             get => GetColor("_Color");
@@ -193,13 +170,9 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) => _properties[propertyName] = value;
         public Color GetColor(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (Color)v : Color.white;
-        public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
         public void SetFloat(int nameID, float value) => _properties["#" + nameID] = value;
-        public float GetFloat(string propertyName) => _properties.TryGetValue(propertyName, out object v) ? (float)v : 0f;
         public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
         public void SetVector(int nameID, Vector4 value) => _properties["#" + nameID] = value;
-        public void SetInt(string propertyName, int value) => _properties[propertyName] = value;
-        public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
     }
 
     public sealed class MaterialPropertyBlock
@@ -208,8 +181,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => _properties[name] = value;
         public void SetFloat(string name, float value) => _properties[name] = value;
-        public void SetTexture(string name, Texture value) => _properties[name] = value;
-        public void Clear() => _properties.Clear();
     }
 
     public class Renderer : Component
@@ -217,7 +188,6 @@ namespace UnityEngine
         private Material _material;
         public bool enabled = true;
         public int sortingLayerID;
-        public int sortingOrder;
         private MaterialPropertyBlock _propertyBlock;
 
         public Material material
@@ -259,12 +229,6 @@ namespace UnityEngine
         {
             internal ParticleSystem owner;
 
-            public bool enabled
-            {
-                get => owner._emissionEnabled;
-                set => owner._emissionEnabled = value;
-            }
-
             public MinMaxCurve rateOverDistance
             {
                 get => owner._rateOverDistance;
@@ -273,15 +237,11 @@ namespace UnityEngine
 
         }
 
-        internal bool _emissionEnabled = true;
         internal MinMaxCurve _rateOverDistance;
-        public bool isPlaying { get; private set; } = true;
 
         public EmissionModule emission => new EmissionModule { owner = this };
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear()
+        public void Stop()
         {
         }
     }
@@ -291,8 +251,6 @@ namespace UnityEngine
         internal string state;
         public float length;
         public bool loop;
-        public float normalizedTime;
-
     }
 
     // Keeps the state that was played; there are no clips, so each state lasts no time.
@@ -300,7 +258,6 @@ namespace UnityEngine
     {
         public string currentState;
         public float speed = 1f;
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
 
@@ -310,10 +267,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { state = currentState, length = 0f, loop = false, normalizedTime = 1f };
+            return new AnimatorStateInfo { state = currentState, length = 0f, loop = false };
         }
-
-        public void SetFloat(string name, float value) => _parameters[name] = value;
     }
 
     public sealed class AudioSource : Behaviour
@@ -326,14 +281,6 @@ namespace UnityEngine
 
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void PlayOneShot(AudioClip audioClip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip audioClip, float volumeScale)
-        {
-        }
     }
 
     public sealed class Camera : Behaviour
@@ -370,7 +317,6 @@ namespace UnityEngine
 
         public RenderMode renderMode;
         public Camera worldCamera;
-        public int sortingOrder;
     }
 
     public sealed class CanvasGroup : Behaviour

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI: Selectable with its navigation (explicit links or the nearest
-// selectable in a direction), Button.onClick, Toggle, Slider, Graphic/Image, CanvasScaler and
+// selectable in a direction), Button.onClick, Slider, Graphic/Image, CanvasScaler and
 // LayoutRebuilder. Nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
@@ -49,16 +49,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
 
     }
@@ -95,12 +86,6 @@ namespace UnityEngine.UI
         {
             get => m_Navigation;
             set => m_Navigation = value;
-        }
-
-        public Image image
-        {
-            get => targetGraphic as Image;
-            set => targetGraphic = value;
         }
 
         protected SelectionState currentSelectionState
@@ -290,40 +275,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnSubmit(BaseEventData eventData) => Press();
-    }
-
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value)
-                {
-                    return;
-                }
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
-            }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) => OnPointerClick(null);
     }
 
     public class Slider : Selectable
