@@ -163,6 +163,7 @@ namespace Play
         // "hover NAME LINK" points at the link of that id in NAME's text (a stat row).
         private static bool Pointer(string name, StringBuilder output, bool enter, bool click, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
+            Runtime.RunPendingStarts();
             GameObject target = Find(name);
             string link = null;
             if (target == null && name.Contains(' '))
@@ -176,7 +177,7 @@ namespace Play
                 output.AppendLine("no active object named " + name);
                 return false;
             }
-            Runtime.PointAt(enter ? target : null, link);
+            Runtime.PointAt(enter ? target : null, link, click);
 
             PointerEventData data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = target };
             List<GameObject> chain = new List<GameObject>();
@@ -240,6 +241,7 @@ namespace Play
         private static void Type(string argument, StringBuilder output)
         {
             string[] parts = argument.Split(new[] { ' ' }, 2);
+            Runtime.RunPendingStarts();
             GameObject target = Find(parts[0]);
             TMP_InputField field = target == null ? null : target.GetComponentInChildren<TMP_InputField>();
             Slider slider = target == null ? null : target.GetComponent<Slider>();

@@ -146,9 +146,14 @@ public class SceneControlManager : MonoBehaviour
         return SceneManager.sceneCount;
     }
 
+    /// <summary>
+    /// No hall is open over the event scene any more (the map's entrance): its deck is the
+    /// current navigation again.
+    /// </summary>
     public void ResetIDs()
     {
         _currentHallId = -1;
+        SetCurrentNavigation(MainManager.Instance.GetBookmark());
     }
 
     public void UnloadCurrentScene()
@@ -158,7 +163,7 @@ public class SceneControlManager : MonoBehaviour
             SceneManager.UnloadSceneAsync(_currentHallId);
         }
 
-        ResetIDs();
+        _currentHallId = -1;
     }
 
     public void UnloadAndLoadScene(int fromSceneId, int toSceneId)
@@ -170,6 +175,12 @@ public class SceneControlManager : MonoBehaviour
 
         SceneManager.LoadScene(toSceneId, LoadSceneMode.Additive);
         _currentHallId = toSceneId;
+        // A hall loaded by its id, as the halls map does, is the current navigation.
+        NavigationOption hall = s_hallScenes.FirstOrDefault(pair => pair.Value == toSceneId).Key;
+        if (hall != NavigationOption.Invalid)
+        {
+            SetCurrentNavigation(hall);
+        }
     }
 
     public void UnloadAndLoadScene(string fromSceneName, string toSceneName)

@@ -1,6 +1,7 @@
 // Stand-in for Rewired's input API: ReInput, the static entry point to the players and the
 // controllers. Actions are pressed by the start program's `press` command (PressAction), from
-// the one joystick; typed keys make the keyboard the last active controller (KeyboardPressed).
+// the one joystick; typed keys make the keyboard the last active controller (KeyboardPressed),
+// typed clicks and hovers the mouse (MouseUsed).
 using System;
 using System.Collections.Generic;
 
@@ -73,6 +74,17 @@ namespace Rewired
         {
             s_keyboard.QueuePress();
             s_queuedLastActive = s_keyboard;
+        }
+
+        // A typed click or hover: the mouse is the last active controller, with a button down next
+        // frame on a click.
+        internal static void MouseUsed(bool click)
+        {
+            if (click)
+            {
+                s_mouse.QueuePress();
+            }
+            s_queuedLastActive = s_mouse;
         }
 
         public sealed class PlayerHelper

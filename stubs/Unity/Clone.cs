@@ -82,7 +82,6 @@ namespace UnityEngine
             if (original.transform is RectTransform rect)
             {
                 RectTransform copyRect = (RectTransform)copy.transform;
-                copyRect.anchoredPosition = rect.anchoredPosition;
                 copyRect.sizeDelta = rect.sizeDelta;
                 copyRect.pivot = rect.pivot;
             }

@@ -256,6 +256,14 @@ namespace StandIn
             Rewired.ReInput.EndFrame();
         }
 
+        // The scene loads and Starts still pending, run before typed input is delivered, as Unity
+        // runs them before its EventSystem handles the frame's input.
+        public static void RunPendingStarts()
+        {
+            SceneManager.ProcessPendingLoads();
+            Life.RunStarts();
+        }
+
         public static void RunFor(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / UnityEngine.Time.FrameLength));
@@ -299,8 +307,13 @@ namespace StandIn
 
         // Places the pointer over an object, and over the link of that id in its text (null: none),
         // until it is placed elsewhere; a null target takes it off every object.
-        public static void PointAt(GameObject target, string linkId)
+        // Pointing at an object (and clicking it) is the mouse's input for Rewired.
+        public static void PointAt(GameObject target, string linkId, bool click = false)
         {
+            if (target != null)
+            {
+                Rewired.ReInput.MouseUsed(click);
+            }
             TMPro.TMP_TextUtilities.s_pointed = target;
             TMPro.TMP_TextUtilities.s_pointedLink = linkId;
         }

@@ -152,7 +152,14 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition;
+        // With its anchors at the parent's centre, as the scenes here set none, the anchored
+        // position is where the object stands in its parent.
+        public Vector2 anchoredPosition
+        {
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
@@ -163,7 +170,6 @@ namespace UnityEngine
             base.CopyFrom(other);
             if (other is RectTransform r)
             {
-                anchoredPosition = r.anchoredPosition;
                 sizeDelta = r.sizeDelta;
                 pivot = r.pivot;
             }

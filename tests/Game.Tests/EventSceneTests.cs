@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Play;
 using StandIn;
 using TMPro;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -197,6 +198,20 @@ namespace Game.Tests
             MainManager.Instance.SetGold(0);
             Assert.Contains("INFO_MESSAGE_NOT_ENOUGH_GOLD", session.Execute("click UpgradeButton"));
             Assert.Equal(2, (int)MainManager.Instance.shopTier);
+        }
+
+        [Fact]
+        public void TheGamepadWalksLeftThroughTheThreeCards()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("press UIVertical");
+            session.Execute("wait 0.1");
+            Assert.Equal("RerollButton", EventSystem.current.currentSelectedGameObject.name);
+            foreach (string card in new[] { "ItemCard3", "ItemCard2", "ItemCard1" })
+            {
+                session.Execute("press UIHorizontal -1");
+                Assert.Equal(card, EventSystem.current.currentSelectedGameObject.name);
+            }
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHallsKeyOpensTheMapThatMarksTheHallsAndLoadsThemOrTheMenu()
+        public void TheHallsKeyOpensTheMapThatMarksTheHallsAndLoadsThemOrTheMenuKeepingTheBarInStep()
         {
             GameSession session = Games.StartRun();
             SaveDataManager.Instance.globalData.unlockedHalls.Add("storage");
@@ -108,6 +108,33 @@ namespace Game.Tests
             Assert.False(Loaded(SceneControlManager.FORMATION_ID));
             Assert.True(Loaded(SceneControlManager.STORAGE_ID));
             Assert.False(Loaded(SceneControlManager.INVENTORY_ID));
+
+            // The bar keeps in step with the map's moves: it opens the inventory again, also after
+            // the entrance.
+            session.Execute("click InventoryTab");
+            session.Execute("wait 0.1");
+            Assert.True(Loaded(SceneControlManager.INVENTORY_ID));
+            session.Execute("key Tab");
+            session.Execute("wait 0.3");
+            session.Execute("click MapEntranceButton");
+            session.Execute("wait 0.1");
+            Assert.Equal(NavigationOption.ItemCards, Current);
+            session.Execute("click InventoryTab");
+            session.Execute("wait 0.1");
+            Assert.True(Loaded(SceneControlManager.INVENTORY_ID));
+        }
+
+        [Fact]
+        public void AClickRightAfterTheHallsKeyReachesTheStartedMap()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("key Keypad2");
+            session.Execute("wait 0.1");
+            session.Execute("key Tab");
+            session.Execute("click MapSkillsButton");
+            session.Execute("wait 0.1");
+            Assert.True(Loaded(SceneControlManager.RUNECIRCLE_ID));
+            Assert.Empty(Runtime.Exceptions);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common;
 using Platforms;
 using Platforms.Handler;
 using Platforms.Ui;
@@ -81,8 +82,9 @@ namespace Game.Tests
             Assert.True(bar.anchoredPosition.y < mouseBar.y - Screen.height / 2);
             Assert.Null(GameSession.Find("MenuTab"));
 
-            session.Execute("key A");
+            session.Execute("click Buttons");
             session.Execute("wait 0.1");
+            Assert.Equal(EControlScheme.Mouse, MainManager.CurrentControlScheme);
             Assert.Equal(mouseButtons, buttons.localPosition);
             Assert.Null(GameSession.Find("ControllerHints"));
             Assert.Equal(mouseBar, bar.anchoredPosition);
