@@ -109,11 +109,12 @@ public class SaveDataManager : MonoBehaviour
         public int lastArtifactPicked;
         public Dictionary<string, int> mythrilAmount;
         public Dictionary<ButtonCreator.CardType, List<Random.State>> cardStates;
+        public DateTime savedAt;
     }
 
     private const string SETTINGS_FILE = "settings.json";
     private const string GLOBAL_FILE = "global.json";
-    private const string PROGRESS_FILE = "progress.json";
+    public const string PROGRESS_FILE = "progress.json";
 
     private static readonly List<string> CursorColors = new List<string> { "#ffffffff", "#ffd740ff", "#40c4ffff", "#69f0aeff", "#ff5252ff" };
     private static readonly List<int> FpsOptions = new List<int> { 30, 60, 120, 144, 240 };
@@ -195,10 +196,12 @@ public class SaveDataManager : MonoBehaviour
             tutorialNumber = main.tutorialNumber,
             lastArtifactPicked = _lastArtifactPicked,
             mythrilAmount = main.mythrilAmount,
-            cardStates = main.cardStates
+            cardStates = main.cardStates,
+            savedAt = DateTime.Now
         };
 
         SaveGame.Save(PROGRESS_FILE, progress, _serializer);
+        MainManager.PlatformHandler.OnProgressSaved();
 
         if (includeGlobalData)
         {
@@ -209,7 +212,7 @@ public class SaveDataManager : MonoBehaviour
     /// <summary>
     /// Puts the saved clan into MainManager; false when no clan is saved.
     /// </summary>
-    private bool LoadProgress()
+    public bool LoadProgress()
     {
         ClanProgress progress = SaveGame.Load<ClanProgress>(PROGRESS_FILE, null, _serializer);
         if (progress == null)

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using Platforms;
 using Platforms.Handler;
+using Platforms.Mobile;
 using Platforms.Ui;
 using Play;
 using Rewired;
@@ -24,9 +25,9 @@ namespace Game.Tests
 
         private static Joystick Pad => ReInput.players.GetPlayer(0).controllers.Joysticks[0];
 
-        private static GameSession StartOn(RuntimePlatform platform, int width, int height)
+        private static GameSession StartOn(RuntimePlatform platform, int width, int height, string dir = null)
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Games.NewDataDir());
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir ?? Games.NewDataDir());
             GameSession session = new GameSession { Platform = platform, ScreenSize = new Vector2Int(width, height) };
             session.Start();
             session.Execute("wait 0.2");
@@ -187,16 +188,9 @@ namespace Game.Tests
             Assert.Empty(Runtime.Exceptions);
         }
 
-        private class Metadata : IPlatformSaveGameMetadata
+        private static MobileSaveGameConflictResolver.SaveGameEntry Entry(int level)
         {
-            public string Description { get; set; }
-
-            public object PlatformSpecificMetadata => null;
-        }
-
-        private static MobileSaveGameConflictResolver.SaveGameEntry Entry(string description)
-        {
-            return new MobileSaveGameConflictResolver.SaveGameEntry { _metaData = new Metadata { Description = description } };
+            return new MobileSaveGameConflictResolver.SaveGameEntry { _metaData = new MobileSaveGameMetadata { level = level } };
         }
 
         [Fact]
@@ -210,15 +204,15 @@ namespace Game.Tests
             session.Execute("wait 0.1");
             Assert.Contains("Canvas [reference 960x440]", session.Execute("show Canvas"));
 
-            List<string> chosen = new List<string>();
-            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local: level 12"), Entry("cloud: level 14"), entry => chosen.Add(entry._metaData.Description));
-            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local: 3 raids"), Entry("cloud: 5 raids"), entry => chosen.Add(entry._metaData.Description));
+            List<int> chosen = new List<int>();
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry(12), Entry(14), entry => chosen.Add(((MobileSaveGameMetadata)entry._metaData).level));
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry(3), Entry(5), entry => chosen.Add(((MobileSaveGameMetadata)entry._metaData).level));
             session.Execute("wait 0.1");
-            Assert.Equal("cloud: level 14", Text("CloudSaveButtonDescription"));
+            Assert.StartsWith("Level 14, 0 gold", Text("CloudSaveButtonDescription"));
             session.Execute("click CloudSaveButton");
-            Assert.Equal("local: 3 raids", Text("LocalSaveButtonDescription"));
+            Assert.StartsWith("Level 3, 0 gold", Text("LocalSaveButtonDescription"));
             session.Execute("click LocalSaveButton");
-            Assert.Equal(new[] { "cloud: level 14", "local: 3 raids" }, chosen);
+            Assert.Equal(new[] { 14, 3 }, chosen);
             Assert.Null(GameSession.Find("SaveConflictDialog"));
         }
 
@@ -227,9 +221,9 @@ namespace Game.Tests
         {
             GameSession session = StartOn(RuntimePlatform.Android, 2400, 1080);
             MainManager.Instance.gameHasStarted = false;
-            List<string> chosen = new List<string>();
-            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local 1"), Entry("cloud 1"), entry => chosen.Add(entry._metaData.Description));
-            MobileSaveGameConflictResolver.RequestConflictResolve(Entry("local 2"), Entry("cloud 2"), entry => chosen.Add(entry._metaData.Description));
+            List<int> chosen = new List<int>();
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry(1), Entry(10), entry => chosen.Add(((MobileSaveGameMetadata)entry._metaData).level));
+            MobileSaveGameConflictResolver.RequestConflictResolve(Entry(2), Entry(20), entry => chosen.Add(((MobileSaveGameMetadata)entry._metaData).level));
             session.Execute("wait 0.3");
             Assert.Null(GameSession.Find("SaveConflictDialog"));
 
@@ -237,7 +231,37 @@ namespace Game.Tests
             session.Execute("wait 0.2");
             session.Execute("click LocalSaveButton");
             session.Execute("click LocalSaveButton");
-            Assert.Equal(new[] { "local 1", "local 2" }, chosen);
+            Assert.Equal(new[] { 1, 2 }, chosen);
+        }
+
+        [Fact]
+        public void AnAndroidStartWhoseCloudCopyDiffersShowsBothAndTheChosenCloudClanLoads()
+        {
+            string dir = Games.NewDataDir();
+            string local = Path.Combine(dir, "progress.json");
+            GameSession first = StartOn(RuntimePlatform.Android, 2400, 1080, dir);
+            first.Execute("click DeclineTutorialButton");
+            first.Execute("click ItemCard1");
+            string localGold = Text("GoldText");
+            File.Copy(local, local + ".older");
+            first.Execute("click ItemCard2");
+            string cloudGold = Text("GoldText");
+            first.Quit();
+            File.Copy(local + ".older", local, true);
+
+            GameSession session = StartOn(RuntimePlatform.Android, 2400, 1080, dir);
+            Assert.StartsWith("Level 1, " + localGold + " gold\nsaved ", Text("LocalSaveButtonDescription"));
+            Assert.StartsWith("Level 1, " + cloudGold + " gold\nsaved ", Text("CloudSaveButtonDescription"));
+            session.Execute("click CloudSaveButton");
+            session.Execute("click DeclineTutorialButton");
+            Assert.Equal(cloudGold, Text("GoldText"));
+            session.Quit();
+
+            // With the local save gone, the cloud copy comes back without asking.
+            File.Delete(local);
+            StartOn(RuntimePlatform.Android, 2400, 1080, dir);
+            Assert.Null(GameSession.Find("SaveConflictDialog"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "cloud", "progress.json")), File.ReadAllBytes(local));
         }
 
         [Fact]

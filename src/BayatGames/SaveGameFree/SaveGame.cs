@@ -1,6 +1,6 @@
 // Replacement for the Save Game Free library's SaveGame class (the library is not in this
 // project): saves and loads one object a file in Application.persistentDataPath through an
-// ISaveGameSerializer.
+// ISaveGameSerializer, or a file's bytes as they are (SaveRaw, LoadRaw).
 using System.IO;
 using System.Text;
 using BayatGames.SaveGameFree.Serializers;
@@ -33,6 +33,20 @@ namespace BayatGames.SaveGameFree
             {
                 return serializer.Deserialize<T>(stream, DefaultEncoding);
             }
+        }
+
+        public static void SaveRaw(string identifier, byte[] byteArray)
+        {
+            string path = GetPath(identifier);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, byteArray);
+        }
+
+        // Null when nothing is saved under the identifier.
+        public static byte[] LoadRaw(string identifier)
+        {
+            string path = GetPath(identifier);
+            return File.Exists(path) ? File.ReadAllBytes(path) : null;
         }
 
         private static string GetPath(string identifier)

@@ -54,6 +54,13 @@ namespace Platforms.Handler
         {
         }
 
+        /// <summary>
+        /// Called each time the clan's progress has been saved locally.
+        /// </summary>
+        public virtual void OnProgressSaved()
+        {
+        }
+
         public virtual bool IsDownloading()
         {
             return false;

@@ -6,5 +6,9 @@ namespace Platforms.Mobile
     /// </summary>
     public class MobileSaveGame
     {
+        /// <summary>
+        /// The clan's progress as SaveDataManager writes it.
+        /// </summary>
+        public byte[] data;
     }
 }
