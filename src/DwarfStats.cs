@@ -387,12 +387,14 @@ public class DwarfStats : MonoBehaviour
     }
 
     /// <summary>
-    /// The walking force: applied every physics step it brings the body from rest to its
-    /// movement speed in about one second.
+    /// The walking force, applied each physics step below the movement speed: it brings the body
+    /// to that speed in a tenth of a second, so a knocked back unit walks forward again within
+    /// half a second. Leap of Faith lands with this force × mass × 10 for one step, a dash of
+    /// 2 × mass × speed: 1.6 units/s for a recruit that walks 0.5.
     /// </summary>
     public Vector2 getAcceleration()
     {
-        return new Vector2(_mass * _movementSpeed, 0f);
+        return new Vector2(_mass * _movementSpeed * 10f, 0f);
     }
 
     public float getMaxRange()
@@ -406,7 +408,10 @@ public class DwarfStats : MonoBehaviour
     }
 
     // Knockback dealt by this unit's hits, pointing toward the foe; the attribute behind each kind
-    // of hit adds to the push.
+    // of hit adds to the push. A blow is as big as the pushes the combat code gives itself (the
+    // death pop (0, 100), Terrify's 100 + wisdom, the Gauntlet's (-150, 150), a thief's leap from
+    // (-30, 50) at full health to over (-200, 200)): a recruit of mass 1.6 hops a quarter second, lands about 0.35
+    // units back and stops within 0.2 more.
     public Vector2 getImpactForce()
     {
         switch (profession)

@@ -33,14 +33,6 @@ namespace Game.Tests
             }
         }
 
-        private static void Strengthen(MainManager mainManager)
-        {
-            foreach (Dwarf dwarf in mainManager.playerDwarfs)
-            {
-                dwarf.GrantStatGrowth(new Dictionary<MainStat, int> { { MainStat.Stamina, 300 }, { MainStat.Strength, 300 } });
-            }
-        }
-
         private static List<DwarfStats> Units(string team) => GameSession.Find(team).GetComponentsInChildren<DwarfStats>().ToList();
 
         private static int Children(string name) => GameSession.Find(name).transform.Cast<Transform>().Count();
@@ -79,7 +71,12 @@ namespace Game.Tests
         [Fact]
         public void AStrongClanWinsAndTheResultsGoToTheMainManager()
         {
-            GameSession session = StartBattle(Strengthen);
+            // A new clan with one recruit wins its first battle.
+            GameSession session = Games.StartRun();
+            session.Execute("click RecruitCardsTab");
+            session.Execute("click RecruitCard1");
+            session.Execute("click BattleCardsTab");
+            session.Execute("click BattleCard1");
             MainManager mainManager = MainManager.Instance;
             int level = mainManager.level;
             double gold = mainManager.GetCurrentGold();
