@@ -107,6 +107,7 @@ namespace Game.Tests
             Assert.False(InResults());
             // The defeat shows after the game over delay, counted in the slowed time of the fall.
             Assert.True(WaitFor(session, InResults, (int)TeamManager.gameoverDelay + 2));
+            Assert.Equal("battle retreat", GameSession.Find("LootText").GetComponent<TMP_Text>().text);
             Assert.Equal(level, (int)main.level);
             Assert.Equal(0, main.totalBattleStats["exp"]);
             Assert.All(main.playerDwarfs, dwarf => Assert.True(dwarf.hasFallen));

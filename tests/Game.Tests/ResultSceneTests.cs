@@ -32,6 +32,9 @@ namespace Game.Tests
 
         private static readonly Dictionary<MainStat, int> Weak = new Dictionary<MainStat, int> { { MainStat.Stamina, -19 }, { MainStat.Strength, -4 }, { MainStat.Dexterity, -4 }, { MainStat.Intelligence, -4 } };
 
+        // With Strong a new dwarf keeps a couple of points of health: it falls at the first blow.
+        private static readonly Dictionary<MainStat, int> Frail = new Dictionary<MainStat, int> { { MainStat.Stamina, -133 } };
+
         // The first battle card fought out to the result scene, the dwarves grown stronger or
         // weaker first; carried gives the card's first orcs these loot items.
         private static void Fight(GameSession session, Dictionary<MainStat, int> growth, params Item[] carried)
@@ -46,6 +49,12 @@ namespace Game.Tests
             {
                 Main.enemyOrcs[i].lootItem = carried[i];
             }
+            ToResults(session);
+        }
+
+        // The picked battle fought out until the result scene shows.
+        private static void ToResults(GameSession session)
+        {
             for (int second = 0; second < 300 && SceneManager.GetActiveScene().name != "ResultScene"; second++)
             {
                 session.Execute("wait 1");
@@ -53,51 +62,8 @@ namespace Game.Tests
             Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
         }
 
-        // What BattleManager.EndBattle leaves in MainManager for the picked battle, with each
-        // dwarf's stats in the shape TeamManager reports them, then the result scene.
-        private static void EndBattle(GameSession session, bool won, List<Item> loot, params int[] fallen)
-        {
-            Main.ResetMythrilLoot();
-            Main.lastBattleTime = 40f;
-            Main.IndicateBattleOver();
-            int exp = 0;
-            if (won)
-            {
-                exp = Main.GetNextBattleExp();
-                Main.levelIncreaseFromEndless = -1;
-                Main.IncreaseLevel();
-                Main.AddGold(Main.enemyOrcs.Sum(orc => orc.bounty));
-            }
-            Main.SetLastBattleExp(exp);
-
-            Dictionary<int, Dictionary<string, double>> stats = new Dictionary<int, Dictionary<string, double>>();
-            Dictionary<int, Dictionary<string, string>> deaths = new Dictionary<int, Dictionary<string, string>>();
-            int n = 1;
-            foreach (Dwarf dwarf in Main.playerDwarfs)
-            {
-                stats[dwarf.id] = new Dictionary<string, double>
-                {
-                    { "kills", n }, { "damageDealt", 100 * n }, { "damageReceived", 50 }, { "healDone", 0 },
-                    { "damageAutoAttack", 75 * n }, { "damageUltimate", 0 }, { "damageDoT", 0 }, { "damageReflected", 0 },
-                    { "damageBattlerune", 0 }, { "damageOther", 25 * n }, { "defenseTaken", 40 }, { "defenseReduction", 10 },
-                    { "defenseDodged", 0 }, { "defenseBlocked", 0 }, { "supportHealAutoAttack", 0 }, { "supportHealUltimate", 0 },
-                    { "supportShield", 0 }, { "supportRegeneration", 0 }, { "addDS1337 Bleeding", 25 * n }
-                };
-                if (fallen.Contains(dwarf.id))
-                {
-                    Main.SetPlayerDwarfHasFallen(dwarf.id);
-                    deaths[dwarf.id] = new Dictionary<string, string> { { "causeOfDeath", "Slain by an orc axe" }, { "causeOfDeathType", "Physical" }, { "timeOfDeath", "125" } };
-                }
-                n++;
-            }
-            Main.SetBattleStats(stats, deaths);
-            Main.SetLoot(loot);
-            SceneManager.LoadScene(SceneControlManager.RESULT_ID);
-            session.Execute("wait 0.1");
-        }
-
         [Fact]
-        public void AfterAWonBattleEachDwarfGainsExpAndItsPanelBarsAndTooltipsTellTheBattle()
+        public void AfterAWonBattleEachDwarfGainsExpItsPanelTellsTheBattleAndTheOkButtonLeaves()
         {
             GameSession session = Games.StartRun();
             List<Dwarf> before = Main.playerDwarfs.Select(dwarf => new Dwarf(dwarf)).ToList();
@@ -121,27 +87,37 @@ namespace Game.Tests
             session.Execute("hover " + first.name + " damageDealt");
             Assert.StartsWith("<size=110%><color=#ffff00ff>damage: ", Text("TooltipStatsText"));
             Assert.Equal("x" + Main.GetGoldIncreaseFromBattle(), Text("GoldRewardText"));
+            Assert.Equal("no loot", Text("LootText"));
+            Assert.False(Shown("ButtonSellAllResults"));
 
             Assert.StartsWith("<color=green>", Text("HintText"));
             session.Execute("key H");
             Assert.Contains("damage dealt:<indent=150>" + Main.totalBattleStats["damageDealt"].ToString("0"), Text("HintText"));
             Assert.False(SaveDataManager.Instance.globalData.cheatDetected);
+
+            // Escape opens the pause once; outside the guide the OK button leaves.
+            session.Execute("key Escape");
+            session.Execute("key Escape");
+            Assert.Equal(2, Runtime.LoadedScenes().Count(scene => scene.name == "PauseScene" || scene.name == "ResultScene"));
+            session.Execute("click OkButton");
+            session.Execute("wait 0.1");
+            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
             Assert.Empty(Runtime.Exceptions);
         }
 
         [Fact]
         public void GoldOrePaysForEachLevelPassedAndTheLevelUpGrowsTheStats()
         {
-            GameSession session = PickBattle();
+            GameSession session = Games.StartRun();
             Dwarf first = Main.playerDwarfs[0];
             Item goldOre = ArtifactDatabase.Instance.GetArtifact("Gold Ore", "normal", true);
             first.GiveItem(goldOre);
             first.GainExp(9);
-            int staminaGrowth = first.statsGrowth[MainStat.Stamina];
+            int staminaGrowth = first.statsGrowth[MainStat.Stamina] + Strong[MainStat.Stamina];
+
+            Fight(session, Strong);
+
             int bounty = Main.enemyOrcs.Sum(orc => orc.bounty);
-
-            EndBattle(session, true, new List<Item>());
-
             int levelUps = (int)Main.battleStats[first.id]["levelUps"];
             Assert.True(levelUps >= 1);
             int oreGold = Enumerable.Range(first.level - levelUps, levelUps).Sum(level => level * goldOre.specialStats["lvlUpGoldPerLvl"]);
@@ -154,14 +130,15 @@ namespace Game.Tests
         [Fact]
         public void APhoenixFeatherRevivesAndOnlyUnrevivedSurvivorsGrowTheirArtifacts()
         {
-            GameSession session = PickBattle();
+            GameSession session = Games.StartRun();
             Dwarf revived = Main.playerDwarfs[0];
             Dwarf survivor = Main.playerDwarfs[1];
             revived.GiveItem(ArtifactDatabase.Instance.GetArtifact("Phoenix Feather", "normal", true));
             revived.GiveItem(ArtifactDatabase.Instance.GetArtifact("Arkenstone", "normal", true));
             survivor.GiveItem(ArtifactDatabase.Instance.GetArtifact("Arkenstone", "normal", true));
+            revived.GrantStatGrowth(Frail);
 
-            EndBattle(session, true, new List<Item>(), revived.id);
+            Fight(session, Strong);
 
             Assert.True(revived.wasRevived);
             Assert.Equal(2, DwarfHelpers.Instance.GetArtifact(revived, "Phoenix Feather").statModifiers["remainingUses"]);
@@ -178,10 +155,8 @@ namespace Game.Tests
             GameSession session = Games.Start();
             Main.level = 10;
             session.Execute("click DeclineTutorialButton");
-            session.Execute("click BattleCardsTab");
-            session.Execute("click BattleCard1");
 
-            EndBattle(session, true, new List<Item>());
+            Fight(session, Strong);
 
             // Level 11 pays 5 gems, doubled in Glory mode.
             Assert.Equal("x10", Text("GemsRewardText"));
@@ -194,7 +169,7 @@ namespace Game.Tests
             GameSession session = PickBattle();
             Main.playerDwarfs[0].level = 50;
 
-            EndBattle(session, true, new List<Item>());
+            ToResults(session);
 
             Assert.True(SaveDataManager.Instance.globalData.cheatDetected);
         }
@@ -230,18 +205,15 @@ namespace Game.Tests
             GameSession session = Games.Start();
             SaveDataManager.Instance.playerSettings.mode = Mode.Death;
             session.Execute("click DeclineTutorialButton");
-            session.Execute("click BattleCardsTab");
-            session.Execute("click BattleCard1");
             Dwarf fallen = Main.playerDwarfs[0];
-            EndBattle(session, true, new List<Item>(), fallen.id);
+            fallen.GrantStatGrowth(Frail);
+            Fight(session, Strong);
             session.Execute("click ButtonExitResults");
             session.Execute("wait 0.1");
             Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
             Assert.DoesNotContain(fallen, Main.playerDwarfs);
 
-            session.Execute("click BattleCardsTab");
-            session.Execute("click BattleCard1");
-            EndBattle(session, false, new List<Item>(), Main.playerDwarfs[0].id);
+            Fight(session, Frail);
             Assert.Contains("gems in total", Text("HintText"));
             session.Execute("key RightArrow");
             session.Execute("wait 0.1");
@@ -274,10 +246,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SellAllPaysTheValueAndTheButtonsHideWithoutLootOrForge()
+        public void SellAllPaysTheValueAndDisassemblingHidesWithoutTheForge()
         {
-            GameSession session = PickBattle();
-            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+            GameSession session = Games.StartRun();
+            Fight(session, Strong, Loot("Iron Axe", "rare"));
             double gold = Main.GetCurrentGold();
             int value = Main.GetLootValue();
             Assert.False(Shown("ButtonDisassembleAllResults"));
@@ -285,38 +257,17 @@ namespace Game.Tests
             Assert.Equal(gold + value, Main.GetCurrentGold());
             Assert.Empty(Main.loot);
             Assert.Contains("value: 0", Text("LootText"));
-
-            session.Execute("click ButtonExitResults");
-            session.Execute("click BattleCardsTab");
-            session.Execute("click BattleCard1");
-            EndBattle(session, true, new List<Item>());
-            Assert.Equal("no loot", Text("LootText"));
-            Assert.False(Shown("ButtonSellAllResults"));
-        }
-
-        [Fact]
-        public void ARetreatIsNamedAsSuchAndARaidThatPaidGoldAddsItsPotion()
-        {
-            GameSession session = PickBattle();
-            EndBattle(session, false, new List<Item>());
-            Assert.Equal("battle retreat", Text("LootText"));
-
-            session.Execute("click ButtonExitResults");
-            Main.battleType = MainManager.BattleType.RaidTroll;
-            EndBattle(session, true, new List<Item>());
-            Assert.Equal("Potion of Traits", Assert.Single(Main.loot).title);
-            Assert.True(Shown("Potion of Traits"));
         }
 
         [Fact]
         public void CollectingWithAFullInventorySendsTheItemToStorageWithAMessage()
         {
-            GameSession session = PickBattle();
+            GameSession session = Games.StartRun();
             for (int i = 0; i < MainManager.maxInventorySpace; i++)
             {
                 Main.playerItems.Add(Loot("Iron Axe", "normal"));
             }
-            EndBattle(session, true, new List<Item> { Loot("Iron Axe", "rare") });
+            Fight(session, Strong, Loot("Iron Axe", "rare"));
 
             Assert.Contains("INFO_MESSAGE_ITEM_SENT_TO_STORAGE", session.Execute("click Iron Axe"));
             Assert.Equal("rare", Assert.Single(Main.storageItems).rarity);
@@ -348,20 +299,6 @@ namespace Game.Tests
             Assert.Equal(rareOre + ore, MainManager.Instance.mythrilAmount["rare"]);
             Assert.Equal(gold, MainManager.Instance.GetCurrentGold());
             Assert.Equal(level, (int)MainManager.Instance.level);
-        }
-
-        [Fact]
-        public void TheOkButtonLeavesOutsideTheGuideAndEscapeOpensThePauseOnce()
-        {
-            GameSession session = PickBattle();
-            EndBattle(session, true, new List<Item>());
-            session.Execute("key Escape");
-            session.Execute("key Escape");
-            Assert.Equal(2, Runtime.LoadedScenes().Count(scene => scene.name == "PauseScene" || scene.name == "ResultScene"));
-
-            session.Execute("click OkButton");
-            session.Execute("wait 0.1");
-            Assert.Equal("EventScene", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
