@@ -410,8 +410,8 @@ public class DwarfStats : MonoBehaviour
     // Knockback dealt by this unit's hits, pointing toward the foe; the attribute behind each kind
     // of hit adds to the push. A blow is as big as the pushes the combat code gives itself (the
     // death pop (0, 100), Terrify's 100 + wisdom, the Gauntlet's (-150, 150), a thief's leap from
-    // (-30, 50) at full health to over (-200, 200)): a recruit of mass 1.6 hops a quarter second, lands about 0.35
-    // units back and stops within 0.2 more.
+    // (-30, 50) at full health to over (-200, 200)): a recruit of mass 1.6 hops a quarter second,
+    // lands about 0.35 units back and stops within 0.2 more.
     public Vector2 getImpactForce()
     {
         switch (profession)

@@ -22,7 +22,9 @@ public class SaveDataManager : MonoBehaviour
         public float volumeSound = 0.5f;
         public NavigationOption navigationBookmark = NavigationOption.ItemCards;
         public WyvernHatchlingColor wyvernHatchlingColor = WyvernHatchlingColor.random;
+        // The title's choice for the next new clan: its mode, and whether it fights endless battles.
         public Mode mode = Mode.Glory;
+        public string endless = "off";
 
         public Dictionary<string, KeyCode> keybindings = new Dictionary<string, KeyCode>
         {
@@ -128,6 +130,10 @@ public class SaveDataManager : MonoBehaviour
 
     private readonly ISaveGameSerializer _serializer = new SaveGameJsonSerializer();
     private int _lastArtifactPicked;
+    // The mode of the clan in play (its skill tree opens in it too), saved with its progress;
+    // until it is saved the clan is new and follows the title's choice.
+    private Mode _clanMode;
+    private bool _clanSaved;
 
     private void Awake()
     {
@@ -153,7 +159,18 @@ public class SaveDataManager : MonoBehaviour
         if (!LoadProgress())
         {
             MainManager.Instance.ResetClan();
+            TakeTitleChoice();
         }
+    }
+
+    /// <summary>
+    /// A new clan takes the title's choice: its mode, and endless battles when they are on.
+    /// </summary>
+    public void TakeTitleChoice()
+    {
+        _clanMode = playerSettings.mode;
+        MainManager.Instance.modeForSkillTree = _clanMode.ToString();
+        MainManager.Instance.battleMode = playerSettings.endless == "on" ? MainManager.BattleMode.Eternal : MainManager.BattleMode.Card;
     }
 
     public void SaveProgress(bool includeGlobalData)
@@ -201,6 +218,7 @@ public class SaveDataManager : MonoBehaviour
         };
 
         SaveGame.Save(PROGRESS_FILE, progress, _serializer);
+        _clanSaved = true;
         MainManager.PlatformHandler.OnProgressSaved();
 
         if (includeGlobalData)
@@ -222,7 +240,9 @@ public class SaveDataManager : MonoBehaviour
 
         MainManager main = MainManager.Instance;
 
-        playerSettings.mode = (Mode)Enum.Parse(typeof(Mode), progress.mode);
+        _clanMode = (Mode)Enum.Parse(typeof(Mode), progress.mode);
+        main.modeForSkillTree = progress.mode;
+        _clanSaved = true;
         main.playerDwarfs = progress.playerDwarfs;
         main.tavernDwarfs = progress.tavernDwarfs;
         main.enemyOrcs = progress.enemyOrcs;
@@ -293,7 +313,7 @@ public class SaveDataManager : MonoBehaviour
     /// </summary>
     public string GetModeForClan()
     {
-        return playerSettings.mode.ToString();
+        return _clanMode.ToString();
     }
 
     public int GetLastArtifactPicked()
@@ -365,6 +385,28 @@ public class SaveDataManager : MonoBehaviour
     public void SwitchShowDmg() => playerSettings.showDmg = Next(ShowDmgOptions, playerSettings.showDmg);
     public void SwitchCursorColor() => playerSettings.cursorColor = Next(CursorColors, playerSettings.cursorColor);
     public void SwitchFPS() => playerSettings.fps = Next(FpsOptions, playerSettings.fps);
+
+    public void SwitchMode()
+    {
+        playerSettings.mode = (Mode)(((int)playerSettings.mode + 1) % Enum.GetValues(typeof(Mode)).Length);
+        ChoiceChanged();
+    }
+
+    public void EndlessOnOff()
+    {
+        playerSettings.endless = Toggle(playerSettings.endless);
+        ChoiceChanged();
+    }
+
+    // The choice is kept in the settings; a clan that is not saved yet is still new and takes it.
+    private void ChoiceChanged()
+    {
+        SavePlayerSettings(false);
+        if (!_clanSaved)
+        {
+            TakeTitleChoice();
+        }
+    }
 
     public void SwitchWyvernHatchlingColor()
     {

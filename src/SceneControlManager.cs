@@ -76,6 +76,7 @@ public class SceneControlManager : MonoBehaviour
         // A quit asked for by the player (not the editor stopping play) is marked, so platform
         // resources are released only then.
         Application.wantsToQuit += MarkQuitting;
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDestroy()
@@ -83,6 +84,16 @@ public class SceneControlManager : MonoBehaviour
         if (Instance == this)
         {
             Application.wantsToQuit -= MarkQuitting;
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+        }
+    }
+
+    // A scene loaded on its own has closed every hall (the clan hall over the title too).
+    private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        if (mode == LoadSceneMode.Single)
+        {
+            _currentHallId = -1;
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using Platforms.Ui.TouchNavigation;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -42,9 +43,15 @@ namespace Play
                     return;
                 }
                 SceneManager.sceneLoaded -= nameSymbols;
+                bool phone = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
                 foreach (UISymbolNavigation symbol in panel.GetComponentsInChildren<UISymbolNavigation>(true))
                 {
                     symbol.name = symbol.navigationOption + "Tab";
+                    // A phone hides the panel and changes halls with touch icons, one a symbol.
+                    if (phone)
+                    {
+                        Make.Add<TouchIcon>(symbol.navigationOption + "TouchIcon", canvas).navigationOption = symbol.navigationOption;
+                    }
                 }
             };
             SceneManager.sceneLoaded += nameSymbols;
@@ -120,9 +127,14 @@ namespace Play
         /// </summary>
         public static void InfoIcon(string name, Transform parent, UnityEngine.Events.UnityAction show, BaseTooltip tooltip)
         {
-            GameObject icon = Make.Image(name, parent).gameObject;
-            AddTrigger(icon, EventTriggerType.PointerEnter, show);
-            AddTrigger(icon, EventTriggerType.PointerExit, () => tooltip.gameObject.SetActive(false));
+            Tooltip(Make.Image(name, parent).gameObject, show, tooltip);
+        }
+
+        // Pointing at the target shows the tooltip, leaving hides it.
+        public static void Tooltip(GameObject target, UnityEngine.Events.UnityAction show, BaseTooltip tooltip)
+        {
+            AddTrigger(target, EventTriggerType.PointerEnter, show);
+            AddTrigger(target, EventTriggerType.PointerExit, () => tooltip.gameObject.SetActive(false));
         }
     }
 }

@@ -58,6 +58,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewClanTakesTheTitlesModeAndEndlessWhileASavedClanKeepsItsOwn()
+        {
+            string dataDir = Games.NewDataDir();
+            GameSession first = Games.Start(dataDir);
+            first.Execute("click ModeButton");
+            first.Execute("click EndlessButton");
+            Assert.Contains("ModeButton [button]\n    ButtonText (TMP) \"Death\"\n  EndlessButton [button]\n    ButtonText (TMP) \"on\"", first.Execute("show Canvas"));
+            first.Execute("click DeclineTutorialButton");
+            first.Execute("click BattleCardsTab");
+            Assert.NotNull(GameSession.Find("BattleCard1Endless"));
+            first.Execute("click BattleCard1");
+            first.Execute("wait 3");
+            Assert.NotEmpty(GameSession.Find("EternalWaves").GetComponentsInChildren<DwarfStats>());
+            string progress = File.ReadAllText(Path.Combine(dataDir, "progress.json"));
+            Assert.Contains("\"mode\": \"Death\"", progress);
+            Assert.Contains("\"battleMode\": 1", progress);
+            first.Quit();
+
+            GameSession second = Games.Start(dataDir);
+            second.Execute("click ModeButton");
+            second.Execute("click EndlessButton");
+            second.Execute("click DeclineTutorialButton");
+            Assert.Equal("Death", SaveDataManager.Instance.GetModeForClan());
+            Assert.Equal(MainManager.BattleMode.Eternal, MainManager.Instance.battleMode);
+        }
+
+        [Fact]
         public void SavedProgressAndSettingsComeBackOnTheNextStart()
         {
             string dataDir = Games.NewDataDir();

@@ -267,7 +267,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APhoneOfFourToThreeKeepsTheDefaultReferenceAndItsTouchHidesTheBarAndShowsTheSystemLeaderboard()
+        public void APhoneOfFourToThreeKeepsTheDefaultReferenceAndItsTouchIconsTakeTheHiddenBarsPlaceAndShowsTheSystemLeaderboard()
         {
             GameSession session = StartOn(RuntimePlatform.IPhonePlayer, 1024, 768);
             Assert.IsType<IosHandler>(MainManager.PlatformHandler);
@@ -280,6 +280,8 @@ namespace Game.Tests
 
             session.Execute("click DeclineTutorialButton");
             Assert.Contains("NavigationPanel [transparent]", session.Execute("show EventCanvas"));
+            session.Execute("click RecruitCardsTouchIcon");
+            Assert.NotNull(GameSession.Find("RecruitCard1"));
 
             GameSession desktop = StartOn(RuntimePlatform.LinuxPlayer, 2400, 1080);
             Assert.Contains("Canvas [reference 960x540]", desktop.Execute("show Canvas"));

@@ -142,7 +142,7 @@ namespace Game.Tests
         {
             GameSession session = Games.Start();
             MainManager main = MainManager.Instance;
-            main.battleMode = MainManager.BattleMode.Eternal;
+            session.Execute("click EndlessButton");
             Archers(main, 40, 120);
             session.Execute("click DeclineTutorialButton");
             session.Execute("click BattleCardsTab");

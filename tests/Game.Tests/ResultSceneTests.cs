@@ -178,7 +178,8 @@ namespace Game.Tests
         public void AWipeInLootModeCostsTenLevelsAndTheFallenShowTheirCauseOfDeath()
         {
             GameSession session = Games.Start();
-            SaveDataManager.Instance.playerSettings.mode = Mode.Loot;
+            session.Execute("click ModeButton");
+            session.Execute("click ModeButton");
             Main.level = 30;
             session.Execute("click DeclineTutorialButton");
 
@@ -203,7 +204,7 @@ namespace Game.Tests
         public void InDeathModeTheFallenLeaveTheClanAndAFullWipeEndsTheRunAtTheTitle()
         {
             GameSession session = Games.Start();
-            SaveDataManager.Instance.playerSettings.mode = Mode.Death;
+            session.Execute("click ModeButton");
             session.Execute("click DeclineTutorialButton");
             Dwarf fallen = Main.playerDwarfs[0];
             fallen.GrantStatGrowth(Frail);

@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             string dataDir = Games.NewDataDir();
             GameSession session = Games.Start(dataDir);
-            SaveDataManager.Instance.playerSettings.mode = Mode.Death;
+            session.Execute("click ModeButton");
             foreach (Dwarf dwarf in MainManager.Instance.playerDwarfs)
             {
                 dwarf.GrantStatGrowth(new Dictionary<MainStat, int> { { MainStat.Stamina, 300 }, { MainStat.Strength, 300 } });
@@ -99,7 +99,8 @@ namespace Game.Tests
         public void TheSkillsButtonsHideInLootModeInTheTitleAndWithoutAFreeReset()
         {
             GameSession session = Games.Start();
-            MainManager.Instance.modeForSkillTree = "Loot";
+            session.Execute("click ModeButton");
+            session.Execute("click ModeButton");
             SkillTreeManager.Instance.canReset = true;
             EnterHall(session, SceneControlManager.SKILLS_ID);
             Assert.False(Shown("BuyButton"));
@@ -111,8 +112,8 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName("ClanScene").isLoaded);
             Assert.False(SceneManager.GetSceneByName("SkillsScene").isLoaded);
 
+            session.Execute("click ModeButton");
             session.Execute("click DeclineTutorialButton");
-            MainManager.Instance.modeForSkillTree = "Glory";
             EnterHall(session, SceneControlManager.SKILLS_ID);
             Assert.True(Shown("BuyButton"));
             Assert.True(Shown("HallsButton"));
