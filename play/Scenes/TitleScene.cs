@@ -13,8 +13,8 @@ namespace Play
     /// <summary>
     /// The title scene: the game's persistent managers, each on its own object, the tutorial
     /// popout with its confirm and decline buttons, the choice of mode and endless for a new clan,
-    /// the clan button, and on the canvas the mobile
-    /// reference resolutions and the save conflict dialog.
+    /// the clan button, and on the canvas the mobile reference resolutions and the save conflict
+    /// dialog.
     /// </summary>
     public static class TitleScene
     {
