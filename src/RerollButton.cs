@@ -80,12 +80,14 @@ public class RerollButton : IconButton
         
     /// <summary>
     /// Sets the flag before SymbolClicked so that ReduceGoldAndReroll, reached now or later from
-    /// the popout, applies the veteran multiplier.
+    /// the popout, applies the veteran multiplier. A refused click drops the flag; only the popout,
+    /// waiting for its answer, keeps it.
     /// </summary>
     public void RerollVeteran()
     {
-        isVeteranReroll = true;
+        isVeteranReroll = CanPickCard();
         SymbolClicked();
+        isVeteranReroll = isVeteranReroll && rerollPopout.activeSelf;
     }
 
     public int GetAmbushCardNumber()
@@ -95,8 +97,13 @@ public class RerollButton : IconButton
 
     public void ReduceGoldAndReroll(int rerollMultiplier = 1)
     {
-        // Counters only change when gold suffices for the base multiplier; the deck's own
-        // ReduceGoldAndReroll runs either way and does its own gold handling.
+        // A veteran reroll is paid as 10 rerolls.
+        if (isVeteranReroll)
+        {
+            rerollMultiplier = 10;
+        }
+        // Counters only change when gold suffices; the deck's own ReduceGoldAndReroll runs either
+        // way and does its own gold handling.
         if (MainManager.Instance.HasEnoughGold(_rerollCost * rerollMultiplier))
         {
             int activeDeck = GetActiveCardDeckNumber();
@@ -111,16 +118,15 @@ public class RerollButton : IconButton
             {
                 if (isVeteranReroll)
                 {
-                    cardDeck3.SetVeteranReroll();
                     // A veteran reroll counts as 10 rerolls for the pity counter and is passed to
-                    // the deck as multiplier 10; the flag is cleared so the next click is
-                    // ordinary.
-                    rerollMultiplier = 10;
-                    isVeteranReroll = false;
+                    // the deck as multiplier 10.
+                    cardDeck3.SetVeteranReroll();
                 }
                 MainManager.Instance.IncreaseVeteranRerollPity(rerollMultiplier);
             }
         }
+        // The flag is cleared, paid or not, so the next click is ordinary.
+        isVeteranReroll = false;
         GetActiveCardDeck().ReduceGoldAndReroll(rerollMultiplier);
     }
 

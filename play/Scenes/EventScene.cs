@@ -113,7 +113,8 @@ namespace Play
             Make.Text("BlackMarketTitle", blackMarketPopout.transform, "Black Market");
 
             // The rare-event prompt: rerolling away a rare card is confirmed first. A veteran
-            // reroll asked for before keeps its flag, so confirming rerolls as a veteran reroll.
+            // reroll asked for before keeps its flag, so confirming rerolls as a veteran reroll;
+            // cancelling drops it.
             GameObject rerollPopout = Make.Obj("RerollPopout", popouts, false);
             rerollButton.rerollPopout = rerollPopout;
             Make.Text("RerollPopoutText", rerollPopout.transform, "A rare card is on the deck. Reroll anyway?");
@@ -123,7 +124,11 @@ namespace Play
                 rerollButton.ReduceGoldAndReroll();
             });
             Make.Text("RerollConfirmButtonText", confirm.transform, "Reroll");
-            Button cancel = Make.Button("RerollCancelButton", rerollPopout.transform, () => rerollPopout.SetActive(false));
+            Button cancel = Make.Button("RerollCancelButton", rerollPopout.transform, () =>
+            {
+                rerollPopout.SetActive(false);
+                rerollButton.isVeteranReroll = false;
+            });
             Make.Text("RerollCancelButtonText", cancel.transform, "Cancel");
 
             // Card pieces made while rolling.

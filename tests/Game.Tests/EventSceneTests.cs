@@ -160,6 +160,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AVeteranRerollRefusedForGoldCountsNothingAndTheNextRerollIsOrdinary()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("click RecruitCardsTab");
+            int cost = MainManager.Instance.GetCurrentRerollCosts();
+            foreach (int gold in new[] { cost - 1, 5 * cost })
+            {
+                MainManager.Instance.SetGold(gold);
+                Assert.Contains("INFO_MESSAGE_NOT_ENOUGH_GOLD", session.Execute("click VeteranRerollButton"));
+                Assert.Equal(0, MainManager.Instance.GetVeteranRerollPity());
+            }
+
+            MainManager.Instance.SetGold(500);
+            session.Execute("click RerollButton");
+            Assert.Equal(500 - cost, MainManager.Instance.GetCurrentGold());
+            Assert.Equal(1, MainManager.Instance.GetVeteranRerollPity());
+        }
+
+        [Fact]
         public void RerollAsksFirstWhenARareCardLiesOnTheDeck()
         {
             GameSession session = Games.Start();
