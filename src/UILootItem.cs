@@ -19,6 +19,7 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
     public ImageItem imageItemPrefab;
     [HideInInspector] public float dropChance = 0; //set by ParchmentUi()
     Image borderImage;
+    Sprite _adjustedSprite;
     TooltipItem _tooltip;
     bool _isShadow = false;
     [HideInInspector] public bool canCollect = true;
@@ -175,6 +176,12 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
             sprite.pixelsPerUnit
         );
 
+        // The one built on the previous call is no longer shown, so it is destroyed.
+        if (_adjustedSprite != null)
+        {
+            Destroy(_adjustedSprite);
+        }
+        _adjustedSprite = newSprite;
         spriteImage.sprite = newSprite;
         RectTransform rt = spriteImage.GetComponent<RectTransform>();
         rt.pivot = adjustedPivot;
@@ -244,8 +251,7 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
         bool addedSuccesfully = true;
         if (canBuy)
         {
-            // Gold is taken first; if the item then cannot be added, the gold is not refunded
-            // here.
+            // Gold is taken first; if the item then cannot be added, the gold is given back.
             if (MainManager.Instance.ReduceGold(price))
             {
                 // Artifacts and consumables are given as the shop's own instance; other items are
@@ -259,12 +265,21 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
                     Item newItem = ItemHelpers.Instance.CreateNewItem(item, item.rarity);
                     addedSuccesfully = MainManager.Instance.AddNewPlayerItem(newItem, true, gameObject);
                 }
+                if (!addedSuccesfully)
+                {
+                    MainManager.Instance.AddGold(price);
+                }
             }
             else
             {
                 InfoMessageManager.Instance.ShowInfoMessage("INFO_MESSAGE_NOT_ENOUGH_GOLD", gameObject);
                 addedSuccesfully = false;
             }
+        }
+        else
+        {
+            // Loot is added to the player here, before the animation.
+            addedSuccesfully = MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
         }
 
         // Plays the pick-up animation and sound only when the item was added.
@@ -286,15 +301,14 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
 
         }
 
-        // Shop slots stay, so the same offer can be bought again.
-        if (canBuy)
+        // Shop slots stay, so the same offer can be bought again; loot that could not be added
+        // stays too.
+        if (canBuy || !addedSuccesfully)
         {
             return; //don't remove item from shop
         }
 
-        // Loot is added to the player here, after the animation, and then removed from the loot
-        // list; the result of this add is not checked.
-        MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
+        // Taken loot is removed from the loot list.
         MainManager.Instance.loot.Remove(item);
         _tooltip.gameObject.SetActive(false);
 

@@ -275,6 +275,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChampionItemAlreadyOwnedIsRefusedAndStaysInTheLoot()
+        {
+            GameSession session = Games.StartRun();
+            Fight(session, Strong, Loot("Umbra Visor", "legendary"), Loot("Umbra Visor", "legendary"));
+
+            session.Execute("click Umbra Visor");
+            Assert.Contains("INFO_MESSAGE_CHAMPION_ITEM_ALREADY_OWNED", session.Execute("click Umbra Visor"));
+            session.Execute("wait 0.1");
+
+            Assert.Single(Main.playerItems);
+            Assert.Equal("Umbra Visor", Assert.Single(Main.loot).title);
+            Assert.True(Shown("Umbra Visor"));
+        }
+
+        [Fact]
         public void LeavingBanksOreAndLootIntoTheEventSceneAndANewStartComesBackToIt()
         {
             string dataDir = Games.NewDataDir();
