@@ -59,10 +59,14 @@ public class DwarfItem : RewiredSelectable
                 continue;
             }
             if(this.dwarf.hasFallen){
-                // renderColor is never reset here, so a reused item keeps its last tint; revived
-                // overrides fallen when both are set.
+                // Revived overrides fallen when both are set.
                 renderColor = Color.red;
                 _dwarfItemBodyAnimation.SetBreathing(false);
+            }
+            else
+            {
+                renderColor = Color.white;
+                _dwarfItemBodyAnimation.SetBreathing(true);
             }
             if(this.dwarf.wasRevived){
                 renderColor = Color.green;
@@ -90,6 +94,7 @@ public class DwarfItem : RewiredSelectable
     }
 
     private void CheckLevelUp(){
+        levelUpEffect.SetActive(false);
         // Expects a "levelUps" key whenever battleStats is set, or the lookup throws.
         if(battleStats != null && battleStats["levelUps"] > 0){
             levelUpEffect.SetActive(true);
@@ -98,6 +103,8 @@ public class DwarfItem : RewiredSelectable
 
     private void CheckArtifactUsage()
     {
+        artifactImage1.gameObject.SetActive(false);
+        artifactImage2.gameObject.SetActive(false);
         if (battleStats == null)
         {
             return;

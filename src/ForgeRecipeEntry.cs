@@ -45,20 +45,19 @@ public class ForgeRecipeEntry : MonoBehaviour
         // A recipe with more than three ingredients would index past the four slots.
         recipeList.AddRange(DwarfDatabase.ForgeRecipeItems[recipeItemName]);
 
-        foreach (string itemName in recipeList)
+        for (int i = 0; i < recipeList.Count; i++)
         {
+            string itemName = recipeList[i];
             Item item = ItemDatabase.Instance.GetItemBase(itemName); //first check for regular items
 
             if (item == null)
                 item = ArtifactDatabase.Instance.GetArtifact(itemName,"normal",false); //then check for artifacts
 
             item.rarity = "normal";
-            // IndexOf finds the first match, so a name listed twice fills the same slot twice and
-            // leaves a later slot unchanged.
-            _itemSlots[recipeList.IndexOf(itemName)].UpdateItem(item); //add slot
+            _itemSlots[i].UpdateItem(item); //add slot
 
             if (!isUnlocked)
-                _itemSlots[recipeList.IndexOf(itemName)].SetToShadow(); //set black silhouette
+                _itemSlots[i].SetToShadow(); //set black silhouette
         }
     }
 }
