@@ -237,7 +237,7 @@ public class DamageHandler {
                     damage=0;
                 }
 
-                if(_statusHandler.HasBuff(StatusHandler.Buff.Sacrifice)) {
+                if(damage>0 && _statusHandler.HasBuff(StatusHandler.Buff.Sacrifice)) {
                     // The redirected hit is built from this container after the crit roll and the
                     // decimate multiplier, but before the crit multiplier and resistances are
                     // applied.
@@ -501,8 +501,8 @@ public class DamageHandler {
                 damageMultiplierFromStatus+= incomingDamagePerMissingHPChange * (1-_dwarfCombat.combatStats.GetHealthPerc()) * 20;
             }
 
-            if(attackEffects.damageType == DamageType.Fire && attackerStats.formations.ContainsKey(ClanHelpers.Formation.SquiresOfFires)) {
-                damageMultiplierFromStatus-= ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.SquiresOfFires, attackerStats.formations[ClanHelpers.Formation.SquiresOfFires]);
+            if(attackEffects.damageType == DamageType.Fire && _dwarfStats.formations.ContainsKey(ClanHelpers.Formation.SquiresOfFires)) {
+                damageMultiplierFromStatus-= ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.SquiresOfFires, _dwarfStats.formations[ClanHelpers.Formation.SquiresOfFires]);
             }
 
 

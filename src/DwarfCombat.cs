@@ -378,6 +378,7 @@ public class DwarfCombat : MonoBehaviour
             // fall back to melee.
             _rangedCombat = null;
             _isRanged = false;
+            _isRangedDefault = false;
         }
         suddenDeath = true;
     }
@@ -1657,7 +1658,8 @@ public class DwarfCombat : MonoBehaviour
         switch (battleStance)
         {
             case BattleStance.Normal:
-                // Normal restores the stance chosen by profession in Start.
+                // Normal restores the stance chosen by profession in Start, or melee after sudden
+                // death took a healer's ranged attack.
                 _isRanged = _isRangedDefault;
                 break;
             case BattleStance.CommandCharge:

@@ -139,8 +139,8 @@ public class PiercingArrowBehaviour : Projectile
 
     private void OnTriggerEnter2D(Collider2D collider)
     {
-        // Once all targets are used, further overlaps are ignored while the explosion plays.
-        if (_life <= 0)
+        // Once all targets are used, or the arrow explodes, further overlaps are ignored.
+        if (_life <= 0 || _isExploding)
         {
             return;
         }

@@ -72,13 +72,6 @@ public class SpecialEffectBehavior : MonoBehaviour
     /// </summary>
     public void ExtendDuration(float duration, Transform parent, float alpha = 1f)
     {
-        if (alpha < 1f)
-        {
-            Color c = _renderer.color;
-            c.a = alpha;
-            _renderer.color = c;
-        }
-
         if (!gameObject.activeSelf)
         {
             gameObject.transform.position = parent.position;
@@ -91,6 +84,14 @@ public class SpecialEffectBehavior : MonoBehaviour
                 OnEnable();
             else
                 _aliveTimer = Time.time + duration;
+        }
+
+        // Set after a restart, since OnEnable brings back the original colour.
+        if (alpha < 1f)
+        {
+            Color c = _renderer.color;
+            c.a = alpha;
+            _renderer.color = c;
         }
     }
 

@@ -253,10 +253,9 @@ public class TeamManager : MonoBehaviour
         if(dwarfCombat.dwarfStats.race != Race.Boar)
         {
             _numMembers++;
-            // Team-wide setup for the player runs once, when the list size reaches the number of
-            // participating dwarves. The list also counts boars, so setup may run early if boars
-            // are registered before the dwarves.
-            if(isPlayer && teamMembersCombat.Count == MainManager.Instance.GetNumParticipatingDwarves())
+            // Team-wide setup for the player runs once, when the non-boar count reaches the number
+            // of participating dwarves, so boars registered early do not start it.
+            if(isPlayer && _numMembers == MainManager.Instance.GetNumParticipatingDwarves())
             {
                 UpdateTeamCentroid();
                 battleruneManager.InitBattlerunes(teamMembersCombat);

@@ -32,13 +32,13 @@ public class ThunderwaveBehaviour : Projectile
         InitAttackEffects();
     }
 
-    private void Update()
+    private void FixedUpdate()
     {
         _impactTimer += Time.deltaTime;
         _durationTimer += Time.deltaTime;
 
-        // _impactTimer is exactly 0 only in the frame where it wraps, so hits are allowed about
-        // every 0.2 seconds rather than on every physics step.
+        // _impactTimer is exactly 0 only in the physics step where it wraps, so hits are allowed
+        // about every 0.2 seconds rather than on every physics step.
         if (_impactTimer > 0.2f)
             _impactTimer = 0;
 

@@ -178,5 +178,67 @@ namespace Game.Tests
             Assert.DoesNotContain(target.GetComponentInChildren<BattleDebuffPanel>().GetComponentsInChildren<SpriteRenderer>(), icon => icon.sprite.name == "debuff Burning");
             Assert.Empty(Runtime.Exceptions);
         }
+
+        // The first fire blow of mages who serve in the Squires of Fires, or in no formation.
+        private static double FirstFireBlow(bool squires)
+        {
+            GameSession session = StartBattle(mainManager =>
+            {
+                Equip(mainManager, "Ember Staff");
+                if (squires)
+                {
+                    ClanManager.Instance.formations[ClanHelpers.Formation.SquiresOfFires] = mainManager.playerDwarfs.Select(dwarf => dwarf.id).ToList();
+                }
+            });
+            Func<double> dealt = () => Fighters("PlayerTeam").Sum(dwarf => dwarf.combatStats.battleStats.damageAutoAttack + dwarf.combatStats.battleStats.damageUltimate);
+            for (int i = 0; i < 1500 && dealt() == 0; i++)
+            {
+                session.Execute("wait 0.02");
+            }
+            Assert.Empty(Runtime.Exceptions);
+            return dealt();
+        }
+
+        [Fact]
+        public void TheSquiresOfFiresFormationStrengthensTheFireOfItsSquires()
+        {
+            // The formation softens the fire a squire takes, not the fire he deals, so his first
+            // blow, on a foe already burning, gains the formation's bonus.
+            double alone = FirstFireBlow(false);
+
+            Assert.True(alone > 0);
+            Assert.True(FirstFireBlow(true) > alone);
+        }
+
+        [Fact]
+        public void ABlowBlockedUnderAnAllysSacrificeDoesNotReachTheAlly()
+        {
+            // Two knights of a weak clan, each with a Guardian Shield, give themselves up for
+            // each other when one is about to fall.
+            GameSession session = StartBattle(mainManager =>
+            {
+                mainManager.level = 30;
+                Equip(mainManager, "Guardian Shield");
+            });
+            int blocked = 0;
+            for (int i = 0; i < 6000 && !InResults(); i++)
+            {
+                var shielded = Fighters("PlayerTeam").Where(dwarf => dwarf.statusHandler.HasBuff(StatusHandler.Buff.Sacrifice))
+                    .Select(dwarf => (dwarf, ally: dwarf.statusHandler.buffs[StatusHandler.Buff.Sacrifice].combatOrigin, dwarf.combatStats.battleStats.defenseBlocked)).ToList();
+                List<double> taken = shielded.Select(pair => pair.ally.combatStats.battleStats.defenseTaken).ToList();
+                session.Execute("wait 0.02");
+                for (int k = 0; k < shielded.Count; k++)
+                {
+                    if (shielded[k].dwarf.combatStats.battleStats.defenseBlocked > shielded[k].defenseBlocked)
+                    {
+                        blocked++;
+                        Assert.Equal(taken[k], shielded[k].ally.combatStats.battleStats.defenseTaken);
+                    }
+                }
+            }
+
+            Assert.True(blocked > 0);
+            Assert.Empty(Runtime.Exceptions);
+        }
     }
 }
