@@ -30,12 +30,17 @@ public class ArtifactController : MonoBehaviour
 	{
 		// Clones the material so that outline colour changes affect only this renderer, not every
 		// sprite sharing the asset.
-		_renderer.material = Object.Instantiate(_renderer.material);
+		_renderer.material = Object.Instantiate(_renderer.sharedMaterial);
 		_renderer.material.SetColor("_OutlineColor", Color.yellow);
 		_renderer.material.SetVector("_SpriteSize", new Vector2(32f, 32f));
 		_renderer.enabled = false;
 		artifact1Count = 0;
 		artifact2Count = 0;
+	}
+
+	private void OnDestroy()
+	{
+		Destroy(_renderer.material);
 	}
 
 	public int GetArtifactActivationCount(string artifactName)

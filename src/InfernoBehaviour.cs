@@ -27,5 +27,10 @@ public class InfernoBehaviour : MonoBehaviour
         // Destruction comes 0.8 seconds after the fade ends.
         Destroy(gameObject, 1.3f);
     }
+
+    private void OnDestroy()
+    {
+        Destroy(_glowMaterial);
+    }
     
 }

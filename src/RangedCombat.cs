@@ -218,6 +218,7 @@ public class RangedCombat : ScriptableObject {
                 break;
             case "Tornado":
                 _clipUltimate = Resources.Load("Sounds/tornado") as AudioClip;
+                _clipTornado = _clipUltimate;
                 _tornado = Resources.Load("Combat/Prefabs/Tornado") as GameObject;
                 _ultimateAttack = DoNothing;
                 break;

@@ -54,6 +54,11 @@ public class SkullBehaviour : MonoBehaviour
         _renderer.material.SetColor("_Color", Color.white * 0.3f);
     }
 
+    private void OnDestroy()
+    {
+        Destroy(_glowMaterial);
+    }
+
     IEnumerator DelayedEffects()
     {
         yield return new WaitForSeconds(0.1f);
@@ -210,6 +215,7 @@ public class SkullBehaviour : MonoBehaviour
             // The particle system is detached so its trail can finish after the skull is
             // destroyed.
             _activePS.gameObject.transform.parent = null;
+            Destroy(_activePS.gameObject, 2f);
         }
 
         Destroy(gameObject);

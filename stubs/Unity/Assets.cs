@@ -196,6 +196,13 @@ namespace UnityEngine
             set => _material = value;
         }
 
+        // Here the same material as `material`: the stand-in makes no per-renderer copy.
+        public Material sharedMaterial
+        {
+            get => material;
+            set => material = value;
+        }
+
         public void SetPropertyBlock(MaterialPropertyBlock properties) => _propertyBlock = properties;
 
     }
