@@ -71,7 +71,7 @@ public class DeployDwarfs : MonoBehaviour
     {
         if (_navigationLayer.RememberLastSelection && _navigationLayer.LastSelectedGameObject != null)
         {
-            if (EventSystem.current != null || EventSystem.current.alreadySelecting) return;
+            if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
         }
 
         Transform entryPanel = portraitCreator.transform.GetChild(1); // ChoiceGO

@@ -49,9 +49,8 @@ public class NavigationPanel : MonoBehaviour
     };
 
     /// <summary>
-    /// Default hotkeys. RecruitCards and Tavern share Keypad7, and Menu has none. Because
-    /// HandleKeyboardInput keeps the last match, dictionary enumeration order decides which one
-    /// wins.
+    /// Default hotkeys, as the keybindings in the player settings name them. Tavern and Menu have
+    /// none.
     /// </summary>
     private static Dictionary<NavigationOption, List<KeyCode>> NAVIGATION_KEYCODE = new Dictionary<NavigationOption, List<KeyCode>>
     {
@@ -59,7 +58,7 @@ public class NavigationPanel : MonoBehaviour
         { NavigationOption.BattleCards, new List<KeyCode> { KeyCode.Keypad9 } },
         { NavigationOption.ItemCards,   new List<KeyCode> { KeyCode.Keypad8 } },
         { NavigationOption.RecruitCards,new List<KeyCode> { KeyCode.Keypad7 } },
-        { NavigationOption.Tavern,      new List<KeyCode> { KeyCode.Keypad7 } },
+        { NavigationOption.Tavern,      new List<KeyCode>() },
         { NavigationOption.Raid,        new List<KeyCode> { KeyCode.Keypad6 } },
         { NavigationOption.Formation,   new List<KeyCode> { KeyCode.Keypad5 } },
         { NavigationOption.Forge,       new List<KeyCode> { KeyCode.Keypad4 } },
@@ -519,6 +518,12 @@ public class NavigationPanel : MonoBehaviour
         NavigationOption currentNavigation = SceneControlManager.Instance.GetCurrentNavigation();
         
         int sizeWithoutMenu = _navigationSymbols.Count - 1;
+        // The formation and rune scenes have no symbols to cycle through.
+        if (sizeWithoutMenu <= 0)
+        {
+            return;
+        }
+
         int currentIndex = _navigationSymbols.FindIndex(n => n.navigationOption == currentNavigation);
         // Cycling wraps over all symbols except the last, Menu. With 6 symbols the size is 5, so
         // moving -1 from index 0 gives (0 - 1 + 5) % 5 = 4.

@@ -1,5 +1,5 @@
-// Stand-in for Steamworks.NET's SteamFriends, SteamApps, SteamUtils and SteamInput: the local
-// user under the machine user's name, no DLC unless a test installs it, a desktop (no Steam Deck,
+// Stand-in for Steamworks.NET's SteamFriends, SteamUser, SteamApps, SteamUtils and SteamInput: the
+// local user under the machine user's name, no DLC unless a test installs it, a desktop (no Steam Deck,
 // no Big Picture, so no gamepad text input) and no Steam Input controllers.
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,14 @@ namespace Steamworks
                 return GetPersonaName();
             }
             return "[unknown]";
+        }
+    }
+
+    public static class SteamUser
+    {
+        public static CSteamID GetSteamID()
+        {
+            return SteamFriends.s_localUser;
         }
     }
 

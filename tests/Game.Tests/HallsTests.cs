@@ -138,6 +138,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGamepadsHallButtonsDoNothingInTheRuneCircleThatShowsNoHalls()
+        {
+            GameSession session = Games.StartRun();
+            session.Execute("key Keypad2");
+            session.Execute("wait 0.1");
+            session.Execute("key Tab");
+            session.Execute("click MapSkillsButton");
+            session.Execute("wait 0.1");
+            session.Execute("press 15");
+            session.Execute("press 16");
+            session.Execute("wait 0.1");
+            Assert.True(Loaded(SceneControlManager.RUNECIRCLE_ID));
+            Assert.Empty(Runtime.Exceptions);
+        }
+
+        [Fact]
         public void TheMapStaysShutWhileTypingAndInTheEventSceneUnderAHall()
         {
             GameSession session = Games.StartRun();

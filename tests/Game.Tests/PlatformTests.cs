@@ -167,7 +167,27 @@ namespace Game.Tests
             session.Execute("click LeaderboardButton");
             session.Execute("wait 0.1");
             Assert.Null(GameSession.Find("ClanBanner"));
-            Assert.Contains("1.<indent=80>" + Environment.UserName + "<indent=350>420", Text("HighscoreText"));
+            Assert.Contains("1.<indent=80><noparse>" + Environment.UserName + "</noparse><indent=350>420", Text("HighscoreText"));
+        }
+
+        [Fact]
+        public void WithLeaderboardsOffTheOpenedLeaderboardIsNotTakenForTheBootsScoreCheck()
+        {
+            string dir = Games.NewDataDir();
+            GameSession first = Games.StartRun(dir);
+            SaveDataManager.Instance.SaveHighscoreLocal(0, 420);
+            first.Execute("click MenuTab");
+            first.Execute("wait 0.1");
+            first.Execute("click LeaderboardsButton");
+            first.Execute("click SaveSettingsButton");
+            first.Quit();
+
+            GameSession session = Games.Start(dir);
+            session.Execute("click ClanButton");
+            session.Execute("wait 0.1");
+            string log = session.Execute("click LeaderboardButton") + session.Execute("wait 0.1");
+            Assert.DoesNotContain("Can't upload", log);
+            Assert.Equal(10, SteamHandler.leaderboardEntryThresholds[0]);
         }
 
         [Fact]

@@ -90,6 +90,9 @@ namespace Platforms.Handler
 
         private static bool _isDownloading = false;
 
+        // The download in progress is one of the threshold initialization's, not a display's.
+        private static bool _isInitDownload = false;
+
         //For getting initial leaderboard data, 0 - Easy, 1 - Normal, 2 - Hard, 3 - E.Easy, 4 - E.Normal, 5 - E.Hard
 
         private static List<LeaderboardData> leaderboardDataset;
@@ -293,17 +296,25 @@ namespace Platforms.Handler
                 Debug.Log("All leaderboards were initialized!");
             }
 
+            //A display download started meanwhile finishes first
+            while (_isDownloading)
+            {
+                yield return null;
+            }
+
+            _isInitDownload = true;
             GetLeaderBoardData(_leaderboardInitID, "local", 10);
 
             for (int i = 1; i < NUM_LEADERBOARDS; i++)
             {
-                //Wait until the first leaderboard is downloaded
-                while (_leaderboardInitID < i)
+                //Wait until the first leaderboard is downloaded, and any display download after it
+                while (_leaderboardInitID < i || _isDownloading)
                 {
                     yield return null;
                 }
 
                 //Then after... start going through entire loaded leaderboard and check each entry for user
+                _isInitDownload = true;
                 GetLeaderBoardData(_leaderboardInitID, "local", 10);
             }
 
@@ -508,15 +519,16 @@ namespace Platforms.Handler
                 entryData.score = leaderboardEntry.m_nScore;
                 leaderboardDataset.Add(entryData);
 
-                if (entryData.username == SteamFriends.GetPersonaName())
+                if (leaderboardEntry.m_steamIDUser.Equals(SteamUser.GetSteamID()))
                 {
                     userEntryScore = entryData.score;
                 }
             }
 
-            //If the leaderboard currently downloaded is still within the score threshold list length
-            if (_leaderboardInitID < NUM_LEADERBOARDS)
+            //If the leaderboard currently downloaded is one of the threshold initialization's
+            if (_isInitDownload)
             {
+                _isInitDownload = false;
                 var saveDataScore = SaveDataManager.Instance.LoadHighscoreLocal(_leaderboardInitID);
 
                 if (userEntryScore > saveDataScore)
@@ -541,7 +553,7 @@ namespace Platforms.Handler
             }
             else
             {
-                //Nothing left to initialize, so now display the leaderboard here
+                //A display's download, so display the leaderboard here
                 var text = CreateLeaderboardText(leaderboardDataset);
 
                 var highscoreTable = FindAnyObjectByType<HighscoreTable>();
@@ -576,7 +588,7 @@ namespace Platforms.Handler
                     resultString += UIHelpers.bronzeColorString;
                 }
 
-                resultString += entry.rank + ".<indent=80>" + entry.username + "<indent=350>" + entry.score + "</indent></indent>\n";
+                resultString += entry.rank + ".<indent=80><noparse>" + entry.username + "</noparse><indent=350>" + entry.score + "</indent></indent>\n";
 
                 if (rank < 3)
                 {

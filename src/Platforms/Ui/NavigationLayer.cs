@@ -261,8 +261,9 @@ namespace Platforms.Ui
                 return;
             }
 
-            // A sub-layer can be added to Layers more than once; EscapeLayer's Remove takes out
-            // only the first occurrence.
+            // A sub-layer selected again moves to the top of Layers instead of being added twice,
+            // so escaping it returns to the layer below.
+            Layers.Remove(_subLayer);
             Layers.Add(_subLayer);
             SetCurrentLayer(_subLayer);
         }
@@ -439,6 +440,7 @@ namespace Platforms.Ui
             }
 
             gameObject.SendMessage("OnLayerSelected", SendMessageOptions.DontRequireReceiver);
+            SelectableChangeManager.OnSelectionChanged -= OnSelectionChanged;
             SelectableChangeManager.OnSelectionChanged += OnSelectionChanged;
             if (_gatherSelectables)
             {

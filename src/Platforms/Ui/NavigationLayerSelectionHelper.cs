@@ -40,12 +40,15 @@ namespace Platforms.Ui
         }
 
         /// <summary>
-        /// When no NavigationLayer was found, _navigationLayer is null here and this unsubscribe
-        /// would throw, because OnDestroy still runs on a disabled component.
+        /// OnDestroy still runs on a component disabled for want of a NavigationLayer, which has
+        /// nothing to unsubscribe from.
         /// </summary>
         private void OnDestroy()
         {
-            _navigationLayer.OnLayerSelected -= OnLayerSelected;
+            if (_navigationLayer != null)
+            {
+                _navigationLayer.OnLayerSelected -= OnLayerSelected;
+            }
         }
 
         private void OnLayerSelected()
