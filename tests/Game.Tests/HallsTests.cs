@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AClickRightAfterTheHallsKeyReachesTheStartedMap()
+        public void AClickRightAfterTheHallsKeyReachesTheStartedMapAndTheGamepadsHallButtonsDoNothingInTheRuneCircle()
         {
             GameSession session = Games.StartRun();
             session.Execute("key Keypad2");
@@ -134,18 +134,8 @@ namespace Game.Tests
             session.Execute("click MapSkillsButton");
             session.Execute("wait 0.1");
             Assert.True(Loaded(SceneControlManager.RUNECIRCLE_ID));
-            Assert.Empty(Runtime.Exceptions);
-        }
 
-        [Fact]
-        public void TheGamepadsHallButtonsDoNothingInTheRuneCircleThatShowsNoHalls()
-        {
-            GameSession session = Games.StartRun();
-            session.Execute("key Keypad2");
-            session.Execute("wait 0.1");
-            session.Execute("key Tab");
-            session.Execute("click MapSkillsButton");
-            session.Execute("wait 0.1");
+            // The rune circle shows no halls to cycle through.
             session.Execute("press 15");
             session.Execute("press 16");
             session.Execute("wait 0.1");
