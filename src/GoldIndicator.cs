@@ -9,11 +9,15 @@ public class GoldIndicator : MonoBehaviour
 
     void Start()
     {
-        // If the reward starts at zero the indicator hides, so later increases stay unseen.
+        // If the reward starts at zero the indicator hides its parts; Update shows them again
+        // when the reward rises.
         _goldReward = MainManager.Instance.GetGoldIncreaseFromBattle();
         if (_goldReward == 0)
         {
-            gameObject.SetActive(false);
+            foreach (Transform part in transform)
+            {
+                part.gameObject.SetActive(false);
+            }
             return;
         }
 
@@ -27,6 +31,10 @@ public class GoldIndicator : MonoBehaviour
         {
             _goldReward = MainManager.Instance.GetGoldIncreaseFromBattle();
             goldText.text = "x" + UIHelpers.NumberToDisplayString(_goldReward);
+            foreach (Transform part in transform)
+            {
+                part.gameObject.SetActive(true);
+            }
         }
     }
 }
