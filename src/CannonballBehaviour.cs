@@ -51,6 +51,7 @@ public class CannonballBehaviour : Projectile
         _rb.linearVelocity = Vector2.zero;
         _rb.bodyType = RigidbodyType2D.Static;
         _animator.Play("explosion");
+        _animator.Update(0f); // enters the explosion now, so its length is read, not the flight's
         gameObject.layer = LayerMask.NameToLayer("IgnoreCollision");
 
         target.OnProjectileCollision(this);

@@ -60,6 +60,7 @@ public class GrenadeBehaviour : Projectile
         transform.rotation = Quaternion.identity;
         gameObject.layer = LayerMask.NameToLayer("IgnoreCollision");
         _animator.Play("explosion");
+        _animator.Update(0f); // enters the explosion now, so its length is read, not the flight's
 
         var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(transform.position, CLOUD_RADIUS, combatOrigin.contactFilterEnemy);
         for (int i = 0; i < num; i++)

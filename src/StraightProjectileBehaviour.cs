@@ -74,6 +74,7 @@ public class StraightProjectileBehaviour : Projectile
             _rb.linearVelocity = Vector2.zero;
             _rb.bodyType = RigidbodyType2D.Static;
             _animator.Play("explosion");
+            _animator.Update(0f); // enters the explosion now, so its length is read, not the flight's
 
             this.gameObject.layer = LayerMask.NameToLayer("IgnoreCollision");
             _hit_obstacle = true;

@@ -272,6 +272,11 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;
 
+        // A played state is entered at once here, so there is nothing left to evaluate.
+        public void Update(float deltaTime)
+        {
+        }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo { state = currentState, length = 0f, loop = false };
