@@ -82,28 +82,27 @@ public class MapFunctions : MonoBehaviour
             unlockedHalls[unlockedHall] = true; //set save data unlocked halls overriding initial values
         }
 
-        // Despite the variable name, the current hall is highlighted green.
-        Color yellowColor = Color.green;
+        Color highlightColor = Color.green;
 
         switch (_currentBuildIndex)
         {
             case SceneControlManager.INVENTORY_ID:
-                inventoryButtonText.color = yellowColor;
+                inventoryButtonText.color = highlightColor;
                 break;
             case SceneControlManager.RUNECIRCLE_ID:
-                skillsButtonText.color = yellowColor;
+                skillsButtonText.color = highlightColor;
                 break;
             case SceneControlManager.STORAGE_ID:
-                storageButtonText.color = yellowColor;
+                storageButtonText.color = highlightColor;
                 break;
             case SceneControlManager.FORGE_ID:
-                forgeButtonText.color = yellowColor;
+                forgeButtonText.color = highlightColor;
                 break;
             case SceneControlManager.FORMATION_ID:
-                formationButtonText.color = yellowColor;
+                formationButtonText.color = highlightColor;
                 break;
             case SceneControlManager.TAVERN_ID:
-                tavernButtonText.color = yellowColor;
+                tavernButtonText.color = highlightColor;
                 break;
         }
 
