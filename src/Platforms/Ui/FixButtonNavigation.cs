@@ -45,12 +45,12 @@ namespace Platforms.Ui
         /// </summary>
         public void RelinkNavigationWithActiveObjects()
         {
-            List<Selectable> list = GatherActiveSelectablesInChildren();
-            NavigationHelper.SetDirectionalNavigation(list, _direction);
+            List<Selectable> selectables = GatherActiveSelectablesInChildren();
+            NavigationHelper.SetDirectionalNavigation(selectables, _direction);
             // Order matters: wrap-around and fixed entries overwrite single directions of the
             // chain built first, and fixed entries win over wrap-around.
-            ApplyWrapAround(list);
-            ApplyFixedEntries(list);
+            ApplyWrapAround(selectables);
+            ApplyFixedEntries(selectables);
         }
 
         private void ApplyFixedEntries(List<Selectable> targetList)
@@ -85,45 +85,45 @@ namespace Platforms.Ui
                 return;
             }
 
-            bool flag = _direction.HasFlag(EDirection.Right) || _direction.HasFlag(EDirection.Left);
-            bool flag2 = _direction.HasFlag(EDirection.Up) || _direction.HasFlag(EDirection.Down);
-            if (!flag && !flag2)
+            bool isHorizontal = _direction.HasFlag(EDirection.Right) || _direction.HasFlag(EDirection.Left);
+            bool isVertical = _direction.HasFlag(EDirection.Up) || _direction.HasFlag(EDirection.Down);
+            if (!isHorizontal && !isVertical)
             {
                 return;
             }
 
             // The direction flag picks which end jumps to the other. With Down, the first
             // element's Up goes to the last and the last element's Down goes to the first.
-            bool flag3 = _direction.HasFlag(EDirection.Down);
-            bool flag4 = _direction.HasFlag(EDirection.Right);
-            Selectable selectable = targetList[0];
-            Selectable selectable2 = targetList[targetList.Count - 1];
-            if (flag2)
+            bool isDownward = _direction.HasFlag(EDirection.Down);
+            bool isRightward = _direction.HasFlag(EDirection.Right);
+            Selectable first = targetList[0];
+            Selectable last = targetList[targetList.Count - 1];
+            if (isVertical)
             {
-                if (flag3)
+                if (isDownward)
                 {
                     // Nulls are passed for the directions that must stay as the chain set them.
-                    NavigationHelper.SetNavigation(selectable, selectable2, null, null, null);
-                    NavigationHelper.SetNavigation(selectable2, null, selectable);
+                    NavigationHelper.SetNavigation(first, last, null, null, null);
+                    NavigationHelper.SetNavigation(last, null, first);
                 }
                 else
                 {
-                    NavigationHelper.SetNavigation(selectable, null, selectable2);
-                    NavigationHelper.SetNavigation(selectable2, selectable);
+                    NavigationHelper.SetNavigation(first, null, last);
+                    NavigationHelper.SetNavigation(last, first);
                 }
             }
 
-            if (flag)
+            if (isHorizontal)
             {
-                if (flag4)
+                if (isRightward)
                 {
-                    NavigationHelper.SetNavigation(selectable, null, null, selectable2, null);
-                    NavigationHelper.SetNavigation(selectable2, null, null, null, selectable);
+                    NavigationHelper.SetNavigation(first, null, null, last, null);
+                    NavigationHelper.SetNavigation(last, null, null, null, first);
                 }
                 else
                 {
-                    NavigationHelper.SetNavigation(selectable, null, null, null, selectable2);
-                    NavigationHelper.SetNavigation(selectable2, null, null, selectable);
+                    NavigationHelper.SetNavigation(first, null, null, null, last);
+                    NavigationHelper.SetNavigation(last, null, null, first);
                 }
             }
         }
@@ -134,48 +134,48 @@ namespace Platforms.Ui
         /// </summary>
         private void SetFixedNavigation(List<Selectable> targetList, EDirection direction, Selectable target)
         {
-            foreach (Selectable target2 in targetList)
+            foreach (Selectable selectable in targetList)
             {
                 if (direction.HasFlag(EDirection.Up))
                 {
-                    NavigationHelper.SetNavigation(target2, target);
+                    NavigationHelper.SetNavigation(selectable, target);
                 }
 
                 if (direction.HasFlag(EDirection.Down))
                 {
-                    NavigationHelper.SetNavigation(target2, null, target);
+                    NavigationHelper.SetNavigation(selectable, null, target);
                 }
 
                 if (direction.HasFlag(EDirection.Right))
                 {
-                    NavigationHelper.SetNavigation(target2, null, null, null, target);
+                    NavigationHelper.SetNavigation(selectable, null, null, null, target);
                 }
 
                 if (direction.HasFlag(EDirection.Left))
                 {
-                    NavigationHelper.SetNavigation(target2, null, null, target);
+                    NavigationHelper.SetNavigation(selectable, null, null, target);
                 }
             }
         }
 
         private List<Selectable> GatherActiveSelectablesInChildren()
         {
-            List<Selectable> list = new List<Selectable>();
+            List<Selectable> selectables = new List<Selectable>();
             // Only direct children are gathered, not deeper descendants, and activeSelf ignores
             // whether a parent is inactive.
-            foreach (Transform transform in base.transform)
+            foreach (Transform child in transform)
             {
-                if (transform.gameObject.activeSelf)
+                if (child.gameObject.activeSelf)
                 {
-                    Selectable component = transform.gameObject.GetComponent<Selectable>();
-                    if (!(component == null) && component.IsInteractable())
+                    Selectable selectable = child.gameObject.GetComponent<Selectable>();
+                    if (selectable != null && selectable.IsInteractable())
                     {
-                        list.Add(component);
+                        selectables.Add(selectable);
                     }
                 }
             }
 
-            return list;
+            return selectables;
         }
     }
 }
