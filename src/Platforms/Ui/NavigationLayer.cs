@@ -225,8 +225,8 @@ namespace Platforms.Ui
         /// </summary>
         public static void SetCurrentLayer(NavigationLayer layer)
         {
-            NavigationLayer currentLayer = CurrentLayer;
-            if (currentLayer != layer)
+            NavigationLayer previousLayer = CurrentLayer;
+            if (previousLayer != layer)
             {
                 NavigationLayer.OnPreLayerChange?.Invoke();
                 CurrentLayer = layer;
@@ -240,9 +240,9 @@ namespace Platforms.Ui
                     CurrentLayer.SelectLayer();
                 }
 
-                if (currentLayer != null)
+                if (previousLayer != null)
                 {
-                    currentLayer.DeselectLayer();
+                    previousLayer.DeselectLayer();
                 }
 
                 NavigationLayer.OnCurrentLayerChanged?.Invoke();
@@ -337,8 +337,7 @@ namespace Platforms.Ui
             // Waits a frame so selectables enabled during this frame are included. Only active
             // ones are gathered.
             yield return null;
-            Selectable[] componentsInChildren = GetComponentsInChildren<Selectable>(false);
-            _selectablesUnderLayer = componentsInChildren;
+            _selectablesUnderLayer = GetComponentsInChildren<Selectable>(false);
         }
 
         private void SelectObject()
@@ -372,14 +371,14 @@ namespace Platforms.Ui
 
         private Selectable FindNextSelectableInHierarchy()
         {
-            foreach (Transform transform in base.transform)
+            foreach (Transform child in transform)
             {
-                if (transform.gameObject.activeSelf)
+                if (child.gameObject.activeSelf)
                 {
-                    Selectable component = transform.gameObject.GetComponent<Selectable>();
-                    if (!(component == null) && component.IsInteractable())
+                    Selectable selectable = child.gameObject.GetComponent<Selectable>();
+                    if (selectable != null && selectable.IsInteractable())
                     {
-                        return component;
+                        return selectable;
                     }
                 }
             }
@@ -402,14 +401,14 @@ namespace Platforms.Ui
             }
         }
 
-        private void OnSelectionChanged(GameObject obj)
+        private void OnSelectionChanged(GameObject selected)
         {
             if (CurrentLayer != this)
             {
                 return;
             }
 
-            _lastSelectedGameObject = obj;
+            _lastSelectedGameObject = selected;
         }
 
         private IEnumerator SelectLayerDelayed()
