@@ -44,11 +44,11 @@ namespace Platforms.Ui
                 // localSpace and Offset are ignored.
                 if (StoreRectTransform)
                 {
-                    RectTransform component = Target.GetComponent<RectTransform>();
-                    if (component != null)
+                    RectTransform rectTransform = Target.GetComponent<RectTransform>();
+                    if (rectTransform != null)
                     {
-                        _startAnchoredPosition = component.anchoredPosition;
-                        _startPivot = component.pivot;
+                        _startAnchoredPosition = rectTransform.anchoredPosition;
+                        _startPivot = rectTransform.pivot;
                     }
                 }
                 else if (localSpace)
@@ -86,13 +86,13 @@ namespace Platforms.Ui
 
                     if (StoreRectTransform)
                     {
-                        RectTransform component = Target.GetComponent<RectTransform>();
-                        if (component != null)
+                        RectTransform rectTransform = Target.GetComponent<RectTransform>();
+                        if (rectTransform != null)
                         {
                             // In RectTransform mode the override writes back the stored values, so
                             // only the re-parenting changes the layout.
-                            component.anchoredPosition = _startAnchoredPosition;
-                            component.pivot = _startPivot;
+                            rectTransform.anchoredPosition = _startAnchoredPosition;
+                            rectTransform.pivot = _startPivot;
                         }
                     }
                     else if (localSpace)
@@ -116,11 +116,11 @@ namespace Platforms.Ui
                     Target.SetParent(_startParent, true);
                     if (StoreRectTransform)
                     {
-                        RectTransform component = Target.GetComponent<RectTransform>();
-                        if (component != null)
+                        RectTransform rectTransform = Target.GetComponent<RectTransform>();
+                        if (rectTransform != null)
                         {
-                            component.anchoredPosition = _startAnchoredPosition;
-                            component.pivot = _startPivot;
+                            rectTransform.anchoredPosition = _startAnchoredPosition;
+                            rectTransform.pivot = _startPivot;
                         }
                     }
                     else if (localSpace)
