@@ -191,7 +191,7 @@ public class DetailsScript : FindableMonoBehaviour
         // update model to display dwarf (DetailsDwarfBase, related to InventoryBase)
         detailsDwarfBase.UpdateDwarf(dwarf);
 
-        var threeLinerOnMH = false;
+        var isTwoHandedInMainHand = false;
         // When there is no main-hand weapon, the shield takes the main-hand slot.
         if (dwarf.items["WeaponMainhand"] == null)
         {
@@ -202,13 +202,13 @@ public class DetailsScript : FindableMonoBehaviour
             detailsMainHand.UpdateItem(dwarf.items["WeaponMainhand"], dwarf);
             // A two-handed weapon is detected only by "(2H)" in its type text. That weapon is then
             // shown again in the off-hand slot with the extra flag.
-            threeLinerOnMH = dwarf.items["WeaponMainhand"].type.Contains("(2H)");
+            isTwoHandedInMainHand = dwarf.items["WeaponMainhand"].type.Contains("(2H)");
         }
 
         detailsHelmet.UpdateItem(dwarf.items["Helmet"], dwarf);
         detailsShoulders.UpdateItem(dwarf.items["Shoulders"], dwarf);
 
-        if (threeLinerOnMH)
+        if (isTwoHandedInMainHand)
         {
             detailsOffHand.UpdateItem(dwarf.items["WeaponMainhand"], dwarf, true);
         }
@@ -346,8 +346,8 @@ public class DetailsScript : FindableMonoBehaviour
             {
                 // Only potion stats with a non-zero value are listed. A map of only zeros still
                 // adds an empty line.
-                var isPotion = kv.Value != 0 ? true : false;
-                if (isPotion)
+                var isNonZero = kv.Value != 0;
+                if (isNonZero)
                 {
                     detailsOnPotionStats += LocalizationManager.Instance.GetLocalizedString("Artifacts", kv.Key);
                     detailsOnPotionStats += indentColorTagString + $"{kv.Value}</color>\n";
@@ -508,15 +508,15 @@ public class DetailsScript : FindableMonoBehaviour
     public void NextDwarf()
     {
         // get current frontline or tavern
-        List<Dwarf> list = null;
+        List<Dwarf> dwarfs = null;
         // A character not in the player roster is assumed to be in the tavern list.
         if (MainManager.Instance.playerDwarfs.Contains(_dwarf))
         {
-            list = MainManager.Instance.playerDwarfs;
+            dwarfs = MainManager.Instance.playerDwarfs;
         }
         else
         {
-            list = MainManager.Instance.tavernDwarfs;
+            dwarfs = MainManager.Instance.tavernDwarfs;
         }
 
         Dwarf newDwarf = null;
@@ -531,7 +531,7 @@ public class DetailsScript : FindableMonoBehaviour
                 newPosition = 9;
             }
 
-            newDwarf = list.Find(d => d.Position == newPosition);
+            newDwarf = dwarfs.Find(d => d.Position == newPosition);
             if (newDwarf != null)
             {
                 break;
@@ -548,14 +548,14 @@ public class DetailsScript : FindableMonoBehaviour
     public void PrevDwarf()
     {
         // get current frontline or tavern
-        List<Dwarf> list = null;
+        List<Dwarf> dwarfs = null;
         if (MainManager.Instance.playerDwarfs.Contains(_dwarf))
         {
-            list = MainManager.Instance.playerDwarfs;
+            dwarfs = MainManager.Instance.playerDwarfs;
         }
         else
         {
-            list = MainManager.Instance.tavernDwarfs;
+            dwarfs = MainManager.Instance.tavernDwarfs;
         }
 
         Dwarf newDwarf = null;
@@ -569,7 +569,7 @@ public class DetailsScript : FindableMonoBehaviour
                 newPosition = 0;
             }
 
-            newDwarf = list.Find(d => d.Position == newPosition);
+            newDwarf = dwarfs.Find(d => d.Position == newPosition);
             if (newDwarf != null)
             {
                 break;
