@@ -32,12 +32,12 @@ public class Signpost : MonoBehaviour
         else
             _spriteRenderer.sprite = spriteRight;
 
-        int num = Mathf.Abs(distance);
+        int absDistance = Mathf.Abs(distance);
 
         // Outside Endless battles, a distance within one step of the decimate line shows a skull
         // in place of the number. For example, if DECIMATE_DISTANCE is 10, then 9 and above show
         // the skull.
-        if (MainManager.Instance.battleType != MainManager.BattleType.Endless && num >= CombatStats.DECIMATE_DISTANCE-1)
+        if (MainManager.Instance.battleType != MainManager.BattleType.Endless && absDistance >= CombatStats.DECIMATE_DISTANCE-1)
         {
             _textMesh.SetText("");
             skullObject.SetActive(true);
@@ -45,7 +45,7 @@ public class Signpost : MonoBehaviour
         }
         else
         {
-            _textMesh.SetText(UIHelpers.NumberToDisplayString(num));
+            _textMesh.SetText(UIHelpers.NumberToDisplayString(absDistance));
         }
     }
 }

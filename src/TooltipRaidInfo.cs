@@ -35,7 +35,7 @@ public class TooltipRaidInfo : BaseTooltip
             // Each number is colored blue and fills the matching {0}, {1} and so on slot; a
             // description with more slots than numbers throws a FormatException.
             string[] numberStrings = scalingNumbers.Select(
-                num => $"{UIHelpers.blueColorString}{num}</color>")
+                number => $"{UIHelpers.blueColorString}{number}</color>")
                 .ToArray();
             string localizedString = LocalizationManager.Instance.GetLocalizedString(
                 "Raid", localizedPassiveDescriptionKey);
