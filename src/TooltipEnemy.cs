@@ -82,22 +82,22 @@ public class TooltipEnemy : FindableBaseTooltip
         float attackSpeed = 0f;
         Dictionary<MainStat, int> mainStats = DwarfHelpers.Instance.GetTotalStats(dwarf, false, true);
         Dictionary<SecondaryStat, float> secondaryStats = DwarfHelpers.Instance.GetSecondaryStats(dwarf, mainStats);
-        foreach (KeyValuePair<MainStat, int> dd in mainStats)
+        foreach (KeyValuePair<MainStat, int> stat in mainStats)
         {
-            if (dd.Value > 0)
+            if (stat.Value > 0)
             {
                 // Attack stats are left out of the general list because damage and attack speed
                 // get their own lines.
-                if (!dd.Key.ToString().Contains("Attack"))
+                if (!stat.Key.ToString().Contains("Attack"))
                 {
-                    stats += LocalizationManager.Instance.GetLocalizedString("Classes and Stats", dd.Key.ToString());
-                    stats += ":<indent=140>" + dd.Value + "</indent>\n";
+                    stats += LocalizationManager.Instance.GetLocalizedString("Classes and Stats", stat.Key.ToString());
+                    stats += ":<indent=140>" + stat.Value + "</indent>\n";
                 }
                 else
                 {
-                    if (dd.Key.ToString().Contains("AttackSpeed"))
+                    if (stat.Key.ToString().Contains("AttackSpeed"))
                     {
-                        attackSpeed = dd.Value;
+                        attackSpeed = stat.Value;
                     }
                 }
             }

@@ -134,9 +134,9 @@ public class TooltipInfoRunes : FindableBaseTooltip
         var scaledStats = rune.GetScaledStats(pointsInvestedSlot);
         var scaledValues = new System.Collections.Generic.List<float>();
 
-        foreach (var item in scaledStats)
+        foreach (var stat in scaledStats)
         {
-            scaledValues.Add(item.Value);
+            scaledValues.Add(stat.Value);
         }
 
         string description = LocalizationManager.Instance.GetLocalizedString("Runes", rune.title + " description");
@@ -169,12 +169,12 @@ public class TooltipInfoRunes : FindableBaseTooltip
 
         if (rune.title == "Judgement")
         {
-            string flaggedString = UIHelpers.formulaColorString +
+            string formula = UIHelpers.formulaColorString +
                 "[" + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", "Strength") + " + " +
                 LocalizationManager.Instance.GetLocalizedString("Classes and Stats", "Wisdom") +
                 "]</color>";
 
-            content += "<size=80%><color=grey>\n\n" + string.Format(LocalizationManager.Instance.GetLocalizedString("Classes and Stats", "Smite description"), flaggedString) + "</color></size>";
+            content += "<size=80%><color=grey>\n\n" + string.Format(LocalizationManager.Instance.GetLocalizedString("Classes and Stats", "Smite description"), formula) + "</color></size>";
         }
 
 
@@ -249,10 +249,10 @@ public class TooltipInfoRunes : FindableBaseTooltip
     {
         int statAsInt = Mathf.RoundToInt(scaledStat - 3);
 
-        foreach (var item in ItemHelpers.rarityValues)
+        foreach (var rarity in ItemHelpers.rarityValues)
         {
-            if (statAsInt == item.Value)
-                return LocalizationManager.Instance.GetLocalizedString("Items", item.Key);
+            if (statAsInt == rarity.Value)
+                return LocalizationManager.Instance.GetLocalizedString("Items", rarity.Key);
         }
         return "normal";
     }

@@ -114,12 +114,12 @@ public class TooltipStats : FindableBaseTooltip
         {
             text = text + "<color=green>";
 
-            foreach (var item in statIncrease)
+            foreach (var increase in statIncrease)
             {
-                if (item.Value != 0)
+                if (increase.Value != 0)
                 {
-                    text = text + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", item.Key.ToString());
-                    text = text + ":<indent=120>+" + item.Value.ToString() + "</indent>\n";
+                    text = text + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", increase.Key.ToString());
+                    text = text + ":<indent=120>+" + increase.Value.ToString() + "</indent>\n";
                 }
             }
 
@@ -392,13 +392,13 @@ public class TooltipStats : FindableBaseTooltip
         string mainAttributes = "";
         string attr;
         int index = 0;
-        foreach (var item in dwarf.GetMainAttributes())
+        foreach (var attribute in dwarf.GetMainAttributes())
         {
             if (index > 0)
             {
                 mainAttributes = mainAttributes + ", ";
             }
-            attr = LocalizationManager.Instance.GetLocalizedString("Classes and Stats", DwarfDatabase.AttributesToShort[item]);
+            attr = LocalizationManager.Instance.GetLocalizedString("Classes and Stats", DwarfDatabase.AttributesToShort[attribute]);
             mainAttributes = mainAttributes + attr;
             index++;
         }
