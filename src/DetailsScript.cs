@@ -26,11 +26,11 @@ public class DetailsScript : FindableMonoBehaviour
     public GameObject historyPanel;
 
     // navigation buttons
-    private int _infoSite;
+    private int _infoPage;
     /// <summary>
     /// This is the count of tooltip pages and is set from the number of stat titles.
     /// </summary>
-    private int _infoSiteMax;
+    private int _infoPageCount;
     public TMP_Text dwarfNameTMP;
     public TMP_Text mainStatsTitleTMP;
     public TMP_Text mainStatsTextTMP;
@@ -87,8 +87,8 @@ public class DetailsScript : FindableMonoBehaviour
     protected override void Awake()
     {
         base.Awake();
-        _infoSiteMax = _statTitle.Count;
-        _infoSite = 0;
+        _infoPageCount = _statTitle.Count;
+        _infoPage = 0;
         _canvas = GetComponentInParent<Canvas>();
 
         // caching of tooltips. to speed things up
@@ -487,21 +487,21 @@ public class DetailsScript : FindableMonoBehaviour
     // helper function to go between 4 tooltips
     public void InfoPrev()
     {
-        _infoSite--;
-        if (_infoSite < 0)
+        _infoPage--;
+        if (_infoPage < 0)
         {
             // The tooltip pages wrap around. With four titles, going back from 0 gives 3, and
             // going forward from 3 gives 0.
-            _infoSite = _infoSiteMax - 1;
+            _infoPage = _infoPageCount - 1;
         }
     }
 
     public void InfoNext()
     {
-        _infoSite++;
-        if (_infoSite > _infoSiteMax - 1)
+        _infoPage++;
+        if (_infoPage > _infoPageCount - 1)
         {
-            _infoSite = 0;
+            _infoPage = 0;
         }
     }
 

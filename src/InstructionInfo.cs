@@ -16,8 +16,8 @@ public class InstructionInfo : MonoBehaviour
 
     private ObjectFadeInOutAnimations _fadeAnimations = null;
 
-    private int infoSite;
-    private int infoSiteMax;
+    private int infoPage;
+    private int infoPageCount;
 
     private void Awake()
     {
@@ -45,26 +45,26 @@ public class InstructionInfo : MonoBehaviour
 
     private void Start()
     {
-        infoSite = 0;
+        infoPage = 0;
         // This must equal the number of pages filled in Awake; a larger value indexes past the
         // lists.
-        infoSiteMax = 3;
+        infoPageCount = 3;
         UpdateInfo();
     }
 
     public void ButtonPrev()
     {
-        infoSite--;
+        infoPage--;
         // Going back from the first page wraps to the last (0 to 2), and going forward from the
         // last wraps to 0.
-        if (infoSite < 0) infoSite = infoSiteMax - 1;
+        if (infoPage < 0) infoPage = infoPageCount - 1;
         UpdateInfo();
     }
 
     public void ButtonNext()
     {
-        infoSite++;
-        if (infoSite > infoSiteMax - 1) infoSite = 0;
+        infoPage++;
+        if (infoPage > infoPageCount - 1) infoPage = 0;
         UpdateInfo();
     }
 
@@ -75,7 +75,7 @@ public class InstructionInfo : MonoBehaviour
 
     public void UpdateInfo()
     {
-        titleText.text = _localizedTitles[infoSite];
-        infoText.text = _localizedInfo[infoSite];
+        titleText.text = _localizedTitles[infoPage];
+        infoText.text = _localizedInfo[infoPage];
     }
 }

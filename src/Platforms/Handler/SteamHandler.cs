@@ -475,26 +475,26 @@ namespace Platforms.Handler
 
             _isDownloading = true;
 
-            var leaderboarEntryType = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal;
+            var dataRequest = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal;
 
             SteamAPICall_t handle;
 
             if (type == "global")
             {
-                leaderboarEntryType = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal;
-                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], leaderboarEntryType, 1, entries);
+                dataRequest = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal;
+                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], dataRequest, 1, entries);
                 m_downloadResult.Set(handle, OnLeaderboardDownloadResult);
             }
             else if (type == "local")
             {
-                leaderboarEntryType = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser;
-                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], leaderboarEntryType, -(entries / 2) + 1, (entries / 2));
+                dataRequest = ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser;
+                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], dataRequest, -(entries / 2) + 1, (entries / 2));
                 m_downloadResult.Set(handle, OnLeaderboardDownloadResult);
             }
             else if (type == "friends")
             {
-                leaderboarEntryType = ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends;
-                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], leaderboarEntryType, 1, entries);
+                dataRequest = ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends;
+                handle = SteamUserStats.DownloadLeaderboardEntries(s_currentLeaderboards[leaderboardID], dataRequest, 1, entries);
                 m_downloadResult.Set(handle, OnLeaderboardDownloadResult);
             }
         }
