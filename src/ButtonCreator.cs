@@ -367,7 +367,7 @@ public class ButtonCreator : MonoBehaviour
 	        }
 	        case ButtonCreator.CardType.Recruit:
             {
-	        	bool payVeteranRerollCost = false;
+	        	bool toTavern = false;
 	        	// Field space comes first. The tavern is only used when the field holds 10 dwarfs,
 	        	// and only once the tavern hall is unlocked.
 	        	if (MainManager.Instance.playerDwarfs.Count < 10)
@@ -382,9 +382,8 @@ public class ButtonCreator : MonoBehaviour
 	        		if (MainManager.Instance.ReduceGold(uIRecruit.GetRecruitCost()))
 	        		{
 	        			success = true;
-	        			// Despite its name, this flag only marks that the recruit goes to the
-	        			// tavern instead of the field.
-	        			payVeteranRerollCost = true;
+	        			// The field is full, so the recruit goes to the tavern.
+	        			toTavern = true;
 	        		}
 	        	}
 	        	if (success)
@@ -398,7 +397,7 @@ public class ButtonCreator : MonoBehaviour
 	        			MainManager.PlatformHandler.UnlockAchievement(Achievement.ACH_CHAMPION);
 	        			MainManager.Instance.CheckDwarfForChampionItems(this._recruitDwarf);
 	        		}
-	        		if (payVeteranRerollCost)
+	        		if (toTavern)
 	        		{
 	        			MainManager.Instance.tavernDwarfs.Add(this._recruitDwarf);
 	        		}
@@ -469,9 +468,9 @@ public class ButtonCreator : MonoBehaviour
         this._treasureMythril.Clear();
         // Tooltip objects are forced active during the roll and put back afterwards, so children
         // built or updated below can be reached while their tooltip is hidden.
-        bool activeSelf = this.tooltipDwarf.activeSelf;
-        bool activeSelf2 = this.tooltipEnemy.activeSelf;
-        bool activeSelf3 = this.tooltipItem.activeSelf;
+        bool dwarfTooltipActive = this.tooltipDwarf.activeSelf;
+        bool enemyTooltipActive = this.tooltipEnemy.activeSelf;
+        bool itemTooltipActive = this.tooltipItem.activeSelf;
         this.tooltipDwarf.SetActive(true);
         this.tooltipEnemy.SetActive(true);
         this.tooltipItem.SetActive(true);
@@ -563,10 +562,10 @@ public class ButtonCreator : MonoBehaviour
                 this.uIRecruit.gameObject.SetActive(true);
                 this.uIBuy.gameObject.SetActive(false);
                 this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "recruit", false);
-                bool flag = false;
+                bool isChampion = false;
                 if (this.specialEvent == ButtonCreator.SpecialEvent.ChampionSelection)
                 {
-                    flag = true;
+                    isChampion = true;
                     this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "choose", false);
                     this._recruitDwarf = this.CreateChampionDwarf();
                 }
@@ -592,7 +591,7 @@ public class ButtonCreator : MonoBehaviour
                         this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "veteran", false);
                     }
                 }
-                this.uIRecruit.UpdateDwarf(this._recruitDwarf, flag);
+                this.uIRecruit.UpdateDwarf(this._recruitDwarf, isChampion);
                 this.cardNameText.text = this._recruitDwarf.name;
             }
         }
@@ -632,18 +631,18 @@ public class ButtonCreator : MonoBehaviour
             }
             else
             {
-                float num = 0f;
-                bool flag2 = false;
+                float ambushChance = 0f;
+                bool isAmbush = false;
                 // Ambush odds grow linearly with rerolls, starting only past two rerolls. Example:
-                // 5 rerolls gives 0.002 × 5 = 1%. With num 0 the range draw below still runs, so
+                // 5 rerolls gives 0.002 × 5 = 1%. With a zero chance the range draw below still runs, so
                 // the random sequence stays the same length.
                 if (this.rerollButton.GetBattleRerolls() > 2)
                 {
-                    num = ButtonCreator.AMBUSH_CHANCE_BASE * (float)this.rerollButton.GetBattleRerolls();
+                    ambushChance = ButtonCreator.AMBUSH_CHANCE_BASE * (float)this.rerollButton.GetBattleRerolls();
                 }
-                if (UnityEngine.Random.Range(0f, 1f) < num)
+                if (UnityEngine.Random.Range(0f, 1f) < ambushChance)
                 {
-                    flag2 = true;
+                    isAmbush = true;
                     base.GetComponent<EventButton>().SetAmbushCard();
                 }
                 if (MainManager.Instance.battleMode == MainManager.BattleMode.Eternal)
@@ -653,24 +652,24 @@ public class ButtonCreator : MonoBehaviour
                 }
                 else
                 {
-                    int num2 = (int)MainManager.Instance.level;
-                    (int numUniqueEnemies, int _) = EnemyDatabase.Instance.GetNumUniqueEnemies(num2, this.eliteLevel);
+                    int level = (int)MainManager.Instance.level;
+                    (int numUniqueEnemies, int _) = EnemyDatabase.Instance.GetNumUniqueEnemies(level, this.eliteLevel);
 
-                    int num3 = 0;
-                    int num4 = 0;
-                    if (num2 > 15)
+                    int totalBounty = 0;
+                    int enemyCount = 0;
+                    if (level > 15)
                     {
                         if (UnityEngine.Random.Range(0f, 1f) < this._chieftainChance)
                         {
-                            int num5 = 1;
-                            float num6 = UnityEngine.Random.value;
-                            if (num6 < 0.1f)
+                            int chieftainCount = 1;
+                            float chieftainRoll = UnityEngine.Random.value;
+                            if (chieftainRoll < 0.1f)
                             {
-                                num5 = 3;
+                                chieftainCount = 3;
                             }
-                            else if (num6 < 0.35f)
+                            else if (chieftainRoll < 0.35f)
                             {
-                                num5 = 2;
+                                chieftainCount = 2;
                             }
                             var min = 0;
                             if (eliteLevel > 0)
@@ -681,11 +680,11 @@ public class ButtonCreator : MonoBehaviour
                             // more slots than exist. With an elite card, positions 0 and 1 stay
                             // reserved for elite orcs, so min is 2. Example: 4 unique enemies with
                             // elite gives at most 2 chieftains, at positions 2 or 3.
-                            num5 = Mathf.Min(num5, numUniqueEnemies - min);
+                            chieftainCount = Mathf.Min(chieftainCount, numUniqueEnemies - min);
                             // Positions are counted as orcCounter, which runs from
                             // numUniqueEnemies - 1 down to 0 in the loop below. So position 0 is
                             // the last enemy created.
-                            this._rareOrcPosList = this.GetUniqueRandomNumbers(min, numUniqueEnemies, num5);
+                            this._rareOrcPosList = this.GetUniqueRandomNumbers(min, numUniqueEnemies, chieftainCount);
                             this.specialCard = ButtonCreator.SpecialCard.ChieftainOrc;
                         }
                         // If the chieftain roll also hit, this overrides specialCard with
@@ -714,7 +713,7 @@ public class ButtonCreator : MonoBehaviour
                             gameObject2.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                         }
                         this._tmpObjects.Add(gameObject2);
-                        UIEnemy component2 = gameObject2.GetComponentInChildren<UIEnemy>();
+                        UIEnemy uIEnemy = gameObject2.GetComponentInChildren<UIEnemy>();
                         // orcCounter counts down, so the first enemy created gets the highest
                         // counter and the last gets 0. The champion, elite and bodyguard slots in
                         // CreateOrc depend on this order.
@@ -729,31 +728,31 @@ public class ButtonCreator : MonoBehaviour
                         {
                             usedIds.Add(dwarf.id);
                         }
-                        (int amountMax, int amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(num2, this.eliteLevel, dwarf.id);
-                        int num7 = amountMax;
+                        (int amountMax, int amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(level, this.eliteLevel, dwarf.id);
+                        int squadSize = amountMax;
                         // Bodyguard squads use the squad size of id 1, cut to a third and rounded
                         // up. Example: max 7 gives ceil(7/3) = 3.
                         if (this.specialCard == ButtonCreator.SpecialCard.ChampionOrc && (numUniqueEnemies - k - 1 == 1 || numUniqueEnemies - k - 1 == 2))
                         {
-                            (amountMax, amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(num2, this.eliteLevel, 1);
-                            num7 = amountMax;
-                            num7 = Mathf.CeilToInt(num7 / 3f);
+                            (amountMax, amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(level, this.eliteLevel, 1);
+                            squadSize = amountMax;
+                            squadSize = Mathf.CeilToInt(squadSize / 3f);
                         }
-                        component2.enemyAmount = num7;
-                        this.uIEnemys.Add(component2);
-                        component2.UpdateDwarf(dwarf);
+                        uIEnemy.enemyAmount = squadSize;
+                        this.uIEnemys.Add(uIEnemy);
+                        uIEnemy.UpdateDwarf(dwarf);
                         // The bounty in the card title is the sum of bounty × squad size, and the
                         // second number is the total enemy count.
-                        num3 += component2.dwarf.bounty * component2.enemyAmount;
-                        num4 += component2.enemyAmount;
+                        totalBounty += uIEnemy.dwarf.bounty * uIEnemy.enemyAmount;
+                        enemyCount += uIEnemy.enemyAmount;
                     }
                     // The enemy widgets were just rebuilt, so navigation must be wired again on
                     // the next SetupEnemyNavigation call.
                     _enemyNavigationFixed = false;
-                    this.cardNameText.text = string.Format(LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "bounty description", false), num3, num4);
+                    this.cardNameText.text = string.Format(LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "bounty description", false), totalBounty, enemyCount);
                 }
 
-                if (flag2)
+                if (isAmbush)
                 {
                     this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "AMBUSH", false);
                 }
@@ -777,9 +776,9 @@ public class ButtonCreator : MonoBehaviour
         }
         // The active flags captured before the roll are restored here, so a roll never leaves a
         // tooltip shown or hidden differently from before.
-        this.tooltipDwarf.SetActive(activeSelf);
-        this.tooltipEnemy.SetActive(activeSelf2);
-        this.tooltipItem.SetActive(activeSelf3);
+        this.tooltipDwarf.SetActive(dwarfTooltipActive);
+        this.tooltipEnemy.SetActive(enemyTooltipActive);
+        this.tooltipItem.SetActive(itemTooltipActive);
         this.rerollButton.UpdateRerollCosts();
         this.uIManager.UpdateUI(true);
     }
