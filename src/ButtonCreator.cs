@@ -799,21 +799,21 @@ public class ButtonCreator : MonoBehaviour
         Dictionary<string, int> dictionary = new Dictionary<string, int>();
         // Range(1, 3) with ints excludes 3, so the base count is 1 or 2. The bonuses stack: under
         // 0.01 adds 3, under 0.1 adds 2, under 0.25 adds 1, giving a total of 1 to 5.
-        int num = UnityEngine.Random.Range(1, 3);
-        float num2 = UnityEngine.Random.Range(0f, 1f);
-        if (num2 < 0.01f)
+        int pieceCount = UnityEngine.Random.Range(1, 3);
+        float roll = UnityEngine.Random.Range(0f, 1f);
+        if (roll < 0.01f)
         {
-            num++;
+            pieceCount++;
         }
-        if (num2 < 0.1f)
+        if (roll < 0.1f)
         {
-            num++;
+            pieceCount++;
         }
-        if (num2 < 0.25f)
+        if (roll < 0.25f)
         {
-            num++;
+            pieceCount++;
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < pieceCount; i++)
         {
             // Each mythril piece takes the rarity of a random shop-tier item, so rarity odds
             // follow the shop tier.
@@ -836,7 +836,7 @@ public class ButtonCreator : MonoBehaviour
         this.specialCard = ButtonCreator.SpecialCard.ShinyDwarf;
         // buttonNumber 1–3 selects the champion archetype. The name, beard, hair, colour, passive
         // and gear tables are all indexed by this and must stay aligned with three entries.
-        int num = this.buttonNumber - 1;
+        int championIndex = this.buttonNumber - 1;
         Dictionary<MainStat, int> dictionary = new Dictionary<MainStat, int>
 		{
 			{
@@ -869,23 +869,23 @@ public class ButtonCreator : MonoBehaviour
 			}
 		};
 
-        if (num == 0)
+        if (championIndex == 0)
         {
             dictionary[MainStat.Stamina] += 15;
             dictionary[MainStat.Strength] += 10;
             dictionary[MainStat.Weight] += 100;
         }
-        else if (num == 1)
+        else if (championIndex == 1)
         {
             dictionary[MainStat.Wisdom] += 10;
             dictionary[MainStat.Intelligence] += 10;
         }
-        else if (num == 2)
+        else if (championIndex == 2)
         {
             dictionary[MainStat.Dexterity] += 15;
             dictionary[MainStat.Speed] += 5;
         }
-        string newLine = UIHelpers.goldColorString;
+        string color = UIHelpers.goldColorString;
         this.statsText.text = "";
         foreach (KeyValuePair<MainStat, int> current in dictionary)
         {
@@ -893,43 +893,43 @@ public class ButtonCreator : MonoBehaviour
             statsLabel.text = string.Concat(new string[]
 			{
 				statsLabel.text,
-				newLine,
+				color,
 				LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current.Key.ToString(), false),
 				": ",
 				dictionary[current.Key].ToString(),
 				"</color>\n"
 			});
         }
-        string fullName = LocalizationManager.Instance.GetLocalizedString("Dwarves", DwarfDatabase.DwarfChampionNames[num], false);
-        result = new Dwarf(-1, ButtonCreator._championBeardIDs[num], fullName, dictionary)
+        string fullName = LocalizationManager.Instance.GetLocalizedString("Dwarves", DwarfDatabase.DwarfChampionNames[championIndex], false);
+        result = new Dwarf(-1, ButtonCreator._championBeardIDs[championIndex], fullName, dictionary)
 		{
 			bodyId = 2,
-			hairId = ButtonCreator._championHairIDs[num],
+			hairId = ButtonCreator._championHairIDs[championIndex],
 			dwarfColor = new List<DwarfColor>
 			{
 				DwarfColor.violet,
 				DwarfColor.crimson,
 				DwarfColor.blue
-			}[num],
+			}[championIndex],
 			items = 
 			{
-				["Passive"] = ItemPassiveDatabase.Instance.GetChampionPassive(ButtonCreator._championPassives[num])
+				["Passive"] = ItemPassiveDatabase.Instance.GetChampionPassive(ButtonCreator._championPassives[championIndex])
 			}
 		};
-        if (num == 0)
+        if (championIndex == 0)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Sentinel", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Flail", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Wings", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Visor", "epic", false));
         }
-        else if (num == 1)
+        else if (championIndex == 1)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Staff", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Wings", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Gaze", "epic", false));
         }
-        else if (num == 2)
+        else if (championIndex == 2)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Skybreaker", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Sky Wings", "epic", false));
@@ -974,45 +974,45 @@ public class ButtonCreator : MonoBehaviour
 			}
 		};
 
-        float num = 0.05f;
+        float bonusChance = 0.05f;
         // The chance per point rises with level toward 1. Example: level 50 gives 0.05 + (1 -
         // 150/200) = 0.30. A 1% lucky roll adds 0.75, and the total is capped at 0.9. The tutorial
         // forces 0.
-        num += 1f - 150f / (150 + level);
+        bonusChance += 1f - 150f / (150 + level);
         if (UnityEngine.Random.Range(0f, 1f) < 0.01f)
         {
-            num += 0.75f;
+            bonusChance += 0.75f;
         }
-        num = Mathf.Min(0.9f, num);
+        bonusChance = Mathf.Min(0.9f, bonusChance);
         if (MainManager.Instance.IsTutorial())
         {
-            num = 0f;
+            bonusChance = 0f;
         }
-        int num2 = 0;
-        int num3 = 10;
+        int bonusPoints = 0;
+        int bonusTries = 10;
         // Each non-speed stat gets 10 bonus tries, plus one more per 50 levels. Speed always gets
         // 5.
-        num3 += Mathf.FloorToInt((float)((float)level / 50f));
+        bonusTries += Mathf.FloorToInt((float)level / 50f);
         List<MainStat> list = new List<MainStat>(stats.Keys);
         foreach (MainStat current in list)
         {
-            int num4 = num3;
+            int tries = bonusTries;
             if (current == MainStat.Speed)
             {
-                num4 = 5;
+                tries = 5;
             }
-            for (int i = 0; i < num4; i++)
+            for (int i = 0; i < tries; i++)
             {
-                if (UnityEngine.Random.Range(0f, 1f) < num)
+                if (UnityEngine.Random.Range(0f, 1f) < bonusChance)
                 {
                     stats[current] += 1;
-                    num2++;
+                    bonusPoints++;
                 }
             }
             string color = "<color=white>";
             // Colour thresholds sit near the expected bonus. Example: 10 tries gives between = 9,
             // so red at ≤2 and green at ≥9. Stamina uses an offset band of 16..24.
-            float between = (float)num3 * 0.9f;
+            float between = (float)bonusTries * 0.9f;
             if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
@@ -1065,7 +1065,7 @@ public class ButtonCreator : MonoBehaviour
             statsText.text = statsText.text + color + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current.ToString(), false) + ": " + stats[current] + "</color>\n";
         }
         bool isFemale = UnityEngine.Random.Range(0f, 1f) < ButtonCreator.FEMALE_CHANCE;
-        int num5 = UnityEngine.Random.Range(0, 5);
+        int beardId = UnityEngine.Random.Range(0, 5);
         Dwarf newDwarf = null;
         bool useVeteran = false;
         float chance = MainManager.Instance.GetVeteranChance();
@@ -1083,13 +1083,13 @@ public class ButtonCreator : MonoBehaviour
         {
             MainManager.Instance.ResetVeteranRerollPity();
             specialCard = ButtonCreator.SpecialCard.ShinyDwarf;
-            stats[MainStat.Stamina] = 20 + num3 + UnityEngine.Random.Range(20, 30);
-            stats[MainStat.Wisdom] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Intelligence] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Strength] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Dexterity] = 5 + num3 + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Stamina] = 20 + bonusTries + UnityEngine.Random.Range(20, 30);
+            stats[MainStat.Wisdom] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Intelligence] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Strength] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Dexterity] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
             stats[MainStat.Speed] = 13 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Weight] = (8 + num3 + UnityEngine.Random.Range(0, 10)) * 10;
+            stats[MainStat.Weight] = (8 + bonusTries + UnityEngine.Random.Range(0, 10)) * 10;
             string color2 = "<color=orange>";
             this.statsText.text = "";
             foreach (KeyValuePair<MainStat, int> current2 in stats)
@@ -1097,8 +1097,8 @@ public class ButtonCreator : MonoBehaviour
                 this.statsText.text += color2 + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current2.Key.ToString(), false) + ": " + current2.Value + "</color>\n";
             }
             useVeteran = true;
-            num5 = UnityEngine.Random.Range(0, 3);
-            newDwarf = new Dwarf(-1, num5, MainManager.Instance.GetDwarfVeteranName(isFemale), stats);
+            beardId = UnityEngine.Random.Range(0, 3);
+            newDwarf = new Dwarf(-1, beardId, MainManager.Instance.GetDwarfVeteranName(isFemale), stats);
             newDwarf.bodyId = 2;
             if (isFemale)
             {
@@ -1108,7 +1108,7 @@ public class ButtonCreator : MonoBehaviour
             else
             {
                 newDwarf.hairId = UnityEngine.Random.Range(0, 5);
-                List<DwarfColor> list2 = new List<DwarfColor>
+                List<DwarfColor> veteranColors = new List<DwarfColor>
 				{
 					DwarfColor.crimson,
 					DwarfColor.violet,
@@ -1116,9 +1116,9 @@ public class ButtonCreator : MonoBehaviour
 				};
                 if (MainManager.Instance.IsBeardDLCEnabled())
                 {
-                    list2.Add(DwarfColor.white);
+                    veteranColors.Add(DwarfColor.white);
                 }
-                newDwarf.dwarfColor = list2[UnityEngine.Random.Range(0, list2.Count)];
+                newDwarf.dwarfColor = veteranColors[UnityEngine.Random.Range(0, veteranColors.Count)];
             }
             newDwarf.items["Passive"] = ItemPassiveDatabase.Instance.GetRandomPassiveItem();
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Veteran Helmet", "normal", false));
@@ -1126,7 +1126,7 @@ public class ButtonCreator : MonoBehaviour
         }
         else
         {
-            newDwarf = new Dwarf(-1, num5, MainManager.Instance.GetDwarfName(isFemale), stats);
+            newDwarf = new Dwarf(-1, beardId, MainManager.Instance.GetDwarfName(isFemale), stats);
             newDwarf.bodyId = 1;
             if (isFemale)
             {
@@ -1136,7 +1136,7 @@ public class ButtonCreator : MonoBehaviour
             else
             {
                 newDwarf.hairId = UnityEngine.Random.Range(0, 5);
-                List<DwarfColor> list3 = new List<DwarfColor>
+                List<DwarfColor> recruitColors = new List<DwarfColor>
 				{
 					DwarfColor.brown,
 					DwarfColor.blonde,
@@ -1146,9 +1146,9 @@ public class ButtonCreator : MonoBehaviour
 				};
                 if (MainManager.Instance.IsBeardDLCEnabled())
                 {
-                    list3.Add(DwarfColor.green);
+                    recruitColors.Add(DwarfColor.green);
                 }
-                newDwarf.dwarfColor = list3[UnityEngine.Random.Range(0, list3.Count)];
+                newDwarf.dwarfColor = recruitColors[UnityEngine.Random.Range(0, recruitColors.Count)];
             }
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Recruit Helmet", "normal", false));
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Recruit Spear", "normal", false));
@@ -1157,7 +1157,7 @@ public class ButtonCreator : MonoBehaviour
         {
             // Each of the 10 tries succeeds at a fifth of the stat chance. Helmets and shoulders
             // only pass for warriors, and the listed professions never pass.
-            if (UnityEngine.Random.Range(0f, 1f) < num / 5f)
+            if (UnityEngine.Random.Range(0f, 1f) < bonusChance / 5f)
             {
                 Item randomItemForShopTier = ItemHelpers.Instance.GetRandomItemForShopTier((int)MainManager.Instance.shopTier, "random", useVeteran, true);
                 if ((randomItemForShopTier.type == "Helmet" || randomItemForShopTier.type == "Shoulders") && randomItemForShopTier.profession != Profession.Warrior)
@@ -1175,8 +1175,8 @@ public class ButtonCreator : MonoBehaviour
 
     private void UpdateRecruitStatsText(Dwarf dwarf)
     {
-        int num = 10;
-        num += Mathf.FloorToInt((float)((int)MainManager.Instance.level / 50f));
+        int bonusTries = 10;
+        bonusTries += Mathf.FloorToInt((int)MainManager.Instance.level / 50f);
         Dictionary<MainStat, int> stats = dwarf.stats;
         List<MainStat> list = new List<MainStat>(stats.Keys);
         statsText.text = "";
@@ -1194,23 +1194,23 @@ public class ButtonCreator : MonoBehaviour
             string color = "<color=white>";
             // These thresholds must match the ones in CreateDwarf, so a locked recruit is coloured
             // exactly as when it was rolled. Its weight is already stored ×10.
-            float num2 = (float)num * 0.9f;
-            if (stats[current] <= num2 - 7f)
+            float between = (float)bonusTries * 0.9f;
+            if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
             }
-            if (stats[current] >= num2)
+            if (stats[current] >= between)
             {
                 color = "<color=green>";
             }
             if (current == MainStat.Stamina)
             {
                 color = "<color=white>";
-                if (stats[current] <= 7 + num2)
+                if (stats[current] <= 7 + between)
                 {
                     color = "<color=red>";
                 }
-                if (stats[current] >= 15 + num2)
+                if (stats[current] >= 15 + between)
                 {
                     color = "<color=green>";
                 }
@@ -1298,15 +1298,15 @@ public class ButtonCreator : MonoBehaviour
 
     private Dwarf CreateOrc(int orcCounter, List<int> orcIdsPrimary, List<int> orcIdsSecondary)
     {
-        int num = (int)MainManager.Instance.level;
-        Dwarf dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel(num, this.biome, orcIdsPrimary, orcIdsSecondary);
+        int currentLevel = (int)MainManager.Instance.level;
+        Dwarf dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel(currentLevel, this.biome, orcIdsPrimary, orcIdsSecondary);
         if (this.specialCard == ButtonCreator.SpecialCard.ChieftainOrc)
         {
             foreach (int rareOrcPos in this._rareOrcPosList)
             {
                 if (orcCounter == rareOrcPos)
                 {
-                    dwarf = EnemyDatabase.Instance.GetRandomRareOrcForLevelAndBiome(num, this.biome);
+                    dwarf = EnemyDatabase.Instance.GetRandomRareOrcForLevelAndBiome(currentLevel, this.biome);
                     break;
                 }
             }
@@ -1315,7 +1315,7 @@ public class ButtonCreator : MonoBehaviour
         {
             // Champion cards raise all non-counter-0 enemies to floor(level × 1.2). Example: level
             // 20 gives 24.
-            int level = Mathf.FloorToInt((float)((float)num * 1.2f));
+            int level = Mathf.FloorToInt((float)currentLevel * 1.2f);
             if (orcCounter == 0)
             {
                 Array values = Enum.GetValues(typeof(EnemyDatabase.ChampionOrc));
@@ -1337,28 +1337,28 @@ public class ButtonCreator : MonoBehaviour
         // 1.
         if (this.eliteLevel > 0 && orcCounter == 0)
         {
-            dwarf = EnemyDatabase.Instance.GetEliteOrcForLevel(num);
+            dwarf = EnemyDatabase.Instance.GetEliteOrcForLevel(currentLevel);
         }
         if (this.eliteLevel > 0 && orcCounter == 1)
         {
             // From level 100, counter 1 only changes on levels ending in 00 or 20 (reaper) and 10
             // or 30 (warlock) steps of 20. On other levels the previous pick stays.
-            if (num >= 100)
+            if (currentLevel >= 100)
             {
-                if (num % 20 == 0)
+                if (currentLevel % 20 == 0)
                 {
-                    dwarf = EnemyDatabase.Instance.GetEliteOrcReaperForLevel(num);
+                    dwarf = EnemyDatabase.Instance.GetEliteOrcReaperForLevel(currentLevel);
                 }
-                else if ((num + 10) % 20 == 0)
+                else if ((currentLevel + 10) % 20 == 0)
                 {
-                    dwarf = EnemyDatabase.Instance.GetEliteOrcWarlockForLevel(num);
+                    dwarf = EnemyDatabase.Instance.GetEliteOrcWarlockForLevel(currentLevel);
                 }
             }
             else
             {
                 // Below level 100, the second elite slot is a normal orc at 1.25× level. Example:
                 // level 80 gives 100.
-                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)((float)num * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
+                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)((float)currentLevel * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
             }
         }
         return dwarf;
