@@ -81,7 +81,7 @@ public class LayoutCreator : MonoBehaviour
                 // happens later, once survival is known.
                 if (countedThisBattle)
                 {
-                    if (lotus != null && (int)lotus.statModifiers["battleEssence"] > 0)
+                    if (lotus != null && lotus.statModifiers["battleEssence"] > 0)
                     {
                         dwarfItem.battleStats.Add("Black Lotus Ring", 1);
                     }
@@ -132,10 +132,10 @@ public class LayoutCreator : MonoBehaviour
                 }
                 if (lotus != null)
                 {
-                    lotus.statModifiers["essence"] += (int)lotus.statModifiers["battleEssence"];
+                    lotus.statModifiers["essence"] += lotus.statModifiers["battleEssence"];
                     // The essence bonus saturates toward 200. For example, essence 1000 gives
                     // ceil(200 * (1 - 1000/2000)) = 100.
-                    int damageIncrease = Mathf.CeilToInt(200 * (1 - 1000.0f / (1000 + (int)lotus.statModifiers["essence"])));
+                    int damageIncrease = Mathf.CeilToInt(200 * (1 - 1000.0f / (1000 + lotus.statModifiers["essence"])));
                     lotus.statModifiers["damageIncrease"] = damageIncrease;
                     // The checksum is refreshed after editing modifiers, so the next check does
                     // not flag the change.
@@ -218,7 +218,7 @@ public class LayoutCreator : MonoBehaviour
         {
             // Pays gold for each level passed this battle, at that level's value. For example,
             // going from level 3 to level 5 with rate g pays 3g + 4g.
-            for (int i = (int)(dwarf.level - levelUps); i < dwarf.level; i++)
+            for (int i = dwarf.level - levelUps; i < dwarf.level; i++)
             {
                 MainManager.Instance.AddGold(i * item.specialStats["lvlUpGoldPerLvl"]);
             }

@@ -23,7 +23,7 @@ public class UIRuneInventory : MonoBehaviour
     {
         for (int i = 0; i < 20; i++)
         {
-            GameObject go = Instantiate(slotPrefab) as GameObject;
+            GameObject go = Instantiate(slotPrefab);
             go.transform.SetParent(slotPanel);
             go.transform.localScale = new Vector3(1f, 1f, 1f);
             // The slot component may sit on a child of the prefab root, hence the search in
