@@ -95,12 +95,12 @@ public class HammerButtonForge : IconButton
                 (string resultRarity, string ingredientRarity, float buffPercentage) = ForgeManager.Instance.GetReforgeRarities();
 
                     // Only the ingredient rarity is shown, wrapped in its rarity color.
-                    string listOfRarities = "<color=" + ItemHelpers.Instance.GetRarityColorHex(ingredientRarity) + ">"
+                    string rarityText = "<color=" + ItemHelpers.Instance.GetRarityColorHex(ingredientRarity) + ">"
                         + string.Format(LocalizationManager.Instance.GetLocalizedString("Items", ingredientRarity)) + "</color>";
 
 
                 _tooltipText = string.Format(LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "reforge info"),
-                    listOfRarities,
+                    rarityText,
                     Mathf.CeilToInt(buffPercentage*100));
                 break;
             case "FORGE_UPGRADE_SUCCESS":

@@ -11,7 +11,7 @@ public class IconForgeAnimations : IconButton
     public Sprite spriteAnimationOff;
 
     private Image _icon;
-    private bool _flipAnimationOn;
+    private bool _forgeAnimationOn;
 
     protected override void Awake()
     {
@@ -34,13 +34,13 @@ public class IconForgeAnimations : IconButton
         // Any stored value other than "on" counts as off.
         if (SaveDataManager.Instance.playerSettings.forgeAnimation == "on")
         {
-            _flipAnimationOn = true;
+            _forgeAnimationOn = true;
             _icon.sprite = spriteAnimationOn;
         }
 
         else
         {
-            _flipAnimationOn = false;
+            _forgeAnimationOn = false;
             _icon.sprite = spriteAnimationOff;
         }
         // The base Start runs after the flag is set, so any tooltip built there already reflects
@@ -50,7 +50,7 @@ public class IconForgeAnimations : IconButton
 
     protected override void CreateTooltipText()
     {
-        if (_flipAnimationOn)
+        if (_forgeAnimationOn)
             _tooltipText = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "FORGE_ANIMATION_ON_INFO");
         else
             _tooltipText = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "FORGE_ANIMATION_OFF_INFO");
@@ -58,9 +58,9 @@ public class IconForgeAnimations : IconButton
 
     public override void SymbolClicked()
     {
-        _flipAnimationOn = !_flipAnimationOn;
+        _forgeAnimationOn = !_forgeAnimationOn;
 
-        if (_flipAnimationOn)
+        if (_forgeAnimationOn)
         {
             _icon.sprite = spriteAnimationOn;
             SaveDataManager.Instance.playerSettings.forgeAnimation = "on";
