@@ -6,8 +6,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The inventory's dwarf panel ("CharacterPanel"): one entry for each dwarf of the field, by
-/// position (ten places; a dwarf without one takes the first free place), each showing the dwarf's name and level. A click on an entry opens the details
-/// window for that dwarf; the window signals back when it shows a dwarf and when it closes.
+/// position (ten places; a dwarf without one takes the first free place), each showing the
+/// dwarf's name and level. A click on an entry opens the details window for that dwarf; the
+/// window signals back when it shows a dwarf and when it closes.
 /// </summary>
 public class UIInventoryDwarf : MonoBehaviour, ISignalInventory
 {
