@@ -367,7 +367,7 @@ public class ButtonCreator : MonoBehaviour
 	        }
 	        case ButtonCreator.CardType.Recruit:
             {
-	        	bool payVeteranRerollCost = false;
+	        	bool toTavern = false;
 	        	// Field space comes first. The tavern is only used when the field holds 10 dwarfs,
 	        	// and only once the tavern hall is unlocked.
 	        	if (MainManager.Instance.playerDwarfs.Count < 10)
@@ -382,9 +382,8 @@ public class ButtonCreator : MonoBehaviour
 	        		if (MainManager.Instance.ReduceGold(uIRecruit.GetRecruitCost()))
 	        		{
 	        			success = true;
-	        			// Despite its name, this flag only marks that the recruit goes to the
-	        			// tavern instead of the field.
-	        			payVeteranRerollCost = true;
+	        			// The field is full, so the recruit goes to the tavern.
+	        			toTavern = true;
 	        		}
 	        	}
 	        	if (success)
@@ -398,7 +397,7 @@ public class ButtonCreator : MonoBehaviour
 	        			MainManager.PlatformHandler.UnlockAchievement(Achievement.ACH_CHAMPION);
 	        			MainManager.Instance.CheckDwarfForChampionItems(this._recruitDwarf);
 	        		}
-	        		if (payVeteranRerollCost)
+	        		if (toTavern)
 	        		{
 	        			MainManager.Instance.tavernDwarfs.Add(this._recruitDwarf);
 	        		}
@@ -469,9 +468,9 @@ public class ButtonCreator : MonoBehaviour
         this._treasureMythril.Clear();
         // Tooltip objects are forced active during the roll and put back afterwards, so children
         // built or updated below can be reached while their tooltip is hidden.
-        bool activeSelf = this.tooltipDwarf.activeSelf;
-        bool activeSelf2 = this.tooltipEnemy.activeSelf;
-        bool activeSelf3 = this.tooltipItem.activeSelf;
+        bool dwarfTooltipActive = this.tooltipDwarf.activeSelf;
+        bool enemyTooltipActive = this.tooltipEnemy.activeSelf;
+        bool itemTooltipActive = this.tooltipItem.activeSelf;
         this.tooltipDwarf.SetActive(true);
         this.tooltipEnemy.SetActive(true);
         this.tooltipItem.SetActive(true);
@@ -563,10 +562,10 @@ public class ButtonCreator : MonoBehaviour
                 this.uIRecruit.gameObject.SetActive(true);
                 this.uIBuy.gameObject.SetActive(false);
                 this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "recruit", false);
-                bool flag = false;
+                bool isChampion = false;
                 if (this.specialEvent == ButtonCreator.SpecialEvent.ChampionSelection)
                 {
-                    flag = true;
+                    isChampion = true;
                     this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "choose", false);
                     this._recruitDwarf = this.CreateChampionDwarf();
                 }
@@ -592,7 +591,7 @@ public class ButtonCreator : MonoBehaviour
                         this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "veteran", false);
                     }
                 }
-                this.uIRecruit.UpdateDwarf(this._recruitDwarf, flag);
+                this.uIRecruit.UpdateDwarf(this._recruitDwarf, isChampion);
                 this.cardNameText.text = this._recruitDwarf.name;
             }
         }
@@ -632,18 +631,18 @@ public class ButtonCreator : MonoBehaviour
             }
             else
             {
-                float num = 0f;
-                bool flag2 = false;
+                float ambushChance = 0f;
+                bool isAmbush = false;
                 // Ambush odds grow linearly with rerolls, starting only past two rerolls. Example:
-                // 5 rerolls gives 0.002 × 5 = 1%. With num 0 the range draw below still runs, so
+                // 5 rerolls gives 0.002 × 5 = 1%. With a zero chance the range draw below still runs, so
                 // the random sequence stays the same length.
                 if (this.rerollButton.GetBattleRerolls() > 2)
                 {
-                    num = ButtonCreator.AMBUSH_CHANCE_BASE * (float)this.rerollButton.GetBattleRerolls();
+                    ambushChance = ButtonCreator.AMBUSH_CHANCE_BASE * (float)this.rerollButton.GetBattleRerolls();
                 }
-                if (UnityEngine.Random.Range(0f, 1f) < num)
+                if (UnityEngine.Random.Range(0f, 1f) < ambushChance)
                 {
-                    flag2 = true;
+                    isAmbush = true;
                     base.GetComponent<EventButton>().SetAmbushCard();
                 }
                 if (MainManager.Instance.battleMode == MainManager.BattleMode.Eternal)
@@ -653,24 +652,24 @@ public class ButtonCreator : MonoBehaviour
                 }
                 else
                 {
-                    int num2 = (int)MainManager.Instance.level;
-                    (int numUniqueEnemies, int _) = EnemyDatabase.Instance.GetNumUniqueEnemies(num2, this.eliteLevel);
+                    int level = (int)MainManager.Instance.level;
+                    (int numUniqueEnemies, int _) = EnemyDatabase.Instance.GetNumUniqueEnemies(level, this.eliteLevel);
 
-                    int num3 = 0;
-                    int num4 = 0;
-                    if (num2 > 15)
+                    int totalBounty = 0;
+                    int enemyCount = 0;
+                    if (level > 15)
                     {
                         if (UnityEngine.Random.Range(0f, 1f) < this._chieftainChance)
                         {
-                            int num5 = 1;
-                            float num6 = UnityEngine.Random.value;
-                            if (num6 < 0.1f)
+                            int chieftainCount = 1;
+                            float chieftainRoll = UnityEngine.Random.value;
+                            if (chieftainRoll < 0.1f)
                             {
-                                num5 = 3;
+                                chieftainCount = 3;
                             }
-                            else if (num6 < 0.35f)
+                            else if (chieftainRoll < 0.35f)
                             {
-                                num5 = 2;
+                                chieftainCount = 2;
                             }
                             var min = 0;
                             if (eliteLevel > 0)
@@ -681,11 +680,11 @@ public class ButtonCreator : MonoBehaviour
                             // more slots than exist. With an elite card, positions 0 and 1 stay
                             // reserved for elite orcs, so min is 2. Example: 4 unique enemies with
                             // elite gives at most 2 chieftains, at positions 2 or 3.
-                            num5 = Mathf.Min(num5, numUniqueEnemies - min);
+                            chieftainCount = Mathf.Min(chieftainCount, numUniqueEnemies - min);
                             // Positions are counted as orcCounter, which runs from
                             // numUniqueEnemies - 1 down to 0 in the loop below. So position 0 is
                             // the last enemy created.
-                            this._rareOrcPosList = this.GetUniqueRandomNumbers(min, numUniqueEnemies, num5);
+                            this._rareOrcPosList = this.GetUniqueRandomNumbers(min, numUniqueEnemies, chieftainCount);
                             this.specialCard = ButtonCreator.SpecialCard.ChieftainOrc;
                         }
                         // If the chieftain roll also hit, this overrides specialCard with
@@ -714,7 +713,7 @@ public class ButtonCreator : MonoBehaviour
                             gameObject2.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                         }
                         this._tmpObjects.Add(gameObject2);
-                        UIEnemy component2 = gameObject2.GetComponentInChildren<UIEnemy>();
+                        UIEnemy uIEnemy = gameObject2.GetComponentInChildren<UIEnemy>();
                         // orcCounter counts down, so the first enemy created gets the highest
                         // counter and the last gets 0. The champion, elite and bodyguard slots in
                         // CreateOrc depend on this order.
@@ -729,31 +728,31 @@ public class ButtonCreator : MonoBehaviour
                         {
                             usedIds.Add(dwarf.id);
                         }
-                        (int amountMax, int amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(num2, this.eliteLevel, dwarf.id);
-                        int num7 = amountMax;
+                        (int amountMax, int amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(level, this.eliteLevel, dwarf.id);
+                        int squadSize = amountMax;
                         // Bodyguard squads use the squad size of id 1, cut to a third and rounded
                         // up. Example: max 7 gives ceil(7/3) = 3.
                         if (this.specialCard == ButtonCreator.SpecialCard.ChampionOrc && (numUniqueEnemies - k - 1 == 1 || numUniqueEnemies - k - 1 == 2))
                         {
-                            (amountMax, amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(num2, this.eliteLevel, 1);
-                            num7 = amountMax;
-                            num7 = Mathf.CeilToInt(num7 / 3f);
+                            (amountMax, amountMin) = EnemyDatabase.Instance.GetMaxSquadNum(level, this.eliteLevel, 1);
+                            squadSize = amountMax;
+                            squadSize = Mathf.CeilToInt(squadSize / 3f);
                         }
-                        component2.enemyAmount = num7;
-                        this.uIEnemys.Add(component2);
-                        component2.UpdateDwarf(dwarf);
+                        uIEnemy.enemyAmount = squadSize;
+                        this.uIEnemys.Add(uIEnemy);
+                        uIEnemy.UpdateDwarf(dwarf);
                         // The bounty in the card title is the sum of bounty × squad size, and the
                         // second number is the total enemy count.
-                        num3 += component2.dwarf.bounty * component2.enemyAmount;
-                        num4 += component2.enemyAmount;
+                        totalBounty += uIEnemy.dwarf.bounty * uIEnemy.enemyAmount;
+                        enemyCount += uIEnemy.enemyAmount;
                     }
                     // The enemy widgets were just rebuilt, so navigation must be wired again on
                     // the next SetupEnemyNavigation call.
                     _enemyNavigationFixed = false;
-                    this.cardNameText.text = string.Format(LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "bounty description", false), num3, num4);
+                    this.cardNameText.text = string.Format(LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "bounty description", false), totalBounty, enemyCount);
                 }
 
-                if (flag2)
+                if (isAmbush)
                 {
                     this.buttonText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "AMBUSH", false);
                 }
@@ -777,9 +776,9 @@ public class ButtonCreator : MonoBehaviour
         }
         // The active flags captured before the roll are restored here, so a roll never leaves a
         // tooltip shown or hidden differently from before.
-        this.tooltipDwarf.SetActive(activeSelf);
-        this.tooltipEnemy.SetActive(activeSelf2);
-        this.tooltipItem.SetActive(activeSelf3);
+        this.tooltipDwarf.SetActive(dwarfTooltipActive);
+        this.tooltipEnemy.SetActive(enemyTooltipActive);
+        this.tooltipItem.SetActive(itemTooltipActive);
         this.rerollButton.UpdateRerollCosts();
         this.uIManager.UpdateUI(true);
     }
@@ -800,21 +799,21 @@ public class ButtonCreator : MonoBehaviour
         Dictionary<string, int> dictionary = new Dictionary<string, int>();
         // Range(1, 3) with ints excludes 3, so the base count is 1 or 2. The bonuses stack: under
         // 0.01 adds 3, under 0.1 adds 2, under 0.25 adds 1, giving a total of 1 to 5.
-        int num = UnityEngine.Random.Range(1, 3);
-        float num2 = UnityEngine.Random.Range(0f, 1f);
-        if (num2 < 0.01f)
+        int pieceCount = UnityEngine.Random.Range(1, 3);
+        float roll = UnityEngine.Random.Range(0f, 1f);
+        if (roll < 0.01f)
         {
-            num++;
+            pieceCount++;
         }
-        if (num2 < 0.1f)
+        if (roll < 0.1f)
         {
-            num++;
+            pieceCount++;
         }
-        if (num2 < 0.25f)
+        if (roll < 0.25f)
         {
-            num++;
+            pieceCount++;
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < pieceCount; i++)
         {
             // Each mythril piece takes the rarity of a random shop-tier item, so rarity odds
             // follow the shop tier.
@@ -837,7 +836,7 @@ public class ButtonCreator : MonoBehaviour
         this.specialCard = ButtonCreator.SpecialCard.ShinyDwarf;
         // buttonNumber 1–3 selects the champion archetype. The name, beard, hair, colour, passive
         // and gear tables are all indexed by this and must stay aligned with three entries.
-        int num = this.buttonNumber - 1;
+        int championIndex = this.buttonNumber - 1;
         Dictionary<MainStat, int> dictionary = new Dictionary<MainStat, int>
 		{
 			{
@@ -870,23 +869,23 @@ public class ButtonCreator : MonoBehaviour
 			}
 		};
 
-        if (num == 0)
+        if (championIndex == 0)
         {
             dictionary[MainStat.Stamina] += 15;
             dictionary[MainStat.Strength] += 10;
             dictionary[MainStat.Weight] += 100;
         }
-        else if (num == 1)
+        else if (championIndex == 1)
         {
             dictionary[MainStat.Wisdom] += 10;
             dictionary[MainStat.Intelligence] += 10;
         }
-        else if (num == 2)
+        else if (championIndex == 2)
         {
             dictionary[MainStat.Dexterity] += 15;
             dictionary[MainStat.Speed] += 5;
         }
-        string newLine = UIHelpers.goldColorString;
+        string color = UIHelpers.goldColorString;
         this.statsText.text = "";
         foreach (KeyValuePair<MainStat, int> current in dictionary)
         {
@@ -894,43 +893,43 @@ public class ButtonCreator : MonoBehaviour
             statsLabel.text = string.Concat(new string[]
 			{
 				statsLabel.text,
-				newLine,
+				color,
 				LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current.Key.ToString(), false),
 				": ",
 				dictionary[current.Key].ToString(),
 				"</color>\n"
 			});
         }
-        string fullName = LocalizationManager.Instance.GetLocalizedString("Dwarves", DwarfDatabase.DwarfChampionNames[num], false);
-        result = new Dwarf(-1, ButtonCreator._championBeardIDs[num], fullName, dictionary)
+        string fullName = LocalizationManager.Instance.GetLocalizedString("Dwarves", DwarfDatabase.DwarfChampionNames[championIndex], false);
+        result = new Dwarf(-1, ButtonCreator._championBeardIDs[championIndex], fullName, dictionary)
 		{
 			bodyId = 2,
-			hairId = ButtonCreator._championHairIDs[num],
+			hairId = ButtonCreator._championHairIDs[championIndex],
 			dwarfColor = new List<DwarfColor>
 			{
 				DwarfColor.violet,
 				DwarfColor.crimson,
 				DwarfColor.blue
-			}[num],
+			}[championIndex],
 			items = 
 			{
-				["Passive"] = ItemPassiveDatabase.Instance.GetChampionPassive(ButtonCreator._championPassives[num])
+				["Passive"] = ItemPassiveDatabase.Instance.GetChampionPassive(ButtonCreator._championPassives[championIndex])
 			}
 		};
-        if (num == 0)
+        if (championIndex == 0)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Sentinel", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Flail", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Wings", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Umbra Visor", "epic", false));
         }
-        else if (num == 1)
+        else if (championIndex == 1)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Staff", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Wings", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Dragon Gaze", "epic", false));
         }
-        else if (num == 2)
+        else if (championIndex == 2)
         {
             result.GiveItem(ItemHelpers.Instance.GetItem("Skybreaker", "epic", false));
             result.GiveItem(ItemHelpers.Instance.GetItem("Sky Wings", "epic", false));
@@ -975,45 +974,45 @@ public class ButtonCreator : MonoBehaviour
 			}
 		};
 
-        float num = 0.05f;
+        float bonusChance = 0.05f;
         // The chance per point rises with level toward 1. Example: level 50 gives 0.05 + (1 -
         // 150/200) = 0.30. A 1% lucky roll adds 0.75, and the total is capped at 0.9. The tutorial
         // forces 0.
-        num += 1f - 150f / (150 + level);
+        bonusChance += 1f - 150f / (150 + level);
         if (UnityEngine.Random.Range(0f, 1f) < 0.01f)
         {
-            num += 0.75f;
+            bonusChance += 0.75f;
         }
-        num = Mathf.Min(0.9f, num);
+        bonusChance = Mathf.Min(0.9f, bonusChance);
         if (MainManager.Instance.IsTutorial())
         {
-            num = 0f;
+            bonusChance = 0f;
         }
-        int num2 = 0;
-        int num3 = 10;
+        int bonusPoints = 0;
+        int bonusTries = 10;
         // Each non-speed stat gets 10 bonus tries, plus one more per 50 levels. Speed always gets
         // 5.
-        num3 += Mathf.FloorToInt((float)((float)level / 50f));
+        bonusTries += Mathf.FloorToInt((float)level / 50f);
         List<MainStat> list = new List<MainStat>(stats.Keys);
         foreach (MainStat current in list)
         {
-            int num4 = num3;
+            int tries = bonusTries;
             if (current == MainStat.Speed)
             {
-                num4 = 5;
+                tries = 5;
             }
-            for (int i = 0; i < num4; i++)
+            for (int i = 0; i < tries; i++)
             {
-                if (UnityEngine.Random.Range(0f, 1f) < num)
+                if (UnityEngine.Random.Range(0f, 1f) < bonusChance)
                 {
                     stats[current] += 1;
-                    num2++;
+                    bonusPoints++;
                 }
             }
             string color = "<color=white>";
             // Colour thresholds sit near the expected bonus. Example: 10 tries gives between = 9,
             // so red at ≤2 and green at ≥9. Stamina uses an offset band of 16..24.
-            float between = (float)num3 * 0.9f;
+            float between = (float)bonusTries * 0.9f;
             if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
@@ -1066,7 +1065,7 @@ public class ButtonCreator : MonoBehaviour
             statsText.text = statsText.text + color + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current.ToString(), false) + ": " + stats[current] + "</color>\n";
         }
         bool isFemale = UnityEngine.Random.Range(0f, 1f) < ButtonCreator.FEMALE_CHANCE;
-        int num5 = UnityEngine.Random.Range(0, 5);
+        int beardId = UnityEngine.Random.Range(0, 5);
         Dwarf newDwarf = null;
         bool useVeteran = false;
         float chance = MainManager.Instance.GetVeteranChance();
@@ -1084,13 +1083,13 @@ public class ButtonCreator : MonoBehaviour
         {
             MainManager.Instance.ResetVeteranRerollPity();
             specialCard = ButtonCreator.SpecialCard.ShinyDwarf;
-            stats[MainStat.Stamina] = 20 + num3 + UnityEngine.Random.Range(20, 30);
-            stats[MainStat.Wisdom] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Intelligence] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Strength] = 5 + num3 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Dexterity] = 5 + num3 + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Stamina] = 20 + bonusTries + UnityEngine.Random.Range(20, 30);
+            stats[MainStat.Wisdom] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Intelligence] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Strength] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
+            stats[MainStat.Dexterity] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
             stats[MainStat.Speed] = 13 + UnityEngine.Random.Range(0, 5);
-            stats[MainStat.Weight] = (8 + num3 + UnityEngine.Random.Range(0, 10)) * 10;
+            stats[MainStat.Weight] = (8 + bonusTries + UnityEngine.Random.Range(0, 10)) * 10;
             string color2 = "<color=orange>";
             this.statsText.text = "";
             foreach (KeyValuePair<MainStat, int> current2 in stats)
@@ -1098,8 +1097,8 @@ public class ButtonCreator : MonoBehaviour
                 this.statsText.text += color2 + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current2.Key.ToString(), false) + ": " + current2.Value + "</color>\n";
             }
             useVeteran = true;
-            num5 = UnityEngine.Random.Range(0, 3);
-            newDwarf = new Dwarf(-1, num5, MainManager.Instance.GetDwarfVeteranName(isFemale), stats);
+            beardId = UnityEngine.Random.Range(0, 3);
+            newDwarf = new Dwarf(-1, beardId, MainManager.Instance.GetDwarfVeteranName(isFemale), stats);
             newDwarf.bodyId = 2;
             if (isFemale)
             {
@@ -1109,7 +1108,7 @@ public class ButtonCreator : MonoBehaviour
             else
             {
                 newDwarf.hairId = UnityEngine.Random.Range(0, 5);
-                List<DwarfColor> list2 = new List<DwarfColor>
+                List<DwarfColor> veteranColors = new List<DwarfColor>
 				{
 					DwarfColor.crimson,
 					DwarfColor.violet,
@@ -1117,9 +1116,9 @@ public class ButtonCreator : MonoBehaviour
 				};
                 if (MainManager.Instance.IsBeardDLCEnabled())
                 {
-                    list2.Add(DwarfColor.white);
+                    veteranColors.Add(DwarfColor.white);
                 }
-                newDwarf.dwarfColor = list2[UnityEngine.Random.Range(0, list2.Count)];
+                newDwarf.dwarfColor = veteranColors[UnityEngine.Random.Range(0, veteranColors.Count)];
             }
             newDwarf.items["Passive"] = ItemPassiveDatabase.Instance.GetRandomPassiveItem();
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Veteran Helmet", "normal", false));
@@ -1127,7 +1126,7 @@ public class ButtonCreator : MonoBehaviour
         }
         else
         {
-            newDwarf = new Dwarf(-1, num5, MainManager.Instance.GetDwarfName(isFemale), stats);
+            newDwarf = new Dwarf(-1, beardId, MainManager.Instance.GetDwarfName(isFemale), stats);
             newDwarf.bodyId = 1;
             if (isFemale)
             {
@@ -1137,7 +1136,7 @@ public class ButtonCreator : MonoBehaviour
             else
             {
                 newDwarf.hairId = UnityEngine.Random.Range(0, 5);
-                List<DwarfColor> list3 = new List<DwarfColor>
+                List<DwarfColor> recruitColors = new List<DwarfColor>
 				{
 					DwarfColor.brown,
 					DwarfColor.blonde,
@@ -1147,9 +1146,9 @@ public class ButtonCreator : MonoBehaviour
 				};
                 if (MainManager.Instance.IsBeardDLCEnabled())
                 {
-                    list3.Add(DwarfColor.green);
+                    recruitColors.Add(DwarfColor.green);
                 }
-                newDwarf.dwarfColor = list3[UnityEngine.Random.Range(0, list3.Count)];
+                newDwarf.dwarfColor = recruitColors[UnityEngine.Random.Range(0, recruitColors.Count)];
             }
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Recruit Helmet", "normal", false));
             newDwarf.GiveItem(ItemHelpers.Instance.GetItem("Recruit Spear", "normal", false));
@@ -1158,7 +1157,7 @@ public class ButtonCreator : MonoBehaviour
         {
             // Each of the 10 tries succeeds at a fifth of the stat chance. Helmets and shoulders
             // only pass for warriors, and the listed professions never pass.
-            if (UnityEngine.Random.Range(0f, 1f) < num / 5f)
+            if (UnityEngine.Random.Range(0f, 1f) < bonusChance / 5f)
             {
                 Item randomItemForShopTier = ItemHelpers.Instance.GetRandomItemForShopTier((int)MainManager.Instance.shopTier, "random", useVeteran, true);
                 if ((randomItemForShopTier.type == "Helmet" || randomItemForShopTier.type == "Shoulders") && randomItemForShopTier.profession != Profession.Warrior)
@@ -1176,8 +1175,8 @@ public class ButtonCreator : MonoBehaviour
 
     private void UpdateRecruitStatsText(Dwarf dwarf)
     {
-        int num = 10;
-        num += Mathf.FloorToInt((float)((int)MainManager.Instance.level / 50f));
+        int bonusTries = 10;
+        bonusTries += Mathf.FloorToInt((int)MainManager.Instance.level / 50f);
         Dictionary<MainStat, int> stats = dwarf.stats;
         List<MainStat> list = new List<MainStat>(stats.Keys);
         statsText.text = "";
@@ -1195,23 +1194,23 @@ public class ButtonCreator : MonoBehaviour
             string color = "<color=white>";
             // These thresholds must match the ones in CreateDwarf, so a locked recruit is coloured
             // exactly as when it was rolled. Its weight is already stored ×10.
-            float num2 = (float)num * 0.9f;
-            if (stats[current] <= num2 - 7f)
+            float between = (float)bonusTries * 0.9f;
+            if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
             }
-            if (stats[current] >= num2)
+            if (stats[current] >= between)
             {
                 color = "<color=green>";
             }
             if (current == MainStat.Stamina)
             {
                 color = "<color=white>";
-                if (stats[current] <= 7 + num2)
+                if (stats[current] <= 7 + between)
                 {
                     color = "<color=red>";
                 }
-                if (stats[current] >= 15 + num2)
+                if (stats[current] >= 15 + between)
                 {
                     color = "<color=green>";
                 }
@@ -1299,15 +1298,15 @@ public class ButtonCreator : MonoBehaviour
 
     private Dwarf CreateOrc(int orcCounter, List<int> orcIdsPrimary, List<int> orcIdsSecondary)
     {
-        int num = (int)MainManager.Instance.level;
-        Dwarf dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel(num, this.biome, orcIdsPrimary, orcIdsSecondary);
+        int currentLevel = (int)MainManager.Instance.level;
+        Dwarf dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel(currentLevel, this.biome, orcIdsPrimary, orcIdsSecondary);
         if (this.specialCard == ButtonCreator.SpecialCard.ChieftainOrc)
         {
             foreach (int rareOrcPos in this._rareOrcPosList)
             {
                 if (orcCounter == rareOrcPos)
                 {
-                    dwarf = EnemyDatabase.Instance.GetRandomRareOrcForLevelAndBiome(num, this.biome);
+                    dwarf = EnemyDatabase.Instance.GetRandomRareOrcForLevelAndBiome(currentLevel, this.biome);
                     break;
                 }
             }
@@ -1316,7 +1315,7 @@ public class ButtonCreator : MonoBehaviour
         {
             // Champion cards raise all non-counter-0 enemies to floor(level × 1.2). Example: level
             // 20 gives 24.
-            int level = Mathf.FloorToInt((float)((float)num * 1.2f));
+            int level = Mathf.FloorToInt((float)currentLevel * 1.2f);
             if (orcCounter == 0)
             {
                 Array values = Enum.GetValues(typeof(EnemyDatabase.ChampionOrc));
@@ -1338,28 +1337,28 @@ public class ButtonCreator : MonoBehaviour
         // 1.
         if (this.eliteLevel > 0 && orcCounter == 0)
         {
-            dwarf = EnemyDatabase.Instance.GetEliteOrcForLevel(num);
+            dwarf = EnemyDatabase.Instance.GetEliteOrcForLevel(currentLevel);
         }
         if (this.eliteLevel > 0 && orcCounter == 1)
         {
             // From level 100, counter 1 only changes on levels ending in 00 or 20 (reaper) and 10
             // or 30 (warlock) steps of 20. On other levels the previous pick stays.
-            if (num >= 100)
+            if (currentLevel >= 100)
             {
-                if (num % 20 == 0)
+                if (currentLevel % 20 == 0)
                 {
-                    dwarf = EnemyDatabase.Instance.GetEliteOrcReaperForLevel(num);
+                    dwarf = EnemyDatabase.Instance.GetEliteOrcReaperForLevel(currentLevel);
                 }
-                else if ((num + 10) % 20 == 0)
+                else if ((currentLevel + 10) % 20 == 0)
                 {
-                    dwarf = EnemyDatabase.Instance.GetEliteOrcWarlockForLevel(num);
+                    dwarf = EnemyDatabase.Instance.GetEliteOrcWarlockForLevel(currentLevel);
                 }
             }
             else
             {
                 // Below level 100, the second elite slot is a normal orc at 1.25× level. Example:
                 // level 80 gives 100.
-                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)((float)num * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
+                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)((float)currentLevel * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
             }
         }
         return dwarf;
