@@ -610,23 +610,23 @@ public class ButtonCreator : MonoBehaviour
                 this.cardNameText.text = LocalizationManager.Instance.GetLocalizedString("Battle Preparation", "TREASURE_COLLECT", false);
                 this.specialCard = ButtonCreator.SpecialCard.Treasure;
                 this._treasureMythril = this.GetTreasureMythril();
-                foreach (KeyValuePair<string, int> current2 in this._treasureMythril)
+                foreach (KeyValuePair<string, int> mythril in this._treasureMythril)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.mythrilPrefab);
-                    gameObject.transform.SetParent(this.mythrilPanel);
-                    gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-                    Vector3 localPosition = gameObject.transform.localPosition;
+                    GameObject mythrilObject = UnityEngine.Object.Instantiate<GameObject>(this.mythrilPrefab);
+                    mythrilObject.transform.SetParent(this.mythrilPanel);
+                    mythrilObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                    Vector3 localPosition = mythrilObject.transform.localPosition;
                     localPosition.z = this.mythrilPanel.transform.localPosition.z;
-                    gameObject.transform.localPosition = localPosition;
+                    mythrilObject.transform.localPosition = localPosition;
                     if (SaveDataManager.Instance.playerSettings.cardFlipAnimation == "on")
                     {
-                        gameObject.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+                        mythrilObject.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                     }
-                    this._tmpObjects.Add(gameObject);
-                    MythrilItem component = gameObject.GetComponent<MythrilItem>();
-                    component.rarity = current2.Key;
-                    component.amount = current2.Value;
-                    component.tooltipInfoForge = this.uIManager.tooltipInfoForge;
+                    this._tmpObjects.Add(mythrilObject);
+                    MythrilItem mythrilItem = mythrilObject.GetComponent<MythrilItem>();
+                    mythrilItem.rarity = mythril.Key;
+                    mythrilItem.amount = mythril.Value;
+                    mythrilItem.tooltipInfoForge = this.uIManager.tooltipInfoForge;
                 }
             }
             else
@@ -702,18 +702,18 @@ public class ButtonCreator : MonoBehaviour
                     var usedIdsSecondary = new List<int>();
                     for (int k = 0; k < numUniqueEnemies; k++)
                     {
-                        GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.characterPrefab);
-                        gameObject2.transform.SetParent(this.characterPanel);
-                        gameObject2.transform.localScale = new Vector3(1f, 1f, 1f);
-                        Vector3 localPosition2 = gameObject2.transform.localPosition;
-                        localPosition2.z = this.characterPanel.transform.localPosition.z;
-                        gameObject2.transform.localPosition = localPosition2;
+                        GameObject enemyObject = UnityEngine.Object.Instantiate<GameObject>(this.characterPrefab);
+                        enemyObject.transform.SetParent(this.characterPanel);
+                        enemyObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                        Vector3 enemyPosition = enemyObject.transform.localPosition;
+                        enemyPosition.z = this.characterPanel.transform.localPosition.z;
+                        enemyObject.transform.localPosition = enemyPosition;
                         if (SaveDataManager.Instance.playerSettings.cardFlipAnimation == "on")
                         {
-                            gameObject2.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+                            enemyObject.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                         }
-                        this._tmpObjects.Add(gameObject2);
-                        UIEnemy uIEnemy = gameObject2.GetComponentInChildren<UIEnemy>();
+                        this._tmpObjects.Add(enemyObject);
+                        UIEnemy uIEnemy = enemyObject.GetComponentInChildren<UIEnemy>();
                         // orcCounter counts down, so the first enemy created gets the highest
                         // counter and the last gets 0. The champion, elite and bodyguard slots in
                         // CreateOrc depend on this order.
@@ -1090,11 +1090,11 @@ public class ButtonCreator : MonoBehaviour
             stats[MainStat.Dexterity] = 5 + bonusTries + UnityEngine.Random.Range(0, 5);
             stats[MainStat.Speed] = 13 + UnityEngine.Random.Range(0, 5);
             stats[MainStat.Weight] = (8 + bonusTries + UnityEngine.Random.Range(0, 10)) * 10;
-            string color2 = "<color=orange>";
+            string veteranColor = "<color=orange>";
             this.statsText.text = "";
-            foreach (KeyValuePair<MainStat, int> current2 in stats)
+            foreach (KeyValuePair<MainStat, int> stat in stats)
             {
-                this.statsText.text += color2 + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current2.Key.ToString(), false) + ": " + current2.Value + "</color>\n";
+                this.statsText.text += veteranColor + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", stat.Key.ToString(), false) + ": " + stat.Value + "</color>\n";
             }
             useVeteran = true;
             beardId = UnityEngine.Random.Range(0, 3);
@@ -1182,10 +1182,10 @@ public class ButtonCreator : MonoBehaviour
         statsText.text = "";
         if (dwarf.items.ContainsKey("Passive") && dwarf.items["Passive"] != null)
         {
-            string color2 = "<color=orange>";
-            foreach (KeyValuePair<MainStat, int> current2 in stats)
+            string veteranColor = "<color=orange>";
+            foreach (KeyValuePair<MainStat, int> stat in stats)
             {
-                this.statsText.text += color2 + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current2.Key.ToString(), false) + ": " + stats[current2.Key] + "</color>\n";
+                this.statsText.text += veteranColor + LocalizationManager.Instance.GetLocalizedString("Classes and Stats", stat.Key.ToString(), false) + ": " + stats[stat.Key] + "</color>\n";
             }
             return;
         }
@@ -1277,13 +1277,13 @@ public class ButtonCreator : MonoBehaviour
 			}
 		};
 
-        int num = UnityEngine.Random.Range(101, 110);
-        bool flag = UnityEngine.Random.Range(0f, 1f) < ButtonCreator.FEMALE_CHANCE;
-        if (flag)
+        int beardId = UnityEngine.Random.Range(101, 110);
+        bool isFemale = UnityEngine.Random.Range(0f, 1f) < ButtonCreator.FEMALE_CHANCE;
+        if (isFemale)
         {
-            num = UnityEngine.Random.Range(151, 154);
+            beardId = UnityEngine.Random.Range(151, 154);
         }
-        Dwarf dwarf = new Dwarf(-1, num, MainManager.Instance.GetDwarfVeteranName(flag), stats)
+        Dwarf dwarf = new Dwarf(-1, beardId, MainManager.Instance.GetDwarfVeteranName(isFemale), stats)
 		{
 			bodyId = 2,
 			items = 
