@@ -55,10 +55,10 @@ public class ArtifactDatabase : MonoBehaviour
 		}
 		// The new Item is built from the template and its specialStats are cleared, so the stored
 		// template is not handed out. Consumables get no stat formulas and no checksum here.
-		Item item2 = new Item(item);
-		item2.specialStats.Clear();
-		item2.rarity = rarity;
-		return item2;
+		Item copy = new Item(item);
+		copy.specialStats.Clear();
+		copy.rarity = rarity;
+		return copy;
 	}
 
 	public void ResetArtifactChoiceList()
@@ -192,9 +192,9 @@ public class ArtifactDatabase : MonoBehaviour
 		}
 		// Only names that are both unlocked by level and listed for this biome survive. A biome
 		// with no entry in biomeArtifacts makes this lookup throw.
-		return (from o in list
-		where ArtifactDatabase.biomeArtifacts[biome].Contains(o)
-		select o).ToList<string>();
+		return (from artifactName in list
+		where ArtifactDatabase.biomeArtifacts[biome].Contains(artifactName)
+		select artifactName).ToList<string>();
 	}
 
 	public Item GetRandomArtifactForOrc(int level, Dwarf orc)
@@ -301,7 +301,7 @@ public class ArtifactDatabase : MonoBehaviour
 		}
 		// This linear chance is capped at 2.5%. Level 60 gives 0.005 * 60 / 20 = 0.015. The cap is
 		// reached at level 100 and holds above that. Levels 20 and below always return 0.
-		return Mathf.Min(0.005f * (float)level / 20f, 0.025f);
+		return Mathf.Min(0.005f * level / 20f, 0.025f);
 	}
 
 	public MainManager.Biome CheckArtifactBiome(Item item)
