@@ -696,9 +696,9 @@ public class MainManager : MonoBehaviour
         
         Dictionary<int, int> dwarfKillsDict = new Dictionary<int, int>();
 
-        foreach (var p in battleStats)
+        foreach (var dwarfStats in battleStats)
         {
-            var battleStat = p.Value;
+            var battleStat = dwarfStats.Value;
 
             foreach (var entry in battleStat)
             {
@@ -712,18 +712,18 @@ public class MainManager : MonoBehaviour
 
             // Every per-dwarf stat set must hold a "kills" key, or this lookup throws. The
             // stat-set keys are taken to be dwarf IDs.
-            dwarfKillsDict.Add(p.Key, (int)battleStat["kills"]);
+            dwarfKillsDict.Add(dwarfStats.Key, (int)battleStat["kills"]);
         }
 
         // Max throws when battleStats is empty, so this must be called with at least one dwarf's
         // stats. Dwarves tied on the most kills are all listed.
         int maxKills = dwarfKillsDict.Values.Max();
 
-        foreach (var kp in dwarfKillsDict)
+        foreach (var dwarfKills in dwarfKillsDict)
         {
-            if (kp.Value == maxKills)
+            if (dwarfKills.Value == maxKills)
             {
-                _mostKillsDwarfIDs.Add(kp.Key);
+                _mostKillsDwarfIDs.Add(dwarfKills.Key);
             }
         }
     }
@@ -1739,7 +1739,7 @@ public class MainManager : MonoBehaviour
     public int GetCurrentRerollCosts()
     {
         // The cost grows by 2 for each level. Example: level 1 costs 14 and level 99 costs 210.
-        int initialPrice = (int)(14 + 2 * ((int)level - 1));
+        int initialPrice = 14 + 2 * ((int)level - 1);
 
         if (level >= 100)
         {
