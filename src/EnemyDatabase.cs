@@ -266,9 +266,10 @@ public class EnemyDatabase : MonoBehaviour
 
     /// <summary>
     /// A regular orc of the biome, unlocked at that level. Kinds not in usedIds are preferred,
-    /// then kinds not in usedIds2 (used once so far), so a battle repeats kinds only when it must.
+    /// then kinds not in usedIdsSecondary (used once so far), so a battle repeats kinds only
+    /// when it must.
     /// </summary>
-    public Dwarf GetRandomOrcForLevel(int level, MainManager.Biome biome, List<int> usedIds, List<int> usedIds2)
+    public Dwarf GetRandomOrcForLevel(int level, MainManager.Biome biome, List<int> usedIds, List<int> usedIdsSecondary)
     {
         if (biome == MainManager.Biome.Basic)
         {
@@ -282,7 +283,7 @@ public class EnemyDatabase : MonoBehaviour
         List<EnemyTemplate> unused = candidates.Where(orc => !usedIds.Contains(orc.id)).ToList();
         if (unused.Count == 0)
         {
-            unused = candidates.Where(orc => !usedIds2.Contains(orc.id)).ToList();
+            unused = candidates.Where(orc => !usedIdsSecondary.Contains(orc.id)).ToList();
         }
         if (unused.Count > 0)
         {
