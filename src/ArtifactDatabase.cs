@@ -345,318 +345,318 @@ public class ArtifactDatabase : MonoBehaviour
 
 	public Item CreateNewArtifact(Item item, string rarity)
 	{
-		Item item2 = new Item(item);
-		item2.specialStats.Clear();
-		item2.rarity = rarity;
+		Item artifact = new Item(item);
+		artifact.specialStats.Clear();
+		artifact.rarity = rarity;
 		// rarityLevel is the rarity's value from ItemHelpers.rarityValues plus one, so every
 		// formula below grows with rarity. If a rarity maps to 0, rarityLevel is 1: Razorblade Ring
 		// gets critChance 8 + 2 = 10 and critDamage 20 + 5 = 25. A rarity missing from that table
 		// makes the lookup throw before any stats are set.
-		int rarityLevel = ItemHelpers.rarityValues[item2.rarity] + 1;
-		string title = item2.title;
+		int rarityLevel = ItemHelpers.rarityValues[artifact.rarity] + 1;
+		string title = artifact.title;
 		// Titles with no case here keep their cleared specialStats and only get the new rarity and
 		// checksum, so every artifact listed in BuildDatabase needs a matching case to carry any
 		// bonus.
 		switch (title)
 		{
 		case "Gold Ore":
-			item2.description = "NORMAL resistElemental weightPerc lvlUpGoldPerLvl";
-			item2.specialStats.Add("resistElemental", 11 + 4 * rarityLevel);
-			item2.specialStats.Add("weightPerc", 11 + 4 * rarityLevel);
-			item2.specialStats.Add("lvlUpGoldPerLvl", 40 + 10 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL resistElemental weightPerc lvlUpGoldPerLvl";
+			artifact.specialStats.Add("resistElemental", 11 + 4 * rarityLevel);
+			artifact.specialStats.Add("weightPerc", 11 + 4 * rarityLevel);
+			artifact.specialStats.Add("lvlUpGoldPerLvl", 40 + 10 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Tungsten Ore":
-			item2.description = "NORMAL speedPerc weightPerc lvlUpSTR";
-			item2.specialStats.Add("speedPerc", -22 + 2 * rarityLevel);
-			item2.specialStats.Add("weightPerc", 24 + 6 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTR", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL speedPerc weightPerc lvlUpSTR";
+			artifact.specialStats.Add("speedPerc", -22 + 2 * rarityLevel);
+			artifact.specialStats.Add("weightPerc", 24 + 6 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTR", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Phoenix Feather":
-			item2.description = "NORMAL damageIncreaseFire";
-			item2.specialStats.Add("damageIncreaseFire", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("immuneBurn", 1);
-			item2.specialStats.Add("battleUses", 0);
-			item2.statModifiers.Clear();
-			item2.statModifiers.Add("remainingUses", 3);
+			artifact.description = "NORMAL damageIncreaseFire";
+			artifact.specialStats.Add("damageIncreaseFire", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("immuneBurn", 1);
+			artifact.specialStats.Add("battleUses", 0);
+			artifact.statModifiers.Clear();
+			artifact.statModifiers.Add("remainingUses", 3);
 			break;
 		case "Ring of Blood":
-			item2.description = "NORMAL chanceToBleed damageAgainstBleeding";
-			item2.specialStats.Add("chanceToBleed", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("damageAgainstBleeding", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToBleed damageAgainstBleeding";
+			artifact.specialStats.Add("chanceToBleed", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("damageAgainstBleeding", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Razorblade Ring":
-			item2.description = "NORMAL critChance critDamage";
-			item2.specialStats.Add("critChance", 8 + 2 * rarityLevel);
-			item2.specialStats.Add("critDamage", 20 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL critChance critDamage";
+			artifact.specialStats.Add("critChance", 8 + 2 * rarityLevel);
+			artifact.specialStats.Add("critDamage", 20 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Ring of Restoration":
-			item2.description = "NORMAL lifeRegenPerc lvlUpSTA";
-			item2.specialStats.Add("lifeRegenPerc", 4 + rarityLevel);
-			item2.specialStats.Add("lvlUpSTA", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL lifeRegenPerc lvlUpSTA";
+			artifact.specialStats.Add("lifeRegenPerc", 4 + rarityLevel);
+			artifact.specialStats.Add("lvlUpSTA", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Amulet of Warding":
-			item2.description = "UNIQUE chanceToWard";
-			item2.specialStats.Add("chanceToWard", 40 + 10 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
-			item2.statModifiers.Clear();
-			item2.statModifiers.Add("resistFire", 0);
-			item2.statModifiers.Add("resistIce", 0);
-			item2.statModifiers.Add("resistThunder", 0);
+			artifact.description = "UNIQUE chanceToWard";
+			artifact.specialStats.Add("chanceToWard", 40 + 10 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
+			artifact.statModifiers.Clear();
+			artifact.statModifiers.Add("resistFire", 0);
+			artifact.statModifiers.Add("resistIce", 0);
+			artifact.statModifiers.Add("resistThunder", 0);
 			break;
 		case "Ring of Thunder":
-			item2.description = "UNIQUE resistThunder manaRestoreOnThunder";
-			item2.specialStats.Add("resistThunder", 80 + 20 * rarityLevel);
-			item2.specialStats.Add("manaRestoreOnThunder", 8 + 2 * rarityLevel);
-			item2.specialStats.Add("lightningRod", 1);
-			item2.specialStats.Add("immuneShock", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE resistThunder manaRestoreOnThunder";
+			artifact.specialStats.Add("resistThunder", 80 + 20 * rarityLevel);
+			artifact.specialStats.Add("manaRestoreOnThunder", 8 + 2 * rarityLevel);
+			artifact.specialStats.Add("lightningRod", 1);
+			artifact.specialStats.Add("immuneShock", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Mug of Everlasting Bock":
-			item2.description = "UNIQUE bockBeerHealPerc";
-			item2.specialStats.Add("bockBeerHealPerc", 45 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE bockBeerHealPerc";
+			artifact.specialStats.Add("bockBeerHealPerc", 45 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Tome of Insight":
-			item2.description = "NORMAL increasedExpPerc lvlUpINT";
-			item2.specialStats.Add("increasedExpPerc", 6 + 4 * rarityLevel);
-			item2.specialStats.Add("lvlUpINT", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL increasedExpPerc lvlUpINT";
+			artifact.specialStats.Add("increasedExpPerc", 6 + 4 * rarityLevel);
+			artifact.specialStats.Add("lvlUpINT", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Cane of the Ancient":
-			item2.description = "UNIQUE speedPerc damageReduction damageIncrease";
-			item2.specialStats.Add("speedPerc", -40);
-			item2.specialStats.Add("damageReduction", 16 + 4 * rarityLevel);
-			item2.specialStats.Add("damageIncrease", 24 + 6 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE speedPerc damageReduction damageIncrease";
+			artifact.specialStats.Add("speedPerc", -40);
+			artifact.specialStats.Add("damageReduction", 16 + 4 * rarityLevel);
+			artifact.specialStats.Add("damageIncrease", 24 + 6 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Poison Vial":
-			item2.description = "NORMAL chanceToPoison lvlUpDEX";
-			item2.specialStats.Add("chanceToPoison", 2 + 3 * rarityLevel);
-			item2.specialStats.Add("poisonVial", 1);
-			item2.specialStats.Add("lvlUpDEX", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToPoison lvlUpDEX";
+			artifact.specialStats.Add("chanceToPoison", 2 + 3 * rarityLevel);
+			artifact.specialStats.Add("poisonVial", 1);
+			artifact.specialStats.Add("lvlUpDEX", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Trolltooth Necklace":
-			item2.description = "NORMAL resistNormal lvlUpSTA lvlUpSTR";
-			item2.specialStats.Add("resistNormal", 10 + 5 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTA", 1);
-			item2.specialStats.Add("lvlUpSTR", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL resistNormal lvlUpSTA lvlUpSTR";
+			artifact.specialStats.Add("resistNormal", 10 + 5 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTA", 1);
+			artifact.specialStats.Add("lvlUpSTR", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Ashbringer Ring":
-			item2.description = "UNIQUE chanceToBurn";
-			item2.specialStats.Add("chanceToBurn", 15 + 5 * rarityLevel);
-			item2.specialStats.Add("ashbringer", 1);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE chanceToBurn";
+			artifact.specialStats.Add("chanceToBurn", 15 + 5 * rarityLevel);
+			artifact.specialStats.Add("ashbringer", 1);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Sanctified Amulet":
-			item2.description = "NORMAL healIncrease chanceToInspire";
-			item2.specialStats.Add("healIncrease", 10 + 5 * rarityLevel);
-			item2.specialStats.Add("chanceToInspire", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL healIncrease chanceToInspire";
+			artifact.specialStats.Add("healIncrease", 10 + 5 * rarityLevel);
+			artifact.specialStats.Add("chanceToInspire", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Archangel Figurine":
-			item2.description = "UNIQUE chanceToRemoveDebuff";
-			item2.specialStats.Add("chanceToRemoveDebuff", 16 + 4 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE chanceToRemoveDebuff";
+			artifact.specialStats.Add("chanceToRemoveDebuff", 16 + 4 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Boots of Speed":
-			item2.description = "UNIQUE bootsOfSpeed lvlUpDEX";
-			item2.specialStats.Add("bootsOfSpeed", 10 + 5 * rarityLevel);
-			item2.specialStats.Add("lvlUpDEX", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE bootsOfSpeed lvlUpDEX";
+			artifact.specialStats.Add("bootsOfSpeed", 10 + 5 * rarityLevel);
+			artifact.specialStats.Add("lvlUpDEX", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Orb of Mana":
-			item2.description = "UNIQUE orbOfMana";
-			item2.specialStats.Add("orbOfMana", 2 + rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE orbOfMana";
+			artifact.specialStats.Add("orbOfMana", 2 + rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Frostbringer Ring":
-			item2.description = "UNIQUE chanceToFreeze";
-			item2.specialStats.Add("chanceToFreeze", 9 + rarityLevel);
-			item2.specialStats.Add("frostbringer", 1);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE chanceToFreeze";
+			artifact.specialStats.Add("chanceToFreeze", 9 + rarityLevel);
+			artifact.specialStats.Add("frostbringer", 1);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Stormbringer Ring":
-			item2.description = "UNIQUE chanceToShock";
-			item2.specialStats.Add("chanceToShock", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("stormbringer", 1);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE chanceToShock";
+			artifact.specialStats.Add("chanceToShock", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("stormbringer", 1);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Dark Crystal":
-			item2.description = "UNIQUE darkCrystal";
-			item2.specialStats.Add("darkCrystal", 20 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE darkCrystal";
+			artifact.specialStats.Add("darkCrystal", 20 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Holy Crystal":
-			item2.description = "UNIQUE holyCrystal";
-			item2.specialStats.Add("holyCrystal", 16 + 4 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE holyCrystal";
+			artifact.specialStats.Add("holyCrystal", 16 + 4 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Dice of Fate":
-			item2.description = "NORMAL chanceToDice diceCritChance";
-			item2.specialStats.Add("chanceToDice", 25 + 5 * rarityLevel);
-			item2.specialStats.Add("diceCritChance", 50);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToDice diceCritChance";
+			artifact.specialStats.Add("chanceToDice", 25 + 5 * rarityLevel);
+			artifact.specialStats.Add("diceCritChance", 50);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Scarab Brooch":
-			item2.description = "NORMAL scarabBrooch lvlUpWIS";
-			item2.specialStats.Add("scarabBrooch", 20 + 5 * rarityLevel);
-			item2.specialStats.Add("lvlUpWIS", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL scarabBrooch lvlUpWIS";
+			artifact.specialStats.Add("scarabBrooch", 20 + 5 * rarityLevel);
+			artifact.specialStats.Add("lvlUpWIS", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Heart of Iron":
-			item2.description = "NORMAL heartOfIron lvlUpSTA";
+			artifact.description = "NORMAL heartOfIron lvlUpSTA";
 			// This value falls as rarity rises: rarityLevel 1 gives 33, rarityLevel 2 gives 30.
 			// Check how heartOfIron is read before changing the sign.
-			item2.specialStats.Add("heartOfIron", 36 - 3 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTA", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.specialStats.Add("heartOfIron", 36 - 3 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTA", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Pickaxe":
-			item2.description = "NORMAL armorPenetration lvlUpSTR";
-			item2.specialStats.Add("armorPenetration", 16 + 4 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTR", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL armorPenetration lvlUpSTR";
+			artifact.specialStats.Add("armorPenetration", 16 + 4 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTR", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Blood Necklace":
-			item2.description = "UNIQUE chanceToBleed";
-			item2.specialStats.Add("chanceToBleed", 12 + 3 * rarityLevel);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE chanceToBleed";
+			artifact.specialStats.Add("chanceToBleed", 12 + 3 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Kakapo Egg":
-			item2.description = "UNIQUE healReceivedIncrease";
-			item2.specialStats.Add("healReceivedIncrease", 20 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 1);
+			artifact.description = "UNIQUE healReceivedIncrease";
+			artifact.specialStats.Add("healReceivedIncrease", 20 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 1);
 			break;
 		case "Dragon Bacon":
-			item2.description = "UNIQUE dragonBacon";
-			item2.specialStats.Add("dragonBacon", 8 + 2 * rarityLevel);
-			item2.specialStats.Add("battleUses", 2);
+			artifact.description = "UNIQUE dragonBacon";
+			artifact.specialStats.Add("dragonBacon", 8 + 2 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 2);
 			break;
 		case "Cursed Amulet":
-			item2.description = "UNIQUE damageIncreasePerDebuff";
-			item2.specialStats.Add("damageIncreasePerDebuff", 8 + 2 * rarityLevel);
-			item2.specialStats.Add("cursedAmulet", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE damageIncreasePerDebuff";
+			artifact.specialStats.Add("damageIncreasePerDebuff", 8 + 2 * rarityLevel);
+			artifact.specialStats.Add("cursedAmulet", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Mana Manipulator":
-			item2.description = "NORMAL magicPenetration manaRegenIncrease";
-			item2.specialStats.Add("magicPenetration", 20 + 5 * rarityLevel);
+			artifact.description = "NORMAL magicPenetration manaRegenIncrease";
+			artifact.specialStats.Add("magicPenetration", 20 + 5 * rarityLevel);
 			// This stays negative until rarityLevel reaches 14. With rarityLevel 1 it is -50, so a
 			// better rarity makes the drop in mana regen smaller.
-			item2.specialStats.Add("manaRegenIncrease", -54 + 4 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.specialStats.Add("manaRegenIncrease", -54 + 4 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Ankh":
-			item2.description = "NORMAL ankh lvlUpWIS";
-			item2.specialStats.Add("ankh", 16 + 4 * rarityLevel);
-			item2.specialStats.Add("lvlUpWIS", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL ankh lvlUpWIS";
+			artifact.specialStats.Add("ankh", 16 + 4 * rarityLevel);
+			artifact.specialStats.Add("lvlUpWIS", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Frost Armor":
-			item2.description = "NORMAL chanceToFreezeMeleeAttacker weightPerc";
-			item2.specialStats.Add("chanceToFreezeMeleeAttacker", 9 + rarityLevel);
-			item2.specialStats.Add("weightPerc", 15 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToFreezeMeleeAttacker weightPerc";
+			artifact.specialStats.Add("chanceToFreezeMeleeAttacker", 9 + rarityLevel);
+			artifact.specialStats.Add("weightPerc", 15 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Hot Coal":
-			item2.description = "NORMAL chanceToBurnMeleeAttacker lvlUpINT";
-			item2.specialStats.Add("chanceToBurnMeleeAttacker", 17 + 3 * rarityLevel);
-			item2.specialStats.Add("lvlUpINT", 1);
-			item2.specialStats.Add("burnDamage", 80);
-			item2.specialStats.Add("increasedBurnDuration", -40);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToBurnMeleeAttacker lvlUpINT";
+			artifact.specialStats.Add("chanceToBurnMeleeAttacker", 17 + 3 * rarityLevel);
+			artifact.specialStats.Add("lvlUpINT", 1);
+			artifact.specialStats.Add("burnDamage", 80);
+			artifact.specialStats.Add("increasedBurnDuration", -40);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Tesla Coil":
-			item2.description = "NORMAL chanceToShockMeleeAttacker";
-			item2.specialStats.Add("chanceToShockMeleeAttacker", 13 + 2 * rarityLevel);
-			item2.specialStats.Add("teslaCoil", 8);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL chanceToShockMeleeAttacker";
+			artifact.specialStats.Add("chanceToShockMeleeAttacker", 13 + 2 * rarityLevel);
+			artifact.specialStats.Add("teslaCoil", 8);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Arkenstone":
-			item2.description = "UNIQUE chanceToDisintegrate";
-			item2.specialStats.Add("chanceToDisintegrate", 20 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
-			item2.stats.Clear();
-			item2.stats.Add(MainStat.Stamina, 0);
-			item2.stats.Add(MainStat.Wisdom, 0);
-			item2.stats.Add(MainStat.Strength, 0);
-			item2.stats.Add(MainStat.Intelligence, 0);
-			item2.stats.Add(MainStat.Dexterity, 0);
+			artifact.description = "UNIQUE chanceToDisintegrate";
+			artifact.specialStats.Add("chanceToDisintegrate", 20 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
+			artifact.stats.Clear();
+			artifact.stats.Add(MainStat.Stamina, 0);
+			artifact.stats.Add(MainStat.Wisdom, 0);
+			artifact.stats.Add(MainStat.Strength, 0);
+			artifact.stats.Add(MainStat.Intelligence, 0);
+			artifact.stats.Add(MainStat.Dexterity, 0);
 			break;
 		case "Mythril Motherlode":
-			item2.description = "NORMAL mythrilAmount";
-			item2.specialStats.Add("mythrilAmount", 100);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL mythrilAmount";
+			artifact.specialStats.Add("mythrilAmount", 100);
+			artifact.specialStats.Add("battleUses", 0);
 			// These rarities are forced after the rarity formulas have run. mythrilAmount is a
 			// fixed number, so the forced rarity changes only the stored rarity, not the amount.
-			item2.rarity = "legendary";
+			artifact.rarity = "legendary";
 			break;
 		case "Mythril Lode":
-			item2.description = "NORMAL mythrilAmount";
-			item2.specialStats.Add("mythrilAmount", 10);
-			item2.specialStats.Add("battleUses", 0);
-			item2.rarity = "rare";
+			artifact.description = "NORMAL mythrilAmount";
+			artifact.specialStats.Add("mythrilAmount", 10);
+			artifact.specialStats.Add("battleUses", 0);
+			artifact.rarity = "rare";
 			break;
 		case "Black Lotus Ring":
-			item2.description = "UNIQUE poisonBurst";
-			item2.specialStats.Add("poisonBurst", 60 + 10 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
-			item2.statModifiers.Clear();
-			item2.statModifiers.Add("essence", 0);
-			item2.statModifiers.Add("battleEssence", 0);
-			item2.statModifiers.Add("damageIncrease", 0);
+			artifact.description = "UNIQUE poisonBurst";
+			artifact.specialStats.Add("poisonBurst", 60 + 10 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
+			artifact.statModifiers.Clear();
+			artifact.statModifiers.Add("essence", 0);
+			artifact.statModifiers.Add("battleEssence", 0);
+			artifact.statModifiers.Add("damageIncrease", 0);
 			break;
 		case "Spider Idol (Lower Half)":
-			item2.description = "UNIQUE chanceToWeb lvlUpSTA lvlUpWIS";
-			item2.specialStats.Add("chanceToWeb", 3 + 2 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTA", 1);
-			item2.specialStats.Add("lvlUpWIS", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE chanceToWeb lvlUpSTA lvlUpWIS";
+			artifact.specialStats.Add("chanceToWeb", 3 + 2 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTA", 1);
+			artifact.specialStats.Add("lvlUpWIS", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Spider Idol (Upper Half)":
-			item2.description = "UNIQUE chanceToPoison webDamage lvlUpSTA lvlUpDEX";
-			item2.specialStats.Add("chanceToPoison", 6 + 4 * rarityLevel);
-			item2.specialStats.Add("webDamage", 24 + 6 * rarityLevel);
-			item2.specialStats.Add("lvlUpSTA", 1);
-			item2.specialStats.Add("lvlUpDEX", 1);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE chanceToPoison webDamage lvlUpSTA lvlUpDEX";
+			artifact.specialStats.Add("chanceToPoison", 6 + 4 * rarityLevel);
+			artifact.specialStats.Add("webDamage", 24 + 6 * rarityLevel);
+			artifact.specialStats.Add("lvlUpSTA", 1);
+			artifact.specialStats.Add("lvlUpDEX", 1);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Thorn Armor":
-			item2.description = "NORMAL maxHpIncrease thornDamage chanceToBleedOnReflect";
-			item2.specialStats.Add("maxHpIncrease", 8 + 2 * rarityLevel);
-			item2.specialStats.Add("thornDamage", 4 + rarityLevel);
-			item2.specialStats.Add("chanceToBleedOnReflect", 10);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "NORMAL maxHpIncrease thornDamage chanceToBleedOnReflect";
+			artifact.specialStats.Add("maxHpIncrease", 8 + 2 * rarityLevel);
+			artifact.specialStats.Add("thornDamage", 4 + rarityLevel);
+			artifact.specialStats.Add("chanceToBleedOnReflect", 10);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		case "Blueberries":
-			item2.description = "UNIQUE blueberryAmount";
-			item2.specialStats.Add("blueberryAmount", 2 + rarityLevel);
+			artifact.description = "UNIQUE blueberryAmount";
+			artifact.specialStats.Add("blueberryAmount", 2 + rarityLevel);
 			// Both the amount and battleUses scale with rarityLevel here, unlike Ham Hock, which has
 			// a fixed 3 uses.
-			item2.specialStats.Add("battleUses", 2 + rarityLevel);
+			artifact.specialStats.Add("battleUses", 2 + rarityLevel);
 			break;
 		case "Ham Hock":
-			item2.description = "UNIQUE hamHockAmount";
-			item2.specialStats.Add("hamHockAmount", 2 + rarityLevel);
-			item2.specialStats.Add("battleUses", 3);
+			artifact.description = "UNIQUE hamHockAmount";
+			artifact.specialStats.Add("hamHockAmount", 2 + rarityLevel);
+			artifact.specialStats.Add("battleUses", 3);
 			break;
 		case "Gauntlet of Swiftness":
-			item2.description = "UNIQUE rangeIncrease";
-			item2.specialStats.Add("rangeIncrease", 10 + 5 * rarityLevel);
-			item2.specialStats.Add("battleUses", 0);
+			artifact.description = "UNIQUE rangeIncrease";
+			artifact.specialStats.Add("rangeIncrease", 10 + 5 * rarityLevel);
+			artifact.specialStats.Add("battleUses", 0);
 			break;
 		}
 		// This must be the last step. Any change to stats, specialStats or rarity after the
 		// checksum is set would no longer match it.
-		item2.InitChecksum();
-		return item2;
+		artifact.InitChecksum();
+		return artifact;
 	}
 
 	private void BuildDatabase()
