@@ -162,8 +162,8 @@ public class ArtifactController : MonoBehaviour
 		{
 			return false;
 		}
-		bool flag = false;
-		int num = 0;
+		bool used = false;
+		int useNumber = 0;
 		// A single-use artifact is tracked by the token "<name> Use"; multi-use ones by "<name>
 		// <i> Use" with i from 1 to battleUses.
 		if (artifact.specialStats["battleUses"] == 1)
@@ -172,7 +172,7 @@ public class ArtifactController : MonoBehaviour
 			{
 				dwarfStats.specialItems.Remove(artifactName + " Use");
 				AddUsedItem(dwarfStats, artifactName);
-				flag = true;
+				used = true;
 			}
 		}
 		else if (artifact.specialStats["battleUses"] > 1)
@@ -184,21 +184,21 @@ public class ArtifactController : MonoBehaviour
 				{
 					dwarfStats.specialItems.Remove(artifactName + " " + i.ToString() + " Use");
 					AddUsedItem(dwarfStats, artifactName + " " + i.ToString());
-					num = i;
-					flag = true;
+					useNumber = i;
+					used = true;
 					break;
 				}
 			}
 		}
 		else
 		{
-			flag = true;
+			used = true;
 		}
-		if (flag)
+		if (used)
 		{
 			// The outline colour follows the token number: 1, 4, ... orange; 2, 5, ... red; 3, 6,
-			// ... and single-use or unlimited (num 0) yellow.
-			switch (num % 3)
+			// ... and single-use or unlimited (useNumber 0) yellow.
+			switch (useNumber % 3)
 			{
 			case 2:
 				_renderer.material.SetColor("_OutlineColor", Color.red);
@@ -214,6 +214,6 @@ public class ArtifactController : MonoBehaviour
 			_renderer.enabled = true;
 			_activeTimer = Time.time + _displayTime;
 		}
-		return flag;
+		return used;
 	}
 }
