@@ -41,7 +41,7 @@ public class BattleAnnouncement : MonoBehaviour
 	{
 		_displayText = formatString + displayText;
 		moveYSpeed = 0.3f;
-		disappearTimer = 2.5f;
+		disappearTimer = DISAPPEAR_TIMER_MAX;
 		textMesh.fontSize = 1f;
 		textMesh.color = textColorNew;
 		_textColor = textColorNew;
@@ -57,13 +57,13 @@ public class BattleAnnouncement : MonoBehaviour
 		// destroyed about 2 s later.
 		if (disappearTimer > 2f)
 		{
-			float num = 2f;
-			base.transform.localScale += Vector3.one * num * Time.deltaTime;
+			float growSpeed = 2f;
+			base.transform.localScale += Vector3.one * growSpeed * Time.deltaTime;
 		}
 		else if (disappearTimer > 0f)
 		{
-			float num2 = 0.3f;
-			base.transform.localScale -= Vector3.one * num2 * Time.deltaTime;
+			float shrinkSpeed = 0.3f;
+			base.transform.localScale -= Vector3.one * shrinkSpeed * Time.deltaTime;
 			base.transform.position += new Vector3(0f, moveYSpeed * Time.deltaTime);
 		}
 		else
@@ -73,8 +73,8 @@ public class BattleAnnouncement : MonoBehaviour
 		disappearTimer -= Time.deltaTime;
 		if (disappearTimer < 0f)
 		{
-			float num3 = 0.5f;
-			_textColor.a -= num3 * Time.deltaTime;
+			float fadeSpeed = 0.5f;
+			_textColor.a -= fadeSpeed * Time.deltaTime;
 			textMesh.color = _textColor;
 			if (_textColor.a < 0f)
 			{
