@@ -62,8 +62,8 @@ public class GrenadeBehaviour : Projectile
         _animator.Play("explosion");
         _animator.Update(0f); // enters the explosion now, so its length is read, not the flight's
 
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(transform.position, CLOUD_RADIUS, combatOrigin.contactFilterEnemy);
-        for (int i = 0; i < num; i++)
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(transform.position, CLOUD_RADIUS, combatOrigin.contactFilterEnemy);
+        for (int i = 0; i < count; i++)
         {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null)

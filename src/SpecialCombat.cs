@@ -61,8 +61,8 @@ public class SpecialCombat
     /// </summary>
     private void HitArea(Vector2 pos, float radius, DamageAndEffectContainer attackEffects)
     {
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(pos, radius, attackEffects.attacker.contactFilterEnemy);
-        for (int i = 0; i < num; i++)
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(pos, radius, attackEffects.attacker.contactFilterEnemy);
+        for (int i = 0; i < count; i++)
         {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null)
