@@ -89,7 +89,7 @@ public class DeployEternal : MonoBehaviour
 
     void Update()
     {
-        int expSinceLvl = (int)GetExpSinceLastLevel();
+        int expSinceLvl = GetExpSinceLastLevel();
         // _checkLevelUp stays false after a threshold is crossed until IncreaseLevel or
         // CheckLevelUp runs, so it fires once per level.
         if (_checkLevelUp && expSinceLvl > _orcsForNextBattle)

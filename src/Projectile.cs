@@ -36,7 +36,6 @@ public class Projectile : MonoBehaviour
     /// </summary>
     public virtual DamageAndEffectContainer GetDamageAndEffects()
     {
-        DwarfStats dwarfStats = combatOrigin.dwarfStats;
         return new DamageAndEffectContainer(combatOrigin, combatOrigin.combatStats.GetBaseAttackAmount(false));
     }
 
