@@ -42,9 +42,9 @@ public class BattleDebuffPanel : MonoBehaviour
 		// second icon.
 		if (DwarfDatabase.DEBUFF_SPRITE_NUM.ContainsKey(e.debuff) && !_debuffIcons.ContainsKey(e.debuff))
 		{
-			GameObject value = Object.Instantiate(battleDebuffIconPrefab, base.transform);
-			value.GetComponent<SpriteRenderer>().sprite = _debuffSprites[DwarfDatabase.DEBUFF_SPRITE_NUM[e.debuff]];
-			_debuffIcons.Add(e.debuff, value);
+			GameObject icon = Object.Instantiate(battleDebuffIconPrefab, base.transform);
+			icon.GetComponent<SpriteRenderer>().sprite = _debuffSprites[DwarfDatabase.DEBUFF_SPRITE_NUM[e.debuff]];
+			_debuffIcons.Add(e.debuff, icon);
 		}
 	}
 

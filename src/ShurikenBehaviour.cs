@@ -96,12 +96,12 @@ public class ShurikenBehaviour : Projectile
         dwarfCombat.OnProjectileCollision(this);
 
         // The chance to pass through is 50%, or 75% against shocked targets.
-        float dodgeFloat = 1f;
+        float penetrationMultiplier = 1f;
         if (dwarfCombat.statusHandler.HasDebuff(StatusHandler.Debuff.Shocked))
         {
-            dodgeFloat = 1.5f;
+            penetrationMultiplier = 1.5f;
         }
-        if (UnityEngine.Random.value > _penetrationChance * dodgeFloat)
+        if (UnityEngine.Random.value > _penetrationChance * penetrationMultiplier)
         {
             DestroyGracefully();
         }

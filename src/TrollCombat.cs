@@ -73,7 +73,7 @@ public class TrollCombat : DwarfCombat
         List<DwarfCombat> combatants = BattleManager.Instance.GetTeamManagerOpponent(isPlayer).teamMembersCombat;
         // Limits Nightmare to at most one trigger per battle cry, however many foes reach the
         // stack threshold.
-        bool _is_frightened_4x = false;
+        bool nightmareTriggered = false;
         foreach (DwarfCombat combatant in combatants)
         {
             // Each opponent rolls independently, so with a 0.25 chance about one in four is feared
@@ -87,9 +87,9 @@ public class TrollCombat : DwarfCombat
                 );
                 // Checked after applying the debuff, so this cry's stack counts toward the
                 // threshold of 3.
-                if (!_is_frightened_4x && (combatant.statusHandler.CheckDebuffStacks(StatusHandler.Debuff.Feared) >= 3))
+                if (!nightmareTriggered && (combatant.statusHandler.CheckDebuffStacks(StatusHandler.Debuff.Feared) >= 3))
                 {
-                    _is_frightened_4x = true;
+                    nightmareTriggered = true;
                     _rangedCombat.Nightmare();
                 }
             }
