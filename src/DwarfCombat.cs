@@ -293,7 +293,7 @@ public class DwarfCombat : MonoBehaviour
         // Reset at the start of every physics step, so the evasive knockback in DefendMelee
         // applies at most once per step even with several melee hits.
         _forceApplied = false;
-        bool rangeOK = CheckMovement();
+        bool keepAdvancing = CheckMovement();
         // Movement is still processed when dead so the body keeps settling and is frozen once it
         // lands; everything after this is skipped.
         if (dwarfStats.isDead)
@@ -308,7 +308,7 @@ public class DwarfCombat : MonoBehaviour
             return;
         }
         UpdateMana();
-        if (!rangeOK && IsRanged())
+        if (!keepAdvancing && IsRanged())
         {
             _rangedCombat?.Attack();
         }
@@ -410,10 +410,10 @@ public class DwarfCombat : MonoBehaviour
         }
         // Only the first overlapping enemy collider is checked. If that one is dead or has no
         // available combat, the result is false even if another enemy is in range.
-        Collider2D hitAlly = Physics2D.OverlapCircle(transform.position, range, layerMaskEnemy);
-        if (hitAlly != null)
+        Collider2D hitEnemy = Physics2D.OverlapCircle(transform.position, range, layerMaskEnemy);
+        if (hitEnemy != null)
         {
-            DwarfCombat availableDwarf = hitAlly.GetComponent<CombatDummy>()?.GetAvailableDwarfCombat();
+            DwarfCombat availableDwarf = hitEnemy.GetComponent<CombatDummy>()?.GetAvailableDwarfCombat();
             if (availableDwarf == null)
             {
                 return false;
@@ -459,8 +459,8 @@ public class DwarfCombat : MonoBehaviour
             return IsEnemyInRange(range);
         }
         // Only horizontal distance is compared with the range.
-        float heightDifference = Mathf.Abs(transform.position.x - dwarf.transform.position.x);
-        if (heightDifference < range)
+        float horizontalDistance = Mathf.Abs(transform.position.x - dwarf.transform.position.x);
+        if (horizontalDistance < range)
         {
             return true;
         }
@@ -487,7 +487,7 @@ public class DwarfCombat : MonoBehaviour
     protected bool CheckMovement()
     {
         bool isGrounded = IsGrounded();
-        bool isInRangeOfEnemy = CheckRanged();
+        bool keepAdvancing = CheckRanged();
         bool isFrozen = statusHandler.HasDebuff(StatusHandler.Debuff.Frozen);
         float speed = 0;
         if (!dwarfStats.isDead && !isFrozen)
@@ -498,7 +498,7 @@ public class DwarfCombat : MonoBehaviour
         // Start walking when going forward.
         if (_direction * _rb.linearVelocity.x < speed)
         {
-            if (isGrounded && isInRangeOfEnemy)
+            if (isGrounded && keepAdvancing)
             {
                 _rb.AddForce(_accel);
             }
@@ -622,7 +622,7 @@ public class DwarfCombat : MonoBehaviour
             _rb.linearVelocity = updVelocity;
         }
 
-        return isInRangeOfEnemy;
+        return keepAdvancing;
     }
 
 
@@ -746,11 +746,11 @@ public class DwarfCombat : MonoBehaviour
         attackAudio.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
         attackAudio.clip = _clipRetaliate;
         attackAudio.Play();
-        GameObject M = ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.Retaliation, isPlayer);
-        if (M != null)
+        GameObject retaliationEffect = ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.Retaliation, isPlayer);
+        if (retaliationEffect != null)
         {
-            M.transform.position = transform.position;
-            M.transform.rotation = Quaternion.identity;
+            retaliationEffect.transform.position = transform.position;
+            retaliationEffect.transform.rotation = Quaternion.identity;
         }
         // Retaliation deals base attack with double knockback in a 0.66 area. The Umbra Set adds
         // Slowed and Bleeding.
@@ -1101,8 +1101,8 @@ public class DwarfCombat : MonoBehaviour
         {
             // Mana steal is a percentage chance that burns up to 20 mana from the target and gives
             // the amount actually burnt to the attacker.
-            float ManaStealChance = attackEffects.attacker.dwarfStats.GetSecondaryStatValue(SecondaryStat.chanceToStealMana) / 100;
-            if (ManaStealChance > 0 && UnityEngine.Random.Range(0.0f, 1.0f) < ManaStealChance)
+            float manaStealChance = attackEffects.attacker.dwarfStats.GetSecondaryStatValue(SecondaryStat.chanceToStealMana) / 100;
+            if (manaStealChance > 0 && UnityEngine.Random.Range(0.0f, 1.0f) < manaStealChance)
             {
                 float manaBurnt = BurnMana(20);
                 attackEffects.attacker.RestoreMana(manaBurnt);
@@ -1328,7 +1328,7 @@ public class DwarfCombat : MonoBehaviour
             healerCombat.artifactController.CheckArtifacts("Scarab Brooch", healerCombat.dwarfStats);
             statusHandler.ApplyBuff(StatusHandler.Buff.Shield, 10, healerCombat, clampedHealAmount);
         }
-        bool isHealer = healerCombat.dwarfStats.race == Race.Dwarf || healerCombat.dwarfStats.race == Race.Boar;
+        bool isDwarfOrBoarHealer = healerCombat.dwarfStats.race == Race.Dwarf || healerCombat.dwarfStats.race == Race.Boar;
         // Ultimate and auto-attack heals go to their own totals; every other source counts as
         // regeneration.
         if (source == "ultimate")
@@ -1342,7 +1342,7 @@ public class DwarfCombat : MonoBehaviour
         else
         {
             healerCombat.combatStats.battleStats.supportRegeneration += clampedHealAmount;
-            if (isHealer)
+            if (isDwarfOrBoarHealer)
             {
                 healerCombat.combatStats.battleStats.AddAdditionalSupportSource(source, clampedHealAmount);
             }
@@ -1403,8 +1403,8 @@ public class DwarfCombat : MonoBehaviour
             yield break;
         }
 
-        var pos0 = GetCenterOffset();
-        Vector3 offset = new Vector3(-0.2f + pos0.x, 0.7f + pos0.y, 0);
+        var centerOffset = GetCenterOffset();
+        Vector3 offset = new Vector3(-0.2f + centerOffset.x, 0.7f + centerOffset.y, 0);
         if (!isPlayer)
         {
             // The offset is mirrored for enemies.
@@ -1595,11 +1595,11 @@ public class DwarfCombat : MonoBehaviour
             // time.
             if (dwarfStats.weaponType.Contains("Staff (2H)") && UnityEngine.Random.Range(0.0f, 1.0f) < wizardryChance)
             {
-                var M = ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.ManaBurst, isPlayer);
-                if (M != null)
+                var manaBurstEffect = ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.ManaBurst, isPlayer);
+                if (manaBurstEffect != null)
                 {
-                    M.transform.position = transform.position;
-                    M.transform.rotation = Quaternion.identity;
+                    manaBurstEffect.transform.position = transform.position;
+                    manaBurstEffect.transform.rotation = Quaternion.identity;
                 }
                 StartCoroutine(ReUseUltimate(0.5f));
             }
