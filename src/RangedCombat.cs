@@ -756,12 +756,12 @@ public class RangedCombat : ScriptableObject {
         }
 
         var vicinity = 0.5f;
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(_dwarfCombat.transform.position, vicinity,
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(_dwarfCombat.transform.position, vicinity,
             _dwarfCombat.contactFilterAlly);
         // The count is clamped before the loop, so only the first 10 colliders found are healed.
-        num = Math.Min(num, 10); //Cap effect number of heal.
+        count = Math.Min(count, 10); //Cap effect number of heal.
 
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -933,9 +933,9 @@ public class RangedCombat : ScriptableObject {
         }
 
         DwarfCombat target = null;
-        var (num, collider2Ds) =
+        var (count, collider2Ds) =
             ColliderArrayPool.CheckCollisions(pos, (float) 0.40, _dwarfCombat.contactFilterEnemy);
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -974,9 +974,9 @@ public class RangedCombat : ScriptableObject {
         collisionPos.y -= 0.32f;
         var attackContainer = new DamageAndEffectContainer(_dwarfCombat, _combatStats.GetBaseAttackAmount());
         _dwarfCombat.teamManager.persistentEffects?.AddRangedAttackEffects(attackContainer);
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.16f,
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.16f,
             _dwarfCombat.contactFilterEnemy);
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -1073,9 +1073,9 @@ public class RangedCombat : ScriptableObject {
         _dwarfCombat.teamManager.persistentEffects?.AddRangedAttackEffects(attackContainer);
         for (var i = 0; i < numSpikes; i++) {
             var collisionPos = new Vector2(pos.x, pos.y - 0.32f);
-            var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.2f,
+            var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.2f,
                 _dwarfCombat.contactFilterEnemy);
-            for (var j = 0; j < num; j++) {
+            for (var j = 0; j < count; j++) {
                 CombatDummy combatDummy = collider2Ds[j].GetComponent<CombatDummy>();
                 if (combatDummy == null) continue;
 
@@ -1127,9 +1127,9 @@ public class RangedCombat : ScriptableObject {
         var collisionPos = new Vector2(pos.x, pos.y);
         pos.y += 0.25f;
         for (var i = 0; i < 5; i++) {
-            var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.25f,
+            var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.25f,
                 _dwarfCombat.contactFilterEnemy);
-            for (var j = 0; j < num; j++) {
+            for (var j = 0; j < count; j++) {
                 CombatDummy combatDummy = collider2Ds[j].GetComponent<CombatDummy>();
                 if (combatDummy == null) continue;
 
@@ -1462,11 +1462,11 @@ public class RangedCombat : ScriptableObject {
             _dwarfCombat.layerMaskEnemy);
         var force = _dwarfStats.wisdom;
         foreach (var col in cols) {
-            var overtaken = col.GetComponent<CombatDummy>();
-            if (overtaken == null)
+            var combatDummy = col.GetComponent<CombatDummy>();
+            if (combatDummy == null)
                 continue;
 
-            DwarfCombat target = overtaken.GetAvailableDwarfCombat();
+            DwarfCombat target = combatDummy.GetAvailableDwarfCombat();
             if (target == null)
                 continue;
 
