@@ -110,17 +110,17 @@ public class TeamManager : MonoBehaviour
     /// </summary>
     private void UpdateTeamCentroid()
     {
-        float team = 0;
+        float positionSum = 0;
         int count = 0;
         for(int i=0; i<teamMembersCombat.Count;i++)
         {
             if(!teamMembersCombat[i].dwarfStats.isDead)
             {
                 count++;
-                team += teamMembersCombat[i].transform.position.x;
+                positionSum += teamMembersCombat[i].transform.position.x;
             }
         }
-        _teamCentroid = team/count;
+        _teamCentroid = positionSum/count;
     }
 
     public float GetTeamCentroid()
