@@ -470,24 +470,24 @@ public class CombatStats
         if (_dwarfStats.specialItems.Contains("Tesla Coil"))
         {
             // For example, 4 shocks within 10 seconds at 0.1 each gives +0.4, capped at +1.
-            float temp = Mathf.Min(GetCountOfTimestamps(_teslaCoilTimestamps, 10) * _dwarfStats.teslaCoilDamageIncrease, 1);
-            value += temp;
+            float teslaCoilBonus = Mathf.Min(GetCountOfTimestamps(_teslaCoilTimestamps, 10) * _dwarfStats.teslaCoilDamageIncrease, 1);
+            value += teslaCoilBonus;
         }
         if (_dwarfStats.specialItems.Contains("Ashbringer Ring"))
         {
             // +0.1 per burning opponent, capped at +1 once 10 are burning.
-            float temp = Mathf.Min(BattleManager.Instance.GetTeamManagerOpponent(_isPlayer).FindAlliesWithDebuff(StatusHandler.Debuff.Burning).Count / 10f, 1);
-            value += temp;
+            float ashbringerBonus = Mathf.Min(BattleManager.Instance.GetTeamManagerOpponent(_isPlayer).FindAlliesWithDebuff(StatusHandler.Debuff.Burning).Count / 10f, 1);
+            value += ashbringerBonus;
         }
         if (_dwarfStats.orbOfMana > 0)
         {
-            float temp = Mathf.Min(_numUltimatesUsed * _dwarfStats.orbOfMana, 1);
-            value += temp;
+            float orbOfManaBonus = Mathf.Min(_numUltimatesUsed * _dwarfStats.orbOfMana, 1);
+            value += orbOfManaBonus;
         }
         if (_dwarfStats.specialItems.Contains("Berserker"))
         {
-            float temp = Mathf.Min(0.05f * battleStats.killCount, 1);
-            value += temp;
+            float berserkerBonus = Mathf.Min(0.05f * battleStats.killCount, 1);
+            value += berserkerBonus;
         }
 
         if (_statusHandler.HasBuff(StatusHandler.Buff.AttackUp))
@@ -533,8 +533,8 @@ public class CombatStats
             {
                 // After 3 minutes, the enemy gains +2 for every extra second. For example, at 185
                 // seconds that is +10.
-                float temp = (elapsedTime - 180) * 2f;
-                value += temp;
+                float overtimeBonus = (elapsedTime - 180) * 2f;
+                value += overtimeBonus;
             }
         }
 
