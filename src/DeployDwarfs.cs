@@ -26,7 +26,6 @@ public class DeployDwarfs : MonoBehaviour
 
     void Start()
     {
-        var Dwarfs = GameObject.Find("Dwarfs");
         _dwarfAmount = MainManager.Instance.GetNumParticipatingDwarves();
 
         int counter = 0;

@@ -65,7 +65,6 @@ public class RavenProjectileBehaviour : Projectile
         _startPosY = dwarfCombat.dwarfStats.GetGround() + 0.2f;
         _animator.Play("raven", 0, UnityEngine.Random.Range(0f, 1f));
         combatOrigin = dwarfCombat;
-        DwarfStats dwarfStats = combatOrigin.dwarfStats; 
         _attackEffects = new DamageAndEffectContainer(combatOrigin, combatOrigin.combatStats.GetBaseAttackAmount(false));
         
         _attackEffects.source = source;

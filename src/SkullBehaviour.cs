@@ -87,7 +87,6 @@ public class SkullBehaviour : MonoBehaviour
             gameObject.layer = LayerMask.NameToLayer("ArrowEnemy");
         }
 
-        DwarfStats stats = caster.dwarfStats;
         _attackEffects = new DamageAndEffectContainer(caster, damage);
 
         _attackEffects.damageType = DamageType.Dark;
