@@ -551,13 +551,13 @@ public class CombatStats
 
         // x position acts as the timer. Enemies advance toward negative x, so the sign is flipped
         // to compare against the same threshold.
-        float relevantTimerValue = _dwarfCombat.transform.position.x;
+        float forwardDistance = _dwarfCombat.transform.position.x;
         if (!_isPlayer)
         {
-            relevantTimerValue = relevantTimerValue * -1;
+            forwardDistance = forwardDistance * -1;
         }
 
-        if (relevantTimerValue > CombatStats.DECIMATE_DISTANCE)
+        if (forwardDistance > CombatStats.DECIMATE_DISTANCE)
         {
             return true;
         }
@@ -657,11 +657,11 @@ public class CombatStats
             value *= 1.25f;
         }
 
-        // Each fear arrow removes 5% of speed. At 20 stacks speed reaches zero.
-        int fearStacks = _statusHandler.GetArrowCount();
-        if (fearStacks > 0)
+        // Each stuck arrow removes 5% of speed. At 20 arrows speed reaches zero.
+        int stuckArrows = _statusHandler.GetArrowCount();
+        if (stuckArrows > 0)
         {
-            value *= 1 - fearStacks / 20f;
+            value *= 1 - stuckArrows / 20f;
         }
 
         if (_dwarfStats.formations.ContainsKey(ClanHelpers.Formation.RidersOnTheStorm))
@@ -669,10 +669,10 @@ public class CombatStats
             float distance = Mathf.Abs(BattleManager.Instance.GetFrontlineEnemy() - _dwarfCombat.transform.position.x);
             if (distance > 3)
             {
-                // For example, at distance 8 the malus is 1 - 5/10 = 0.5. Below a distance of 3
+                // For example, at distance 8 the bonus is 1 - 5/10 = 0.5. Below a distance of 3
                 // the term is negative, so it is skipped.
-                float malus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
-                value *= 1 + malus * ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.RidersOnTheStorm, _dwarfStats.formations[ClanHelpers.Formation.RidersOnTheStorm]);
+                float distanceBonus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
+                value *= 1 + distanceBonus * ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.RidersOnTheStorm, _dwarfStats.formations[ClanHelpers.Formation.RidersOnTheStorm]);
             }
         }
 
@@ -685,8 +685,8 @@ public class CombatStats
                 {
                     _dwarfCombat.artifactController.CheckArtifacts("Boots of Speed", _dwarfStats);
                 }
-                float malus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
-                value *= 1 + malus * _dwarfStats.bootsOfSpeed;
+                float distanceBonus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
+                value *= 1 + distanceBonus * _dwarfStats.bootsOfSpeed;
             }
         }
 
