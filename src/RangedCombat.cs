@@ -534,10 +534,10 @@ public class RangedCombat : ScriptableObject {
                     arrowRotation);
 
             //Equation: force = ax^(-1.3)
-            var halfAmountArrows = 1f / Mathf.Pow(numArrows - i, 1.3f);
+            var gapFraction = 1f / Mathf.Pow(numArrows - i, 1.3f);
             // The step shrinks the remaining gap above 15 by 1/(n-i)^1.3. On the last arrow n-i is
             // 1, so force lands exactly at 15. Later arrows get weaker and drop shorter.
-            var forceDifference = (forceScale - forceScaleMin) * halfAmountArrows;
+            var forceDifference = (forceScale - forceScaleMin) * gapFraction;
             forceScale -= forceDifference;
 
             _attackAudio.pitch = Random.Range(0.9f, 1.1f);
@@ -616,14 +616,14 @@ public class RangedCombat : ScriptableObject {
             _bodyAnimator.RotateArms(20f, GetCurrentAttackSpeed(), true);
         }
 
-        var frontlineAlly = _dwarfCombat.teamManager.FindLowestHealthAlly();
-        if (frontlineAlly == null) return;
+        var lowestAlly = _dwarfCombat.teamManager.FindLowestHealthAlly();
+        if (lowestAlly == null) return;
 
         var healAmount = _combatStats.GetBaseAttackAmount();
 
-        frontlineAlly.ReceiveHealing(healAmount, _combatStats.IsCriticalHit(), _dwarfCombat, "autoAttack");
+        lowestAlly.ReceiveHealing(healAmount, _combatStats.IsCriticalHit(), _dwarfCombat, "autoAttack");
 
-        var positionOffset = (Vector2) frontlineAlly.transform.position;
+        var positionOffset = (Vector2) lowestAlly.transform.position;
         // The effect sits slightly behind the ally and is parented to it so it follows while the
         // ally moves.
         positionOffset.x -= 0.1f * _direction;
@@ -634,7 +634,7 @@ public class RangedCombat : ScriptableObject {
         if (holyHeal != null) {
             holyHeal.transform.position = positionOffset;
             holyHeal.transform.rotation = Quaternion.identity;
-            holyHeal.transform.parent = frontlineAlly.transform;
+            holyHeal.transform.parent = lowestAlly.transform;
         }
     }
 
@@ -1156,12 +1156,12 @@ public class RangedCombat : ScriptableObject {
             _attackAudio.clip = _clipEruption;
             _attackAudio.Play();
 
-            var simpleFreeze =
+            var eruptionEffect =
                 ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.Eruption,
                     isPlayer);
-            if (simpleFreeze != null) {
-                simpleFreeze.transform.position = pos;
-                simpleFreeze.transform.rotation = Quaternion.identity;
+            if (eruptionEffect != null) {
+                eruptionEffect.transform.position = pos;
+                eruptionEffect.transform.rotation = Quaternion.identity;
             }
 
             pos.x += _direction * 0.4f;
