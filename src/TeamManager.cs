@@ -385,9 +385,9 @@ public class TeamManager : MonoBehaviour
         // only for player allies below 25%.
         if(isPlayer && lowAlly.combatStats.GetHealthPerc() < 0.25f)
         {
-            int numHealed = (int)lowAlly.dwarfStats.getCurrentHealth();
+            int healthBeforeHeal = (int)lowAlly.dwarfStats.getCurrentHealth();
             int bubbleIndex = Random.Range(0, DwarfDatabase.HealingMessages.Count);
-            BattleManager.Instance.DisplayAnnouncement(string.Format(DwarfDatabase.HealingMessages[bubbleIndex], healerStats.dwarfName, lowAlly.dwarfStats.dwarfName, numHealed), Color.green, 0);
+            BattleManager.Instance.DisplayAnnouncement(string.Format(DwarfDatabase.HealingMessages[bubbleIndex], healerStats.dwarfName, lowAlly.dwarfStats.dwarfName, healthBeforeHeal), Color.green, 0);
         }
         lowAlly.Stossgebet(healerDwarf);
     }
