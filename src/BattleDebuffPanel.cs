@@ -24,8 +24,8 @@ public class BattleDebuffPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Waits three frames before subscribing, presumably so that statusHandler exists on
-	/// dwarfCombat by then.
+	/// Waits three frames before subscribing, so that DwarfCombat.Start has created the
+	/// statusHandler by then.
 	/// </summary>
 	private IEnumerator SubscribeDelayed()
 	{

@@ -98,8 +98,8 @@ public class SkullBehaviour : MonoBehaviour
         darkPS.gameObject.SetActive(true);
         _activePS = darkPS;        
         
-        // The first value in the list is presumably a chance and the second a duration, following
-        // the { 0.3, standard duration } pattern used elsewhere.
+        // The list holds the chance and the duration: with a chance of 1 the doom lands on every
+        // hit that resistance does not stop, and lasts 10 seconds.
         _attackEffects.debuffs.Add(StatusHandler.Debuff.Doom, new List<float> {1,10});
     }
 

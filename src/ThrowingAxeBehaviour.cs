@@ -46,8 +46,8 @@ public class ThrowingAxeBehaviour : Projectile
         _attackEffects.ultimate = "Axe Throw";
         _attackEffects.isDodgeable = false;
         _attackEffects.isBlockable = false;
-        // The bleed uses { 1, 10 }, the same pair the skull uses for doom, so it presumably always
-        // applies.
+        // The bleed list holds the chance and the duration: with a chance of 1 it lands on every
+        // hit that resistance does not stop, and lasts 10 seconds.
         _attackEffects.debuffs.Add(StatusHandler.Debuff.Bleeding, new List<float> { 1, 10 }); 
         Vector2 impactForce = stats.getImpactForceMelee();
         impactForce.x *= 1.5f;
