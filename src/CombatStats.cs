@@ -470,24 +470,24 @@ public class CombatStats
         if (_dwarfStats.specialItems.Contains("Tesla Coil"))
         {
             // For example, 4 shocks within 10 seconds at 0.1 each gives +0.4, capped at +1.
-            float temp = Mathf.Min(GetCountOfTimestamps(_teslaCoilTimestamps, 10) * _dwarfStats.teslaCoilDamageIncrease, 1);
-            value += temp;
+            float teslaCoilBonus = Mathf.Min(GetCountOfTimestamps(_teslaCoilTimestamps, 10) * _dwarfStats.teslaCoilDamageIncrease, 1);
+            value += teslaCoilBonus;
         }
         if (_dwarfStats.specialItems.Contains("Ashbringer Ring"))
         {
             // +0.1 per burning opponent, capped at +1 once 10 are burning.
-            float temp = Mathf.Min(BattleManager.Instance.GetTeamManagerOpponent(_isPlayer).FindAlliesWithDebuff(StatusHandler.Debuff.Burning).Count / 10f, 1);
-            value += temp;
+            float ashbringerBonus = Mathf.Min(BattleManager.Instance.GetTeamManagerOpponent(_isPlayer).FindAlliesWithDebuff(StatusHandler.Debuff.Burning).Count / 10f, 1);
+            value += ashbringerBonus;
         }
         if (_dwarfStats.orbOfMana > 0)
         {
-            float temp = Mathf.Min(_numUltimatesUsed * _dwarfStats.orbOfMana, 1);
-            value += temp;
+            float orbOfManaBonus = Mathf.Min(_numUltimatesUsed * _dwarfStats.orbOfMana, 1);
+            value += orbOfManaBonus;
         }
         if (_dwarfStats.specialItems.Contains("Berserker"))
         {
-            float temp = Mathf.Min(0.05f * battleStats.killCount, 1);
-            value += temp;
+            float berserkerBonus = Mathf.Min(0.05f * battleStats.killCount, 1);
+            value += berserkerBonus;
         }
 
         if (_statusHandler.HasBuff(StatusHandler.Buff.AttackUp))
@@ -533,8 +533,8 @@ public class CombatStats
             {
                 // After 3 minutes, the enemy gains +2 for every extra second. For example, at 185
                 // seconds that is +10.
-                float temp = (elapsedTime - 180) * 2f;
-                value += temp;
+                float overtimeBonus = (elapsedTime - 180) * 2f;
+                value += overtimeBonus;
             }
         }
 
@@ -551,13 +551,13 @@ public class CombatStats
 
         // x position acts as the timer. Enemies advance toward negative x, so the sign is flipped
         // to compare against the same threshold.
-        float relevantTimerValue = _dwarfCombat.transform.position.x;
+        float forwardDistance = _dwarfCombat.transform.position.x;
         if (!_isPlayer)
         {
-            relevantTimerValue = relevantTimerValue * -1;
+            forwardDistance = forwardDistance * -1;
         }
 
-        if (relevantTimerValue > CombatStats.DECIMATE_DISTANCE)
+        if (forwardDistance > CombatStats.DECIMATE_DISTANCE)
         {
             return true;
         }
@@ -657,11 +657,11 @@ public class CombatStats
             value *= 1.25f;
         }
 
-        // Each fear arrow removes 5% of speed. At 20 stacks speed reaches zero.
-        int fearStacks = _statusHandler.GetArrowCount();
-        if (fearStacks > 0)
+        // Each stuck arrow removes 5% of speed. At 20 arrows speed reaches zero.
+        int stuckArrows = _statusHandler.GetArrowCount();
+        if (stuckArrows > 0)
         {
-            value *= 1 - fearStacks / 20f;
+            value *= 1 - stuckArrows / 20f;
         }
 
         if (_dwarfStats.formations.ContainsKey(ClanHelpers.Formation.RidersOnTheStorm))
@@ -669,10 +669,10 @@ public class CombatStats
             float distance = Mathf.Abs(BattleManager.Instance.GetFrontlineEnemy() - _dwarfCombat.transform.position.x);
             if (distance > 3)
             {
-                // For example, at distance 8 the malus is 1 - 5/10 = 0.5. Below a distance of 3
+                // For example, at distance 8 the bonus is 1 - 5/10 = 0.5. Below a distance of 3
                 // the term is negative, so it is skipped.
-                float malus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
-                value *= 1 + malus * ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.RidersOnTheStorm, _dwarfStats.formations[ClanHelpers.Formation.RidersOnTheStorm]);
+                float distanceBonus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
+                value *= 1 + distanceBonus * ClanHelpers.GetScalingNumberForFormation(ClanHelpers.Formation.RidersOnTheStorm, _dwarfStats.formations[ClanHelpers.Formation.RidersOnTheStorm]);
             }
         }
 
@@ -685,8 +685,8 @@ public class CombatStats
                 {
                     _dwarfCombat.artifactController.CheckArtifacts("Boots of Speed", _dwarfStats);
                 }
-                float malus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
-                value *= 1 + malus * _dwarfStats.bootsOfSpeed;
+                float distanceBonus = 1 - (5 / (2 + distance)); // 1 + -1 * (5 / (2 + x)) only yields usable results from x ~ 3 so we have to check for that
+                value *= 1 + distanceBonus * _dwarfStats.bootsOfSpeed;
             }
         }
 

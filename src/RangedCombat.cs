@@ -534,10 +534,10 @@ public class RangedCombat : ScriptableObject {
                     arrowRotation);
 
             //Equation: force = ax^(-1.3)
-            var halfAmountArrows = 1f / Mathf.Pow(numArrows - i, 1.3f);
+            var gapFraction = 1f / Mathf.Pow(numArrows - i, 1.3f);
             // The step shrinks the remaining gap above 15 by 1/(n-i)^1.3. On the last arrow n-i is
             // 1, so force lands exactly at 15. Later arrows get weaker and drop shorter.
-            var forceDifference = (forceScale - forceScaleMin) * halfAmountArrows;
+            var forceDifference = (forceScale - forceScaleMin) * gapFraction;
             forceScale -= forceDifference;
 
             _attackAudio.pitch = Random.Range(0.9f, 1.1f);
@@ -616,14 +616,14 @@ public class RangedCombat : ScriptableObject {
             _bodyAnimator.RotateArms(20f, GetCurrentAttackSpeed(), true);
         }
 
-        var frontlineAlly = _dwarfCombat.teamManager.FindLowestHealthAlly();
-        if (frontlineAlly == null) return;
+        var lowestAlly = _dwarfCombat.teamManager.FindLowestHealthAlly();
+        if (lowestAlly == null) return;
 
         var healAmount = _combatStats.GetBaseAttackAmount();
 
-        frontlineAlly.ReceiveHealing(healAmount, _combatStats.IsCriticalHit(), _dwarfCombat, "autoAttack");
+        lowestAlly.ReceiveHealing(healAmount, _combatStats.IsCriticalHit(), _dwarfCombat, "autoAttack");
 
-        var positionOffset = (Vector2) frontlineAlly.transform.position;
+        var positionOffset = (Vector2) lowestAlly.transform.position;
         // The effect sits slightly behind the ally and is parented to it so it follows while the
         // ally moves.
         positionOffset.x -= 0.1f * _direction;
@@ -634,7 +634,7 @@ public class RangedCombat : ScriptableObject {
         if (holyHeal != null) {
             holyHeal.transform.position = positionOffset;
             holyHeal.transform.rotation = Quaternion.identity;
-            holyHeal.transform.parent = frontlineAlly.transform;
+            holyHeal.transform.parent = lowestAlly.transform;
         }
     }
 
@@ -756,12 +756,12 @@ public class RangedCombat : ScriptableObject {
         }
 
         var vicinity = 0.5f;
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(_dwarfCombat.transform.position, vicinity,
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(_dwarfCombat.transform.position, vicinity,
             _dwarfCombat.contactFilterAlly);
         // The count is clamped before the loop, so only the first 10 colliders found are healed.
-        num = Math.Min(num, 10); //Cap effect number of heal.
+        count = Math.Min(count, 10); //Cap effect number of heal.
 
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -933,9 +933,9 @@ public class RangedCombat : ScriptableObject {
         }
 
         DwarfCombat target = null;
-        var (num, collider2Ds) =
+        var (count, collider2Ds) =
             ColliderArrayPool.CheckCollisions(pos, (float) 0.40, _dwarfCombat.contactFilterEnemy);
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -974,9 +974,9 @@ public class RangedCombat : ScriptableObject {
         collisionPos.y -= 0.32f;
         var attackContainer = new DamageAndEffectContainer(_dwarfCombat, _combatStats.GetBaseAttackAmount());
         _dwarfCombat.teamManager.persistentEffects?.AddRangedAttackEffects(attackContainer);
-        var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.16f,
+        var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.16f,
             _dwarfCombat.contactFilterEnemy);
-        for (var i = 0; i < num; i++) {
+        for (var i = 0; i < count; i++) {
             CombatDummy combatDummy = collider2Ds[i].GetComponent<CombatDummy>();
             if (combatDummy == null) continue;
 
@@ -1073,9 +1073,9 @@ public class RangedCombat : ScriptableObject {
         _dwarfCombat.teamManager.persistentEffects?.AddRangedAttackEffects(attackContainer);
         for (var i = 0; i < numSpikes; i++) {
             var collisionPos = new Vector2(pos.x, pos.y - 0.32f);
-            var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.2f,
+            var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.2f,
                 _dwarfCombat.contactFilterEnemy);
-            for (var j = 0; j < num; j++) {
+            for (var j = 0; j < count; j++) {
                 CombatDummy combatDummy = collider2Ds[j].GetComponent<CombatDummy>();
                 if (combatDummy == null) continue;
 
@@ -1127,9 +1127,9 @@ public class RangedCombat : ScriptableObject {
         var collisionPos = new Vector2(pos.x, pos.y);
         pos.y += 0.25f;
         for (var i = 0; i < 5; i++) {
-            var (num, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.25f,
+            var (count, collider2Ds) = ColliderArrayPool.CheckCollisions(collisionPos, 0.25f,
                 _dwarfCombat.contactFilterEnemy);
-            for (var j = 0; j < num; j++) {
+            for (var j = 0; j < count; j++) {
                 CombatDummy combatDummy = collider2Ds[j].GetComponent<CombatDummy>();
                 if (combatDummy == null) continue;
 
@@ -1156,12 +1156,12 @@ public class RangedCombat : ScriptableObject {
             _attackAudio.clip = _clipEruption;
             _attackAudio.Play();
 
-            var simpleFreeze =
+            var eruptionEffect =
                 ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.Eruption,
                     isPlayer);
-            if (simpleFreeze != null) {
-                simpleFreeze.transform.position = pos;
-                simpleFreeze.transform.rotation = Quaternion.identity;
+            if (eruptionEffect != null) {
+                eruptionEffect.transform.position = pos;
+                eruptionEffect.transform.rotation = Quaternion.identity;
             }
 
             pos.x += _direction * 0.4f;
@@ -1462,11 +1462,11 @@ public class RangedCombat : ScriptableObject {
             _dwarfCombat.layerMaskEnemy);
         var force = _dwarfStats.wisdom;
         foreach (var col in cols) {
-            var overtaken = col.GetComponent<CombatDummy>();
-            if (overtaken == null)
+            var combatDummy = col.GetComponent<CombatDummy>();
+            if (combatDummy == null)
                 continue;
 
-            DwarfCombat target = overtaken.GetAvailableDwarfCombat();
+            DwarfCombat target = combatDummy.GetAvailableDwarfCombat();
             if (target == null)
                 continue;
 

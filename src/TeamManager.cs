@@ -110,17 +110,17 @@ public class TeamManager : MonoBehaviour
     /// </summary>
     private void UpdateTeamCentroid()
     {
-        float team = 0;
+        float positionSum = 0;
         int count = 0;
         for(int i=0; i<teamMembersCombat.Count;i++)
         {
             if(!teamMembersCombat[i].dwarfStats.isDead)
             {
                 count++;
-                team += teamMembersCombat[i].transform.position.x;
+                positionSum += teamMembersCombat[i].transform.position.x;
             }
         }
-        _teamCentroid = team/count;
+        _teamCentroid = positionSum/count;
     }
 
     public float GetTeamCentroid()
@@ -385,9 +385,9 @@ public class TeamManager : MonoBehaviour
         // only for player allies below 25%.
         if(isPlayer && lowAlly.combatStats.GetHealthPerc() < 0.25f)
         {
-            int numHealed = (int)lowAlly.dwarfStats.getCurrentHealth();
+            int healthBeforeHeal = (int)lowAlly.dwarfStats.getCurrentHealth();
             int bubbleIndex = Random.Range(0, DwarfDatabase.HealingMessages.Count);
-            BattleManager.Instance.DisplayAnnouncement(string.Format(DwarfDatabase.HealingMessages[bubbleIndex], healerStats.dwarfName, lowAlly.dwarfStats.dwarfName, numHealed), Color.green, 0);
+            BattleManager.Instance.DisplayAnnouncement(string.Format(DwarfDatabase.HealingMessages[bubbleIndex], healerStats.dwarfName, lowAlly.dwarfStats.dwarfName, healthBeforeHeal), Color.green, 0);
         }
         lowAlly.Stossgebet(healerDwarf);
     }
