@@ -99,7 +99,7 @@ public class SkullBehaviour : MonoBehaviour
         _activePS = darkPS;        
         
         // The list holds the chance and the duration: with a chance of 1 the doom lands on every
-        // hit that resistance does not stop, and lasts 10 seconds.
+        // hit that resistance does not stop, for a base duration of 10 seconds.
         _attackEffects.debuffs.Add(StatusHandler.Debuff.Doom, new List<float> {1,10});
     }
 

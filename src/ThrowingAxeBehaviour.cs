@@ -47,7 +47,7 @@ public class ThrowingAxeBehaviour : Projectile
         _attackEffects.isDodgeable = false;
         _attackEffects.isBlockable = false;
         // The bleed list holds the chance and the duration: with a chance of 1 it lands on every
-        // hit that resistance does not stop, and lasts 10 seconds.
+        // hit that resistance does not stop, for a base duration of 10 seconds.
         _attackEffects.debuffs.Add(StatusHandler.Debuff.Bleeding, new List<float> { 1, 10 }); 
         Vector2 impactForce = stats.getImpactForceMelee();
         impactForce.x *= 1.5f;
