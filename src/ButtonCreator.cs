@@ -305,9 +305,9 @@ public class ButtonCreator : MonoBehaviour
 		        				// stats. The stats dictionary is copied before rolling so the
 		        				// template shown on the card keeps its values.
 		        				Dwarf orcDwarf = new Dwarf(current.dwarf);
-		        				Dictionary<MainStat, int> dictionary = new Dictionary<MainStat, int>(orcDwarf.stats);
-		        				EnemyDatabase.Instance.RollStats(dictionary);
-		        				orcDwarf.stats = dictionary;
+		        				Dictionary<MainStat, int> rolledStats = new Dictionary<MainStat, int>(orcDwarf.stats);
+		        				EnemyDatabase.Instance.RollStats(rolledStats);
+		        				orcDwarf.stats = rolledStats;
 		        				// Position and id both come from one running counter across all
 		        				// squads, so they are unique and contiguous from 0.
 		        				orcDwarf.Position = posCounter;
@@ -796,7 +796,7 @@ public class ButtonCreator : MonoBehaviour
 
     private Dictionary<string, int> GetTreasureMythril()
     {
-        Dictionary<string, int> dictionary = new Dictionary<string, int>();
+        Dictionary<string, int> mythril = new Dictionary<string, int>();
         // Range(1, 3) with ints excludes 3, so the base count is 1 or 2. The bonuses stack: under
         // 0.01 adds 3, under 0.1 adds 2, under 0.25 adds 1, giving a total of 1 to 5.
         int pieceCount = UnityEngine.Random.Range(1, 3);
@@ -818,16 +818,16 @@ public class ButtonCreator : MonoBehaviour
             // Each mythril piece takes the rarity of a random shop-tier item, so rarity odds
             // follow the shop tier.
             string rarity = ItemHelpers.Instance.GetRandomItemForShopTier((int)MainManager.Instance.shopTier, "random", false, true).rarity;
-            if (dictionary.ContainsKey(rarity))
+            if (mythril.ContainsKey(rarity))
             {
-                dictionary[rarity] += 1;
+                mythril[rarity] += 1;
             }
             else
             {
-                dictionary[rarity] = 1;
+                mythril[rarity] = 1;
             }
         }
-        return dictionary;
+        return mythril;
     }
 
     private Dwarf CreateChampionDwarf()
@@ -837,7 +837,7 @@ public class ButtonCreator : MonoBehaviour
         // buttonNumber 1–3 selects the champion archetype. The name, beard, hair, colour, passive
         // and gear tables are all indexed by this and must stay aligned with three entries.
         int championIndex = this.buttonNumber - 1;
-        Dictionary<MainStat, int> dictionary = new Dictionary<MainStat, int>
+        Dictionary<MainStat, int> stats = new Dictionary<MainStat, int>
 		{
 			{
 				MainStat.Stamina,
@@ -871,23 +871,23 @@ public class ButtonCreator : MonoBehaviour
 
         if (championIndex == 0)
         {
-            dictionary[MainStat.Stamina] += 15;
-            dictionary[MainStat.Strength] += 10;
-            dictionary[MainStat.Weight] += 100;
+            stats[MainStat.Stamina] += 15;
+            stats[MainStat.Strength] += 10;
+            stats[MainStat.Weight] += 100;
         }
         else if (championIndex == 1)
         {
-            dictionary[MainStat.Wisdom] += 10;
-            dictionary[MainStat.Intelligence] += 10;
+            stats[MainStat.Wisdom] += 10;
+            stats[MainStat.Intelligence] += 10;
         }
         else if (championIndex == 2)
         {
-            dictionary[MainStat.Dexterity] += 15;
-            dictionary[MainStat.Speed] += 5;
+            stats[MainStat.Dexterity] += 15;
+            stats[MainStat.Speed] += 5;
         }
         string color = UIHelpers.goldColorString;
         this.statsText.text = "";
-        foreach (KeyValuePair<MainStat, int> current in dictionary)
+        foreach (KeyValuePair<MainStat, int> current in stats)
         {
             TMP_Text statsLabel = this.statsText;
             statsLabel.text = string.Concat(new string[]
@@ -896,12 +896,12 @@ public class ButtonCreator : MonoBehaviour
 				color,
 				LocalizationManager.Instance.GetLocalizedString("Classes and Stats", current.Key.ToString(), false),
 				": ",
-				dictionary[current.Key].ToString(),
+				stats[current.Key].ToString(),
 				"</color>\n"
 			});
         }
         string fullName = LocalizationManager.Instance.GetLocalizedString("Dwarves", DwarfDatabase.DwarfChampionNames[championIndex], false);
-        result = new Dwarf(-1, ButtonCreator._championBeardIDs[championIndex], fullName, dictionary)
+        result = new Dwarf(-1, ButtonCreator._championBeardIDs[championIndex], fullName, stats)
 		{
 			bodyId = 2,
 			hairId = ButtonCreator._championHairIDs[championIndex],
