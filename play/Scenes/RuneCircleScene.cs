@@ -40,8 +40,8 @@ namespace Play
             RuneArm stamina = Arm("PathOfStamina", canvas, RuneArmProperty.Stamina, 0, 1);
             RuneArm strength = Arm("PathOfStrength", canvas, RuneArmProperty.Strength, 2, 3);
 
-            // The circle's slots, paths, buy buttons and profession seals have no script in the
-            // first commit: hovering one shows its tooltip with the values laid out for it.
+            // The circle's slots, paths, buy buttons and profession seals have no script in src:
+            // hovering one shows its tooltip with the values laid out for it.
             Halls.AddTrigger(stamina.gameObject, EventTriggerType.PointerEnter, () => tooltip.GenerateTooltipRuneArm(stamina.property, stamina.GetInvestedPoints(), 10, 0.5f));
             Halls.AddTrigger(stamina.gameObject, EventTriggerType.PointerExit, () => tooltip.gameObject.SetActive(false));
             Halls.InfoIcon("EmptyRuneSlot", canvas, () => tooltip.GenerateTooltipEmpty(3, stamina, 1, RuneType.Offensive, SlotPoints(1), 15), tooltip);
