@@ -46,11 +46,11 @@ public class DeployDemons : MonoBehaviour
 
         // Spreads ground depth over 0 to 0.15; with 4 demons the values are 0, 0.0375, 0.075 and
         // 0.1125.
-        float canvasSortingLayer = 0.0f + 0.15f * (counter - 1) / _demonAmount;
-        Demon.transform.position = new Vector2(30.0f + 0.8f * counter, canvasSortingLayer);
+        float groundY = 0.0f + 0.15f * (counter - 1) / _demonAmount;
+        Demon.transform.position = new Vector2(30.0f + 0.8f * counter, groundY);
         var dwarfStats = Demon.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(demonData, false);
-        dwarfStats.setGround(canvasSortingLayer);
+        dwarfStats.setGround(groundY);
 
         var dwarfOutfitter = Demon.GetComponent<DemonOutfitter>();
         // Later demons get lower sorting layers, so the first demon draws on top.

@@ -40,12 +40,12 @@ public class DeployDragons : MonoBehaviour
         Dragon.transform.parent = transform;
 
         // Depth comes from the dragon's Position; with 2 dragons, Position 1 gives -0.45.
-        float canvasSortingLayer = -0.4f - 0.1f * dragonData.Position / _dragonAmount;
+        float groundY = -0.4f - 0.1f * dragonData.Position / _dragonAmount;
         // Dragons stand from x = 30 rightward, 0.8 apart by Position.
-        Dragon.transform.position = new Vector2(30.0f + 0.8f * dragonData.Position, canvasSortingLayer);
+        Dragon.transform.position = new Vector2(30.0f + 0.8f * dragonData.Position, groundY);
         var dwarfStats = Dragon.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(dragonData, false);
-        dwarfStats.setGround(canvasSortingLayer);
+        dwarfStats.setGround(groundY);
 
         var dwarfOutfitter = Dragon.GetComponent<DragonOutfitter>();
         // Drawing layer is Position + 1, so larger positions draw above smaller ones.

@@ -93,7 +93,7 @@ public class DeployDwarfs : MonoBehaviour
 
         // Ground depth goes from -0.53 toward -0.63; with 4 dwarves the third (counter 2) gets
         // -0.58.
-        float canvasSortingLayer = -0.53f - 0.1f * counter / _dwarfAmount;
+        float groundY = -0.53f - 0.1f * counter / _dwarfAmount;
         int position = dwarfData.Position;
         if (position < 0)
         {
@@ -102,10 +102,10 @@ public class DeployDwarfs : MonoBehaviour
             position = counter;
         }
         // Dwarves line up leftward from x = -0.5, each 0.5 apart.
-        Dwarf.transform.position = new Vector2(-0.5f * (position+1), canvasSortingLayer);
+        Dwarf.transform.position = new Vector2(-0.5f * (position+1), groundY);
         var dwarfStats = Dwarf.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(dwarfData, true);
-        dwarfStats.setGround(canvasSortingLayer);
+        dwarfStats.setGround(groundY);
 
         var dwarfOutfitter = Dwarf.GetComponent<DwarfOutfitter>();
         // Layers are 4 apart (1, 5, 9...), so each dwarf keeps a band of layers for its parts.

@@ -58,13 +58,13 @@ public class DeployEnemies : MonoBehaviour
         Enemy.transform.parent = transform;
 
         // Ground depth goes from -0.53 toward -0.63 as for the dwarves; trolls stand further back.
-        float canvasSortingLayer = enemyData.race == Race.Troll ? -0.2f - 0.1f * counter / _enemyAmount : -0.53f - 0.1f * counter / _enemyAmount;
+        float groundY = enemyData.race == Race.Troll ? -0.2f - 0.1f * counter / _enemyAmount : -0.53f - 0.1f * counter / _enemyAmount;
         int position = enemyData.Position < 0 ? counter : enemyData.Position;
         // Enemies line up rightward from x = 10, each 0.5 apart, facing the dwarves.
-        Enemy.transform.position = new Vector2(10f + 0.5f * position, canvasSortingLayer);
+        Enemy.transform.position = new Vector2(10f + 0.5f * position, groundY);
         var dwarfStats = Enemy.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(enemyData, false);
-        dwarfStats.setGround(canvasSortingLayer);
+        dwarfStats.setGround(groundY);
 
         // Enemy layers count down from 50, apart from the dwarves' bands at the bottom.
         int sortingLayer = 50 - counter % 25;

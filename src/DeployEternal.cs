@@ -340,12 +340,12 @@ public class DeployEternal : MonoBehaviour
 
         // Layers cycle 1 to 50, so spawn 51 reuses layer 1.
         int sortingLayer = _enemyCounter % 50 + 1;
-        float canvasSortingLayer = 50f;
+        float sortingLayerCount = 50f;
 
         // Ground depth ranges -0.532 to -0.63; layer 25 gives -0.58.
-        float canvasSortingLayerPos = -0.53f - 0.1f * sortingLayer / canvasSortingLayer;
+        float groundY = -0.53f - 0.1f * sortingLayer / sortingLayerCount;
         // Orcs appear 10 to 20 units ahead of the player frontline.
-        var spawnPos = new Vector2(10.0f + UnityEngine.Random.Range(0.0f, 10.0f) + playerFront.transform.position.x, canvasSortingLayerPos);
+        var spawnPos = new Vector2(10.0f + UnityEngine.Random.Range(0.0f, 10.0f) + playerFront.transform.position.x, groundY);
 
         var Orc = Instantiate(orcPrefab, spawnPos, Quaternion.identity);
         Orc.transform.parent = transform;
@@ -361,7 +361,7 @@ public class DeployEternal : MonoBehaviour
 
         var dwarfStats = Orc.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(orcData, false);
-        dwarfStats.setGround(canvasSortingLayerPos);
+        dwarfStats.setGround(groundY);
 
         var dwarfOutfitter = Orc.GetComponent<DwarfOutfitter>();
         dwarfOutfitter.SetDrawingLayer(sortingLayer);
@@ -383,20 +383,20 @@ public class DeployEternal : MonoBehaviour
         }
 
         int sortingLayer = _enemyCounter % 50 + 1;
-        float canvasSortingLayer = 50f;
+        float sortingLayerCount = 50f;
 
         // Troll depth scales with both Position and sorting layer; Position 0 places every troll
         // at -0.2.
-        float canvasSortingLayerPos = -0.2f - 0.1f * trollData.Position * sortingLayer / canvasSortingLayer;
+        float groundY = -0.2f - 0.1f * trollData.Position * sortingLayer / sortingLayerCount;
         // Trolls appear 20 to 30 units ahead of the frontline, further out than orcs.
-        var spawnPos = new Vector2(20.0f + UnityEngine.Random.Range(0.0f, 10.0f) + playerFront.transform.position.x, canvasSortingLayerPos);
+        var spawnPos = new Vector2(20.0f + UnityEngine.Random.Range(0.0f, 10.0f) + playerFront.transform.position.x, groundY);
 
         var Troll = Instantiate(trollPrefab, spawnPos, Quaternion.identity);
         Troll.transform.parent = transform;
 
         var dwarfStats = Troll.GetComponent<DwarfStats>();
         dwarfStats.SetFromData(trollData, false);
-        dwarfStats.setGround(canvasSortingLayerPos);
+        dwarfStats.setGround(groundY);
 
         var dwarfOutfitter = Troll.GetComponent<TrollOutfitter>();
         dwarfOutfitter.SetDrawingLayer(sortingLayer);

@@ -144,10 +144,10 @@ public class KugelblitzBehaviour : MonoBehaviour
             enemyLayer = 1 << LayerMask.NameToLayer("Player");
         }
         
-        Collider2D[] Cols = Physics2D.OverlapCircleAll(transform.position, 1.5f, enemyLayer);
+        Collider2D[] colliders = Physics2D.OverlapCircleAll(transform.position, 1.5f, enemyLayer);
         
         List<DwarfCombat> potentialTargets = new List<DwarfCombat>();
-        foreach (Collider2D col in Cols)
+        foreach (Collider2D col in colliders)
         {
             DwarfCombat dwarfCombat = col.gameObject.GetComponent<DwarfCombat>();
             // The current target is excluded so the bolt never strikes the same foe twice in a

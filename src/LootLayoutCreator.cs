@@ -143,18 +143,18 @@ public class LootLayoutCreator : MonoBehaviour
         }
         _mythrilItems.Clear();
 
-        foreach (var lootItem in MainManager.Instance.lootMythril)
+        foreach (var mythrilEntry in MainManager.Instance.lootMythril)
         {
-            if (lootItem.Value != 0)
+            if (mythrilEntry.Value != 0)
             {
-                mythrilAmount += lootItem.Value;
-                mythrilRarity = lootItem.Key;
+                mythrilAmount += mythrilEntry.Value;
+                mythrilRarity = mythrilEntry.Key;
 
                 GameObject mythrilItemPanel = Instantiate(mythrilPrefab);
                 mythrilItemPanel.transform.SetParent(mythrilPanel);
                 mythrilItemPanel.transform.localScale = new Vector3(1f, 1f, 1f);
                 mythrilItemPanel.GetComponentInChildren<MythrilItem>().rarity = mythrilRarity;
-                mythrilItemPanel.GetComponentInChildren<MythrilItem>().amount = lootItem.Value;
+                mythrilItemPanel.GetComponentInChildren<MythrilItem>().amount = mythrilEntry.Value;
                 mythrilItemPanel.GetComponentInChildren<MythrilItem>().tooltipInfoForge = tooltipInfoForge;
                 _mythrilItems.Add(mythrilItemPanel);
             }

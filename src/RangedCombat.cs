@@ -962,12 +962,12 @@ public class RangedCombat : ScriptableObject {
 
         effectPos += target.GetCenterOffset();
 
-        var simpleFreeze =
+        var iceSpikeEffect =
             ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.IceSpike,
                 isPlayer);
-        if (simpleFreeze != null) {
-            simpleFreeze.transform.position = effectPos;
-            simpleFreeze.transform.rotation = Quaternion.identity;
+        if (iceSpikeEffect != null) {
+            iceSpikeEffect.transform.position = effectPos;
+            iceSpikeEffect.transform.rotation = Quaternion.identity;
         }
 
         var collisionPos = effectPos;
@@ -1092,12 +1092,12 @@ public class RangedCombat : ScriptableObject {
             _attackAudio.pitch = Random.Range(0.9f, 1.1f);
             _attackAudio.Play();
 
-            var simpleFreeze =
+            var iceSpikeEffect =
                 ObjectPoolingManager.Instance.GetPooledSpecialEffect(ObjectPoolingManager.SpecialEffect.IceSpike,
                     isPlayer);
-            if (simpleFreeze != null) {
-                simpleFreeze.transform.position = pos;
-                simpleFreeze.transform.rotation = Quaternion.identity;
+            if (iceSpikeEffect != null) {
+                iceSpikeEffect.transform.position = pos;
+                iceSpikeEffect.transform.rotation = Quaternion.identity;
             }
 
             // Each spike lands 0.24 further forward, 0.2 seconds after the one before.

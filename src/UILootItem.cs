@@ -248,7 +248,7 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
             TutorialManagerResults.Instance.ButtonClicked("item"); // Item is taken/bought in tutorial
         }
 
-        bool addedSuccesfully = true;
+        bool addedSuccessfully = true;
         if (canBuy)
         {
             // Gold is taken first; if the item then cannot be added, the gold is given back.
@@ -258,14 +258,14 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
                 // rebuilt at the same rarity, so every purchase is a separate item.
                 if (item.type.Contains("Artifact") || item.type.Contains("Consumable"))
                 {
-                    addedSuccesfully = MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
+                    addedSuccessfully = MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
                 }
                 else
                 {
                     Item newItem = ItemHelpers.Instance.CreateNewItem(item, item.rarity);
-                    addedSuccesfully = MainManager.Instance.AddNewPlayerItem(newItem, true, gameObject);
+                    addedSuccessfully = MainManager.Instance.AddNewPlayerItem(newItem, true, gameObject);
                 }
-                if (!addedSuccesfully)
+                if (!addedSuccessfully)
                 {
                     MainManager.Instance.AddGold(price);
                 }
@@ -273,17 +273,17 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
             else
             {
                 InfoMessageManager.Instance.ShowInfoMessage("INFO_MESSAGE_NOT_ENOUGH_GOLD", gameObject);
-                addedSuccesfully = false;
+                addedSuccessfully = false;
             }
         }
         else
         {
             // Loot is added to the player here, before the animation.
-            addedSuccesfully = MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
+            addedSuccessfully = MainManager.Instance.AddNewPlayerItem(item, true, gameObject);
         }
 
         // Plays the pick-up animation and sound only when the item was added.
-        if (addedSuccesfully)
+        if (addedSuccessfully)
         {
             ImageItem newItem = Instantiate(
                         imageItemPrefab,
@@ -303,7 +303,7 @@ public class UILootItem : RewiredSelectable, IPointerClickHandler
 
         // Shop slots stay, so the same offer can be bought again; loot that could not be added
         // stays too.
-        if (canBuy || !addedSuccesfully)
+        if (canBuy || !addedSuccessfully)
         {
             return; //don't remove item from shop
         }

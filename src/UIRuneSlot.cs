@@ -50,9 +50,6 @@ public class UIRuneSlot : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
                 this.rune.placementPosition = -1;
             }
 
-            Vector3 tempScale = spriteImage.rectTransform.localScale;
-            spriteImage.rectTransform.localScale = tempScale;
-
             spriteImage.color = Color.white;
 
             spriteImage.sprite = this.rune.GetSprite();
