@@ -638,7 +638,7 @@ public class ButtonCreator : MonoBehaviour
                 // the random sequence stays the same length.
                 if (this.rerollButton.GetBattleRerolls() > 2)
                 {
-                    ambushChance = ButtonCreator.AMBUSH_CHANCE_BASE * (float)this.rerollButton.GetBattleRerolls();
+                    ambushChance = ButtonCreator.AMBUSH_CHANCE_BASE * this.rerollButton.GetBattleRerolls();
                 }
                 if (UnityEngine.Random.Range(0f, 1f) < ambushChance)
                 {
@@ -992,7 +992,7 @@ public class ButtonCreator : MonoBehaviour
         int bonusTries = 10;
         // Each non-speed stat gets 10 bonus tries, plus one more per 50 levels. Speed always gets
         // 5.
-        bonusTries += Mathf.FloorToInt((float)level / 50f);
+        bonusTries += Mathf.FloorToInt(level / 50f);
         List<MainStat> list = new List<MainStat>(stats.Keys);
         foreach (MainStat current in list)
         {
@@ -1012,7 +1012,7 @@ public class ButtonCreator : MonoBehaviour
             string color = "<color=white>";
             // Colour thresholds sit near the expected bonus. Example: 10 tries gives between = 9,
             // so red at ≤2 and green at ≥9. Stamina uses an offset band of 16..24.
-            float between = (float)bonusTries * 0.9f;
+            float between = bonusTries * 0.9f;
             if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
@@ -1194,7 +1194,7 @@ public class ButtonCreator : MonoBehaviour
             string color = "<color=white>";
             // These thresholds must match the ones in CreateDwarf, so a locked recruit is coloured
             // exactly as when it was rolled. Its weight is already stored ×10.
-            float between = (float)bonusTries * 0.9f;
+            float between = bonusTries * 0.9f;
             if (stats[current] <= between - 7f)
             {
                 color = "<color=red>";
@@ -1315,7 +1315,7 @@ public class ButtonCreator : MonoBehaviour
         {
             // Champion cards raise all non-counter-0 enemies to floor(level × 1.2). Example: level
             // 20 gives 24.
-            int level = Mathf.FloorToInt((float)currentLevel * 1.2f);
+            int level = Mathf.FloorToInt(currentLevel * 1.2f);
             if (orcCounter == 0)
             {
                 Array values = Enum.GetValues(typeof(EnemyDatabase.ChampionOrc));
@@ -1358,7 +1358,7 @@ public class ButtonCreator : MonoBehaviour
             {
                 // Below level 100, the second elite slot is a normal orc at 1.25× level. Example:
                 // level 80 gives 100.
-                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)((float)currentLevel * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
+                dwarf = EnemyDatabase.Instance.GetRandomOrcForLevel((int)(currentLevel * 1.25f), this.biome, orcIdsPrimary, orcIdsSecondary);
             }
         }
         return dwarf;
