@@ -12,13 +12,13 @@ public class ArtifactDatabase : MonoBehaviour
 		// lists.
 		if (ArtifactDatabase.Instance != null)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 			return;
 		}
 		ArtifactDatabase.Instance = this;
 		// The database lives across scene loads, which keeps picks in currentArtifactNames between
 		// scenes.
-		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		UnityEngine.Object.DontDestroyOnLoad(gameObject);
 		this.BuildDatabase();
 	}
 

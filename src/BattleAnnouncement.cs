@@ -28,8 +28,8 @@ public class BattleAnnouncement : MonoBehaviour
 		Vector3 position = GameObject.Find("Main Camera").transform.position;
 		position.y += 0.5f;
 		position.z = 1f;
-		base.transform.position = position;
-		base.transform.SetParent(Camera.main.transform);
+		transform.position = position;
+		transform.SetParent(Camera.main.transform);
 	}
 
 	private void Start()
@@ -58,17 +58,17 @@ public class BattleAnnouncement : MonoBehaviour
 		if (disappearTimer > 2f)
 		{
 			float growSpeed = 2f;
-			base.transform.localScale += Vector3.one * growSpeed * Time.deltaTime;
+			transform.localScale += Vector3.one * growSpeed * Time.deltaTime;
 		}
 		else if (disappearTimer > 0f)
 		{
 			float shrinkSpeed = 0.3f;
-			base.transform.localScale -= Vector3.one * shrinkSpeed * Time.deltaTime;
-			base.transform.position += new Vector3(0f, moveYSpeed * Time.deltaTime);
+			transform.localScale -= Vector3.one * shrinkSpeed * Time.deltaTime;
+			transform.position += new Vector3(0f, moveYSpeed * Time.deltaTime);
 		}
 		else
 		{
-			base.transform.position += new Vector3(0f, moveYSpeed * Time.deltaTime);
+			transform.position += new Vector3(0f, moveYSpeed * Time.deltaTime);
 		}
 		disappearTimer -= Time.deltaTime;
 		if (disappearTimer < 0f)
@@ -78,7 +78,7 @@ public class BattleAnnouncement : MonoBehaviour
 			textMesh.color = _textColor;
 			if (_textColor.a < 0f)
 			{
-				Object.Destroy(base.gameObject);
+				Object.Destroy(gameObject);
 			}
 		}
 	}

@@ -42,7 +42,7 @@ public class BattleDebuffPanel : MonoBehaviour
 		// second icon.
 		if (DwarfDatabase.DEBUFF_SPRITE_NUM.ContainsKey(e.debuff) && !_debuffIcons.ContainsKey(e.debuff))
 		{
-			GameObject icon = Object.Instantiate(battleDebuffIconPrefab, base.transform);
+			GameObject icon = Object.Instantiate(battleDebuffIconPrefab, transform);
 			icon.GetComponent<SpriteRenderer>().sprite = _debuffSprites[DwarfDatabase.DEBUFF_SPRITE_NUM[e.debuff]];
 			_debuffIcons.Add(e.debuff, icon);
 		}

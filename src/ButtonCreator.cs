@@ -643,7 +643,7 @@ public class ButtonCreator : MonoBehaviour
                 if (UnityEngine.Random.Range(0f, 1f) < ambushChance)
                 {
                     isAmbush = true;
-                    base.GetComponent<EventButton>().SetAmbushCard();
+                    GetComponent<EventButton>().SetAmbushCard();
                 }
                 if (MainManager.Instance.battleMode == MainManager.BattleMode.Eternal)
                 {
